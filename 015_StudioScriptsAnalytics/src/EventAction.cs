@@ -1,0 +1,16 @@
+namespace Studio.Scripts.Analytics
+{
+    /// <summary>
+    /// Actions that can be paired with an analytics event.
+    /// </summary>
+    public enum EventAction
+    {
+        On,
+        Off,
+        Created,
+        Deleted,
+        Connected,
+        Disconnected,
+        Record
+    }
+}

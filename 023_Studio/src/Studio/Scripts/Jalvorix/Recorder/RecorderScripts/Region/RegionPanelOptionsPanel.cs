@@ -1,0 +1,12 @@
+using Jalvorix.Smartsuit.Studio;
+
+namespace Studio.Scripts.Jalvorix.Recorder.RecorderScripts.Region
+{
+	/// <summary>
+	/// Floating panel registered under the ClipRegion identity.
+	/// </summary>
+	public class RegionPanelOptionsPanel : FloatingPanel
+	{
+		public override FloatingPanelIdentity Identity => FloatingPanelIdentity.ClipRegion;
+	}
+}

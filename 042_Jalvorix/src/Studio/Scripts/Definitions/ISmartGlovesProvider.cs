@@ -1,0 +1,12 @@
+using Jalvorix.Smartsuit.Studio;
+
+namespace Studio.Scripts.Definitions
+{
+    /// <summary>
+    /// Exposes a single glove instance to consumers.
+    /// </summary>
+    public interface ISmartGlovesProvider
+    {
+        Jalvorix.Smartsuit.Studio.SmartGloves Gloves { get; }
+    }
+}

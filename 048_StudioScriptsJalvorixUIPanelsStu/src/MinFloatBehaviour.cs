@@ -1,0 +1,11 @@
+namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
+{
+    /// <summary>
+    /// Float version of MinNumberBehaviour.
+    /// </summary>
+    public class MinFloatBehaviour : MinNumberBehaviour<float, UnityEventFloat>
+    {
+        
+    }
+
+}

@@ -1,0 +1,107 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
+{
+    /// <summary>
+    /// Reports size changes of this RectTransform along the chosen axes, comparing truncated
+    /// integer sizes.
+    /// </summary>
+    public class RectResizeBehaviour : MonoBehaviour
+    {
+        [SerializeField]
+        private UnityEventVector2 _onResize;
+    
+        private Vector2 _previousSize;
+
+        private RectTransform _trans;
+
+        [SerializeField]
+        private bool _triggerOnWidthResize;
+
+        [SerializeField]
+        private bool _triggerOnHeightResize;
+
+        private bool _once;
+    
+        private void Start()
+        {
+            _trans = GetComponent<RectTransform>();
+        }
+
+        private void OnEnable()
+        {
+            _once = false;
+        }
+
+        private void LateUpdate()
+        {
+            CheckAndTrigger();
+        }
+
+        private void CheckAndTrigger()
+        {
+            // The first frame after enable fires only if both width and height differ from the
+            // last stored size.
+            if (!_once)
+            {
+                _once = true;
+                var trans = _trans.rect;
+                // Sizes are truncated to int, so for example a change from 100.2 to 100.9 does not
+                // count.
+                if ((int) trans.width != (int) _previousSize.x && (int) trans.height != (int) _previousSize.y)
+                {
+                    _onResize.Invoke(trans.size);
+                }
+                _previousSize = trans.size;
+                return;
+            }
+        
+            // With both axes chosen, both width and height must change in the same frame; a change
+            // of one axis alone does not fire.
+            if (_triggerOnWidthResize && _triggerOnHeightResize)
+            {
+                var trans = _trans.rect;
+            
+                if ((int) trans.width != (int) _previousSize.x && (int) trans.height != (int) _previousSize.y)
+                {
+                    _onResize.Invoke(trans.size);
+                }
+            
+                // Stored on every check, so a gradual change is measured frame by frame.
+                _previousSize = trans.size;
+            }
+            else if (_triggerOnWidthResize)
+            {
+                var trans = _trans.rect;
+            
+                if ((int) trans.width != (int) _previousSize.x)
+                {
+                    _onResize.Invoke(trans.size);
+                }
+            
+                _previousSize = trans.size;
+            }
+            else if (_triggerOnHeightResize)
+            {
+                var trans = _trans.rect;
+
+                if ((int) trans.height != (int) _previousSize.y)
+                {
+                    _onResize.Invoke(trans.size);
+                }
+
+                _previousSize = trans.size;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Non-generic subclass so Unity can serialize it.
+    /// </summary>
+    [System.Serializable]
+    public class UnityEventVector2 : UnityEngine.Events.UnityEvent<Vector2>
+    {
+    
+    }
+}

@@ -1,0 +1,37 @@
+using Jalvorix.Smartsuit.Common;
+using Jalvorix.Smartsuit.Studio;
+
+using Studio.Scripts.ActivityBar.Pages.Properties;
+using Studio.Scripts.ActivityBar.StatusBadge;
+using Studio.Scripts.Definitions.DataSourceProvider;
+using Studio.Scripts.Definitions.Performance;
+using Studio.Scripts.Project.ActionSystem;
+using Studio.Scripts.Project.ActionSystem.Actions;
+using Studio.Scripts.Project.ActionSystem.Actors;
+using Studio.Scripts.Utils;
+using Studio.Scripts.ActivityBar.ControlPanel;
+
+using System.Runtime.CompilerServices;
+
+using TMPro;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+using static Studio.Scripts.ActivityBar.Pages.Properties.PropertyInstancer;
+using static SSRInfo.VRTransform;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// Setup entries come from playback actors.
+    /// </summary>
+    public class VirtualProductionSetupList : DataSourceInstancer<SmartsuitStudioActorValuable, SmartsuitStudioActorValuable, VirtualProductionSetupEntry, DataSourcePlaybackActors> { }
+    /// <summary>
+    /// The three label lists turn actors, trackers and props into screen labels through the shared
+    /// ILabelInfo view type.
+    /// </summary>
+    public class VirtualProductionLabelSmartsuitList : DataSourceInstancer<SmartsuitStudioActorValuable, ILabelInfo, VirtualProductionTrackerScreenLabel, DataSourceActors> { }
+    public class VirtualProductionLabelTrackerList : DataSourceInstancer<VRTrackerHierarchy, ILabelInfo, VirtualProductionTrackerScreenLabel, DataSourceVr> { }
+    public class VirtualProductionLabelPropList : DataSourceInstancer<Prop, ILabelInfo, VirtualProductionTrackerScreenLabel, DataSourceProp> { }
+}

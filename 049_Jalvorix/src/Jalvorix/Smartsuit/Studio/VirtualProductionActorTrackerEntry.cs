@@ -1,0 +1,19 @@
+using Jalvorix.Smartsuit.Studio.Filters;
+using SSRInfo;
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+	public class VirtualProductionActorTrackerEntry : DataViewEntry<VRTrackerHierarchy>
+	{
+		/// <summary>
+		/// Snaps this view to the tracker's pose after each filter pass; the filter state is not
+		/// used.
+		/// </summary>
+		public void AfterFilterUpdate(FilteredActor.FilterEventState state)
+		{
+			transform.position = Value.position;
+			transform.rotation = Value.rotation;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using Jalvorix.Smartsuit.Studio;
+
+using Studio.Scripts.Project.ActionSystem;
+using Studio.Scripts.Project.ActionSystem.Actions;
+using Studio.Scripts.Project.ActionSystem.Actors;
+using Studio.Scripts.Definitions.Performance;
+
+
+using Jalvorix.Smartsuit.Common;
+using Jalvorix.Smartsuit;
+
+using TMPro;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+using Studio.Scripts.Definitions.IOService;
+using Studio.Scripts.Definitions.DataSourceProvider;
+using SSRInfo;
+using static SSRInfo.VRTransform;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    public class VirtualProductionSetupPropsList : 
+        DataSourceInstancer<Prop, Prop, VirtualProductionSetupPropEntry, DataSourceProp>
+    {
+       
+    }
+}

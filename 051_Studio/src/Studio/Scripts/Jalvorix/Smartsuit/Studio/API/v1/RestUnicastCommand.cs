@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+
+using Nancy;
+
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Networking;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.API;
+
+namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.API.v1
+{
+    /// <summary>
+    /// Switches the live suits, or the named one, to unicast.
+    /// </summary>
+    public class RestUnicastCommand : RestBaseSmartsuitCommand<JSonInputV1>
+    {
+
+        protected override string ErrorIdentity { get; } = "unicast";
+
+        protected override string SuccessIdentity { get; } = "will unicast";
+
+
+        public RestUnicastCommand(NancyModule module, IActorsManager actorsManager, IExecutor executor) 
+           : base(module, actorsManager, executor)
+        { }
+
+        /// <summary>
+        /// All suits are switched inside one main-thread task.
+        /// </summary>
+        protected override void ExecuteForAllActors(JSonInputV1 input, IEnumerable<ISmartsuit> actors) => actors.ForeachAct(a => a.Unicast());
+
+        protected override void ExecuteForActor(JSonInputV1 input, ISmartsuit actor) => actor.Unicast();
+
+    }
+}

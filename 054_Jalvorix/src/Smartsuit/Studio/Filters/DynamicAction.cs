@@ -1,0 +1,19 @@
+namespace Jalvorix.Smartsuit.Studio.Filters
+{
+    public enum DynamicAction
+    {
+        Idle,
+        Walk,
+        BackWalk,
+        SideWalkLeft,
+        SideWalkRight,
+        Run,
+        Pirouette,
+        IdleUneasy,
+        Transition,
+        /// <summary>
+        /// Used as the count of actions, so new actions must go before it.
+        /// </summary>
+        Last
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ImageWithRoundedCorners : ImageWithRoundedCornersAbstract
+{
+    public float radius;
+
+    protected override float GetRadius()
+    {
+        return radius;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Jalvorix.Developers
+{
+	public class Zenvivex
+	{
+		public const int Year = 1988;
+    }
+}

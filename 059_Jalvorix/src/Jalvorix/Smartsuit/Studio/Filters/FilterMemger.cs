@@ -1,0 +1,45 @@
+using System.Reflection;
+
+namespace Jalvorix.Smartsuit.Studio.Filters
+{
+	public abstract class FilterMemger
+	{
+		public abstract string Title { get; }
+
+		/// <summary>
+		/// Defaults to an empty array rather than null, so a member with no requirements can be
+		/// looped over without a null check.
+		/// </summary>
+		public RequiresFilter[] requirements = new RequiresFilter[0];
+	}
+
+	public class FilterField : FilterMemger
+	{
+		public FieldInfo info;
+		public FilterParam attr;
+
+		public override string Title
+		{
+			get
+			{
+				// Throws if attr was never assigned; info and attr are expected to be set
+				// together.
+				return attr.Title;
+			}
+		}
+	}
+
+	public class FilterMethod : FilterMemger
+	{
+		public MethodInfo info;
+		public FilterFunc attr;
+
+		public override string Title
+		{
+			get
+			{
+				return attr.Title;
+			}
+		}
+	}
+}

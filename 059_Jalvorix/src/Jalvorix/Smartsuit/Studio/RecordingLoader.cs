@@ -1,0 +1,12 @@
+using NorreNix;
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class RecordingLoader : MonoBehaviour
+	{
+	}
+}

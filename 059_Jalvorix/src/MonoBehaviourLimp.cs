@@ -1,0 +1,32 @@
+using Jalvorix;
+using UnityEngine;
+using Newtonsoft.Json;
+using Jalvorix.Input;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Playback;
+using Jalvorix.UI;
+using UnityEngine.UI;
+using Jalvorix.Core;
+
+/// <summary>
+/// Runs Initiate once for each limp, then Solve every frame, in array order.
+/// </summary>
+public class MonoBehaviourLimp : MonoBehaviour
+{
+	public IKLimp[] InverseKinematicLimps;
+	private void Start()
+	{
+		foreach (var limp in InverseKinematicLimps)
+		{
+			limp.Initiate();
+		}
+	}
+
+	private void Update()
+	{
+		foreach (var limp in InverseKinematicLimps)
+		{
+			limp.Solve();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace NorreNix {
+public enum FeatureValueType {
+    /// <summary>
+    /// BOOL is zero, the value of any unset field of this type.
+    /// </summary>
+    BOOL,
+    INT,
+    STRING
+}
+}

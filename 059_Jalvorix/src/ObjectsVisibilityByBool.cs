@@ -1,0 +1,13 @@
+using Studio.Scripts.Definitions.Performance;
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class ObjectsVisibilityByBool : Jalvorix.Smartsuit.Studio.ObjectVisibilityByCondition
+{
+	public BoolReference state;
+	
+	public override bool GetState()
+	{
+		return state.Value;
+	}
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Definitions.Performance;
+using UnityEngine;
+using Variable = Jalvorix.Smartsuit.Studio.Variable;
+
+public class ObjectsVisibilityBySetterState : MonoBehaviour
+{
+    public VariableSetter state;
+    public List<GameObject> objects;
+
+    void LateUpdate()
+    {
+        foreach (var o in objects)
+        {
+            // Recomputed every frame with no caching.
+            o.SetActive(state.IsTrue());
+        }
+    }
+}

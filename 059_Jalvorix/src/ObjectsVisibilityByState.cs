@@ -1,0 +1,16 @@
+using System.Linq;
+using Cysharp.Threading.Tasks;
+using Studio.Scripts.Definitions;
+using UnityEngine;
+
+public class ObjectsVisibilityByState : ScriptableObject
+{
+    public StudioGlobalState[] states;
+    /// <summary>
+    /// Every state must pass; an empty array passes.
+    /// </summary>
+    public bool Pass()
+    {
+        return states.FirstOrDefault(s => !s.Pass()) == null;
+    }
+}

@@ -1,0 +1,21 @@
+using Studio.Scripts.Definitions.Performance;
+using Studio.Scripts.Definitions.Variables;
+using Studio.Scripts.Definitions.Variables.Provider;
+using UnityEngine;
+
+namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.UI
+{
+    public class RotateAnimationBoolProvider : RotateAnimation
+    {
+        /// <summary>
+        /// Uses the nearest BoolVariableProvider among the parents, looked up once and cached.
+        /// </summary>
+        protected override bool IsExpanded => Provider.Value.Value;
+
+        private BoolVariableProvider _provider;
+
+        private BoolVariableProvider Provider => _provider
+            ? _provider
+            : _provider = this.GetComponentInParentPerformance<BoolVariableProvider>();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Gives a float to search or compare items by.
+/// </summary>
+public interface IFloatSearchable
+{
+    float GetValue();
+}

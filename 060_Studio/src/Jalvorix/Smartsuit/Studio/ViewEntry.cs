@@ -1,0 +1,14 @@
+using Sirenix.OdinInspector;
+using Sirenix.Serialization;
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// Common base for list entry views, serialized through Odin.
+    /// </summary>
+    public class ViewEntry : SerializedMonoBehaviour
+    {
+
+    }
+}

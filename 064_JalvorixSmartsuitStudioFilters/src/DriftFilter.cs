@@ -1,0 +1,258 @@
+using Jalvorix;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Filters;
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio.Filters
+{
+	/// <summary>
+	/// Moves the hips so the recorded path starts at userStartPosition and ends at userEndPosition,
+	/// spreading the correction along the path in proportion to weighted hip travel.
+	/// </summary>
+	public class DriftFilter : Filter
+	{
+		[FilterParam(Title="Start Position", UseWidget=true)]
+		public Vector3 userStartPosition;
+
+		[FilterParam(Title="End Position", UseWidget=true)]
+		public Vector3 userEndPosition;
+
+		[StudioSerializable]
+		public bool valuesSet;
+
+		private Transform hips;
+
+		/// <summary>
+		/// Per-frame hip position in xyz with the filter weight for that frame in w.
+		/// </summary>
+		private Vector4[] hipCache;
+
+		/// <summary>
+		/// Normalized cumulative weighted hip travel per frame, rising from near 0 to exactly 1 at
+		/// the last frame.
+		/// </summary>
+		private DriftFilter.driftfloat[] driftactionmap;
+
+		[StudioSerializable]
+		private Vector3 startPosition;
+
+		[StudioSerializable]
+		private Vector3 endPosition;
+
+		private bool processed;
+
+		private struct driftfloat
+		{
+			public float value;
+		}
+
+		public DriftFilter()
+		{
+		}
+
+		public override Color GetCurveColor(int i)
+		{
+			return Colors.Filter.DriftFix;
+		}
+
+		protected override void Start()
+		{
+			base.Start();
+			processed = false;
+			// Looked up only once; later starts reuse the cached bone.
+			if (!hips)
+			{
+				hips = FilteredActor.Actor.Bone(HumanBodyBones.Hips);
+			}
+			if (!valuesSet)
+			{
+				// Without user values a preprocess pass is needed so ResetCurves can seed the
+				// start and end points from the recorded path.
+				RunPreprocess();
+			}
+		}
+
+		private void prepcache()
+		{
+			int len;
+			if (hipCache != null)
+			{
+				len = hipCache.Length;
+				int framesCount = RawPlayback.currentRecording.FramesCount;
+			}
+			// Reallocated on every preprocessing pass so the cache length matches TotalFrames.
+			hipCache = new Vector4[base.TotalFrames];
+		}
+
+		public override void StartPreprocessing()
+		{
+			processed = false;
+			prepcache();
+			base.StartPreprocessing();
+		}
+
+		public override void EndProprocessing()
+		{
+			// Must run before processed is set, since AfterFrame reads driftactionmap as soon as
+			// processed is true.
+			postprocessdrift();
+			processed = true;
+			if (!valuesSet)
+			{
+				ResetCurves();
+			}
+			else
+			{
+				// startPosition and endPosition keep the raw hip height here, while ResetCurves
+				// zeroes y; hipPosition drops y from the offsets anyway.
+				startPosition = hipCache[0];
+				endPosition = hipCache[(int)hipCache.Length - 1];
+			}
+			base.EndProprocessing();
+		}
+
+		public override bool ResetCurves()
+		{
+			base.ResetCurves();
+			// Before preprocessing the cache is empty, so only the base curves are reset.
+			if (processed)
+			{
+				startPosition = hipCache[0];
+				startPosition.y = 0f;
+				endPosition = hipCache[(int)hipCache.Length - 1];
+				endPosition.y = 0f;
+				userStartPosition = startPosition;
+				userEndPosition = endPosition;
+				valuesSet = true;
+				NotifyChange();
+				MarkDirty(true);
+			}
+			return true;
+		}
+
+		protected override void UpdatedFromWidgets()
+		{
+			MarkDirty(false);
+		}
+
+		private void postprocessdrift()
+		{
+			driftactionmap = new DriftFilter.driftfloat[(int)hipCache.Length];
+			float single = 0f;
+			for (int i = 0; i < (int)hipCache.Length - 1; i++)
+			{
+				// Step length is scaled by the frame weight, so frames with zero weight add no
+				// correction progress.
+				Vector3 vector31 = (Vector3)(hipCache[i + 1] - hipCache[i]) * hipCache[i].w;
+				single = single + (float)Mathf.Pow(vector31.magnitude, 1f);
+				driftactionmap[i].value = single;
+			}
+			float single1 = single;
+			// A path with no weighted motion would divide by zero; 1 keeps every value at 0 except
+			// the last.
+			if (single1 <= 0f)
+			{
+				single1 = 1f;
+			}
+			// Last slot is never written by the loop, so it is set to the total and normalizes to
+			// exactly 1.
+			driftactionmap[(int)driftactionmap.Length - 1].value = single1;
+			for (int j = 0; j < (int)driftactionmap.Length; j++)
+			{
+				DriftFilter.driftfloat driftfloat = driftactionmap[j];
+				driftfloat.value = driftfloat.value / single1;
+				driftactionmap[j] = driftfloat;
+			}
+		}
+
+		/// <summary>
+		/// Box-averages 2*feather entries around index, clamping at the ends, to smooth the blend
+		/// factor; feather 10 averages frames index-10 to index+9.
+		/// </summary>
+		private float sample(int index, int feather)
+		{
+			float single = 0f;
+			for (int i = 0; i < feather * 2; i++)
+			{
+				single = single + driftactionmap[Mathf.Clamp(index - feather + i, 0, (int)driftactionmap.Length - 1)].value;
+			}
+			return single / (float)feather / 2f;
+		}
+
+		private Vector3 hipPosition(int frame)
+		{
+			// Offset applied at the first frame: how far the user moved the start point.
+			Vector3 vector3 = userStartPosition - startPosition;
+			// Offset at the last frame, so raw end plus this offset lands on userEndPosition; both
+			// offsets stay horizontal.
+			Vector3 vector31 = (vector3 + (startPosition - endPosition)) - (userStartPosition - userEndPosition);
+			vector3.y = 0f;
+			vector31.y = 0f;
+			frame = Mathf.Clamp(frame, 0, (int)hipCache.Length - 1);
+			float single = this.sample(frame, 10);
+			return (Vector3)hipCache[frame] + Vector3.Lerp(vector3, vector31, single);
+		}
+
+		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
+		{
+			// Once processed, playback writes corrected hips; the length checks guard against a
+			// frame beyond the cached recording.
+			if (processed && hipCache != null && driftactionmap != null && (int)hipCache.Length > currentFrame && (int)driftactionmap.Length > currentFrame)
+			{
+				hips.transform.position = this.hipPosition(currentFrame);
+				return;
+			}
+			if (Preprocessing)
+			{
+				Vector3 vector3 = hips.transform.position;
+				float single = base.Weight(normalizedTime, 0);
+				hipCache[currentFrame] = new Vector4(vector3.x, vector3.y, vector3.z, single);
+			}
+		}
+
+		public override bool HasGizmo
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		protected override void OnRemove()
+		{
+		}
+
+		protected override void Update()
+		{
+			float single = 0.02f;
+			if (!ShowGizmo)
+			{
+				return;
+			}
+			if (processed)
+			{
+				// Samples 100 evenly spaced frames of the corrected path and draws them just above
+				// the ground at y 0.02.
+				Vector3[] vector3Array = new Vector3[100];
+				for (int i = 0; i < (int)vector3Array.Length; i++)
+				{
+					float single1 = (float)i / (float)((int)vector3Array.Length);
+					int num = Mathf.FloorToInt((float)((int)hipCache.Length) * single1);
+					Vector3 vector3 = this.hipPosition(num);
+					vector3.y = single;
+					vector3Array[i] = vector3;
+				}
+				LineDrawer.DrawLine(vector3Array, Color.white, LineDrawer.LineType.Dash);
+				return;
+			}
+			// Before processing, only the straight line between the user points is shown.
+			if (!Preprocessing)
+			{
+				Vector3 vector31 = new Vector3(userStartPosition.x, single, userStartPosition.z);
+				Vector3 vector32 = new Vector3(userEndPosition.x, single, userEndPosition.z);
+				LineDrawer.DrawLine(new Vector3[] { vector31, vector32 }, Color.white, LineDrawer.LineType.Dash);
+			}
+		}
+	}
+}

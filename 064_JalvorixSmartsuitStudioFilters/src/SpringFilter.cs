@@ -1,0 +1,92 @@
+using UnityEngine;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Shared;
+using Jalvorix.Silicon.FilterPluginS;
+using Studio.Scripts;
+
+namespace Jalvorix.Smartsuit.Studio.Filters
+{
+	public class SpringFilter : Filter
+	{
+		[FilterParam(Title = "Stiffness")]
+		public float _spring = 1f;
+
+		[FilterParam(Title = "Damping")]
+		public float _damping = 0.5f;
+
+		[FilterParam(Title = "Mass")]
+		public float _mass = 1f;
+
+		private SmoothingSpring spring = new SmoothingSpring();
+
+		private Transform hips;
+
+		private float previousTime;
+
+		private float deltaTime;
+
+		private Vector3 previouship;
+
+		private Vector3 previousspring;
+
+		private void CheckSpring()
+		{
+			if (spring == null)
+			{
+				spring = new SmoothingSpring();
+			}
+			else if (float.IsNaN(spring.getPosition().x))
+			{
+				spring = new SmoothingSpring();
+				Debug.LogWarning((object)"SpringFiler was Reset");
+			}
+			spring.bGravity = 0f;
+			spring.bDamping = _damping;
+			spring.bStiffness = _spring;
+			spring.bMass = _mass;
+		}
+
+		protected override void BeforeFrame(float normalizedTime, int currentFrame)
+		{
+		}
+
+		protected override void AfterFrame(float normalizedTime, int currentFrame, Jalvorix.Smartsuit.Frame frame)
+		{
+			float num = normalizedTime * base.Duration;
+			if (!hips)
+			{
+				hips = ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.Hips);
+			}
+			CheckSpring();
+			Vector3 position = hips.position;
+			((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.CenterOfGravity();
+			float num2 = base.Weight(normalizedTime, 0);
+			Vector3 vector = position;
+			if (normalizedTime == 0f)
+			{
+				spring.Teleport(vector);
+				previousTime = 0f;
+				deltaTime = 0.01f;
+			}
+			else
+			{
+				if (num < previousTime)
+				{
+					Debug.LogError((object)"backframe");
+				}
+				else
+				{
+					deltaTime = num - previousTime;
+				}
+				previousTime = num;
+			}
+			Vector3 vector2 = spring.MoveTowards(deltaTime, vector);
+			hips.transform.position = Vector3.Lerp(vector, vector2, num2);
+			Debug.DrawLine(previouship, position, Color.blue, 4f);
+			Debug.DrawLine(previousspring, spring.getPosition(), Color.cyan, 4f);
+			previouship = position;
+			previousspring = spring.getPosition();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Clip resource with no Ready override, so it stays abstract.
+/// </summary>
+class AnimationClipResource : ArbitaryResource<AnimationClip>
+{
+
+}

@@ -1,0 +1,63 @@
+using System;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Lazily fetched value: reading Value starts the fetcher once, and Value stays default until the
+/// fetch finishes.
+/// </summary>
+abstract class ArbitaryResource<T>
+{
+    private Func<System.Threading.Tasks.Task<T>> promise;
+    protected T _value;
+    private bool promiseRunning;
+
+    public abstract bool Ready { get; }
+
+    public T Value
+    {
+        get
+        {
+            // The running flag keeps repeated reads during a fetch from starting a second one.
+            if (!Ready && !promiseRunning)
+            {
+                promiseRunning = true;
+                GetValue();
+            }
+
+            return _value;
+        }
+    }
+
+    /// <summary>
+    /// Async void: exceptions are caught here because a caller cannot observe them.
+    /// </summary>
+    private async void GetValue()
+    {
+        promiseRunning = true;
+        try
+        {
+            _value = await promise();
+        }
+        catch (Exception e)
+        {
+            MLDebug.LogError(e.Message);
+        }
+        promiseRunning = false;
+    }
+
+    public static implicit operator T(ArbitaryResource<T> obj)
+    {
+        if (obj != null) return obj.Value;
+        else return default(T);
+    }
+
+    public void SetValue(T value)
+    {
+        this._value = value;
+    }
+
+    public void SetFetcher(Func<System.Threading.Tasks.Task<T>> fetcher)
+    {
+        promise = fetcher;
+    }
+}

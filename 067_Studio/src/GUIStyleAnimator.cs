@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+internal class GUIStyleAnimator
+{
+}

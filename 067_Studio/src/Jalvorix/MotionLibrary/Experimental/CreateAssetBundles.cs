@@ -1,0 +1,5 @@
+namespace Jalvorix.MotionLibrary.Experimental {
+    internal class CreateAssetBundles
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public class PublisherViewManager : MonoBehaviour
+{
+    public void SetPublisher(GameObject PublisherEntry)
+    {
+    }
+}

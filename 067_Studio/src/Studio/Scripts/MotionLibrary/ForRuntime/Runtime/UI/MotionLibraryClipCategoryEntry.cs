@@ -1,0 +1,22 @@
+using Jalvorix;
+using Jalvorix.MotionLibrary;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Definitions.Performance;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
+    /// <summary>
+    /// Clip category row; it exposes itself as the serialized property and has nothing to save.
+    /// </summary>
+    public class MotionLibraryClipCategoryEntry : DataViewEntry<SearchCategory>, IHaveSerializedProperty {
+        public object Property => this;
+
+        public void SaveProperty() {
+        }
+
+        GameObject IHaveSerializedProperty.gameObject => gameObject;
+
+        
+    }
+}

@@ -1,0 +1,13 @@
+using Jalvorix.Smartsuit.Studio;
+
+namespace Studio.Scripts.MotionLibrary.UI
+{
+    /// <summary>
+    /// Binds this panel to its FloatingPanelIdentity. All behaviour comes from FloatingPanel.
+    /// </summary>
+    public class MotionLibraryImportConfirmationPanel : FloatingPanel
+    {
+        public override FloatingPanelIdentity Identity { get; }
+            = FloatingPanelIdentity.MotionLibraryImportConfirmationPanel;
+    }
+}

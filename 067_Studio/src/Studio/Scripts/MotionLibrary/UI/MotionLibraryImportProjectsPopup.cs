@@ -1,0 +1,13 @@
+using Jalvorix.Smartsuit.Studio;
+namespace Studio.Scripts.MotionLibrary.UI
+{
+    /// <summary>
+    /// Uses the MotionLibraryImportProjectsPanel identity. All behaviour comes from FloatingPanel.
+    /// </summary>
+    public class MotionLibraryImportProjectsPopup : FloatingPanel
+    {
+        public override FloatingPanelIdentity Identity { get; }
+            = FloatingPanelIdentity.MotionLibraryImportProjectsPanel;
+    }
+
+}
