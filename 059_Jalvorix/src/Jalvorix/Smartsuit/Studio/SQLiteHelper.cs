@@ -1,4 +1,4 @@
-using SQLite4Unity3d;
+using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -277,15 +277,16 @@ namespace Jalvorix.Smartsuit.Studio
         /// <summary>
         /// Pass the same handler instance to remove it that was used to add it.
         /// </summary>
-        public void SetTrace(bool trace, SQLiteConnection.TraceHandler handler)
+        public void SetTrace(bool trace, Action<string> handler)
         {
             if (trace)
             {
-                connection.TraceEvent += handler;
+                connection.Tracer += handler;
+                connection.Trace = true;
             }
             else
             {
-                connection.TraceEvent -= handler;
+                connection.Tracer -= handler;
             }
         }
 
