@@ -1,5 +1,4 @@
 using System;
-using TensorFlow;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -4,7 +4,6 @@ using Amazon.S3;
 using Amazon.S3.Model;
 using Amazon.S3.Transfer;
 using Amazon.SageMaker;
-using Amazon.SageMaker.Model;
 using Jalvorix;
 using Jalvorix.Smartsuit;
 using System;
