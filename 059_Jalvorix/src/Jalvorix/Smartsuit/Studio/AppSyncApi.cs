@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEngine;
-using TeamSharingMQTTnet.Packets;
 using TeamSharingMQTTnet.Serializer;
 using TeamSharingMQTTnet.Client;
 using TeamSharingMQTTnet;
