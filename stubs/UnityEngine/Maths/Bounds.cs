@@ -1,0 +1,143 @@
+// Stand-in for Unity's UnityEngine.Bounds: a serializable axis-aligned box (center, extents) with Unity's maths.
+using System;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds : IEquatable<Bounds>
+    {
+        public Vector3 center;
+        public Vector3 extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            extents = size * 0.5f;
+        }
+
+        [JsonIgnore]
+        public Vector3 size
+        {
+            get { return extents * 2f; }
+            set { extents = value * 0.5f; }
+        }
+
+        [JsonIgnore]
+        public Vector3 min
+        {
+            get { return center - extents; }
+            set { SetMinMax(value, max); }
+        }
+
+        [JsonIgnore]
+        public Vector3 max
+        {
+            get { return center + extents; }
+            set { SetMinMax(min, value); }
+        }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            extents = (max - min) * 0.5f;
+            center = min + extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public void Expand(float amount)
+        {
+            amount *= 0.5f;
+            extents += new Vector3(amount, amount, amount);
+        }
+
+        public void Expand(Vector3 amount)
+        {
+            extents += amount * 0.5f;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
+            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
+        }
+
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            return Vector3.Min(Vector3.Max(point, min), max);
+        }
+
+        public float SqrDistance(Vector3 point)
+        {
+            return (ClosestPoint(point) - point).sqrMagnitude;
+        }
+
+        // Slab test; distance is 0 when the ray starts inside.
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float tMin = 0f, tMax = float.PositiveInfinity;
+            Vector3 lo = min, hi = max;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], d = ray.direction[i];
+                if (Math.Abs(d) < 1e-12f)
+                {
+                    if (o < lo[i] || o > hi[i])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d;
+                if (t1 > t2)
+                {
+                    float t = t1;
+                    t1 = t2;
+                    t2 = t;
+                }
+                tMin = Math.Max(tMin, t1);
+                tMax = Math.Min(tMax, t2);
+                if (tMin > tMax)
+                {
+                    distance = 0f;
+                    return false;
+                }
+            }
+            distance = tMin;
+            return true;
+        }
+
+        public bool IntersectRay(Ray ray)
+        {
+            return IntersectRay(ray, out float distance);
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
+        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other) { return other is Bounds b && Equals(b); }
+        public bool Equals(Bounds other) { return center.Equals(other.center) && extents.Equals(other.extents); }
+        public override int GetHashCode() { return center.GetHashCode() ^ (extents.GetHashCode() << 2); }
+
+        public override string ToString()
+        {
+            return "Center: " + center.ToString() + ", Extents: " + extents.ToString();
+        }
+    }
+}
