@@ -17,16 +17,6 @@ namespace UnityEngine
 
         public static Pose identity { get { return new Pose(Vector3.zero, Quaternion.identity); } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        // This pose expressed in the space of lhs.
-        public Pose GetTransformedBy(Pose lhs)
-        {
-            return new Pose(lhs.position + lhs.rotation * position, lhs.rotation * rotation);
-        }
-
         public static bool operator ==(Pose a, Pose b) { return a.position == b.position && a.rotation == b.rotation; }
         public static bool operator !=(Pose a, Pose b) { return !(a == b); }
 
