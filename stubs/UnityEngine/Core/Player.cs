@@ -68,6 +68,17 @@ namespace UnityEngine.StandIn
                 Tick();
         }
 
+        public static bool RunCoroutine(IEnumerator routine, int maxFrames = 1000000)
+        {
+            var host = new GameObject("Coroutine host").AddComponent<MonoBehaviour>();
+            var co = host.StartCoroutine(routine);
+            for (int i = 0; i < maxFrames && co != null && !co.done; i++)
+                Tick();
+            bool finished = co == null || co.done;
+            DestroyNow(host.gameObject);
+            return finished;
+        }
+
         public static void Run()
         {
             while (!QuitRequested)
