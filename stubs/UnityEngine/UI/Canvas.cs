@@ -1,0 +1,410 @@
+// Stand-in for Unity's Canvas, CanvasGroup and RectTransformUtility (namespace UnityEngine) and UnityEngine.UI's CanvasScaler and GraphicRaycaster: a screen-space root canvas covers the screen at its scale factor, and the raycaster hits the raycast-target graphics under the pointer; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0,
+        ScreenSpaceCamera = 1,
+        WorldSpace = 2
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public sealed class Canvas : Behaviour
+    {
+        private float m_ScaleFactor = 1;
+
+        public static event Action willRenderCanvases;
+
+        public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public bool pixelPerfect { get; set; }
+        public Camera worldCamera { get; set; }
+        public float planeDistance { get; set; } = 100;
+        public float referencePixelsPerUnit { get; set; } = 100;
+
+        public float scaleFactor
+        {
+            get { return m_ScaleFactor; }
+            set
+            {
+                m_ScaleFactor = Mathf.Max(0.0001f, value);
+                UpdateScreenRect();
+            }
+        }
+
+        public bool isRootCanvas
+        {
+            get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }
+        }
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (var t = transform.parent; t != null; t = t.parent)
+                {
+                    var c = t.GetComponent<Canvas>();
+                    if (c != null)
+                    {
+                        root = c;
+                    }
+                }
+                return root;
+            }
+        }
+
+        public Rect pixelRect
+        {
+            get { return new Rect(0, 0, Screen.width, Screen.height); }
+        }
+
+        // As Unity drives it: a root overlay canvas is centred on the screen, sized to the screen divided by its scale.
+        internal void UpdateScreenRect()
+        {
+            var rect = transform as RectTransform;
+            if (rect == null || !isRootCanvas || renderMode != RenderMode.ScreenSpaceOverlay)
+            {
+                return;
+            }
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.zero;
+            rect.pivot = new Vector2(0.5f, 0.5f);
+            rect.localScale = new Vector3(m_ScaleFactor, m_ScaleFactor, m_ScaleFactor);
+            rect.sizeDelta = new Vector2(Screen.width / m_ScaleFactor, Screen.height / m_ScaleFactor);
+            rect.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
+        }
+
+        public static void ForceUpdateCanvases()
+        {
+            willRenderCanvases?.Invoke();
+        }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        private float m_Alpha = 1;
+
+        public float alpha
+        {
+            get { return m_Alpha; }
+            set { m_Alpha = Mathf.Clamp01(value); }
+        }
+
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public static class RectTransformUtility
+    {
+        // With no camera (an overlay canvas) a screen point is a world point on the canvas plane.
+        public static Ray ScreenPointToRay(Camera cam, Vector2 screenPos)
+        {
+            if (cam != null)
+            {
+                return cam.ScreenPointToRay(screenPos);
+            }
+            Vector3 pos = screenPos;
+            pos.z -= 100f;
+            return new Ray(pos, Vector3.forward);
+        }
+
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector2.zero;
+            Ray ray = ScreenPointToRay(cam, screenPoint);
+            var plane = new Plane(rect.rotation * Vector3.back, rect.position);
+            float dist;
+            if (!plane.Raycast(ray, out dist))
+            {
+                return false;
+            }
+            worldPoint = ray.GetPoint(dist);
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            Vector3 worldPoint;
+            if (ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out worldPoint))
+            {
+                localPoint = rect.InverseTransformPoint(worldPoint);
+                return true;
+            }
+            return false;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            return RectangleContainsScreenPoint(rect, screenPoint, null);
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Vector2 localPoint;
+            return rect != null && ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out localPoint) && rect.rect.Contains(localPoint);
+        }
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            if (cam == null)
+            {
+                return new Vector2(worldPoint.x, worldPoint.y);
+            }
+            return cam.WorldToScreenPoint(worldPoint);
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(Canvas))]
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode
+        {
+            ConstantPixelSize,
+            ScaleWithScreenSize,
+            ConstantPhysicalSize
+        }
+
+        [SerializeField] private ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
+        [SerializeField] protected float m_ScaleFactor = 1;
+        [SerializeField] protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
+        [SerializeField] protected float m_MatchWidthOrHeight;
+
+        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
+        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
+        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
+        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
+
+        protected virtual void Update()
+        {
+            Handle();
+        }
+
+        protected virtual void Handle()
+        {
+            var canvas = GetComponent<Canvas>();
+            if (canvas == null || !canvas.isRootCanvas)
+            {
+                return;
+            }
+            float factor = m_ScaleFactor;
+            if (m_UiScaleMode == ScaleMode.ScaleWithScreenSize && m_ReferenceResolution.x > 0 && m_ReferenceResolution.y > 0)
+            {
+                float logWidth = Mathf.Log(Screen.width / m_ReferenceResolution.x, 2);
+                float logHeight = Mathf.Log(Screen.height / m_ReferenceResolution.y, 2);
+                factor = Mathf.Pow(2, Mathf.Lerp(logWidth, logHeight, m_MatchWidthOrHeight));
+            }
+            if (canvas.scaleFactor != factor)
+            {
+                canvas.scaleFactor = factor;
+            }
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            Handle();
+        }
+    }
+
+    [RequireComponent(typeof(Canvas))]
+    public class GraphicRaycaster : BaseRaycaster
+    {
+        [SerializeField] private bool m_IgnoreReversedGraphics = true;
+
+        public bool ignoreReversedGraphics
+        {
+            get { return m_IgnoreReversedGraphics; }
+            set { m_IgnoreReversedGraphics = value; }
+        }
+
+        private Canvas canvas
+        {
+            get { return GetComponent<Canvas>(); }
+        }
+
+        public override int sortOrderPriority
+        {
+            get { return canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority; }
+        }
+
+        public override int renderOrderPriority
+        {
+            get { return canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.sortingOrder : base.renderOrderPriority; }
+        }
+
+        public override Camera eventCamera
+        {
+            get
+            {
+                var c = canvas;
+                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay || (c.renderMode == RenderMode.ScreenSpaceCamera && c.worldCamera == null))
+                {
+                    return null;
+                }
+                return c.worldCamera != null ? c.worldCamera : Camera.main;
+            }
+        }
+
+        // The order in which graphics are drawn: parents before children, earlier siblings first.
+        internal static int HierarchyDepth(Transform t)
+        {
+            int depth = 0;
+            for (; t != null; t = t.parent)
+            {
+                depth += CountBefore(t) + 1;
+            }
+            return depth;
+        }
+
+        private static int CountBefore(Transform t)
+        {
+            if (t.parent == null)
+            {
+                return 0;
+            }
+            int count = 0;
+            int index = t.GetSiblingIndex();
+            for (int i = 0; i < index; i++)
+            {
+                count += CountDescendants(t.parent.GetChild(i)) + 1;
+            }
+            return count;
+        }
+
+        private static int CountDescendants(Transform t)
+        {
+            int count = 0;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                count += CountDescendants(t.GetChild(i)) + 1;
+            }
+            return count;
+        }
+
+        private static bool GroupsBlockRaycasts(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                foreach (var group in t.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled && !group.blocksRaycasts)
+                    {
+                        return false;
+                    }
+                    if (group.enabled && group.ignoreParentGroups)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return true;
+        }
+
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var c = canvas;
+            if (c == null)
+            {
+                return;
+            }
+            Camera cam = eventCamera;
+            var hits = new List<Graphic>();
+            foreach (var graphic in Graphic.s_Graphics)
+            {
+                if (graphic == null || !graphic.raycastTarget || !graphic.isActiveAndEnabled || graphic.canvas != c)
+                {
+                    continue;
+                }
+                if (!RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, eventData.position, cam))
+                {
+                    continue;
+                }
+                if (graphic.Raycast(eventData.position, cam) && GroupsBlockRaycasts(graphic.transform))
+                {
+                    hits.Add(graphic);
+                }
+            }
+            hits.Sort((a, b) => b.depth.CompareTo(a.depth));
+            foreach (var graphic in hits)
+            {
+                float distance = 0;
+                if (cam != null)
+                {
+                    distance = Vector3.Dot(graphic.transform.position - cam.transform.position, cam.transform.forward);
+                    if (distance < 0)
+                    {
+                        continue;
+                    }
+                }
+                resultAppendList.Add(new RaycastResult
+                {
+                    gameObject = graphic.gameObject,
+                    module = this,
+                    distance = distance,
+                    screenPosition = eventData.position,
+                    index = resultAppendList.Count,
+                    depth = graphic.depth,
+                    sortingOrder = c.sortingOrder,
+                    worldPosition = graphic.transform.position,
+                    worldNormal = -graphic.transform.forward
+                });
+            }
+        }
+    }
+
+    public class Mask : UIBehaviour
+    {
+        [SerializeField] private bool m_ShowMaskGraphic = true;
+
+        public bool showMaskGraphic
+        {
+            get { return m_ShowMaskGraphic; }
+            set { m_ShowMaskGraphic = value; }
+        }
+
+        public RectTransform rectTransform
+        {
+            get { return transform as RectTransform; }
+        }
+
+        public Graphic graphic
+        {
+            get { return GetComponent<Graphic>(); }
+        }
+    }
+
+    public abstract class BaseMeshEffect : UIBehaviour
+    {
+        protected Graphic graphic
+        {
+            get { return GetComponent<Graphic>(); }
+        }
+    }
+
+    public class Shadow : BaseMeshEffect
+    {
+        [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+        [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
+        [SerializeField] private bool m_UseGraphicAlpha = true;
+
+        public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
+        public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
+        public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; } }
+    }
+
+    public class Outline : Shadow
+    {
+    }
+}
