@@ -1,8 +1,6 @@
-using Cysharp.Threading.Tasks;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
-using SFB;
 using UnityEngine;
 using IValuable = Jalvorix.Smartsuit.IValuable;
 

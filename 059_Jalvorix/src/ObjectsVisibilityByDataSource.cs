@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cysharp.Threading.Tasks;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Settings.ToggleInteractionByDataSource;

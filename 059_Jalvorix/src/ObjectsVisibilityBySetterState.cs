@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cysharp.Threading.Tasks;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;

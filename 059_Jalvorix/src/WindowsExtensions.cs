@@ -7,7 +7,6 @@ using System.Security.Permissions;
 using Studio.Scripts.Jalvorix.DataStats;
 using UnityEngine.UI;
 using NorreNix;
-using SimpleFileBrowser;
 
 /// <summary>
 /// Window helpers backed by the WindowsStudio3 native library and user32; every call targets the

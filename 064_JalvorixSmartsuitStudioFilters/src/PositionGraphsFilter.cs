@@ -3,7 +3,6 @@ using System.Linq;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Silicon.FilterPluginS;
-using IKAssets.Scripts;
 using Jalvorix.BakerPlugin;
 using Jalvorix.Smartsuit.Studio.Shared;
 using Studio.Scripts.Definitions.Performance;

@@ -1,11 +1,8 @@
 using Studio.Scripts.Definitions.Performance;
 using Jalvorix.Silicon.FilterPluginS;
-using GizmoHelpers;
-using IKAssets.Scripts;
 using Jalvorix.BakerPlugin;
 using Studio.Scripts;
 using UnityEngine;
-using FullBodyIK;
 using Jalvorix.Smartsuit.Kinematics;
 using Jalvorix.Smartsuit.Studio;
 

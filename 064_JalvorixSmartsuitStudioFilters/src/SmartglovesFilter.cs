@@ -3,10 +3,8 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio.Shared;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.SmartGloves.Shared;
-using IKAssets.Scripts;
 using Jalvorix.BakerPlugin;
 using Studio.Scripts;
-using FullBodyIK;
 using Jalvorix.Smartsuit.Kinematics;
 using Studio.Scripts.Core.Shared;
 

@@ -4,7 +4,6 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Input;
 using System.Linq;
-using GraphFramework;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

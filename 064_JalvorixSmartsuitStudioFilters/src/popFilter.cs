@@ -1,4 +1,3 @@
-using IKAssets.Scripts;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Kinematics;
 using Jalvorix.Smartsuit.Studio;

@@ -13,7 +13,6 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using Jalvorix.Smartsuit;
-using RootMotions;
 
 namespace NorreNix
 {

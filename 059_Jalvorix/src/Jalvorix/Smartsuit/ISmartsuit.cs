@@ -11,7 +11,6 @@ using Jalvorix.Data;
 using Jalvorix.Hometown;
 using Jalvorix.Input.Axis;
 using Jalvorix.Logging;
-using DitzelGames.FastIK;
 using Jalvorix.Extensions;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;

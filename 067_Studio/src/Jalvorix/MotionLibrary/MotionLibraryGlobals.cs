@@ -4,7 +4,6 @@ using Studio.Scripts.MotionLibrary.Functions;
 
 using System.Threading.Tasks;
 using Jalvorix.MotionLibrary.Models;
-using Sirenix.Serialization;
 using UnityEngine;
 using IDisposable = Jalvorix.MotionLibrary.IDisposable;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources;
 using Jalvorix.MotionLibrary.Extensions;
 using Jalvorix.Smartsuit.Studio;

@@ -12,7 +12,6 @@ using Studio.Scripts.Definitions.DataSourceProvider;
 using UnityEngine;
 using UnityEngine.UI;
 using static SSRInfo.VRTransform;
-using SimpleJSON;
 
 namespace Jalvorix.Smartsuit.Studio
 {    

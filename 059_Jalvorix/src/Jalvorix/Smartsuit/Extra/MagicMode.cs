@@ -1,4 +1,3 @@
-using RDG;
 using Generated;
 using Smartsuit;
 using Smartspace.Studio;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using System.Security.Cryptography;
-using SimpleFileBrowser;
 using UnityEngine.Scripting;
 
 namespace Jalvorix.Smartsuit.Studio

@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using ValidationResult = Jalvorix.Utils.FileName.Validation.ValidationResult;
 using Jalvorix.Common;
 using Jalvorix.Input.VR;
-using TriLib;
 using Jalvorix.Extensions;
 using Jalvorix.Signals;
 using Jalvorix.UI;

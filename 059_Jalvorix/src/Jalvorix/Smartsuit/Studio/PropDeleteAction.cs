@@ -1,5 +1,4 @@
 using Studio.Scripts.Definitions.Performance;
-using the.nut;
 using UnityEngine;
 using UnityEngine.Scripting;
 

@@ -1,16 +1,13 @@
 using System.Threading.Tasks;
-using WILG.Tryouts;
 using Jalvorix.Smartsuit.Studio.Exporters;
 using Jalvorix.Smartsuit.Studio.Data;
 using Jalvorix.Smartsuit.Offline;
-using DitzelGames.FastIK;
 using NorreNix;
 using Jalvorix.Pipelines;
 using Jalvorix.FPSControllers;
 using Jalvorix.Avatar;
 using Jalvorix.Paths;
 using Sirenix.OdinInspector;
-using BrainvisionAPI;
 using Debug = UnityEngine.Debug;
 
 

@@ -2,7 +2,6 @@ using System;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.UI;
-using USBHIDDrivers;
 
 namespace Jalvorix.Smartsuit.Usb
 {

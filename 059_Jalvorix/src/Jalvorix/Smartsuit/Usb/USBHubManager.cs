@@ -10,7 +10,6 @@ using Jalvorix.Smartsuit.Usb;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
-using USBHIDDrivers;
 
 namespace Jalvorix.Smartsuit.Usb
 {

@@ -3,7 +3,6 @@ using Jalvorix.Smartsuit.Data;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using UnityEngine;
-using USBHIDDrivers;
 
 namespace Jalvorix.Smartsuit.Usb
 {

@@ -1,6 +1,5 @@
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit.Studio;
-using Sirenix.Serialization;
 using Sirenix.Utilities;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Performance;

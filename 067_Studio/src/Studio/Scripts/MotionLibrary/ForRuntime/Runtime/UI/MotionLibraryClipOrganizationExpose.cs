@@ -2,7 +2,6 @@ using Jalvorix;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit.Studio;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources;
 using Studio.Scripts.Definitions.Performance;
