@@ -50,7 +50,7 @@ namespace MiniJSON
                     return token.Select(Plain).ToList();
                 case JTokenType.Integer:
                     var number = ((JValue)token).Value;
-                    return number is long whole ? whole : Convert.ToDouble(number);
+                    return number is long whole ? (object)whole : Convert.ToDouble(number);
                 case JTokenType.Float:
                     return token.Value<double>();
                 case JTokenType.Boolean:
