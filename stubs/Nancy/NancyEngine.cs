@@ -130,7 +130,7 @@ namespace Nancy
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 // Only this assembly and those built against it can hold modules or handlers.
-                if (assembly != self && !assembly.GetReferencedAssemblies().Any(a => a.Name == self.GetName().Name))
+                if (assembly.IsDynamic || assembly != self && !assembly.GetReferencedAssemblies().Any(a => a.Name == self.GetName().Name))
                     continue;
                 Type[] types;
                 try
