@@ -2,10 +2,6 @@ using Jalvorix.Smartsuit.Studio;
 
 namespace Studio.Scripts.UsbPanel.Panel {
     public class UsbSettingsPanel : FloatingPanel {
-        public UsbSettingsPanel() {
-            // Identity is set at construction, so every instance carries the settings panel
-            // identity.
-            Identity = FloatingPanelIdentity.UsbSettingsPanel;
-        }
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.USB_SETTINGS_PANEL;
     }
 }

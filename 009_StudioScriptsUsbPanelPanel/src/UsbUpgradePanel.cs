@@ -2,10 +2,6 @@ using Jalvorix.Smartsuit.Studio;
 
 namespace Studio.Scripts.UsbPanel.Panel {
     public class UsbUpgradePanel : FloatingPanel {
-        public UsbUpgradePanel() {
-            // The upgrade panel is registered under the UsbFirmwarePanel identity, not an
-            // upgrade-named one.
-            Identity = FloatingPanelIdentity.UsbFirmwarePanel;
-        }
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.USB_UPGRADE_PANEL;
     }
 }

@@ -5,9 +5,6 @@ namespace Studio.Scripts.Jalvorix.Recorder.Tools {
 	/// Floating panel whose only addition is its fixed panel identity.
 	/// </summary>
 	public class PlaybackSpeedSliderPanel : FloatingPanel {
-		public PlaybackSpeedSliderPanel() {
-			// The panel system looks this panel up by this identity.
-			Identity = FloatingPanelIdentity.PlaybackSpeedSliderPanel;
-		}
+		public override FloatingPanelIdentity Identity => FloatingPanelIdentity.PLAYBACK_TOOL_SPEED_PANEL;
 	}
 }

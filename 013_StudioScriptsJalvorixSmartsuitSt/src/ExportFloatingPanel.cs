@@ -5,10 +5,6 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Exporter.ExporterPanel
     /// </summary>
     public class ExportFloatingPanel : global::Jalvorix.Smartsuit.Studio.FloatingPanel
     {
-        public ExportFloatingPanel()
-        {
-            // Identity is fixed at construction, so every instance reports Exporter.
-            Identity = global::Jalvorix.Smartsuit.Studio.FloatingPanelIdentity.Exporter;
-        }
+        public override global::Jalvorix.Smartsuit.Studio.FloatingPanelIdentity Identity => global::Jalvorix.Smartsuit.Studio.FloatingPanelIdentity.EXPORT_PANEL;
     }
 }

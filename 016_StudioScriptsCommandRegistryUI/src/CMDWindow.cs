@@ -14,7 +14,7 @@ namespace Studio.Scripts.CommandRegistry.UI
     /// </summary>
     public class CMDWindow : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.cMDWindow;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.CMD_PANEL;
 
         private void LateUpdate()
         {

@@ -1,4 +1,3 @@
-using NorreNix.Integrations.Unity.Common;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

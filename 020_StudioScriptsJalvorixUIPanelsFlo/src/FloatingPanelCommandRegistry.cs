@@ -41,7 +41,7 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.CommandRegistry
                         if (liveActors.Count == 0)
                         {
                             NotificationManager.I.ShowNotification(new NotificationOptions("No live Smartsuits available",
-                                seconds: 2) { type = NotificationType.Warning });
+                                ttl: 2) { type = NotificationType.ALERT });
 
                             return;
                         }

@@ -7,6 +7,7 @@ using Studio.Scripts.UI;
 using Jalvorix.Smartsuit.Studio.Filters;
 using Studio.Scripts.UI.Panels;
 using Studio.Scripts.UI.Recycler.DataSources;
+using Studio.Scripts.Definitions.DataSourceProvider;
 using UnityEngine;
 
 namespace  Jalvorix.Smartsuit.Studio.Filters{

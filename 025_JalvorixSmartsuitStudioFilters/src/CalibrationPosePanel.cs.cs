@@ -17,6 +17,6 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         /// <summary>
         /// Fixed identity, so this panel always registers under the CalibrationPoses slot.
         /// </summary>
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.CalibrationPoses;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.CALIBRATION_POSES_PICK_PANEL;
     }
 }

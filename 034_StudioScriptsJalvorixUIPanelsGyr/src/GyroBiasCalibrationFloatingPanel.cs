@@ -8,7 +8,7 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.GyroBias
 {
     public class GyroBiasCalibrationFloatingPanel : FloatingPanel, IHaveSerializedProperty, IStudioActorPanel, IStudioPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.GyroBiasCalibrationFloatingPanel;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.GYRO_BIAS_UPGRADE;
         [SerializeField] private int _state;
         [SerializeField] private float currentProgressTime;
         [SerializeField] private float totalProgressTime = 13;

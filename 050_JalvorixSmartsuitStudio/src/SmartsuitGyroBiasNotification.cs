@@ -35,7 +35,7 @@ namespace Jalvorix.Smartsuit.Studio
                     // Listeners run before the panel lookup, so they fire even when the panel
                     // cannot be found.
                     onOpenPanel.Invoke();
-                    if (FloatingPanel.Get(FloatingPanelIdentity.Smartsuit_Live_Panel) is IStudioActorPanel panel)
+                    if (FloatingPanel.Get(FloatingPanelIdentity.GYRO_BIAS_UPGRADE) is IStudioActorPanel panel)
                     {
                         panel.PanelVisibility = true;
                         // Points the live panel at this suit rather than whichever one it showed
@@ -43,7 +43,7 @@ namespace Jalvorix.Smartsuit.Studio
                         panel.Actor = actor;
                         return;
                     }
-                    Debug.LogError($"Can't open panel {FloatingPanelIdentity.Smartsuit_Live_Panel}");
+                    Debug.LogError($"Can't open panel {FloatingPanelIdentity.GYRO_BIAS_UPGRADE}");
                 }));
             }
             else

@@ -7,6 +7,6 @@ namespace Studio.Scripts.Analytics.Consent
     /// </summary>
     public class AnalyticsConsentPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.AnalyticsConsent;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.ANALYTICS_CONSENT;
     }
 }

@@ -2,10 +2,6 @@ namespace Jalvorix.Smartsuit.Studio
 {
 	public class HubUpgradeStepFloatingPanel : FloatingPanel
 	{
-		public HubUpgradeStepFloatingPanel() 
-		{
-			// Identity is set at construction so the panel system can recognise this panel.
-			Identity = FloatingPanelIdentity.HubUpgradeStepPanel;
-		}
+		public override FloatingPanelIdentity Identity => FloatingPanelIdentity.HUB_UPGRADE_BY_STEP;
 	}
 }

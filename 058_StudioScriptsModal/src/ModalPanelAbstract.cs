@@ -9,6 +9,6 @@ namespace Studio.Scripts.Modal
         /// Every modal panel shares one identity, so the floating panel system treats all modals
         /// alike.
         /// </summary>
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.MODAL;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.MODAL_PANEL;
     }
 }

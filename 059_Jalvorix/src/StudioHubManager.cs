@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
+using NorreNix;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

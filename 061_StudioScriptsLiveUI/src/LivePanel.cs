@@ -7,6 +7,6 @@ namespace Studio.Scripts.Live.UI
     /// </summary>
     public class LivePanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.Live;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.LIVE_PANEL;
     }
 }

@@ -5,5 +5,5 @@ using Jalvorix.Smartsuit.Studio;
 /// </summary>
 public class MotionLibraryFloatingPanel : FloatingPanel
 {
-    public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.MotionLibrary;
+    public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.MOTION_LIBRARY;
 }

@@ -7,6 +7,6 @@ namespace Studio.Scripts.Face.UI
     /// </summary>
     public class FaceTrackingDebugPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.FaceTrackingDebug;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.FACE_DEBUG;
     }
 }

@@ -4,10 +4,6 @@ namespace Studio.Scripts.About
 {
     public class AboutPanel : FloatingPanel
     {
-        public AboutPanel()
-        {
-            // Set in the constructor so the panel carries its identity from creation.
-            Identity = FloatingPanelIdentity.AboutWindow;
-        }
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.ABOUT_PANEL;
     }
 }

@@ -4,10 +4,6 @@ namespace DefaultNamespace
 {
     public class ExplorerPanelContextMenuPanel : FloatingPanel
     {
-        public ExplorerPanelContextMenuPanel()
-        {
-            // Sets this panel's identity so the floating panel system can open and track it.
-            Identity = FloatingPanelIdentity.ExplorerPanelContextMenuPanel;
-        }
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.EXPLORER_CONTEXT_MENU;
     }
 }

@@ -13,7 +13,7 @@ namespace Studio.Scripts.ActivityBar
 
         #region FloatingPanel
 
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.ActivityBar;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.ACTIVITY_PANEL;
 
         #endregion
 

@@ -58,7 +58,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
                             
                             NotificationManager.I.ShowNotification(new NotificationOptions(
                                     $"Failed to apply your location to Smartsuit {actor.Actor.HubID}",
-                                    type: NotificationType.Error));
+                                    type: NotificationType.ERROR));
                         }
                     },()=>
                     {
@@ -69,7 +69,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
                             
                         NotificationManager.I.ShowNotification(new NotificationOptions(
                             $"Failed to apply your location to Smartsuit {actor.Actor.HubID}",
-                            type: NotificationType.Error));
+                            type: NotificationType.ERROR));
                     });
                 }
             }

@@ -124,8 +124,8 @@ namespace Jalvorix
                                                 {   
                                                     ShowNotification(new NotificationOptions(
                                                         "Please change your Smartsuit Pro's location from the advanced settings",
-                                                        stayTime: 4,
-                                                        toast: false,
+                                                        ttl: 4,
+                                                        loading: false,
                                                         type: NotificationType.INFO
                                                         )
                                                     );
@@ -175,8 +175,8 @@ namespace Jalvorix
                                         {
                                             resultNotif = NotificationManager.I.ShowNotification(new NotificationOptions(
                                                 "Your location is now set to " + city.name + " on Smartsuit " + actor.HubID,
-                                                stayTime: 2,
-                                                toast: false,
+                                                ttl: 2,
+                                                loading: false,
                                                 type: NotificationType.INFO
                                                 )
                                             );
@@ -185,8 +185,8 @@ namespace Jalvorix
                                         {
                                             resultNotif = NotificationManager.I.ShowNotification(new NotificationOptions(
                                                 "Failed to apply your location to Smartsuit " + actor.HubID,
-                                                stayTime: 2,
-                                                toast: false,
+                                                ttl: 2,
+                                                loading: false,
                                                 type: NotificationType.ERROR
                                                 )
                                             );
@@ -197,8 +197,8 @@ namespace Jalvorix
                                         state = State.LOCALIZE;
                                         resultNotif = NotificationManager.I.ShowNotification(new NotificationOptions(
                                             "Failed to apply your location to Smartsuit " + actor.HubID,
-                                            stayTime: 2,
-                                            toast: false,
+                                            ttl: 2,
+                                            loading: false,
                                             type: NotificationType.ERROR
                                             )
                                         );

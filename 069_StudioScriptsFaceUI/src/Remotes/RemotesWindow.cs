@@ -7,6 +7,6 @@ namespace Studio.Scripts.Face.UI.Remotes
     /// </summary>
     public class RemotesWindow : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.TrackableRemotes;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.REMOTE_PANEL;
     }
 }

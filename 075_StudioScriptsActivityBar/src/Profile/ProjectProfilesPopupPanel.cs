@@ -7,6 +7,6 @@ namespace Studio.Scripts.ActivityBar.Profile
     /// </summary>
     public class ProjectProfilesPopupPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.InventoryPanel;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.PROJECT_PROFILES_POPUP;
     }
 }

@@ -208,7 +208,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             catch (Exception)
             {
                 NotificationManager.I.ShowNotification(new NotificationOptions("Failed to write file", 5,
-                    false) { type = NotificationType.Error });
+                    false) { type = NotificationType.ERROR });
             }
         }
     }
@@ -799,7 +799,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             catch (Exception)
             {   
                 NotificationManager.I.ShowNotification(new NotificationOptions("Failed to write file", 5,
-                    false) { type = NotificationType.Error });
+                    false) { type = NotificationType.ERROR });
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel.Panels
 
         #region FloatingPanel
 
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.ActorActionsPanel;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.ACTOR_ACTIONS_POPUP_PANEL;
 
         #endregion
 

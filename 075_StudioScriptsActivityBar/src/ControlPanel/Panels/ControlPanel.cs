@@ -7,6 +7,6 @@ namespace Studio.Scripts.ActivityBar.ControlPanel.Panels
     /// </summary>
     public class ControlPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.ControlPanel;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.CONTROL_PANEL;
     }
 }

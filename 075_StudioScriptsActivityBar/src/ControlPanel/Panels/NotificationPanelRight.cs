@@ -7,6 +7,6 @@ namespace Studio.Scripts.ActivityBar.ControlPanel.Panels
     /// </summary>
     public class NotificationPanelRight : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.HappeningNodePanel;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.NOTIFICATION_RIGHT_PANEL;
     }
 }

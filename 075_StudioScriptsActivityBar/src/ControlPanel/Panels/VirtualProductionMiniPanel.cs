@@ -7,6 +7,6 @@ namespace Studio.Scripts.ActivityBar.ControlPanel.Panels
     /// </summary>
     public class VirtualProductionMiniPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.VirtualProductionMiniPanel;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.VIRTUAL_PRODUCTION_MINI_PANEL;
     }
 }

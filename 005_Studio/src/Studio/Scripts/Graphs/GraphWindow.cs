@@ -8,6 +8,6 @@ namespace Studio.Scripts.Graphs
     /// </summary>
     public class GraphWindow : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.GRAPH;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.GRAPH_PANEL;
     }
 }

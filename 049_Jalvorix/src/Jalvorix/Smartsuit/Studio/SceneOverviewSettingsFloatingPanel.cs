@@ -7,6 +7,6 @@ namespace Jalvorix.Smartsuit.Studio
     /// </summary>
     public class SceneOverviewSettingsFloatingPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.OverviewSettingsPanel;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.SCENE_OVERVIEW_SETTINGS_FLOATING_PANEL;
     }
 }

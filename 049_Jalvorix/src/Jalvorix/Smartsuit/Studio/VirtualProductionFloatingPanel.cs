@@ -9,7 +9,7 @@ namespace Jalvorix.Smartsuit.Studio
     /// </summary>
     public class VirtualProductionFloatingPanel : FloatingPanel, IControlSnapping
     {
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.VirtualProduction;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.VIRTUAL_PRODUCTION_FLOATING_PANEL;
 
         public void SetSnapping(bool value)
         {

@@ -5,6 +5,6 @@ namespace Jalvorix.Smartsuit.Studio
     /// </summary>
     public class VirtualProductionSettingsFloatingPanel : FloatingPanel
     {
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.VirtualProductionSettings;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.VIRTUAL_PRODUCTION_SETTINGS_FLOATING_PANEL;
     }
 }

@@ -1,6 +1,7 @@
 using Jalvorix.Smartsuit.Common;
 using Jalvorix.Unity;
 using Studio.Scripts.Definitions.Performance;
+using Studio.Scripts.Definitions.DataSourceProvider;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using NorreNix.SolutionSettingsManager;
+using static NorreNix.SolutionSettingsManager;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

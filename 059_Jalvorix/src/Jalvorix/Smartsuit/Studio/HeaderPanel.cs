@@ -1,5 +1,5 @@
 using System;
-using NorreNix.SolutionSettingsManager;
+using static NorreNix.SolutionSettingsManager;
 using FenroVik;
 using Sirenix.OdinInspector;
 using UnityEngine;

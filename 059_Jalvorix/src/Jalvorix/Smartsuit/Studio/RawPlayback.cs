@@ -275,7 +275,7 @@ namespace Jalvorix.Smartsuit.Studio
 				});
 				return true;
 			}
-			NotificationManager.I.ShowNotification(new NotificationOptions("Recording has no recorded data.", 4f, needsDismissal: false, null, NotificationType.ALERT));
+			NotificationManager.I.ShowNotification(new NotificationOptions("Recording has no recorded data.", 4f, loading: false, null, NotificationType.ALERT));
 			return false;
 		}
 

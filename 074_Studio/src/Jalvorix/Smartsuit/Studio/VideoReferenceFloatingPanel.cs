@@ -7,6 +7,6 @@ namespace Jalvorix.Smartsuit.Studio
         /// <summary>
         /// This identity tells the floating panel system which panel type this is.
         /// </summary>
-        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.VideoReference;
+        public override FloatingPanelIdentity Identity => FloatingPanelIdentity.VIDEO_REFERENCE_FLOATING_PANEL;
     }
 }

@@ -7,6 +7,6 @@ namespace Jalvorix.Smartsuit.Studio
         /// <summary>
         /// This identity tells the floating panel system which panel type this is.
         /// </summary>
-        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.VideoReferenceSettings;
+        public override FloatingPanelIdentity Identity { get; } = FloatingPanelIdentity.VIDEO_REFERENCE_SETTINGS_FLOATING_PANEL;
     }
 }

@@ -42,7 +42,7 @@ namespace Studio.Scripts.Backend
         /// </summary>
         public void HidePanel(GameObject gameObject)
         {
-            ((ControlPanel)FloatingPanel.Get(FloatingPanelIdentity.ControlPanel)).PanelVisibility = false;
+            ((ControlPanel)FloatingPanel.Get(FloatingPanelIdentity.CONTROL_PANEL)).PanelVisibility = false;
         }
 
         #endregion

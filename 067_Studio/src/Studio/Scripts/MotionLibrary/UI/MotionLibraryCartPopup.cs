@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryCartPopup : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }
-            = FloatingPanelIdentity.MotionLibraryCartPopup;
+            = FloatingPanelIdentity.MOTION_LIBRARY_CART_POPUP;
     }
 }

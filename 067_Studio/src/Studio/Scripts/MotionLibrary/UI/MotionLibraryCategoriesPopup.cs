@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryCategoriesPopup : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }  
-            = FloatingPanelIdentity.MotionLibraryCategoriesPopup;
+            = FloatingPanelIdentity.MOTION_LIBRARY_CATEGORIES_POPUP;
     }
 }

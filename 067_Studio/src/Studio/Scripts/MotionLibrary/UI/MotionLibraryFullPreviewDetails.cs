@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryFullPreviewDetails : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }
-            = FloatingPanelIdentity.MotionLibraryFullPreviewDetails;
+            = FloatingPanelIdentity.MOTION_LIBRARY_FULLPREVIEW_DETAILS;
     }
 }

@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryImportConfirmationPanel : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }
-            = FloatingPanelIdentity.MotionLibraryImportConfirmationPanel;
+            = FloatingPanelIdentity.MOTION_LIBRARY_IMPORT_CONFIRMATION_PANEL;
     }
 }

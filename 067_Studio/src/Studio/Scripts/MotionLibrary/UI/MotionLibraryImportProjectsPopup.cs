@@ -7,7 +7,7 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryImportProjectsPopup : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }
-            = FloatingPanelIdentity.MotionLibraryImportProjectsPanel;
+            = FloatingPanelIdentity.MOTION_LIBRARY_IMPORT_PROJECTS_POPUP;
     }
 
 }

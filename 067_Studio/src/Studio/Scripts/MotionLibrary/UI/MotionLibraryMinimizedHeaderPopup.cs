@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryMinimizedHeaderPopup : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }
-            = FloatingPanelIdentity.MotionLibraryMinimizedHeaderPopup;
+            = FloatingPanelIdentity.MOTION_LIBRARY_MINIMIZED_HEADER_POPUP;
     }
 }

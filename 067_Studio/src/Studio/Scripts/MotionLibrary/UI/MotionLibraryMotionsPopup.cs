@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibraryMotionsPopup : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; }
-            = FloatingPanelIdentity.MotionLibraryMotionsPopup;
+            = FloatingPanelIdentity.MOTION_LIBRARY_MOTIONS_POPUP;
     }
 }

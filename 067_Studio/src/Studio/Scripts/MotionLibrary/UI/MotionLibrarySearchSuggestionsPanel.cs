@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibrarySearchSuggestionsPanel : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get; } 
-            = FloatingPanelIdentity.MotionLibrarySearchSuggestionsPanel;
+            = FloatingPanelIdentity.MOTION_LIBRARY_SEARCH_SUGGESTIONS_PANEL;
     }
 }

@@ -8,6 +8,6 @@ namespace Studio.Scripts.MotionLibrary.UI
     public class MotionLibrarySubCategoriesPopup : FloatingPanel
     {
         public override FloatingPanelIdentity Identity { get;} 
-            = FloatingPanelIdentity.MotionLibrarySubCategoriesPopup;
+            = FloatingPanelIdentity.MOTION_LIBRARY_SUB_CATEGORIES_POPUP;
     }
 }

@@ -7,6 +7,6 @@ namespace Studio.Scripts.Jalvorix.Recorder.RecorderScripts.Region
 	/// </summary>
 	public class RegionPanelOptionsPanel : FloatingPanel
 	{
-		public override FloatingPanelIdentity Identity => FloatingPanelIdentity.ClipRegion;
+		public override FloatingPanelIdentity Identity => FloatingPanelIdentity.REGION_TIMELINE_OPTIONS_PANEL;
 	}
 }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that reports a status code.
+/// </summary>
+public interface IStatusProvider
+{
+    int GetStatus();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A sample with a time.
+/// </summary>
+public interface ITime
+{
+    float Timestamp { get; }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An entry shown by TreeEntryDisplay.
+/// </summary>
+public interface ITreeEntry
+{
+}
