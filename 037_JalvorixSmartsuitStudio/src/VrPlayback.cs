@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System;
-using SSRInfo;
+using static SSRInfo;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,4 +1,4 @@
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Definitions.References;
 using Studio.Scripts.Definitions.Variables;

@@ -14,7 +14,7 @@ using SSR.Authoring;
 using SSR.DataModel.Standard.Clips;
 using Studio.Scripts.Face.Shared;
 using Studio.Scripts.Live.Preset;
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 
 namespace Studio.Scripts.Analytics.Mixpanel

@@ -1,4 +1,5 @@
 using System;
+using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Jalvorix;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;

@@ -1,5 +1,5 @@
 using Jalvorix.Smartsuit.Studio;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Definitions.Valuables;
 using UnityEngine;

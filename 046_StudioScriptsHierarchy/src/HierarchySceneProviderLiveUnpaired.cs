@@ -3,7 +3,7 @@ using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Definitions.Face;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Face.Shared;
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy

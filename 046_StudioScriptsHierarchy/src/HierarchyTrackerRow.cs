@@ -1,5 +1,5 @@
 using System;
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy

@@ -217,7 +217,7 @@ public class FirmwareUpdateModal : StudioPanel, IHaveSerializedProperty
             await DoStep<USBFunctionUpgradeHub>(BootLoaderFirmwarePath, "Upgrading boot loader step 2/2",_bootLoaderUpgradeSeconds, comToUpdate);
         }
             
-        UUIDData deviceHubIdInfo = USBHubManager.firstConnectedInterface._hubIds.Value;
+        HubConfiguration.UUIDData deviceHubIdInfo = USBHubManager.firstConnectedInterface._hubIds.Value;
         uint deviceHubModelHashValue = USBHubManager.firstConnectedInterface._hubIds.Value.prod_assy;
 
 

@@ -1,4 +1,4 @@
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 
 public static class PropExtensions

@@ -539,7 +539,16 @@ public class SSRInfo : ISearchable<float>
             HEAD = 0,
             TRACKER = 1,
             CONTROLLER = 2,
-            LIGHTHOUSE = 3
+            LIGHTHOUSE = 3,
+            // Names the views use for the types above.
+            HMD = HEAD,
+            VRTracker = TRACKER,
+            SensorPuck = TRACKER,
+            Stick = CONTROLLER,
+            ControllerLeft = CONTROLLER,
+            Lighthouse = LIGHTHOUSE,
+            Stream = INVALID,
+            GENERIC = INVALID
         }
 
         public float timestamp;

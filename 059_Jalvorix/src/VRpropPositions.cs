@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using NorreNix;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Definitions.Valuables;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -501,7 +501,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
                 if (UseVP && IsVPTrackerAttached)
                 {
-                    bool trackable = vrControllers.trackers[Tracker].trackingResult == (int)TrackerValues.TrackerInputTrackingResult.TrackingResult_Running_OK;
+                    bool trackable = vrControllers.trackers[Tracker].trackingResult == Valve.VR.ETrackingResult.Running_OK;
                     if (!trackable)
                     {
                         // Any lost-tracking frame restarts the cooldown. The tracker locks again

@@ -705,7 +705,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         /// Maps "no tracker" (-1) to slot 0, so indexing does not go negative. IsVPTrackerAttached
         /// tells whether the slot is real.
         /// </summary>
-        int Tracker { get { return Mathf.Clamp(_tracker, 0, SmartsuitRAW.MAX_TRACKERS); } }
+        int Tracker { get { return Mathf.Clamp(_tracker, 0, SSRInfo.VRTransform.deviceCount); } }
 
         Transform Chest { get { return FilteredActor.Actor.Bone(HumanBodyBones.Chest); } }
         static Vector3 Chestoffset = new Vector3(0, -0.22f, -0.09f);
@@ -720,7 +720,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             if (VRInput.Ready)
             {
                 SSRInfo.VRTransform info = VRControllers;
-                for (int i = 0; i < SmartsuitRAW.MAX_TRACKERS; i++)
+                for (int i = 0; i < SSRInfo.VRTransform.deviceCount; i++)
                     if (info.trackers[i].connectionId==FilteredActor.Actor.HubID)
                     {
                         _tracker = i;
@@ -866,7 +866,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
                         var newcog = info.trackers[Tracker].position + hipPosition + cogOffset - TrackerBodyPosition;
 
-                        bool trackingok = info.trackers[Tracker].trackingResult == TrackingResult.Running_OK;
+                        bool trackingok = info.trackers[Tracker].trackingResult == Valve.VR.ETrackingResult.Running_OK;
 
                         // Any bad tracking result resets the cooldown to 1. It then drains by 0.02
                         // per frame, so 50 clean frames are needed before the tracker counts as

@@ -58,7 +58,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                         
 						VPTrackerCurrentPosition = trackers.trackers[i].position;
 						VPTrackerCurrentQuaternion = trackers.trackers[i].rotation;
-						var tracking = trackers.trackers[Tracker].trackingResult == 200;
+						var tracking = trackers.trackers[Tracker].trackingResult == Valve.VR.ETrackingResult.Running_OK;
 						if (tracking== false) {
 							VpTrackingResultCooldown = 1f;
 						} else {

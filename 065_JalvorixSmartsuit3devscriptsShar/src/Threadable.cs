@@ -47,7 +47,7 @@ namespace Jalvorix.Smartsuit3.dev.scripts.Shared
             }
         }
 
-        protected void OnDestroy()
+        protected virtual void OnDestroy()
         {
             tasks.Clear();
         }

@@ -6,7 +6,7 @@ using UnityEngine;
 using System.Linq;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Common;
-using SSRInfo;
+using static SSRInfo;
 using static SSRInfo.VRTransform;
 
 using System.Collections.Generic;

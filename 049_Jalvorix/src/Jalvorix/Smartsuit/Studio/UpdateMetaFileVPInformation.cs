@@ -1,7 +1,7 @@
 using Jalvorix.Core;
 using Jalvorix.Smartsuit;
 using NorreNix;
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 using Valve.VR;
 

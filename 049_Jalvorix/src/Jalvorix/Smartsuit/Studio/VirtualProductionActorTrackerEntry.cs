@@ -1,5 +1,5 @@
 using Jalvorix.Smartsuit.Studio.Filters;
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using Jalvorix.Smartsuit.Networking;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Definitions.Face;
 using Studio.Scripts.Face.Shared;
 using Valve.VR;

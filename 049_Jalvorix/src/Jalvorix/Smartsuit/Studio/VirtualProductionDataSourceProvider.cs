@@ -1,7 +1,7 @@
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Common;
 
-using SSRInfo;
+using static SSRInfo;
 
 
 using Studio.Scripts.Definitions.DataSourceProvider;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Jalvorix.Smartsuit;
 using NorreNix.Foundation;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.EventSystems;

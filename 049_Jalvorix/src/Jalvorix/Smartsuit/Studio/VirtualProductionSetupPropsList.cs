@@ -16,7 +16,7 @@ using UnityEngine.UI;
 
 using Studio.Scripts.Definitions.IOService;
 using Studio.Scripts.Definitions.DataSourceProvider;
-using SSRInfo;
+using static SSRInfo;
 using static SSRInfo.VRTransform;
 
 namespace Jalvorix.Smartsuit.Studio

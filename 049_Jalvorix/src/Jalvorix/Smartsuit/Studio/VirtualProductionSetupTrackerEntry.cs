@@ -1,5 +1,5 @@
 using System;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.VR;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,7 @@
 using Jalvorix.Smartsuit.Common;
 using Jalvorix.Smartsuit.Studio;
 
-using SSRInfo;
+using static SSRInfo;
 
 using System.Collections.Generic;
 

@@ -8,7 +8,7 @@ using static SSRInfo.VRTransform;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Common;
 using Studio.Scripts.Definitions.DataSourceProvider;
-using SSRInfo;
+using static SSRInfo;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,5 +1,5 @@
 using JetBrains.Annotations;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.VR;

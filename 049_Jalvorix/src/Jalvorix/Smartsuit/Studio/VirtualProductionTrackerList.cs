@@ -1,4 +1,4 @@
-using SSRInfo;
+using static SSRInfo;
 
 using System.Collections.Generic;
 

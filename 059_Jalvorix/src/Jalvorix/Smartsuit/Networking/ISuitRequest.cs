@@ -18,7 +18,7 @@ interface ISuitRequest : IRequest {
     bool InProcess();
     byte[] GetBytesToSend();
     bool ExpectsResponse { get; }
-    byte[] GetState(Studio.SmartsuitStudioActor actor, byte[] header);
+    byte[] GetState(Jalvorix.Smartsuit.Studio.SmartsuitStudioActor actor, byte[] header);
     string MultiCastGroup { get; }
     float Timeout { get; }
 }

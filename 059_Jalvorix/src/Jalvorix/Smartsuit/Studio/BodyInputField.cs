@@ -1,5 +1,5 @@
 using Jalvorix.Units;
-using Jalvorix.Smartsuit.BodyModel;
+using static Jalvorix.Smartsuit.BodyModel;
 using NorreNix;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;

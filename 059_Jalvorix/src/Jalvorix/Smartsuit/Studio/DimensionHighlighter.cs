@@ -1,4 +1,4 @@
-using Jalvorix.Smartsuit.BodyModel;
+using static Jalvorix.Smartsuit.BodyModel;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
-using Jalvorix.Smartsuit.BodyModel;
+using static Jalvorix.Smartsuit.BodyModel;
 using StudioFoundation.Store;
 
 namespace Jalvorix.Smartsuit.Studio {
@@ -10,7 +10,7 @@ namespace Jalvorix.Smartsuit.Studio {
     /// One row in the profile list; rows that never receive Init hide themselves in Start.
     /// </summary>
     public class ProfileOption : MonoBehaviour {
-        private BodyModel.BodyModel profile;
+        private BodyModel profile;
         private ProfileSelect selector;
 
         public Text nameTxt;
@@ -22,7 +22,7 @@ namespace Jalvorix.Smartsuit.Studio {
         /// Init must run before Start, because Start reads the profile name and hides the row if
         /// Init never ran.
         /// </summary>
-        public void Init(BodyModel.BodyModel landscape, ProfileSelect selector) {
+        public void Init(BodyModel landscape, ProfileSelect selector) {
             inited = true;
             gameObject.SetActive(true);
             profile = landscape;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Jalvorix.Smartsuit.BodyModel;
+using static Jalvorix.Smartsuit.BodyModel;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,9 +17,9 @@ namespace Jalvorix.Smartsuit.Studio {
         public ScrollRect scroller;
 
         private List<ProfileOption> rows = new List<ProfileOption>();
-        private BodyModel.BodyModel newProfile;
+        private BodyModel newProfile;
 
-        public void OnNewProfile(BodyModel.BodyModel profile) {
+        public void OnNewProfile(BodyModel profile) {
             ResetOptions();
         }
 

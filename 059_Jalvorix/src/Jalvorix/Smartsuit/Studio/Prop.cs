@@ -3,7 +3,7 @@ using Jalvorix.Smartsuit;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Hierarchy;
-using SSRInfo;
+using static SSRInfo;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio

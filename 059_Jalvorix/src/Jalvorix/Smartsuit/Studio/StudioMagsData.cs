@@ -91,7 +91,7 @@ namespace Jalvorix.Smartsuit.Studio
         /// latitude 0 and height 0 this gives 9.780327 / 9.81566, about 0.9964. Field values are
         /// scaled down by 100000.
         /// </summary>
-        public SmartsuitGeoInfo GetGeoInfo(float latitude, float longitude, float height)
+        public SmartsuitGeoInfo GetGeoInfo(float latitude, float longitude, float height = 0)
         {
             var mags = Get(latitude, longitude);
 

@@ -258,6 +258,13 @@ namespace Jalvorix.Smartsuit.Usb
 
         public struct UpgradeStatus
         {
+            // Error codes the native upgrade reports in error.
+            public enum Error : uint
+            {
+                NONE = 0,
+                HASH_MISMATCH = 1
+            }
+
             public uint error;
             public uint successes;
             public uint failures;

@@ -50,6 +50,10 @@ namespace Jalvorix.Smartsuit.Commands
         v2_HUB_SYNCHRONISATION = 0x870100,
         V2_HUB_SET_TIMESTAMP = 0x880100,
         V2_GYRO_BIAS_CALIBRATION = 0xC01500,
+        GYRO_BIAS_CALIBRATION = V2_GYRO_BIAS_CALIBRATION,
+        INIT_KALMAN = V2_INIT_KALMAN_FILTER,
+        SET_TIMESTAMP = V2_HUB_SET_TIMESTAMP,
+        SYNC_REQUEST = v2_HUB_SYNCHRONISATION,
     }
     /// <summary>
     /// Single-byte command codes; values are in hexadecimal, so 0x50 follows 0x49 with no gap
@@ -95,5 +99,25 @@ namespace Jalvorix.Smartsuit.Commands
         SET_ACC_RANGE_2G = 0x90,
         SET_ACC_RANGE_8G = 0x91,
         SET_ACC_RANGE_16G = 0x92,
+        // Names the requests and the suit use for the codes above.
+        BODY_MODEL = GET_BODY_DIMENSIONS,
+        CRYOUT = START_COMMUNICATION,
+        GEO_INFO = GET_GEO_INFO,
+        GEO_INFO_SET = GEO_INFO_COMMAND,
+        HIDS = READ_HUB_INFO,
+        POSE_CHANGE = READ_BODY_LOCATION,
+        POSE_CHANGE_SET = SET_POSITION,
+        SetPosition = SET_POSITION,
+        SENSOR_IDS = READ_FW_INFO,
+        ClearAlign = CLEAR_APOSE,
+        IPOverride = TOGGLE_CONTROL,
+        RequestBodyData = ENABLE_FUSED_DATA,
+        RequestDefferedCalibrate = PERFORM_APOSE,
+        RequestKalman = USE_BODY_MODEL,
+        RequestSensorData = ENABLE_RAW_DATA,
+        RestartSystemUif = SYS_RESET,
+        RestartSystemHard = SYS_RESET,
+        SetBroadcast = USE_BROADCAST_ADDR,
+        StopKalman = NO_BODY_MODEL,
     }
 }

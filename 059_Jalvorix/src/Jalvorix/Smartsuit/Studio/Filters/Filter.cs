@@ -1212,7 +1212,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             }
         }
 
-        public void PAfterFrame(float time, int currentFrame, Smartsuit.Frame frame)
+        public void PAfterFrame(float time, int currentFrame, Jalvorix.Smartsuit.Frame frame)
         {
             
             var injectPropertiesKey = Performance.StartMeasurement(Title + "_InjectProperties" + (Preprocessing ? "_Process" : ""));
@@ -1344,7 +1344,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
         }
 
-        protected virtual void AfterFrame(float time, int currentFrame, Smartsuit.Frame frame)
+        protected virtual void AfterFrame(float time, int currentFrame, Jalvorix.Smartsuit.Frame frame)
         {
 
         }

@@ -1,6 +1,6 @@
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
-using SSRInfo;
+using static SSRInfo;
 using Studio.Scripts.Graphs.GraphShared;
 using UnityEngine;
 

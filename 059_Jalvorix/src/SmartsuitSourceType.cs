@@ -1,0 +1,8 @@
+/// <summary>
+/// Where a suit's data comes from.
+/// </summary>
+public enum SmartsuitSourceType
+{
+    Live,
+    Playback
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A face-tracking point slot of JalvorixFace.
+/// </summary>
+[System.Serializable]
+public struct cvPoint
+{
+}

@@ -1,0 +1,17 @@
+using Studio.Scripts.Hierarchy;
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    public partial class SmartGloves
+    {
+        public void AddChild(IHierarchyElement element) => HierarchyExtensions.AddChildDefault(this, element);
+    }
+
+    public partial class SmartGlovesDummyBody
+    {
+        public Vector3 LabelPosition => SelectablePosition;
+
+        public Color LabelColor => ElementColor;
+    }
+}
