@@ -2,7 +2,8 @@ namespace Jalvorix.Smartsuit.Networking
 {
     /// <summary>
     /// Stands for every suit behind a broadcast address, so a request can be sent to all of them.
-    /// It has no frames, body or settings of its own; commands it would send itself do nothing.
+    /// It is always reachable (the sender checks TTL and SupportsWiFiAPI before sending) and has
+    /// no frames, body or settings of its own; commands it would send itself do nothing.
     /// </summary>
     public class BroadcastSmartsuit : ISmartsuit
     {
@@ -20,9 +21,9 @@ namespace Jalvorix.Smartsuit.Networking
 
         public float FPS => 0;
 
-        public float TTL => 0;
+        public float TTL => 2.0f;
 
-        public bool SupportsWiFiAPI => false;
+        public bool SupportsWiFiAPI => true;
 
         public int HubVersion => 1;
 

@@ -127,9 +127,8 @@ namespace Jalvorix.Smartsuit.Networking
         {
             try
             {
-                // Port 0 binds an ephemeral port. The same socket both sends commands and receives
-                // the replies.
-                sendClient = new UdpClient(0);
+                // The same socket both sends commands and receives the replies.
+                sendClient = new UdpClient(commandPort);
                 sendClient.EnableBroadcast = true;
                 sendClient.JoinMulticastGroup(IPAddress.Parse("235.0.0.1"));
                 portOpened = true;

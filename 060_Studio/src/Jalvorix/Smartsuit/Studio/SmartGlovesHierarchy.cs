@@ -1,3 +1,4 @@
+using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Hierarchy;
 using UnityEngine;
 
