@@ -6,7 +6,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Jalvorix.Smartsuit.Studio.Commands;
 using Studio.Scripts.Definitions;
-using Studio.Scripts.Definitions.Attributes;
+using ReadOnlyAttribute = Studio.Scripts.Definitions.Attributes.ReadOnlyAttribute;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Commands;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Parameters;
