@@ -16,9 +16,30 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
+        private static readonly List<Canvas> s_Canvases = new List<Canvas>();
         private float m_ScaleFactor = 1;
 
         public static event Action willRenderCanvases;
+
+        static Canvas()
+        {
+            UnityEngine.StandIn.Player.FrameStarted += DriveRootCanvases;
+        }
+
+        public Canvas()
+        {
+            s_Canvases.Add(this);
+        }
+
+        // Each frame, as Unity's canvas update, root overlay canvases follow the screen size.
+        private static void DriveRootCanvases()
+        {
+            s_Canvases.RemoveAll(c => c == null);
+            foreach (var canvas in s_Canvases.ToArray())
+            {
+                canvas.UpdateScreenRect();
+            }
+        }
 
         public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
@@ -69,7 +90,7 @@ namespace UnityEngine
         internal void UpdateScreenRect()
         {
             var rect = transform as RectTransform;
-            if (rect == null || !isRootCanvas || renderMode != RenderMode.ScreenSpaceOverlay)
+            if (rect == null || !enabled || !isRootCanvas || renderMode != RenderMode.ScreenSpaceOverlay)
             {
                 return;
             }
@@ -205,10 +226,7 @@ namespace UnityEngine.UI
                 float logHeight = Mathf.Log(Screen.height / m_ReferenceResolution.y, 2);
                 factor = Mathf.Pow(2, Mathf.Lerp(logWidth, logHeight, m_MatchWidthOrHeight));
             }
-            if (canvas.scaleFactor != factor)
-            {
-                canvas.scaleFactor = factor;
-            }
+            canvas.scaleFactor = factor;
         }
 
         protected override void OnEnable()
@@ -319,6 +337,7 @@ namespace UnityEngine.UI
             {
                 return;
             }
+            c.rootCanvas.UpdateScreenRect();
             Camera cam = eventCamera;
             var hits = new List<Graphic>();
             foreach (var graphic in Graphic.s_Graphics)
