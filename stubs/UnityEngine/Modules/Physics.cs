@@ -237,4 +237,13 @@ namespace UnityEngine
     {
         public Vector2 target;
     }
+
+    public class Collider2D : Behaviour
+    {
+    }
+
+    public class CapsuleCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+    }
 }
