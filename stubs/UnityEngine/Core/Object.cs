@@ -9,7 +9,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        internal int instanceId = --nextId;
+        internal int instanceId = System.Threading.Interlocked.Decrement(ref nextId);
         internal bool destroyed;
         internal bool dontDestroyOnLoad;
         string objectName = "";

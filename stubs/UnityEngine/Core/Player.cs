@@ -116,6 +116,7 @@ namespace UnityEngine.StandIn
             Invokes.Clear();
             Time.Reset();
             Input.ResetInputAxes();
+            SceneManagement.SceneManager.ResetScenes();
             lastTick = -1;
             QuitRequested = false;
             IsQuitting = false;
@@ -425,12 +426,12 @@ namespace UnityEngine.StandIn
 
     static class Lifecycle
     {
-        static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, Type, bool), MethodInfo> cache = new Dictionary<(Type, string, Type, bool), MethodInfo>();
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static MethodInfo FindMethod(Type type, string name, object arg)
+        internal static MethodInfo FindMethod(Type type, string name, object arg, bool messageOnly = false)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + (arg == null ? "" : arg.GetType().FullName);
+            var key = (type, name, arg?.GetType(), messageOnly);
             lock (cache)
             {
                 if (cache.TryGetValue(key, out var found))
@@ -438,7 +439,10 @@ namespace UnityEngine.StandIn
                 for (var t = type; t != null && found == null; t = t.BaseType)
                 {
                     var candidates = t.GetMethods(Declared).Where(m => m.Name == name && !m.IsGenericMethodDefinition).ToArray();
-                    found = candidates.FirstOrDefault(m => Fits(m, arg, true)) ?? candidates.FirstOrDefault(m => Fits(m, arg, false));
+                    if (messageOnly)
+                        found = candidates.FirstOrDefault(m => m.GetParameters().Length == 0);
+                    else
+                        found = candidates.FirstOrDefault(m => Fits(m, arg, true)) ?? candidates.FirstOrDefault(m => Fits(m, arg, false));
                 }
                 cache[key] = found;
                 return found;
@@ -470,8 +474,8 @@ namespace UnityEngine.StandIn
 
         internal static object CallNamed(object target, string name)
         {
-            var m = FindMethod(target.GetType(), name, null);
-            if (m == null || m.GetParameters().Length != 0)
+            var m = FindMethod(target.GetType(), name, null, true);
+            if (m == null)
                 return null;
             return Call(target, m, null);
         }
@@ -649,8 +653,8 @@ namespace UnityEngine.StandIn
                     e.time += e.repeat;
                 else
                     entries.Remove(e);
-                var m = Lifecycle.FindMethod(e.owner.GetType(), e.method, null);
-                if (m == null || m.GetParameters().Length != 0)
+                var m = Lifecycle.FindMethod(e.owner.GetType(), e.method, null, true);
+                if (m == null)
                     Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
                 else
                     Lifecycle.Call(e.owner, m, null);

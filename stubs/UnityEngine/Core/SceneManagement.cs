@@ -96,6 +96,12 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCountInBuildSettings { get; set; }
 
+        internal static void ResetScenes()
+        {
+            loaded.Clear();
+            loaded.Add(new Scene { index = 0, name = "Main" });
+        }
+
         public static int sceneCount
         {
             get { return loaded.Count; }
