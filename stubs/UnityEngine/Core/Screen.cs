@@ -97,6 +97,13 @@ namespace UnityEngine
         public static bool visible { get; set; } = true;
 
         public static CursorLockMode lockState { get; set; }
+
+        public static Texture2D texture { get; private set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+            Cursor.texture = texture;
+        }
     }
 
     public sealed class SleepTimeout
