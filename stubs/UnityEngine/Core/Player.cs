@@ -106,6 +106,27 @@ namespace UnityEngine.StandIn
             Application.isPlaying = false;
         }
 
+        public static void SetFocus(bool focus)
+        {
+            Application.SetFocus(focus);
+            Broadcast("OnApplicationFocus", focus);
+        }
+
+        public static void SetPause(bool paused)
+        {
+            Broadcast("OnApplicationPause", paused);
+        }
+
+        static void Broadcast(string method, object arg)
+        {
+            foreach (var mb in live.ToArray())
+            {
+                var m = mb.live ? Lifecycle.FindMethod(mb.GetType(), method, arg) : null;
+                if (m != null && m.GetParameters().Length == 1)
+                    Lifecycle.Call(mb, m, new[] { arg });
+            }
+        }
+
         public static void Reset()
         {
             DestroyEverything();

@@ -31,7 +31,7 @@ namespace UnityEngine.StandIn
 
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsLiteral || f.IsStatic || f.IsDefined(typeof(NonSerializedAttribute), false))
+            if (f.IsInitOnly || f.IsLiteral || f.IsStatic || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(SerializeReference), false))
                 return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
