@@ -22,6 +22,26 @@ namespace UnityEngine.StandIn
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double lastTick = -1;
+        static readonly MainThreadContext context = new MainThreadContext();
+
+        static Player()
+        {
+            InstallContext();
+        }
+
+        public static SynchronizationContext Context
+        {
+            get { return context; }
+        }
+
+        static void InstallContext()
+        {
+            if (SynchronizationContext.Current != context)
+            {
+                context.mainThread = Thread.CurrentThread.ManagedThreadId;
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
 
         public static float FrameTime { get; set; }
 
@@ -41,6 +61,7 @@ namespace UnityEngine.StandIn
 
         public static void Tick(float deltaTime)
         {
+            InstallContext();
             Time.Advance(deltaTime);
             FrameStarted?.Invoke();
             CompleteOps();
@@ -56,6 +77,7 @@ namespace UnityEngine.StandIn
             RunStarts();
             CallAll("Update");
             Coroutines.Resume(Coroutines.Phase.Update);
+            context.Run();
             Invokes.Run();
             CallAll("LateUpdate");
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
@@ -440,6 +462,61 @@ namespace UnityEngine.StandIn
                     mb.live = false;
                     live.Remove(mb);
                     Lifecycle.CallNamed(mb, "OnDisable");
+                }
+            }
+        }
+    }
+
+    sealed class MainThreadContext : SynchronizationContext
+    {
+        readonly System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> queue = new System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+        internal int mainThread;
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            queue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Thread.CurrentThread.ManagedThreadId == mainThread)
+            {
+                d(state);
+                return;
+            }
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(s =>
+                {
+                    try
+                    {
+                        d(s);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                }, state);
+                done.Wait();
+            }
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+
+        internal void Run()
+        {
+            for (int n = queue.Count; n > 0 && queue.TryDequeue(out var work); n--)
+            {
+                try
+                {
+                    work.Key(work.Value);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
                 }
             }
         }
