@@ -109,7 +109,7 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(t))
                     return false;
                 if (t.IsValueType)
-                    return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType;
+                    return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType && !Serializer.IsSystemType(t);
                 return Serializer.IsSerializableClass(t);
             }
 

@@ -38,9 +38,15 @@ namespace UnityEngine.StandIn
 
         public static bool IsSerializableClass(Type t)
         {
-            return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t != typeof(string)
+            return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !IsSystemType(t)
                 && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericTypeDefinition
                 && !typeof(Delegate).IsAssignableFrom(t) && (!t.IsGenericType || !typeof(IEnumerable).IsAssignableFrom(t));
+        }
+
+        internal static bool IsSystemType(Type t)
+        {
+            var ns = t.Namespace ?? "";
+            return ns == "System" || ns.StartsWith("System.");
         }
 
         internal static bool IsList(Type t)
