@@ -116,6 +116,7 @@ namespace UnityEngine.StandIn
             if (source == null)
             {
                 var shallow = (Object)MemberwiseCloneOf(original);
+                CopyCollections(shallow);
                 shallow.instanceId = new Object().instanceId;
                 shallow.name = original.name + "(Clone)";
                 Player.RegisterAsset(shallow);
@@ -142,6 +143,29 @@ namespace UnityEngine.StandIn
             clone.active = source.active;
             Player.RefreshTree(t);
             return (Object)map[original];
+        }
+
+        static void CopyCollections(object copy, int depth = 0)
+        {
+            for (var t = copy.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var v = f.GetValue(copy);
+                    if (v is Array a)
+                        f.SetValue(copy, a.Clone());
+                    else if (v != null && v.GetType().IsGenericType)
+                    {
+                        var def = v.GetType().GetGenericTypeDefinition();
+                        if (def == typeof(List<>) || def == typeof(Dictionary<,>) || def == typeof(HashSet<>))
+                            f.SetValue(copy, Activator.CreateInstance(v.GetType(), v));
+                    }
+                    else if (v != null && depth < 3 && !(v is Object) && !(v is Delegate) && v.GetType().IsClass && v.GetType().Assembly == typeof(Object).Assembly)
+                    {
+                        var inner = MemberwiseCloneOf(v);
+                        CopyCollections(inner, depth + 1);
+                        f.SetValue(copy, inner);
+                    }
+                }
         }
 
         static GameObject CopyTree(GameObject source, Dictionary<object, object> map)
