@@ -8,8 +8,14 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve : IEquatable<AnimationCurve>
     {
-        [JsonProperty("m_Curve")]
+        [SerializeField, JsonProperty("m_Curve")]
         List<Keyframe> m_Curve = new List<Keyframe>();
+
+        [SerializeField, JsonProperty("m_PreInfinity")]
+        WrapMode m_PreInfinity = WrapMode.ClampForever;
+
+        [SerializeField, JsonProperty("m_PostInfinity")]
+        WrapMode m_PostInfinity = WrapMode.ClampForever;
 
         public AnimationCurve(params Keyframe[] keys)
         {
@@ -20,11 +26,19 @@ namespace UnityEngine
         {
         }
 
-        [JsonProperty]
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
+        [JsonIgnore]
+        public WrapMode preWrapMode
+        {
+            get { return m_PreInfinity; }
+            set { m_PreInfinity = value; }
+        }
 
-        [JsonProperty]
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
+        [JsonIgnore]
+        public WrapMode postWrapMode
+        {
+            get { return m_PostInfinity; }
+            set { m_PostInfinity = value; }
+        }
 
         // A copy; setting it replaces every key, sorted by time.
         [JsonIgnore]

@@ -6,8 +6,8 @@ namespace UnityEngine
     [Serializable]
     public struct Plane
     {
-        Vector3 m_Normal;
-        float m_Distance;
+        [SerializeField] Vector3 m_Normal;
+        [SerializeField] float m_Distance;
 
         public Plane(Vector3 inNormal, Vector3 inPoint)
         {

@@ -6,8 +6,8 @@ namespace UnityEngine
     [Serializable]
     public struct Ray
     {
-        Vector3 m_Origin;
-        Vector3 m_Direction;
+        [SerializeField] Vector3 m_Origin;
+        [SerializeField] Vector3 m_Direction;
 
         public Ray(Vector3 origin, Vector3 direction)
         {
