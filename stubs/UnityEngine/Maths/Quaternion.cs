@@ -81,9 +81,13 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
+        // The conjugate over the squared length, so that q * Inverse(q) is identity even when q has drifted from unit length.
         public static Quaternion Inverse(Quaternion rotation)
         {
-            return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
+            float sq = Dot(rotation, rotation);
+            if (sq <= 0f)
+                return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
+            return new Quaternion(-rotation.x / sq, -rotation.y / sq, -rotation.z / sq, rotation.w / sq);
         }
 
         // Rotation by z degrees around z, then x degrees around x, then y degrees around y.
