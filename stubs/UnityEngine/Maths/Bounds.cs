@@ -54,17 +54,6 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            extents += new Vector3(amount, amount, amount);
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            extents += amount * 0.5f;
-        }
-
         public bool Contains(Vector3 point)
         {
             Vector3 lo = min, hi = max;
@@ -75,57 +64,6 @@ namespace UnityEngine
         {
             Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
             return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            return Vector3.Min(Vector3.Max(point, min), max);
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
-        // Slab test; distance is 0 when the ray starts inside.
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tMin = 0f, tMax = float.PositiveInfinity;
-            Vector3 lo = min, hi = max;
-            for (int i = 0; i < 3; i++)
-            {
-                float o = ray.origin[i], d = ray.direction[i];
-                if (Math.Abs(d) < 1e-12f)
-                {
-                    if (o < lo[i] || o > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d;
-                if (t1 > t2)
-                {
-                    float t = t1;
-                    t1 = t2;
-                    t2 = t;
-                }
-                tMin = Math.Max(tMin, t1);
-                tMax = Math.Min(tMax, t2);
-                if (tMin > tMax)
-                {
-                    distance = 0f;
-                    return false;
-                }
-            }
-            distance = tMin;
-            return true;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            return IntersectRay(ray, out float distance);
         }
 
         public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }

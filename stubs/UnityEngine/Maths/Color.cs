@@ -67,107 +67,11 @@ namespace UnityEngine
             }
         }
 
-        [JsonIgnore]
-        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-
-        [JsonIgnore]
-        public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
-
-        [JsonIgnore]
-        public Color linear { get { return new Color(GammaToLinear(r), GammaToLinear(g), GammaToLinear(b), a); } }
-
-        [JsonIgnore]
-        public Color gamma { get { return new Color(LinearToGamma(r), LinearToGamma(g), LinearToGamma(b), a); } }
-
-        // sRGB transfer curve.
-        static float GammaToLinear(float c)
-        {
-            if (c <= 0.04045f)
-                return c / 12.92f;
-            return (float)Math.Pow((c + 0.055) / 1.055, 2.4);
-        }
-
-        static float LinearToGamma(float c)
-        {
-            if (c <= 0f)
-                return 0f;
-            if (c <= 0.0031308f)
-                return 12.92f * c;
-            return (float)(1.055 * Math.Pow(c, 1.0 / 2.4) - 0.055);
-        }
-
         public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
         public static Color LerpUnclamped(Color a, Color b, float t)
         {
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
-        public static Color HSVToRGB(float H, float S, float V) { return HSVToRGB(H, S, V, true); }
-
-        // H, S and V in 0..1; hdr lets V above 1 through.
-        public static Color HSVToRGB(float H, float S, float V, bool hdr)
-        {
-            Color c = white;
-            if (S == 0f)
-            {
-                c.r = c.g = c.b = V;
-            }
-            else if (V == 0f)
-            {
-                c.r = c.g = c.b = 0f;
-            }
-            else
-            {
-                float h = H * 6f;
-                int sector = (int)Math.Floor(h);
-                float f = h - sector;
-                float p = V * (1f - S);
-                float q = V * (1f - S * f);
-                float t = V * (1f - S * (1f - f));
-                switch (((sector % 6) + 6) % 6)
-                {
-                    case 0: c.r = V; c.g = t; c.b = p; break;
-                    case 1: c.r = q; c.g = V; c.b = p; break;
-                    case 2: c.r = p; c.g = V; c.b = t; break;
-                    case 3: c.r = p; c.g = q; c.b = V; break;
-                    case 4: c.r = t; c.g = p; c.b = V; break;
-                    default: c.r = V; c.g = p; c.b = q; break;
-                }
-                if (!hdr)
-                {
-                    c.r = Mathf.Clamp01(c.r);
-                    c.g = Mathf.Clamp01(c.g);
-                    c.b = Mathf.Clamp01(c.b);
-                }
-            }
-            return c;
-        }
-
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-        {
-            float max = rgbColor.maxColorComponent;
-            float min = Mathf.Min(Mathf.Min(rgbColor.r, rgbColor.g), rgbColor.b);
-            float delta = max - min;
-            V = max;
-            if (max <= 0f || delta <= 0f)
-            {
-                H = 0f;
-                S = 0f;
-                return;
-            }
-            S = delta / max;
-            float h;
-            if (rgbColor.r >= max)
-                h = (rgbColor.g - rgbColor.b) / delta;
-            else if (rgbColor.g >= max)
-                h = 2f + (rgbColor.b - rgbColor.r) / delta;
-            else
-                h = 4f + (rgbColor.r - rgbColor.g) / delta;
-            h /= 6f;
-            if (h < 0f)
-                h += 1f;
-            H = h;
         }
 
         public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }

@@ -98,7 +98,6 @@ namespace UnityEngine
         }
 
         public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-        public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
 
         public void SetColumn(int index, Vector4 column)
         {
@@ -106,14 +105,6 @@ namespace UnityEngine
             this[1, index] = column.y;
             this[2, index] = column.z;
             this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
         }
 
         // Translation, then rotation, then scale: M = T * R * S.
@@ -130,24 +121,6 @@ namespace UnityEngine
         }
 
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x;
-            m.m13 = vector.y;
-            m.m23 = vector.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = vector.x;
-            m.m11 = vector.y;
-            m.m22 = vector.z;
-            return m;
-        }
 
         public static Matrix4x4 Rotate(Quaternion q)
         {
@@ -174,30 +147,6 @@ namespace UnityEngine
                 x = Quaternion.FromToRotation(Vector3.forward, z) * Vector3.right;
             Vector3 y = Vector3.Cross(z, x);
             return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(from.x, from.y, from.z, 1f));
-        }
-
-        [JsonIgnore]
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t;
-                t.m00 = m00; t.m01 = m10; t.m02 = m20; t.m03 = m30;
-                t.m10 = m01; t.m11 = m11; t.m12 = m21; t.m13 = m31;
-                t.m20 = m02; t.m21 = m12; t.m22 = m22; t.m23 = m32;
-                t.m30 = m03; t.m31 = m13; t.m32 = m23; t.m33 = m33;
-                return t;
-            }
-        }
-
-        [JsonIgnore]
-        public float determinant
-        {
-            get
-            {
-                double[] c = Cofactors(out double det);
-                return (float)det;
-            }
         }
 
         // Zero when the matrix cannot be inverted.
@@ -252,32 +201,6 @@ namespace UnityEngine
             return c;
         }
 
-        [JsonIgnore]
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 r = new Vector3(m00, m10, m20).normalized;
-                Vector3 u = new Vector3(m01, m11, m21).normalized;
-                Vector3 f = new Vector3(m02, m12, m22).normalized;
-                if (determinant < 0f)
-                    r = -r;
-                return Quaternion.FromBasis(r, u, f);
-            }
-        }
-
-        [JsonIgnore]
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Vector3 s = new Vector3(new Vector3(m00, m10, m20).magnitude, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
-                if (determinant < 0f)
-                    s.x = -s.x;
-                return s;
-            }
-        }
-
         public Vector3 MultiplyPoint(Vector3 point)
         {
             float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
@@ -286,14 +209,6 @@ namespace UnityEngine
             float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
             w = 1f / w;
             return new Vector3(x * w, y * w, z * w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
         }
 
         public Vector3 MultiplyVector(Vector3 vector)

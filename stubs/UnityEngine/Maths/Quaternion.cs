@@ -51,14 +51,6 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
         [JsonIgnore]
         public Vector3 eulerAngles
         {
@@ -157,20 +149,6 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
 
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0f)
-                q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            float w = Mathf.Clamp(q.w, -1f, 1f);
-            angle = 2f * (float)Math.Acos(w) * Mathf.Rad2Deg;
-            float s = (float)Math.Sqrt(1.0 - w * w);
-            if (s < 0.00001f)
-                axis = Vector3.right;
-            else
-                axis = new Vector3(q.x / s, q.y / s, q.z / s);
-        }
-
         // Rotation whose forward (z) is forward and whose up (y) is as close to upwards as possible.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -235,10 +213,6 @@ namespace UnityEngine
             Vector3 c = Vector3.Cross(a, b);
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
         }
-
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         static bool IsEqualUsingDot(float dot) { return dot > 1f - kEpsilon; }
 

@@ -51,9 +51,6 @@ namespace UnityEngine
         [Obsolete("Use Random.Range instead")]
         public static float RandomRange(float min, float max) { return Range(min, max); }
 
-        [Obsolete("Use Random.Range instead")]
-        public static int RandomRange(int min, int max) { return Range(min, max); }
-
         public static Vector3 insideUnitSphere
         {
             get
@@ -61,19 +58,6 @@ namespace UnityEngine
                 while (true)
                 {
                     Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f)
-                        return v;
-                }
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
                     if (v.sqrMagnitude <= 1f)
                         return v;
                 }
@@ -94,15 +78,5 @@ namespace UnityEngine
             }
         }
 
-        // Uniformly distributed rotation.
-        public static Quaternion rotation
-        {
-            get
-            {
-                double u1 = value, u2 = value * 2.0 * Math.PI, u3 = value * 2.0 * Math.PI;
-                double a = Math.Sqrt(1.0 - u1), b = Math.Sqrt(u1);
-                return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
-            }
-        }
     }
 }

@@ -29,17 +29,7 @@ namespace UnityEngine
             height = size.y;
         }
 
-        public Rect(Rect source)
-        {
-            this = source;
-        }
-
         public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
 
         public void Set(float x, float y, float width, float height)
         {
@@ -121,20 +111,6 @@ namespace UnityEngine
         public bool Contains(Vector3 point)
         {
             return Contains((Vector2)point);
-        }
-
-        public bool Contains(Vector3 point, bool allowInverse)
-        {
-            if (!allowInverse)
-                return Contains(point);
-            bool inX = (width < 0f && point.x <= xMin && point.x > xMax) || (width >= 0f && point.x >= xMin && point.x < xMax);
-            bool inY = (height < 0f && point.y <= yMin && point.y > yMax) || (height >= 0f && point.y >= yMin && point.y < yMax);
-            return inX && inY;
-        }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
 
         public static bool operator ==(Rect lhs, Rect rhs)

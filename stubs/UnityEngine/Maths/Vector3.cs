@@ -61,8 +61,6 @@ namespace UnityEngine
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
         [JsonIgnore]
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
@@ -85,13 +83,6 @@ namespace UnityEngine
             this = Normalize(this);
         }
 
-        public void Scale(Vector3 scale)
-        {
-            x *= scale.x;
-            y *= scale.y;
-            z *= scale.z;
-        }
-
         public static Vector3 Normalize(Vector3 value)
         {
             float mag = Magnitude(value);
@@ -101,7 +92,6 @@ namespace UnityEngine
         }
 
         public static float Magnitude(Vector3 v) { return (float)Math.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z); }
-        public static float SqrMagnitude(Vector3 v) { return v.x * v.x + v.y * v.y + v.z * v.z; }
 
         public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 
@@ -123,15 +113,6 @@ namespace UnityEngine
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 d = target - current;
-            float sqDist = d.sqrMagnitude;
-            if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta))
-                return target;
-            return current + d / (float)Math.Sqrt(sqDist) * maxDistanceDelta;
         }
 
         public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
@@ -210,29 +191,6 @@ namespace UnityEngine
             float theta = (float)Math.Acos(dot) * t;
             Vector3 dir = na * (float)Math.Cos(theta) + perp * (float)Math.Sin(theta);
             return dir * (lenA + (lenB - lenA) * t);
-        }
-
-        // Turns current towards target by at most maxRadiansDelta and changes its length by at most maxMagnitudeDelta.
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float lenA = current.magnitude;
-            float lenB = target.magnitude;
-            if (lenA < kEpsilon || lenB < kEpsilon)
-                return MoveTowards(current, target, maxMagnitudeDelta);
-            Vector3 na = current / lenA;
-            Vector3 nb = target / lenB;
-            float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-            float angle = (float)Math.Acos(dot);
-            float len = Mathf.MoveTowards(lenA, lenB, maxMagnitudeDelta);
-            if (angle <= maxRadiansDelta || angle < kEpsilon)
-                return nb * len;
-            Vector3 perp = nb - na * dot;
-            if (perp.sqrMagnitude < kEpsilonNormalSqrt)
-                perp = OrthogonalTo(na);
-            perp = perp.normalized;
-            float turn = Mathf.Min(angle, maxRadiansDelta);
-            Vector3 dir = na * (float)Math.Cos(turn) + perp * (float)Math.Sin(turn);
-            return dir * len;
         }
 
         static Vector3 OrthogonalTo(Vector3 n)
