@@ -311,25 +311,6 @@ namespace UnityEngine.UI
             return count;
         }
 
-        private static bool GroupsBlockRaycasts(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.blocksRaycasts)
-                    {
-                        return false;
-                    }
-                    if (group.enabled && group.ignoreParentGroups)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return true;
-        }
-
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var c = canvas;
@@ -350,7 +331,7 @@ namespace UnityEngine.UI
                 {
                     continue;
                 }
-                if (graphic.Raycast(eventData.position, cam) && GroupsBlockRaycasts(graphic.transform))
+                if (graphic.Raycast(eventData.position, cam))
                 {
                     hits.Add(graphic);
                 }

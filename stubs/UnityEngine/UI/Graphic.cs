@@ -81,9 +81,42 @@ namespace UnityEngine.UI
         {
         }
 
+        // As Unity's: masks above the graphic must contain the point and canvas groups must block raycasts, up to a canvas that overrides sorting.
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
-            return isActiveAndEnabled;
+            if (!isActiveAndEnabled)
+            {
+                return false;
+            }
+            bool ignoreParentGroups = false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                bool continueTraversal = true;
+                foreach (var component in t.GetComponents<Component>())
+                {
+                    if (component is Canvas c && c.overrideSorting)
+                    {
+                        continueTraversal = false;
+                    }
+                    if (component is Mask mask && mask.isActiveAndEnabled && !RectTransformUtility.RectangleContainsScreenPoint(mask.rectTransform, sp, eventCamera))
+                    {
+                        return false;
+                    }
+                    if (component is CanvasGroup group && group.enabled && !ignoreParentGroups)
+                    {
+                        ignoreParentGroups = group.ignoreParentGroups;
+                        if (!group.blocksRaycasts)
+                        {
+                            return false;
+                        }
+                    }
+                }
+                if (!continueTraversal)
+                {
+                    break;
+                }
+            }
+            return true;
         }
 
         protected override void OnEnable()
