@@ -31,7 +31,7 @@ namespace UnityEngine
             s_Canvases.Add(this);
         }
 
-        // Each frame, as Unity's canvas update, root overlay canvases follow the screen size.
+        // Each frame, as Unity's canvas update: root overlay canvases follow the screen size, then marked layouts are rebuilt.
         private static void DriveRootCanvases()
         {
             s_Canvases.RemoveAll(c => c == null);
@@ -39,6 +39,7 @@ namespace UnityEngine
             {
                 canvas.UpdateScreenRect();
             }
+            LayoutRebuilder.RebuildMarked();
         }
 
         public RenderMode renderMode { get; set; }
@@ -104,6 +105,7 @@ namespace UnityEngine
 
         public static void ForceUpdateCanvases()
         {
+            DriveRootCanvases();
             willRenderCanvases?.Invoke();
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI auto layout (layout groups, LayoutElement, ContentSizeFitter, AspectRatioFitter, LayoutRebuilder, LayoutUtility): sizes and places RectTransforms as Unity's layout does when a rebuild is forced or marked.
+// Stand-in for Unity's UnityEngine.UI auto layout (layout groups, LayoutElement, ContentSizeFitter, AspectRatioFitter, LayoutRebuilder, LayoutUtility): sizes and places RectTransforms as Unity's layout does, when a rebuild is forced or at the canvas update after one is marked.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -103,7 +103,9 @@ namespace UnityEngine.UI
             Control(layoutRoot, c => c.SetLayoutVertical());
         }
 
-        // Unity rebuilds at the end of the frame; here the outermost layout above the rect is rebuilt at once.
+        private static readonly List<RectTransform> s_Dirty = new List<RectTransform>();
+
+        // The outermost layout group above the rect is rebuilt at the canvas update (Canvas runs it before the next frame's scripts).
         public static void MarkLayoutForRebuild(RectTransform rect)
         {
             if (rect == null)
@@ -115,7 +117,23 @@ namespace UnityEngine.UI
             {
                 root = parent;
             }
-            ForceRebuildLayoutImmediate(root);
+            if (!s_Dirty.Contains(root))
+            {
+                s_Dirty.Add(root);
+            }
+        }
+
+        internal static void RebuildMarked()
+        {
+            var dirty = s_Dirty.ToArray();
+            s_Dirty.Clear();
+            foreach (var rect in dirty)
+            {
+                if (rect != null)
+                {
+                    ForceRebuildLayoutImmediate(rect);
+                }
+            }
         }
 
         private static bool HasEnabled<T>(Transform t)
@@ -231,6 +249,18 @@ namespace UnityEngine.UI
                 LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
             }
         }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            SetDirty();
+        }
+
+        protected override void OnDisable()
+        {
+            LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
+            base.OnDisable();
+        }
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
@@ -335,6 +365,12 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             SetDirty();
+        }
+
+        protected override void OnDisable()
+        {
+            LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
+            base.OnDisable();
         }
     }
 
