@@ -48,12 +48,7 @@ namespace TMPro
         private int m_StringSelectPosition;
         private bool m_AllowInput;
         private bool m_ShouldActivateNextUpdate;
-
-        public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-        public bool multiLine { get { return m_MultiLine; } set { m_MultiLine = value; } }
         public OnValidateInput onValidateInput { get; set; }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -69,31 +64,13 @@ namespace TMPro
             set { SetText(value, true); }
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
-
         public int caretPosition
         {
             get { return m_StringSelectPosition; }
             set
             {
-                selectionAnchorPosition = value;
-                selectionFocusPosition = value;
+                m_StringPosition = m_StringSelectPosition = Mathf.Clamp(value, 0, m_Text.Length);
             }
-        }
-
-        public int selectionAnchorPosition
-        {
-            get { return m_StringPosition; }
-            set { m_StringPosition = Mathf.Clamp(value, 0, m_Text.Length); }
-        }
-
-        public int selectionFocusPosition
-        {
-            get { return m_StringSelectPosition; }
-            set { m_StringSelectPosition = Mathf.Clamp(value, 0, m_Text.Length); }
         }
 
         private InputField.CharacterValidation validation

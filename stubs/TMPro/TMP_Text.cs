@@ -18,16 +18,7 @@ namespace TMPro
         public virtual string text
         {
             get { return m_text; }
-            set
-            {
-                if (m_text == value)
-                {
-                    return;
-                }
-                m_text = value;
-                SetVerticesDirty();
-                SetLayoutDirty();
-            }
+            set { m_text = value; }
         }
 
         public TMP_FontAsset font

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.EventSystems event data (BaseEventData, PointerEventData, AxisEventData, RaycastResult): plain holders of the values a pointer or key event carries.
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -56,12 +55,10 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
 
         public AxisEventData(EventSystem eventSystem) : base(eventSystem)
         {
-            moveVector = Vector2.zero;
             moveDir = MoveDirection.None;
         }
     }
@@ -75,21 +72,10 @@ namespace UnityEngine.EventSystems
             Middle = 2
         }
 
-        public enum FramePressState
-        {
-            Pressed,
-            Released,
-            PressedAndReleased,
-            NotChanged
-        }
-
         private GameObject m_PointerPress;
-
-        public List<GameObject> hovered = new List<GameObject>();
 
         public GameObject pointerEnter { get; set; }
         public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
@@ -126,24 +112,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public Camera enterEventCamera
-        {
-            get { return pointerCurrentRaycast.module == null ? null : pointerCurrentRaycast.module.eventCamera; }
-        }
-
         public Camera pressEventCamera
         {
             get { return pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera; }
-        }
-
-        public bool IsPointerMoving()
-        {
-            return delta.sqrMagnitude > 0.0f;
-        }
-
-        public bool IsScrolling()
-        {
-            return scrollDelta.sqrMagnitude > 0.0f;
         }
     }
 
@@ -155,32 +126,14 @@ namespace UnityEngine.EventSystems
         public float distance;
         public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public int displayIndex;
 
         public GameObject gameObject
         {
             get { return m_GameObject; }
             set { m_GameObject = value; }
-        }
-
-        public bool isValid
-        {
-            get { return module != null && gameObject != null; }
-        }
-
-        public void Clear()
-        {
-            this = default(RaycastResult);
-        }
-
-        public override string ToString()
-        {
-            return isValid ? "Name: " + gameObject.name + ", depth: " + depth + ", sortingOrder: " + sortingOrder : "";
         }
     }
 }

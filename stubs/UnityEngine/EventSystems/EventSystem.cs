@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.EventSystems.EventSystem and BaseRaycaster: keeps the selected object, sends select/deselect, and collects hits from the enabled raycasters. It reads no input device.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -10,7 +9,6 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] private GameObject m_FirstSelected;
         [SerializeField] private bool m_sendNavigationEvents = true;
-        [SerializeField] private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
@@ -34,12 +32,6 @@ namespace UnityEngine.EventSystems
         {
             get { return m_sendNavigationEvents; }
             set { m_sendNavigationEvents = value; }
-        }
-
-        public int pixelDragThreshold
-        {
-            get { return m_DragThreshold; }
-            set { m_DragThreshold = value; }
         }
 
         public GameObject firstSelectedGameObject

@@ -55,10 +55,5 @@ namespace UnityEngine.EventSystems
         {
             return isActiveAndEnabled;
         }
-
-        public bool IsDestroyed()
-        {
-            return this == null;
-        }
     }
 }

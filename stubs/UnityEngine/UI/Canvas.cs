@@ -1,5 +1,4 @@
 // Stand-in for Unity's Canvas, CanvasGroup and RectTransformUtility (namespace UnityEngine) and UnityEngine.UI's CanvasScaler and GraphicRaycaster: a screen-space root canvas covers the screen at its scale factor, and the raycaster hits the raycast-target graphics under the pointer; nothing is drawn.
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -18,8 +17,6 @@ namespace UnityEngine
     {
         private static readonly List<Canvas> s_Canvases = new List<Canvas>();
         private float m_ScaleFactor = 1;
-
-        public static event Action willRenderCanvases;
 
         static Canvas()
         {
@@ -47,9 +44,6 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public bool pixelPerfect { get; set; }
         public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100;
-        public float referencePixelsPerUnit { get; set; } = 100;
-
         public float scaleFactor
         {
             get { return m_ScaleFactor; }
@@ -106,7 +100,6 @@ namespace UnityEngine
         public static void ForceUpdateCanvases()
         {
             DriveRootCanvases();
-            willRenderCanvases?.Invoke();
         }
     }
 
@@ -192,23 +185,15 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode
+        [SerializeField] protected float m_ScaleFactor = 1;
+
+        public float scaleFactor
         {
-            ConstantPixelSize,
-            ScaleWithScreenSize,
-            ConstantPhysicalSize
+            get { return m_ScaleFactor; }
+            set { m_ScaleFactor = Mathf.Max(0.01f, value); }
         }
 
-        [SerializeField] private ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
-        [SerializeField] protected float m_ScaleFactor = 1;
-        [SerializeField] protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        [SerializeField] protected float m_MatchWidthOrHeight;
-
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
-        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
-
+        // Constant pixel size: the root canvas takes this scale factor every frame.
         protected virtual void Update()
         {
             Handle();
@@ -217,18 +202,10 @@ namespace UnityEngine.UI
         protected virtual void Handle()
         {
             var canvas = GetComponent<Canvas>();
-            if (canvas == null || !canvas.isRootCanvas)
+            if (canvas != null && canvas.isRootCanvas)
             {
-                return;
+                canvas.scaleFactor = m_ScaleFactor;
             }
-            float factor = m_ScaleFactor;
-            if (m_UiScaleMode == ScaleMode.ScaleWithScreenSize && m_ReferenceResolution.x > 0 && m_ReferenceResolution.y > 0)
-            {
-                float logWidth = Mathf.Log(Screen.width / m_ReferenceResolution.x, 2);
-                float logHeight = Mathf.Log(Screen.height / m_ReferenceResolution.y, 2);
-                factor = Mathf.Pow(2, Mathf.Lerp(logWidth, logHeight, m_MatchWidthOrHeight));
-            }
-            canvas.scaleFactor = factor;
         }
 
         protected override void OnEnable()
@@ -241,14 +218,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        [SerializeField] private bool m_IgnoreReversedGraphics = true;
-
-        public bool ignoreReversedGraphics
-        {
-            get { return m_IgnoreReversedGraphics; }
-            set { m_IgnoreReversedGraphics = value; }
-        }
-
         private Canvas canvas
         {
             get { return GetComponent<Canvas>(); }
@@ -359,8 +328,7 @@ namespace UnityEngine.UI
                     index = resultAppendList.Count,
                     depth = graphic.depth,
                     sortingOrder = c.sortingOrder,
-                    worldPosition = graphic.transform.position,
-                    worldNormal = -graphic.transform.forward
+                    worldPosition = graphic.transform.position
                 });
             }
         }
@@ -368,42 +336,21 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        [SerializeField] private bool m_ShowMaskGraphic = true;
-
-        public bool showMaskGraphic
-        {
-            get { return m_ShowMaskGraphic; }
-            set { m_ShowMaskGraphic = value; }
-        }
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
-        }
-
-        public Graphic graphic
-        {
-            get { return GetComponent<Graphic>(); }
         }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour
     {
-        protected Graphic graphic
-        {
-            get { return GetComponent<Graphic>(); }
-        }
     }
 
     public class Shadow : BaseMeshEffect
     {
         [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
-        [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
-        [SerializeField] private bool m_UseGraphicAlpha = true;
 
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
-        public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
-        public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; } }
     }
 
     public class Outline : Shadow

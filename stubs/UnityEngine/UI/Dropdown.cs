@@ -132,38 +132,6 @@ namespace UnityEngine.UI
             set { m_Template = value; }
         }
 
-        public Text captionText
-        {
-            get { return m_CaptionText; }
-            set
-            {
-                m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Image captionImage
-        {
-            get { return m_CaptionImage; }
-            set
-            {
-                m_CaptionImage = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Text itemText
-        {
-            get { return m_ItemText; }
-            set { m_ItemText = value; }
-        }
-
-        public Image itemImage
-        {
-            get { return m_ItemImage; }
-            set { m_ItemImage = value; }
-        }
-
         public List<OptionData> options
         {
             get { return m_Options.options; }
@@ -184,16 +152,6 @@ namespace UnityEngine.UI
         {
             get { return m_Value; }
             set { Set(value); }
-        }
-
-        public bool IsExpanded
-        {
-            get { return m_Dropdown != null; }
-        }
-
-        public void SetValueWithoutNotify(int input)
-        {
-            Set(input, false);
         }
 
         private void Set(int value, bool sendCallback = true)

@@ -16,15 +16,7 @@ namespace UnityEngine.UI
         public virtual Color color
         {
             get { return m_Color; }
-            set
-            {
-                if (m_Color == value)
-                {
-                    return;
-                }
-                m_Color = value;
-                SetVerticesDirty();
-            }
+            set { m_Color = value; }
         }
 
         public virtual bool raycastTarget
@@ -36,15 +28,7 @@ namespace UnityEngine.UI
         public virtual Material material
         {
             get { return m_Material; }
-            set
-            {
-                if (m_Material == value)
-                {
-                    return;
-                }
-                m_Material = value;
-                SetMaterialDirty();
-            }
+            set { m_Material = value; }
         }
 
         public RectTransform rectTransform
@@ -60,25 +44,6 @@ namespace UnityEngine.UI
         public int depth
         {
             get { return GraphicRaycaster.HierarchyDepth(transform); }
-        }
-
-        public virtual void SetAllDirty()
-        {
-            SetLayoutDirty();
-            SetVerticesDirty();
-            SetMaterialDirty();
-        }
-
-        public virtual void SetLayoutDirty()
-        {
-        }
-
-        public virtual void SetVerticesDirty()
-        {
-        }
-
-        public virtual void SetMaterialDirty()
-        {
         }
 
         // As Unity's: masks above the graphic must contain the point and canvas groups must block raycasts, up to a canvas that overrides sorting.
@@ -123,7 +88,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             s_Graphics.Add(this);
-            SetAllDirty();
         }
 
         protected override void OnDisable()
@@ -166,15 +130,7 @@ namespace UnityEngine.UI
         public Sprite sprite
         {
             get { return m_Sprite; }
-            set
-            {
-                if (m_Sprite == value)
-                {
-                    return;
-                }
-                m_Sprite = value;
-                SetAllDirty();
-            }
+            set { m_Sprite = value; }
         }
 
         public Sprite overrideSprite
@@ -216,15 +172,7 @@ namespace UnityEngine.UI
         public Texture texture
         {
             get { return m_Texture; }
-            set
-            {
-                if (m_Texture == value)
-                {
-                    return;
-                }
-                m_Texture = value;
-                SetAllDirty();
-            }
+            set { m_Texture = value; }
         }
 
         public Rect uvRect
@@ -243,24 +191,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return m_Text; }
-            set
-            {
-                if (string.IsNullOrEmpty(value))
-                {
-                    if (string.IsNullOrEmpty(m_Text))
-                    {
-                        return;
-                    }
-                    m_Text = "";
-                    SetVerticesDirty();
-                }
-                else if (m_Text != value)
-                {
-                    m_Text = value;
-                    SetVerticesDirty();
-                    SetLayoutDirty();
-                }
-            }
+            set { m_Text = string.IsNullOrEmpty(value) ? "" : value; }
         }
 
         public Font font

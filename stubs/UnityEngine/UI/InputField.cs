@@ -69,26 +69,11 @@ namespace UnityEngine.UI
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private OnValidateInput m_OnValidateInput;
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private bool m_ReadOnly;
 
         protected int m_CaretPosition;
         protected int m_CaretSelectPosition;
         private bool m_AllowInput;
         private bool m_ShouldActivateNextUpdate;
-        private bool m_WasCanceled;
-        private string m_OriginalText = "";
-
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set { m_TextComponent = value; }
-        }
-
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set { m_Placeholder = value; }
-        }
 
         public string text
         {
@@ -96,38 +81,9 @@ namespace UnityEngine.UI
             set { SetText(value, true); }
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
-
         public bool isFocused
         {
             get { return m_AllowInput; }
-        }
-
-        public bool wasCanceled
-        {
-            get { return m_WasCanceled; }
-        }
-
-        public bool readOnly
-        {
-            get { return m_ReadOnly; }
-            set { m_ReadOnly = value; }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit)
-                {
-                    text = m_Text.Substring(0, m_CharacterLimit);
-                }
-            }
         }
 
         public ContentType contentType
@@ -138,47 +94,6 @@ namespace UnityEngine.UI
                 m_ContentType = value;
                 EnforceContentType();
             }
-        }
-
-        public LineType lineType
-        {
-            get { return m_LineType; }
-            set
-            {
-                m_LineType = value;
-                SetToCustomIfContentTypeIsNot(ContentType.Standard, ContentType.Autocorrected);
-            }
-        }
-
-        public bool multiLine
-        {
-            get { return m_LineType != LineType.SingleLine; }
-        }
-
-        public InputType inputType
-        {
-            get { return m_InputType; }
-            set
-            {
-                m_InputType = value;
-                SetToCustom();
-            }
-        }
-
-        public CharacterValidation characterValidation
-        {
-            get { return m_CharacterValidation; }
-            set
-            {
-                m_CharacterValidation = value;
-                SetToCustom();
-            }
-        }
-
-        public char asteriskChar
-        {
-            get { return m_AsteriskChar; }
-            set { m_AsteriskChar = value; }
         }
 
         public SubmitEvent onEndEdit
@@ -228,11 +143,11 @@ namespace UnityEngine.UI
                 return;
             }
             OnValidateInput validator = onValidateInput;
-            if (validator == null && characterValidation != CharacterValidation.None)
+            if (validator == null && m_CharacterValidation != CharacterValidation.None)
             {
                 validator = Validate;
             }
-            m_Text = InputText.Clean(value, m_LineType == LineType.SingleLine, characterLimit, validator);
+            m_Text = InputText.Clean(value, m_LineType == LineType.SingleLine, m_CharacterLimit, validator);
             if (validator != null)
             {
                 m_CaretPosition = m_CaretSelectPosition = m_Text.Length;
@@ -248,11 +163,11 @@ namespace UnityEngine.UI
 
         protected char Validate(string text, int pos, char ch)
         {
-            if (characterValidation == CharacterValidation.None || !enabled)
+            if (m_CharacterValidation == CharacterValidation.None || !enabled)
             {
                 return ch;
             }
-            return InputText.Validate(characterValidation, text, pos, ch);
+            return InputText.Validate(m_CharacterValidation, text, pos, ch);
         }
 
         private void EnforceContentType()
@@ -298,27 +213,11 @@ namespace UnityEngine.UI
             m_CharacterValidation = validation;
         }
 
-        private void SetToCustomIfContentTypeIsNot(params ContentType[] allowedContentTypes)
-        {
-            if (Array.IndexOf(allowedContentTypes, contentType) < 0)
-            {
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
-        private void SetToCustom()
-        {
-            if (contentType != ContentType.Custom)
-            {
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
         protected void UpdateLabel()
         {
             if (m_TextComponent != null)
             {
-                m_TextComponent.text = inputType == InputType.Password ? new string(asteriskChar, m_Text.Length) : m_Text;
+                m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
             }
             if (m_Placeholder != null)
             {
@@ -335,15 +234,6 @@ namespace UnityEngine.UI
         {
             m_CaretPosition = m_Text.Length;
             m_CaretSelectPosition = 0;
-        }
-
-        public void MoveTextEnd(bool shift)
-        {
-            m_CaretSelectPosition = m_Text.Length;
-            if (!shift)
-            {
-                m_CaretPosition = m_CaretSelectPosition;
-            }
         }
 
         public void ActivateInputField()
@@ -370,8 +260,6 @@ namespace UnityEngine.UI
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
             m_AllowInput = true;
-            m_OriginalText = text;
-            m_WasCanceled = false;
             SelectAll();
         }
 
@@ -388,10 +276,6 @@ namespace UnityEngine.UI
             }
             if (IsInteractable())
             {
-                if (m_WasCanceled)
-                {
-                    text = m_OriginalText;
-                }
                 m_CaretPosition = m_CaretSelectPosition = 0;
                 m_OnEndEdit.Invoke(m_Text);
             }

@@ -55,7 +55,7 @@ namespace UnityEngine.UI
         }
 
         // The value of the enabled element with the highest priority that sets it (negative means unset).
-        public static float GetLayoutProperty(RectTransform rect, Func<ILayoutElement, float> property, float defaultValue)
+        private static float GetLayoutProperty(RectTransform rect, Func<ILayoutElement, float> property, float defaultValue)
         {
             if (rect == null)
             {
@@ -272,8 +272,6 @@ namespace UnityEngine.UI
         protected readonly List<RectTransform> rectChildren = new List<RectTransform>();
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; SetDirty(); } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; SetDirty(); } }
-
         protected RectTransform rectTransform
         {
             get { return transform as RectTransform; }
@@ -331,7 +329,7 @@ namespace UnityEngine.UI
 
         protected float GetAlignmentOnAxis(int axis)
         {
-            return axis == 0 ? ((int)childAlignment % 3) * 0.5f : ((int)childAlignment / 3) * 0.5f;
+            return axis == 0 ? ((int)m_ChildAlignment % 3) * 0.5f : ((int)m_ChildAlignment / 3) * 0.5f;
         }
 
         // As RectTransform.SetInsetAndSizeFromParentEdge from the left (axis 0) or top (axis 1) edge.
@@ -383,11 +381,6 @@ namespace UnityEngine.UI
         [SerializeField] protected bool m_ChildControlHeight = true;
 
         public float spacing { get { return m_Spacing; } set { m_Spacing = value; SetDirty(); } }
-        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; SetDirty(); } }
-        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; SetDirty(); } }
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; SetDirty(); } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; SetDirty(); } }
-
         private void GetChildSizes(RectTransform child, int axis, bool controlSize, bool childForceExpand, out float min, out float preferred, out float flexible)
         {
             if (!controlSize)
@@ -542,12 +535,8 @@ namespace UnityEngine.UI
         [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
         [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
         [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; SetDirty(); } }
-        public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; SetDirty(); } }
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; SetDirty(); } }
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; SetDirty(); } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; SetDirty(); } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); SetDirty(); } }
 
         public override void CalculateLayoutInputHorizontal()
@@ -640,10 +629,10 @@ namespace UnityEngine.UI
                 cellCountX = cellSize.x + spacing.x <= 0 ? int.MaxValue : Mathf.Max(1, Mathf.FloorToInt((width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
                 cellCountY = cellSize.y + spacing.y <= 0 ? int.MaxValue : Mathf.Max(1, Mathf.FloorToInt((height - padding.vertical + spacing.y + 0.001f) / (cellSize.y + spacing.y)));
             }
-            int cornerX = (int)startCorner % 2;
-            int cornerY = (int)startCorner / 2;
+            int cornerX = (int)m_StartCorner % 2;
+            int cornerY = (int)m_StartCorner / 2;
             int cellsPerMainAxis, actualCellCountX, actualCellCountY;
-            if (startAxis == Axis.Horizontal)
+            if (m_StartAxis == Axis.Horizontal)
             {
                 cellsPerMainAxis = cellCountX;
                 actualCellCountX = Mathf.Clamp(cellCountX, 1, rectChildren.Count);
@@ -662,7 +651,7 @@ namespace UnityEngine.UI
             for (int i = 0; i < rectChildren.Count; i++)
             {
                 int positionX, positionY;
-                if (startAxis == Axis.Horizontal)
+                if (m_StartAxis == Axis.Horizontal)
                 {
                     positionX = i % cellsPerMainAxis;
                     positionY = i / cellsPerMainAxis;
@@ -697,13 +686,9 @@ namespace UnityEngine.UI
 
         [SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
         [SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
-
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; SetDirty(); } }
-        public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; SetDirty(); } }
-
         private void HandleSelfFittingAlongAxis(int axis)
         {
-            FitMode fitting = axis == 0 ? horizontalFit : verticalFit;
+            FitMode fitting = axis == 0 ? m_HorizontalFit : m_VerticalFit;
             var rect = transform as RectTransform;
             if (fitting == FitMode.Unconstrained || rect == null)
             {

@@ -100,11 +100,6 @@ namespace UnityEngine.UI
         private bool isPointerDown;
         private bool hasSelection;
 
-        public static Selectable[] allSelectablesArray
-        {
-            get { return s_Selectables.ToArray(); }
-        }
-
         public Navigation navigation
         {
             get { return m_Navigation; }
@@ -127,16 +122,6 @@ namespace UnityEngine.UI
             set
             {
                 m_Colors = value;
-                OnSetProperty();
-            }
-        }
-
-        public SpriteState spriteState
-        {
-            get { return m_SpriteState; }
-            set
-            {
-                m_SpriteState = value;
                 OnSetProperty();
             }
         }
