@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         bool _enabled = true;
         Material[] _materials = new Material[0];
+        bool _instanced;
         MaterialPropertyBlock _block;
         public bool isVisible;
 
@@ -23,26 +24,30 @@ namespace UnityEngine
             set { _enabled = value; }
         }
 
+        internal override bool EnabledSelf => _enabled;
+
         public Material sharedMaterial
         {
             get { return _materials.Length > 0 ? _materials[0] : null; }
-            set { _materials = new[] { value }; }
+            set { sharedMaterials = new[] { value }; }
         }
 
         public Material[] sharedMaterials
         {
             get { return (Material[])_materials.Clone(); }
-            set { _materials = (Material[])(value ?? new Material[0]).Clone(); }
+            set
+            {
+                _materials = (Material[])(value ?? new Material[0]).Clone();
+                _instanced = false;
+            }
         }
 
-        // As in Unity, reading material(s) gives this renderer its own copies.
+        // As in Unity, reading material(s) first gives this renderer its own copies of the shared ones.
         public Material material
         {
             get { return materials.Length > 0 ? _materials[0] : null; }
-            set { sharedMaterial = value; }
+            set { materials = new[] { value }; }
         }
-
-        bool _instanced;
 
         public Material[] materials
         {
@@ -61,7 +66,11 @@ namespace UnityEngine
                 }
                 return (Material[])_materials.Clone();
             }
-            set { sharedMaterials = value; _instanced = true; }
+            set
+            {
+                sharedMaterials = value;
+                _instanced = true;
+            }
         }
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -124,26 +133,40 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh;
+        Mesh _mesh;
+        bool _own;
 
+        public Mesh sharedMesh
+        {
+            get { return _mesh; }
+            set
+            {
+                _mesh = value;
+                _own = false;
+            }
+        }
+
+        // As in Unity, reading mesh first gives this filter its own copy of the shared mesh.
         public Mesh mesh
         {
             get
             {
-                if (sharedMesh != null && !_own)
+                if (_mesh != null && !_own)
                 {
                     var m = new Mesh();
-                    m.CopyFrom(sharedMesh);
-                    m.name = sharedMesh.name + " Instance";
-                    sharedMesh = m;
+                    m.CopyFrom(_mesh);
+                    m.name = _mesh.name + " Instance";
+                    _mesh = m;
                     _own = true;
                 }
-                return sharedMesh;
+                return _mesh;
             }
-            set { sharedMesh = value; _own = true; }
+            set
+            {
+                _mesh = value;
+                _own = true;
+            }
         }
-
-        bool _own;
     }
 
     public struct BoneWeight
@@ -243,11 +266,17 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+        static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
         public bool isSupported = true;
 
+        // Every name is found: one shader object per name.
         public static Shader Find(string name)
         {
-            return new Shader { name = name };
+            if (!_shaders.TryGetValue(name, out var s) || s == null)
+            {
+                _shaders[name] = s = new Shader { name = name };
+            }
+            return s;
         }
 
         public static int PropertyToID(string name)
