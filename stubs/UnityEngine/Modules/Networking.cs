@@ -209,8 +209,14 @@ namespace UnityEngine.Networking
             }
             _operation = new UnityWebRequestAsyncOperation { webRequest = this };
             _cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
-            var message = BuildMessage();
-            task = Send(message, _cancel.Token, downloadHandler != null);
+            try
+            {
+                task = Send(BuildMessage(), _cancel.Token, downloadHandler != null);
+            }
+            catch (Exception e) when (e is UriFormatException || e is ArgumentException || e is InvalidOperationException)
+            {
+                task = Task.FromResult(new Outcome { error = "Malformed URL: " + e.Message });
+            }
             StandIn.WebPump.Add(this);
             return _operation;
         }
