@@ -22,6 +22,26 @@ namespace UnityEngine.StandIn
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double lastTick = -1;
+        static readonly MainThreadContext context = new MainThreadContext();
+
+        static Player()
+        {
+            InstallContext();
+        }
+
+        public static SynchronizationContext Context
+        {
+            get { return context; }
+        }
+
+        static void InstallContext()
+        {
+            if (SynchronizationContext.Current != context)
+            {
+                context.mainThread = Thread.CurrentThread.ManagedThreadId;
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
 
         public static float FrameTime { get; set; }
 
@@ -41,6 +61,7 @@ namespace UnityEngine.StandIn
 
         public static void Tick(float deltaTime)
         {
+            InstallContext();
             Time.Advance(deltaTime);
             FrameStarted?.Invoke();
             CompleteOps();
@@ -56,6 +77,7 @@ namespace UnityEngine.StandIn
             RunStarts();
             CallAll("Update");
             Coroutines.Resume(Coroutines.Phase.Update);
+            context.Run();
             Invokes.Run();
             CallAll("LateUpdate");
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
@@ -106,6 +128,27 @@ namespace UnityEngine.StandIn
             Application.isPlaying = false;
         }
 
+        public static void SetFocus(bool focus)
+        {
+            Application.SetFocus(focus);
+            Broadcast("OnApplicationFocus", focus);
+        }
+
+        public static void SetPause(bool paused)
+        {
+            Broadcast("OnApplicationPause", paused);
+        }
+
+        static void Broadcast(string method, object arg)
+        {
+            foreach (var mb in live.ToArray())
+            {
+                var m = mb.live ? Lifecycle.FindMethod(mb.GetType(), method, arg) : null;
+                if (m != null && m.GetParameters().Length == 1)
+                    Lifecycle.Call(mb, m, new[] { arg });
+            }
+        }
+
         public static void Reset()
         {
             DestroyEverything();
@@ -116,6 +159,7 @@ namespace UnityEngine.StandIn
             Invokes.Clear();
             Time.Reset();
             Input.ResetInputAxes();
+            SceneManagement.SceneManager.ResetScenes();
             lastTick = -1;
             QuitRequested = false;
             IsQuitting = false;
@@ -423,14 +467,69 @@ namespace UnityEngine.StandIn
         }
     }
 
+    sealed class MainThreadContext : SynchronizationContext
+    {
+        readonly System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> queue = new System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+        internal int mainThread;
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            queue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Thread.CurrentThread.ManagedThreadId == mainThread)
+            {
+                d(state);
+                return;
+            }
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(s =>
+                {
+                    try
+                    {
+                        d(s);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                }, state);
+                done.Wait();
+            }
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+
+        internal void Run()
+        {
+            for (int n = queue.Count; n > 0 && queue.TryDequeue(out var work); n--)
+            {
+                try
+                {
+                    work.Key(work.Value);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+    }
+
     static class Lifecycle
     {
-        static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, Type, bool), MethodInfo> cache = new Dictionary<(Type, string, Type, bool), MethodInfo>();
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static MethodInfo FindMethod(Type type, string name, object arg)
+        internal static MethodInfo FindMethod(Type type, string name, object arg, bool messageOnly = false)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + (arg == null ? "" : arg.GetType().FullName);
+            var key = (type, name, arg?.GetType(), messageOnly);
             lock (cache)
             {
                 if (cache.TryGetValue(key, out var found))
@@ -438,7 +537,10 @@ namespace UnityEngine.StandIn
                 for (var t = type; t != null && found == null; t = t.BaseType)
                 {
                     var candidates = t.GetMethods(Declared).Where(m => m.Name == name && !m.IsGenericMethodDefinition).ToArray();
-                    found = candidates.FirstOrDefault(m => Fits(m, arg, true)) ?? candidates.FirstOrDefault(m => Fits(m, arg, false));
+                    if (messageOnly)
+                        found = candidates.FirstOrDefault(m => m.GetParameters().Length == 0);
+                    else
+                        found = candidates.FirstOrDefault(m => Fits(m, arg, true)) ?? candidates.FirstOrDefault(m => Fits(m, arg, false));
                 }
                 cache[key] = found;
                 return found;
@@ -470,8 +572,8 @@ namespace UnityEngine.StandIn
 
         internal static object CallNamed(object target, string name)
         {
-            var m = FindMethod(target.GetType(), name, null);
-            if (m == null || m.GetParameters().Length != 0)
+            var m = FindMethod(target.GetType(), name, null, true);
+            if (m == null)
                 return null;
             return Call(target, m, null);
         }
@@ -649,8 +751,8 @@ namespace UnityEngine.StandIn
                     e.time += e.repeat;
                 else
                     entries.Remove(e);
-                var m = Lifecycle.FindMethod(e.owner.GetType(), e.method, null);
-                if (m == null || m.GetParameters().Length != 0)
+                var m = Lifecycle.FindMethod(e.owner.GetType(), e.method, null, true);
+                if (m == null)
                     Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
                 else
                     Lifecycle.Call(e.owner, m, null);
