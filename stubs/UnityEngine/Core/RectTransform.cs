@@ -5,7 +5,23 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f), pivotPoint = new Vector2(0.5f, 0.5f), size = new Vector2(100f, 100f);
+        Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f), pivotPoint = new Vector2(0.5f, 0.5f), size = new Vector2(100f, 100f), anchored;
+        float z;
+
+        internal override Vector3 LocalPos
+        {
+            get
+            {
+                var r = AnchorReference;
+                return new Vector3(r.x + anchored.x, r.y + anchored.y, z);
+            }
+            set
+            {
+                var r = AnchorReference;
+                anchored = new Vector2(value.x - r.x, value.y - r.y);
+                z = value.z;
+            }
+        }
 
         public enum Edge
         {
@@ -51,50 +67,40 @@ namespace UnityEngine
 
         public Vector2 anchoredPosition
         {
-            get
-            {
-                var lp = localPosition;
-                var r = AnchorReference;
-                return new Vector2(lp.x - r.x, lp.y - r.y);
-            }
+            get { return anchored; }
             set
             {
-                var r = AnchorReference;
-                localPosition = new Vector3(r.x + value.x, r.y + value.y, localPosition.z);
+                anchored = value;
+                hasChanged = true;
             }
         }
 
         public Vector3 anchoredPosition3D
         {
-            get
-            {
-                var a = anchoredPosition;
-                return new Vector3(a.x, a.y, localPosition.z);
-            }
+            get { return new Vector3(anchored.x, anchored.y, z); }
             set
             {
-                anchoredPosition = new Vector2(value.x, value.y);
-                var lp = localPosition;
-                localPosition = new Vector3(lp.x, lp.y, value.z);
+                anchored = new Vector2(value.x, value.y);
+                z = value.z;
             }
         }
 
         public Vector2 anchorMin
         {
             get { return aMin; }
-            set { KeepAnchored(() => aMin = value); }
+            set { aMin = value; }
         }
 
         public Vector2 anchorMax
         {
             get { return aMax; }
-            set { KeepAnchored(() => aMax = value); }
+            set { aMax = value; }
         }
 
         public Vector2 pivot
         {
             get { return pivotPoint; }
-            set { KeepAnchored(() => pivotPoint = value); }
+            set { pivotPoint = value; }
         }
 
         public Vector2 sizeDelta
@@ -123,13 +129,6 @@ namespace UnityEngine
                 size += offset;
                 anchoredPosition += Vector2.Scale(offset, pivotPoint);
             }
-        }
-
-        void KeepAnchored(System.Action change)
-        {
-            var a = anchoredPosition;
-            change();
-            anchoredPosition = a;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)
@@ -161,19 +160,15 @@ namespace UnityEngine
         {
             int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
             bool end = edge == Edge.Top || edge == Edge.Right;
-            var a = anchoredPosition;
-            KeepAnchored(() =>
-            {
-                var mn = aMin;
-                var mx = aMax;
-                mn[i] = mx[i] = end ? 1f : 0f;
-                aMin = mn;
-                aMax = mx;
-            });
+            var mn = aMin;
+            var mx = aMax;
+            mn[i] = mx[i] = end ? 1f : 0f;
+            aMin = mn;
+            aMax = mx;
             var s = size;
             s[i] = value;
             size = s;
-            a = anchoredPosition;
+            var a = anchored;
             a[i] = end ? -inset - value * (1f - pivotPoint[i]) : inset + value * pivotPoint[i];
             anchoredPosition = a;
         }
@@ -191,6 +186,8 @@ namespace UnityEngine
                 aMax = r.aMax;
                 pivotPoint = r.pivotPoint;
                 size = r.size;
+                anchored = r.anchored;
+                z = r.z;
             }
         }
     }

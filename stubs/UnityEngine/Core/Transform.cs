@@ -11,6 +11,12 @@ namespace UnityEngine
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 localPos;
+
+        internal virtual Vector3 LocalPos
+        {
+            get { return localPos; }
+            set { localPos = value; }
+        }
         Quaternion localRot = Quaternion.identity;
         Vector3 localScl = Vector3.one;
 
@@ -18,8 +24,8 @@ namespace UnityEngine
 
         public Vector3 localPosition
         {
-            get { return localPos; }
-            set { localPos = value; hasChanged = true; }
+            get { return LocalPos; }
+            set { LocalPos = value; hasChanged = true; }
         }
 
         public Quaternion localRotation
@@ -36,7 +42,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
+            get { return parentTransform == null ? LocalPos : parentTransform.TransformPoint(LocalPos); }
             set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
         }
 
@@ -85,7 +91,7 @@ namespace UnityEngine
         {
             get
             {
-                var local = Matrix4x4.TRS(localPos, localRot, localScl);
+                var local = Matrix4x4.TRS(LocalPos, localRot, localScl);
                 return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
             }
         }
@@ -180,10 +186,10 @@ namespace UnityEngine
 
         internal void ReplaceWith(Transform other)
         {
-            other.localPos = localPos;
+            other.parentTransform = parentTransform;
+            other.LocalPos = LocalPos;
             other.localRot = localRot;
             other.localScl = localScl;
-            other.parentTransform = parentTransform;
             if (parentTransform != null)
                 parentTransform.children[parentTransform.children.IndexOf(this)] = other;
             other.children.AddRange(children);
@@ -275,7 +281,7 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            var v = localPos + localRot * Vector3.Scale(localScl, p);
+            var v = LocalPos + localRot * Vector3.Scale(localScl, p);
             return parentTransform == null ? v : parentTransform.TransformPoint(v);
         }
 
@@ -287,7 +293,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var q = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
-            return DivScale(Quaternion.Inverse(localRot) * (q - localPos));
+            return DivScale(Quaternion.Inverse(localRot) * (q - LocalPos));
         }
 
         public Vector3 InverseTransformPoint(float x, float y, float z)
