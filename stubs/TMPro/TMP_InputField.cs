@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's TMP_InputField: keeps its text, caret and focus as UnityEngine.UI.InputField does; fires onValueChanged on a change and onEndEdit when editing ends. It reads no keyboard and draws nothing.
+// Stand-in for TextMeshPro's TMP_InputField: keeps its text, caret and focus as UnityEngine.UI.InputField does; fires onValueChanged on a change and onEndEdit when editing ends. It takes typed keys from Input while focused and draws nothing.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -48,6 +48,8 @@ namespace TMPro
         private int m_StringSelectPosition;
         private bool m_AllowInput;
         private bool m_ShouldActivateNextUpdate;
+        private bool m_WasCanceled;
+        private string m_OriginalText = "";
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
         public OnValidateInput onValidateInput { get; set; }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
@@ -95,23 +97,27 @@ namespace TMPro
             }
         }
 
+        private InputField.OnValidateInput Validator()
+        {
+            if (onValidateInput != null)
+            {
+                return (t, i, c) => onValidateInput(t, i, c);
+            }
+            var mode = validation;
+            if (mode == InputField.CharacterValidation.None)
+            {
+                return null;
+            }
+            return (t, i, c) => InputText.Validate(mode, t, i, c);
+        }
+
         protected virtual void SetText(string value, bool sendCallback = true)
         {
             if (m_Text == value)
             {
                 return;
             }
-            InputField.OnValidateInput validator = null;
-            if (onValidateInput != null)
-            {
-                validator = (t, i, c) => onValidateInput(t, i, c);
-            }
-            else if (validation != InputField.CharacterValidation.None)
-            {
-                var mode = validation;
-                validator = (t, i, c) => InputText.Validate(mode, t, i, c);
-            }
-            m_Text = InputText.Clean(value, !m_MultiLine, m_CharacterLimit, validator);
+            m_Text = InputText.Clean(value, !m_MultiLine, m_CharacterLimit, Validator());
             m_StringPosition = Math.Min(m_StringPosition, m_Text.Length);
             m_StringSelectPosition = Math.Min(m_StringSelectPosition, m_Text.Length);
             if (sendCallback)
@@ -159,6 +165,8 @@ namespace TMPro
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
             m_AllowInput = true;
+            m_OriginalText = m_Text;
+            m_WasCanceled = false;
             m_StringPosition = m_Text.Length;
             m_StringSelectPosition = 0;
         }
@@ -176,6 +184,10 @@ namespace TMPro
             }
             if (IsInteractable())
             {
+                if (m_WasCanceled)
+                {
+                    text = m_OriginalText;
+                }
                 m_OnEndEdit.Invoke(m_Text);
             }
             if (clearSelection)
@@ -184,6 +196,7 @@ namespace TMPro
             }
         }
 
+        // Keys typed while focused (Input.inputString, '\b' for backspace) edit the text at the caret; Return ends a single-line edit, Escape cancels it.
         protected virtual void LateUpdate()
         {
             if (m_ShouldActivateNextUpdate)
@@ -192,6 +205,33 @@ namespace TMPro
                 if (!isFocused)
                 {
                     ActivateInputFieldInternal();
+                    return;
+                }
+            }
+            if (!isFocused)
+            {
+                return;
+            }
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                m_WasCanceled = true;
+                DeactivateInputField();
+                return;
+            }
+            InputField.OnValidateInput validator = Validator();
+            foreach (char c in Input.inputString)
+            {
+                if ((c == '\n' || c == '\r') && !m_MultiLine)
+                {
+                    DeactivateInputField();
+                    return;
+                }
+                string edited = InputText.Edit(m_Text, ref m_StringPosition, ref m_StringSelectPosition, c == '\r' ? '\n' : c, validator, m_CharacterLimit);
+                if (edited != m_Text)
+                {
+                    m_Text = edited;
+                    m_OnValueChanged.Invoke(m_Text);
+                    UpdateLabel();
                 }
             }
         }

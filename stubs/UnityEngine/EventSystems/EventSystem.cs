@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem and BaseRaycaster: keeps the selected object, sends select/deselect, and collects hits from the enabled raycasters. It reads no input device.
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem and BaseRaycaster: keeps the selected object, sends select/deselect, collects hits from the enabled raycasters and runs its input module each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -9,6 +9,7 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] private GameObject m_FirstSelected;
         [SerializeField] private bool m_sendNavigationEvents = true;
+        [SerializeField] private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
@@ -32,6 +33,12 @@ namespace UnityEngine.EventSystems
         {
             get { return m_sendNavigationEvents; }
             set { m_sendNavigationEvents = value; }
+        }
+
+        public int pixelDragThreshold
+        {
+            get { return m_DragThreshold; }
+            set { m_DragThreshold = value; }
         }
 
         public GameObject firstSelectedGameObject
@@ -131,6 +138,22 @@ namespace UnityEngine.EventSystems
             var results = new List<RaycastResult>();
             RaycastAll(data, results);
             return results.Count > 0;
+        }
+
+        protected virtual void Update()
+        {
+            if (current != this)
+            {
+                return;
+            }
+            foreach (var module in GetComponents<BaseInputModule>())
+            {
+                if (module.IsActive())
+                {
+                    module.Process();
+                    break;
+                }
+            }
         }
 
         protected override void OnEnable()

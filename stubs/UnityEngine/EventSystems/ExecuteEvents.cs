@@ -75,6 +75,18 @@ namespace UnityEngine.EventSystems
             return handlers.Count > 0;
         }
 
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
+            {
+                if (GetEventList<T>(t.gameObject).Count > 0)
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
+
         public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
             for (var t = root == null ? null : root.transform; t != null; t = t.parent)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.InputField: keeps its text (validated as its content type asks), caret and focus; fires onValueChanged on a change and onEndEdit when editing ends. It reads no keyboard and draws nothing.
+// Stand-in for Unity's UnityEngine.UI.InputField: keeps its text (validated as its content type asks), caret and focus; fires onValueChanged on a change and onEndEdit when editing ends. It takes typed keys from Input while focused and draws nothing.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -74,6 +74,8 @@ namespace UnityEngine.UI
         protected int m_CaretSelectPosition;
         private bool m_AllowInput;
         private bool m_ShouldActivateNextUpdate;
+        private bool m_WasCanceled;
+        private string m_OriginalText = "";
 
         public string text
         {
@@ -260,6 +262,8 @@ namespace UnityEngine.UI
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
             m_AllowInput = true;
+            m_OriginalText = text;
+            m_WasCanceled = false;
             SelectAll();
         }
 
@@ -276,22 +280,60 @@ namespace UnityEngine.UI
             }
             if (IsInteractable())
             {
+                if (m_WasCanceled)
+                {
+                    text = m_OriginalText;
+                }
                 m_CaretPosition = m_CaretSelectPosition = 0;
                 m_OnEndEdit.Invoke(m_Text);
             }
         }
 
+        // Keys typed while focused (Input.inputString, '\b' for backspace) edit the text at the caret; Return ends a single-line edit, Escape cancels it.
         protected virtual void LateUpdate()
         {
             if (m_ShouldActivateNextUpdate)
             {
+                m_ShouldActivateNextUpdate = false;
                 if (!isFocused)
                 {
                     ActivateInputFieldInternal();
-                    m_ShouldActivateNextUpdate = false;
                     return;
                 }
-                m_ShouldActivateNextUpdate = false;
+            }
+            if (!isFocused)
+            {
+                return;
+            }
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                m_WasCanceled = true;
+                DeactivateInputField();
+                return;
+            }
+            OnValidateInput validator = onValidateInput;
+            if (validator == null && m_CharacterValidation != CharacterValidation.None)
+            {
+                validator = Validate;
+            }
+            foreach (char c in Input.inputString)
+            {
+                if ((c == '\n' || c == '\r') && m_LineType != LineType.MultiLineNewline)
+                {
+                    DeactivateInputField();
+                    return;
+                }
+                if (c == '\t' && m_LineType == LineType.SingleLine)
+                {
+                    continue;
+                }
+                string edited = InputText.Edit(m_Text, ref m_CaretPosition, ref m_CaretSelectPosition, c == '\r' ? '\n' : c, validator, m_CharacterLimit);
+                if (edited != m_Text)
+                {
+                    m_Text = edited;
+                    m_OnValueChanged.Invoke(m_Text);
+                    UpdateLabel();
+                }
             }
         }
 
@@ -374,6 +416,40 @@ namespace UnityEngine.UI
                 }
             }
             return result;
+        }
+
+        // One typed character at the selection: backspace deletes the selection or the character before the caret; any other goes through the validator and the character limit.
+        internal static string Edit(string text, ref int anchor, ref int focus, char c, InputField.OnValidateInput validator, int characterLimit)
+        {
+            int start = Math.Min(Math.Min(anchor, focus), text.Length);
+            int end = Math.Min(Math.Max(anchor, focus), text.Length);
+            if (c == '\b')
+            {
+                if (start == end && start > 0)
+                {
+                    start--;
+                }
+                text = text.Remove(start, end - start);
+            }
+            else
+            {
+                if (validator != null)
+                {
+                    c = validator(text, start, c);
+                }
+                if (c == 0)
+                {
+                    return text;
+                }
+                text = text.Remove(start, end - start);
+                if (characterLimit <= 0 || text.Length < characterLimit)
+                {
+                    text = text.Insert(start, c.ToString());
+                    start++;
+                }
+            }
+            anchor = focus = start;
+            return text;
         }
 
         internal static char Validate(InputField.CharacterValidation validation, string text, int pos, char ch)
