@@ -76,11 +76,6 @@ namespace UnityEngine
             }
         }
 
-        public Rect pixelRect
-        {
-            get { return new Rect(0, 0, Screen.width, Screen.height); }
-        }
-
         // As Unity drives it: a root overlay canvas is centred on the screen, sized to the screen divided by its scale.
         internal void UpdateScreenRect()
         {

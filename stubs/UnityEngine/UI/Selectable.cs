@@ -285,6 +285,10 @@ namespace UnityEngine.UI
             isPointerInside = false;
             isPointerDown = false;
             hasSelection = false;
+            if (m_Transition == Transition.SpriteSwap && image != null)
+            {
+                image.overrideSprite = null;
+            }
             base.OnDisable();
         }
 
