@@ -21,14 +21,7 @@ namespace UnityEngine.UI
         public ToggleGroup group
         {
             get { return m_Group; }
-            set
-            {
-                m_Group = value;
-                if (IsActive())
-                {
-                    SetToggleGroup(m_Group, true);
-                }
-            }
+            set { SetToggleGroup(value, true); }
         }
 
         public bool isOn
