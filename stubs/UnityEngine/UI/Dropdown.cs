@@ -154,7 +154,7 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        private void Set(int value, bool sendCallback = true)
+        private void Set(int value)
         {
             if (Application.isPlaying && (value == m_Value || options.Count == 0))
             {
@@ -162,10 +162,7 @@ namespace UnityEngine.UI
             }
             m_Value = Mathf.Clamp(value, 0, options.Count - 1);
             RefreshShownValue();
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(m_Value);
-            }
+            m_OnValueChanged.Invoke(m_Value);
         }
 
         protected override void Awake()

@@ -198,7 +198,15 @@ namespace UnityEngine.UI
                 }
                 return val;
             }
-            set { Set(value, true); }
+            set
+            {
+                float currentValue = this.value;
+                m_Value = Mathf.Clamp01(value);
+                if (currentValue != this.value)
+                {
+                    m_OnValueChanged.Invoke(this.value);
+                }
+            }
         }
 
         public float size
@@ -211,20 +219,6 @@ namespace UnityEngine.UI
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
-        }
-
-        private void Set(float input, bool sendCallback)
-        {
-            float currentValue = m_Value;
-            m_Value = Mathf.Clamp01(input);
-            if (currentValue == value)
-            {
-                return;
-            }
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(value);
-            }
         }
     }
 }
