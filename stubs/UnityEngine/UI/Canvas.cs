@@ -1,4 +1,4 @@
-// Stand-in for Unity's Canvas, CanvasGroup and RectTransformUtility (namespace UnityEngine) and UnityEngine.UI's CanvasScaler and GraphicRaycaster: a screen-space root canvas covers the screen at its scale factor, and the raycaster hits the raycast-target graphics under the pointer; nothing is drawn.
+// Stand-in for Unity's Canvas, CanvasGroup and RectTransformUtility (namespace UnityEngine) and UnityEngine.UI's CanvasScaler, GraphicRaycaster, Mask, Shadow and Outline: a screen-space root canvas covers the screen at its scale factor, the raycaster hits the raycast-target graphics under the pointer inside their masks; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
