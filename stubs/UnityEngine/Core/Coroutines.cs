@@ -18,6 +18,7 @@ namespace UnityEngine
         internal int resumeFrame;
         internal float resumeTime;
         internal bool done;
+        internal Exception error;
     }
 
     public sealed class WaitForSeconds : YieldInstruction

@@ -98,6 +98,8 @@ namespace UnityEngine.StandIn
                 Tick();
             bool finished = co == null || co.done;
             DestroyNow(host.gameObject);
+            if (co != null && co.error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(co.error).Throw();
             return finished;
         }
 
@@ -628,6 +630,7 @@ namespace UnityEngine.StandIn
                 }
                 catch (Exception e)
                 {
+                    co.error = e;
                     Debug.LogException(e);
                     Finish(co);
                     return;
