@@ -121,8 +121,17 @@ namespace UnityEngine
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);
+                p.PropertyName = member.Name;
+                p.Ignored = false;
                 p.Readable = true;
                 p.Writable = true;
+                p.Required = Required.Default;
+                p.Converter = null;
+                p.ItemConverter = null;
+                p.NullValueHandling = null;
+                p.DefaultValueHandling = null;
+                p.TypeNameHandling = null;
+                p.IsReference = false;
                 p.ValueProvider = new FilledValueProvider((FieldInfo)member);
                 return p;
             }
@@ -131,6 +140,10 @@ namespace UnityEngine
             {
                 var c = base.CreateObjectContract(objectType);
                 c.MemberSerialization = MemberSerialization.Fields;
+                c.Converter = null;
+                c.IsReference = false;
+                c.ExtensionDataSetter = null;
+                c.ExtensionDataGetter = null;
                 c.OverrideCreator = null;
                 c.DefaultCreator = () => Create(objectType);
                 c.DefaultCreatorNonPublic = false;
