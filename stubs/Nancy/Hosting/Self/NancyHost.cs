@@ -54,7 +54,8 @@ namespace Nancy.Hosting.Self
             }
             newListener.Start();
             listener = newListener;
-            _ = Listen(newListener);
+            // Off the caller's synchronization context, so requests never wait for the caller's thread.
+            Task.Run(() => Listen(newListener));
         }
 
         public void Stop()
@@ -73,7 +74,7 @@ namespace Nancy.Hosting.Self
                 HttpListenerContext http;
                 try
                 {
-                    http = await current.GetContextAsync();
+                    http = await current.GetContextAsync().ConfigureAwait(false);
                 }
                 catch (Exception)
                 {
