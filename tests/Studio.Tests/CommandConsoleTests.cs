@@ -1,0 +1,59 @@
+using System.Reflection;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.CommandRegistry.RootCommands;
+using Studio.Scripts.CommandRegistry.Shared;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests
+{
+    [Collection("Player")]
+    public class CommandConsoleTests
+    {
+        // What a scene does for the inspector-wired private fields.
+        static void Wire(object target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        [Fact]
+        public void PrintVariableCommandRegistersOnEnableAndLogsThroughTheRegistry()
+        {
+            Player.Reset();
+            var registry = ScriptableObject.CreateInstance<CommandRegistry>();
+            var logs = ScriptableObject.CreateInstance<StudioStringData>();
+            var speed = ScriptableObject.CreateInstance<FloatVariable>();
+            speed.name = "speed";
+            speed.Value = 2.5f;
+
+            var go = new GameObject("Console");
+            go.SetActive(false);
+            var command = go.AddComponent<PrintVariableCommand>();
+            Wire(command, "_registry", registry);
+            Wire(command, "_logs", logs);
+            Wire(command, "variable", speed);
+            go.SetActive(true);
+            Player.Tick(0.02f);
+
+            registry.Execute("print speed");
+
+            Assert.Single(logs.Data);
+            Assert.Equal(2.5f.ToString(), logs.Data[0].value);
+
+            // A disabled command leaves the registry and no longer runs.
+            go.SetActive(false);
+            registry.Execute("print speed");
+            Assert.Single(logs.Data);
+        }
+    }
+}
