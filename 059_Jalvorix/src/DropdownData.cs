@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DefaultNamespace;
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
