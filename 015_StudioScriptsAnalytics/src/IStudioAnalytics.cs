@@ -2,7 +2,7 @@ using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Studio.ActorTPoser;
+using static Jalvorix.Smartsuit.Studio.ActorTPoser;
 using NorreNix;
 
 namespace Studio.Scripts.Analytics

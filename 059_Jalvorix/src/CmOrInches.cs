@@ -1,7 +1,7 @@
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
-using Jalvorix.Units;
+using static Jalvorix.Units;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using Puppet;
+using static Puppet;
 using UnityEngine;
 /// <summary>
 /// Palette used as a button: pressed on the first frame it is attached, released on the first frame

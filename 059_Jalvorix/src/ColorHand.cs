@@ -1,4 +1,4 @@
-using Puppet;
+using static Puppet;
 using UnityEngine;
 /// <summary>
 /// Color picker on a puppet hand: attaches its link point to matching palettes and clenches the

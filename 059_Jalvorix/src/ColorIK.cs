@@ -1,4 +1,4 @@
-using Puppet;
+using static Puppet;
 using UnityEngine;
 /// <summary>
 /// Palette that, when taken by a ColorHand, makes the puppet's limp reach for that hand's link.

@@ -1,4 +1,4 @@
-using Puppet;
+using static Puppet;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Puppet;
+using static Puppet;
 
 /// <summary>
 /// Network-fed puppet; nothing is initialised here yet.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Puppet;
+using static Puppet;
 
 /// <summary>
 /// Empty behaviour with no pose logic.

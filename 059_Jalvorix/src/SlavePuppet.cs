@@ -1,5 +1,5 @@
 using UnityEngine;
-using Puppet;
+using static Puppet;
 
 /// <summary>
 /// Copies Origin's pose onto the NetPuppet on this object every frame.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Usb.HubConfiguration;
+using static Jalvorix.Smartsuit.Usb.HubConfiguration;
 
 [CreateAssetMenu(fileName = "WiFis.Asset", menuName = "Studio/Sources/Wifi data", order = 2)]
 public class StudioWiFiData  : StudioDataSource<USB_scan_info_t>

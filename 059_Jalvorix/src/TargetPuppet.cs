@@ -1,5 +1,5 @@
 using UnityEngine;
-using Puppet;
+using static Puppet;
 
 /// <summary>
 /// Retargets Master's pose onto this object's puppet each frame; disables itself if either is

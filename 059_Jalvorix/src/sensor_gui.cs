@@ -1,4 +1,4 @@
-using Puppet;
+using static Puppet;
 using UnityEngine;
 
 public class sensor_gui : MonoBehaviour {

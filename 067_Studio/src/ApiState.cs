@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Jalvorix.MotionLibrary.UnityAPI.Models;
-using Currency;
+using static Currency;
 using UnityEngine.Pool;
 
 /// <summary>

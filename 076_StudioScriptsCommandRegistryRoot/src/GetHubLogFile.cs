@@ -3,7 +3,7 @@ using Studio.Scripts.CommandRegistry.Shared;
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
-using Jalvorix.Smartsuit.Usb.HubConfiguration;
+using static Jalvorix.Smartsuit.Usb.HubConfiguration;
 using UnityEngine;
 
 namespace Studio.Scripts.CommandRegistry.RootCommands

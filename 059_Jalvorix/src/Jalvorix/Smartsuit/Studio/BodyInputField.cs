@@ -1,4 +1,4 @@
-using Jalvorix.Units;
+using static Jalvorix.Units;
 using static Jalvorix.Smartsuit.BodyModel;
 using NorreNix;
 using Studio.Scripts.Definitions.Performance;

@@ -4,7 +4,7 @@ using Jalvorix.Fentevik;
 using Studio.Scripts.Data;
 using Studio.Scripts.Definitions.Performance;
 using NorreNix;
-using Jalvorix.Units;
+using static Jalvorix.Units;
 using Jalvorix.UI;
 
 namespace Jalvorix.Smartsuit.Studio
