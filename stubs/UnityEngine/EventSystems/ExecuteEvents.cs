@@ -75,11 +75,11 @@ namespace UnityEngine.EventSystems
             return handlers.Count > 0;
         }
 
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
         {
             for (var t = root == null ? null : root.transform; t != null; t = t.parent)
             {
-                if (Execute(t.gameObject, eventData, callbackFunction))
+                if (GetEventList<T>(t.gameObject).Count > 0)
                 {
                     return t.gameObject;
                 }
@@ -87,16 +87,11 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return GetEventList<T>(go).Count > 0;
-        }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
             for (var t = root == null ? null : root.transform; t != null; t = t.parent)
             {
-                if (CanHandleEvent<T>(t.gameObject))
+                if (Execute(t.gameObject, eventData, callbackFunction))
                 {
                     return t.gameObject;
                 }

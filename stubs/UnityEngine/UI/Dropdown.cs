@@ -132,38 +132,6 @@ namespace UnityEngine.UI
             set { m_Template = value; }
         }
 
-        public Text captionText
-        {
-            get { return m_CaptionText; }
-            set
-            {
-                m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Image captionImage
-        {
-            get { return m_CaptionImage; }
-            set
-            {
-                m_CaptionImage = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Text itemText
-        {
-            get { return m_ItemText; }
-            set { m_ItemText = value; }
-        }
-
-        public Image itemImage
-        {
-            get { return m_ItemImage; }
-            set { m_ItemImage = value; }
-        }
-
         public List<OptionData> options
         {
             get { return m_Options.options; }
@@ -186,17 +154,7 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        public bool IsExpanded
-        {
-            get { return m_Dropdown != null; }
-        }
-
-        public void SetValueWithoutNotify(int input)
-        {
-            Set(input, false);
-        }
-
-        private void Set(int value, bool sendCallback = true)
+        private void Set(int value)
         {
             if (Application.isPlaying && (value == m_Value || options.Count == 0))
             {
@@ -204,10 +162,7 @@ namespace UnityEngine.UI
             }
             m_Value = Mathf.Clamp(value, 0, options.Count - 1);
             RefreshShownValue();
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(m_Value);
-            }
+            m_OnValueChanged.Invoke(m_Value);
         }
 
         protected override void Awake()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.InputField: keeps its text (validated as its content type asks), caret and focus; fires onValueChanged on a change and onEndEdit when editing ends. It reads no keyboard and draws nothing.
+// Stand-in for Unity's UnityEngine.UI.InputField: keeps its text (validated as its content type asks), caret and focus; fires onValueChanged on a change and onEndEdit when editing ends. It takes typed keys from Input while focused and draws nothing.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -69,7 +69,6 @@ namespace UnityEngine.UI
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private OnValidateInput m_OnValidateInput;
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private bool m_ReadOnly;
 
         protected int m_CaretPosition;
         protected int m_CaretSelectPosition;
@@ -78,56 +77,15 @@ namespace UnityEngine.UI
         private bool m_WasCanceled;
         private string m_OriginalText = "";
 
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set { m_TextComponent = value; }
-        }
-
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set { m_Placeholder = value; }
-        }
-
         public string text
         {
             get { return m_Text; }
             set { SetText(value, true); }
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
-
         public bool isFocused
         {
             get { return m_AllowInput; }
-        }
-
-        public bool wasCanceled
-        {
-            get { return m_WasCanceled; }
-        }
-
-        public bool readOnly
-        {
-            get { return m_ReadOnly; }
-            set { m_ReadOnly = value; }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit)
-                {
-                    text = m_Text.Substring(0, m_CharacterLimit);
-                }
-            }
         }
 
         public ContentType contentType
@@ -138,47 +96,6 @@ namespace UnityEngine.UI
                 m_ContentType = value;
                 EnforceContentType();
             }
-        }
-
-        public LineType lineType
-        {
-            get { return m_LineType; }
-            set
-            {
-                m_LineType = value;
-                SetToCustomIfContentTypeIsNot(ContentType.Standard, ContentType.Autocorrected);
-            }
-        }
-
-        public bool multiLine
-        {
-            get { return m_LineType != LineType.SingleLine; }
-        }
-
-        public InputType inputType
-        {
-            get { return m_InputType; }
-            set
-            {
-                m_InputType = value;
-                SetToCustom();
-            }
-        }
-
-        public CharacterValidation characterValidation
-        {
-            get { return m_CharacterValidation; }
-            set
-            {
-                m_CharacterValidation = value;
-                SetToCustom();
-            }
-        }
-
-        public char asteriskChar
-        {
-            get { return m_AsteriskChar; }
-            set { m_AsteriskChar = value; }
         }
 
         public SubmitEvent onEndEdit
@@ -228,11 +145,11 @@ namespace UnityEngine.UI
                 return;
             }
             OnValidateInput validator = onValidateInput;
-            if (validator == null && characterValidation != CharacterValidation.None)
+            if (validator == null && m_CharacterValidation != CharacterValidation.None)
             {
                 validator = Validate;
             }
-            m_Text = InputText.Clean(value, m_LineType == LineType.SingleLine, characterLimit, validator);
+            m_Text = InputText.Clean(value, m_LineType == LineType.SingleLine, m_CharacterLimit, validator);
             if (validator != null)
             {
                 m_CaretPosition = m_CaretSelectPosition = m_Text.Length;
@@ -248,11 +165,11 @@ namespace UnityEngine.UI
 
         protected char Validate(string text, int pos, char ch)
         {
-            if (characterValidation == CharacterValidation.None || !enabled)
+            if (m_CharacterValidation == CharacterValidation.None || !enabled)
             {
                 return ch;
             }
-            return InputText.Validate(characterValidation, text, pos, ch);
+            return InputText.Validate(m_CharacterValidation, text, pos, ch);
         }
 
         private void EnforceContentType()
@@ -298,27 +215,11 @@ namespace UnityEngine.UI
             m_CharacterValidation = validation;
         }
 
-        private void SetToCustomIfContentTypeIsNot(params ContentType[] allowedContentTypes)
-        {
-            if (Array.IndexOf(allowedContentTypes, contentType) < 0)
-            {
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
-        private void SetToCustom()
-        {
-            if (contentType != ContentType.Custom)
-            {
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
         protected void UpdateLabel()
         {
             if (m_TextComponent != null)
             {
-                m_TextComponent.text = inputType == InputType.Password ? new string(asteriskChar, m_Text.Length) : m_Text;
+                m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
             }
             if (m_Placeholder != null)
             {
@@ -335,15 +236,6 @@ namespace UnityEngine.UI
         {
             m_CaretPosition = m_Text.Length;
             m_CaretSelectPosition = 0;
-        }
-
-        public void MoveTextEnd(bool shift)
-        {
-            m_CaretSelectPosition = m_Text.Length;
-            if (!shift)
-            {
-                m_CaretPosition = m_CaretSelectPosition;
-            }
         }
 
         public void ActivateInputField()
@@ -397,17 +289,51 @@ namespace UnityEngine.UI
             }
         }
 
+        // Keys typed while focused (Input.inputString, '\b' for backspace) edit the text at the caret; Return ends a single-line edit, Escape cancels it.
         protected virtual void LateUpdate()
         {
             if (m_ShouldActivateNextUpdate)
             {
+                m_ShouldActivateNextUpdate = false;
                 if (!isFocused)
                 {
                     ActivateInputFieldInternal();
-                    m_ShouldActivateNextUpdate = false;
                     return;
                 }
-                m_ShouldActivateNextUpdate = false;
+            }
+            if (!isFocused)
+            {
+                return;
+            }
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                m_WasCanceled = true;
+                DeactivateInputField();
+                return;
+            }
+            OnValidateInput validator = onValidateInput;
+            if (validator == null && m_CharacterValidation != CharacterValidation.None)
+            {
+                validator = Validate;
+            }
+            foreach (char c in Input.inputString)
+            {
+                if ((c == '\n' || c == '\r') && m_LineType != LineType.MultiLineNewline)
+                {
+                    DeactivateInputField();
+                    return;
+                }
+                if (c == '\t' && m_LineType == LineType.SingleLine)
+                {
+                    continue;
+                }
+                string edited = InputText.Edit(m_Text, ref m_CaretPosition, ref m_CaretSelectPosition, c == '\r' ? '\n' : c, validator, m_CharacterLimit);
+                if (edited != m_Text)
+                {
+                    m_Text = edited;
+                    m_OnValueChanged.Invoke(m_Text);
+                    UpdateLabel();
+                }
             }
         }
 
@@ -490,6 +416,40 @@ namespace UnityEngine.UI
                 }
             }
             return result;
+        }
+
+        // One typed character at the selection: backspace deletes the selection or the character before the caret; any other goes through the validator and the character limit.
+        internal static string Edit(string text, ref int anchor, ref int focus, char c, InputField.OnValidateInput validator, int characterLimit)
+        {
+            int start = Math.Min(Math.Min(anchor, focus), text.Length);
+            int end = Math.Min(Math.Max(anchor, focus), text.Length);
+            if (c == '\b')
+            {
+                if (start == end && start > 0)
+                {
+                    start--;
+                }
+                text = text.Remove(start, end - start);
+            }
+            else
+            {
+                if (validator != null)
+                {
+                    c = validator(text, start, c);
+                }
+                if (c == 0)
+                {
+                    return text;
+                }
+                text = text.Remove(start, end - start);
+                if (characterLimit <= 0 || text.Length < characterLimit)
+                {
+                    text = text.Insert(start, c.ToString());
+                    start++;
+                }
+            }
+            anchor = focus = start;
+            return text;
         }
 
         internal static char Validate(InputField.CharacterValidation validation, string text, int pos, char ch)
