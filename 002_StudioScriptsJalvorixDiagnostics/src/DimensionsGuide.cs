@@ -1,6 +1,5 @@
 using Jalvorix.Smartsuit;
 using static Jalvorix.Smartsuit.BodyModel;
-using Jalvorix.Smartsuit.IO.Native.Filtering;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Generics;
 using Studio.Scripts.Definitions.Performance;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DefaultNamespace;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Data.Sources;
 using Jalvorix.Smartsuit.Usb;
 using NorreNix;
 using Studio.Scripts.Face.Shared;

@@ -1,7 +1,6 @@
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.CommandRegistry.Shared;
 using Studio.Scripts.Definitions;
-using Studio.Scripts.StudioPanels;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

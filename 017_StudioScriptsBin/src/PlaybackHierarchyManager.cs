@@ -1,7 +1,6 @@
 using Jalvorix.Smartsuit;
 using NorreNix;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Service;
 using Studio.Scripts.Definitions.Face;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Face.Shared;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Service;
 using NorreNix;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;

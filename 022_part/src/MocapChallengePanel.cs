@@ -3,7 +3,6 @@ using NorreNix;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.UI;
-using Jalvorix.Silicon;
 using System.IO;
 using System.Text;
 using UnityEngine;

@@ -1,12 +1,5 @@
-using Jalvorix.Smartsuit.Studio.Definitions;
-using Studio.Scripts.Components.PropertyNodes;
 using Studio.Scripts.Definitions;
-using Studio.Scripts.Importing;
-using Studio.Scripts.ScriptableDictionaries;
-using Studio.Scripts.UI;
 using Jalvorix.Smartsuit.Studio.Filters;
-using Studio.Scripts.UI.Panels;
-using Studio.Scripts.UI.Recycler.DataSources;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using UnityEngine;
 

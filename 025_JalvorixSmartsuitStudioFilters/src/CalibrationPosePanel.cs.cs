@@ -1,10 +1,4 @@
-using Studio.Scripts.Components.PropertyNodes;
 using Studio.Scripts.Definitions;
-using Studio.Scripts.Importing;
-using Studio.Scripts.ScriptableDictionaries;
-using Studio.Scripts.UI;
-using Studio.Scripts.UI.Panels;
-using Studio.Scripts.UI.Recycler.DataSources;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

@@ -9,7 +9,6 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Extra;
 using NorreNix;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Ui;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

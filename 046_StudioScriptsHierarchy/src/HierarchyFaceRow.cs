@@ -1,8 +1,6 @@
 using System;
 using Jalvorix.Smartsuit.Studio;
-using Studio.Scripts.Common.Attributes;
 using Studio.Scripts.Definitions.Face;
-using Studio.Scripts.Definitions.Settings;
 using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy

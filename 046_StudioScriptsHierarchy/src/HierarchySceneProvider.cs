@@ -2,7 +2,6 @@ using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
-using Studio.Scripts.Utils;
 using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy

@@ -3,7 +3,6 @@ using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;
-using Studio.Scripts.Utils;
 using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy

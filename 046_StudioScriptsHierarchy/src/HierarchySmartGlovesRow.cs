@@ -1,6 +1,5 @@
 using System;
 using Jalvorix.Smartsuit.Studio;
-using Studio.Scripts.Common.Attributes;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Valuables;
 using UnityEngine;

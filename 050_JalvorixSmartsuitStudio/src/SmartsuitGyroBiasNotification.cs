@@ -1,5 +1,4 @@
 using Jalvorix.Smartsuit.Studio;
-using Studio.UI.FloatingPanel;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalvorix.Inputs;
 
 /// <summary>
 /// Gives each ColorHand the zone colour when it comes within attachDistance, and clears it once an

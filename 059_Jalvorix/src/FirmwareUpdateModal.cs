@@ -1,13 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using DefinitionsAssemblyDefinition;
-using Jalvorix.CommonVariables;
 using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.FloatingPanelShared;
-using Studio.Scripts.Jalvorix.UI.Panels.Main.SettingsShared;
 using TMPro;
 using UnityEngine;
 using IPanel = Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.FloatingPanelShared.IPanel;

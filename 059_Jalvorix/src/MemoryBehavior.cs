@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Jalvorix.Input;
-using Jalvorix.Input.Source.InputType;
 using UnityEngine;
 
 /// <summary>

@@ -1,12 +1,9 @@
 using Jalvorix;
 using UnityEngine;
 using Newtonsoft.Json;
-using Jalvorix.Input;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Playback;
 using Jalvorix.UI;
 using UnityEngine.UI;
-using Jalvorix.Core;
 
 /// <summary>
 /// Runs Initiate once for each limp, then Solve every frame, in array order.

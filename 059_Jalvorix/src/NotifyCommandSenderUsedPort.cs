@@ -1,7 +1,6 @@
 using Jalvorix.Smartsuit.Networking;
 using DefaultNamespace;
 using NorreNix;
-using Studio.Scripts.Processes.PerformanceSync;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Settings.ToggleInteractionByDataSource;
 using Studio.Scripts.Definitions;
 using UnityEngine;
 using UnityEngine.Serialization;

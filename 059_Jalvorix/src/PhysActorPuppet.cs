@@ -1,4 +1,3 @@
-using JalvorixModel;
 using System.Collections.Generic;
 using UnityEngine;
 

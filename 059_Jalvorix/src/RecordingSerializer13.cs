@@ -5,7 +5,6 @@ using UnityEngine;
 using System.Linq;
 using System.Text;
 using Jalvorix.Smartsuit;
-using Jalvorix.Access;
 using NorreNix;
 using UnityEngine.Rendering;
 using Jalvorix.Smartsuit.Studio;

@@ -1,4 +1,3 @@
-using Studio.OSC;
 using System.Net.NetworkInformation;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using Jalvorix.Smartsuit;
 using NorreNix;
-using Studio.Scripts.Data;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Jalvorix.Common;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,4 +1,3 @@
-using Studio.Scripts.Runtime.Common.Events.Variables.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using Studio.Scripts;

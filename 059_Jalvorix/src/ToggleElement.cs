@@ -1,9 +1,7 @@
 using System;
 using Jalvorix;
-using Jalvorix.LegacyBridge;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
-using Jalvorix.Ui;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using Jalvorix.Smartsuit.Studio;
 
-using Studio.Scripts.Showables;
 
 
 using UnityEngine;

@@ -1,7 +1,6 @@
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using NorreNix;
-using Jalvorix.UI.Studio.Modal;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using Jalvorix;
 using NorreNix;
-using NorreNix.Misc;
-using Studio.Scripts.Jalvorix.Common;
 using Studio.Scripts.Jalvorix.UI;
 using UnityEngine;
 using UnityEngine.UI;

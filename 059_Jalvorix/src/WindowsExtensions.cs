@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Runtime.InteropServices;
 
 using System.Security.Permissions;
-using Studio.Scripts.Jalvorix.DataStats;
 using UnityEngine.UI;
 using NorreNix;
 

@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Studio.ListFiltering;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Live.Preset;
 

@@ -1,4 +1,3 @@
-using Studio.Scripts.Definitions.Enums;
 using Studio.Scripts.Definitions.Generics.Behaviours;
 using Studio.Scripts.Properties;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Studio.Scripts.Definitions.Enums;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Properties;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Studio.Scripts.Definitions.Enums;
 using UnityEngine;
 using UnityEngine.Events;
 

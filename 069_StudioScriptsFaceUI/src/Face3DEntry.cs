@@ -3,7 +3,6 @@ using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Face;
-using Studio.Scripts.Definitions.Milestone;
 using Studio.Scripts.Definitions.References;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Definitions.Variables;

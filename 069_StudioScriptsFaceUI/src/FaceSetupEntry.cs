@@ -1,6 +1,5 @@
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions;
-using Studio.Scripts.Definitions.Milestone;
 using UnityEngine;
 
 namespace Studio.Scripts.Face.UI

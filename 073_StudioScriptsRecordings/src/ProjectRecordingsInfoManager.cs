@@ -1,5 +1,4 @@
 using System;
-using Jalvorix.Core.Extensions;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;

@@ -2,7 +2,6 @@ using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using Studio.Scripts.CommandRegistry.Shared;
-using Studio.Scripts.Shared.Unity;
 using UnityEngine;
 
 namespace Studio.Scripts.CommandRegistry.RootCommands

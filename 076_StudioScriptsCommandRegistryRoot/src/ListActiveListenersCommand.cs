@@ -1,7 +1,6 @@
 using Jalvorix.Smartsuit3.dev.scripts.Shared;
 using NorreNix;
 using Studio.Scripts.CommandRegistry.Shared;
-using Studio.Scripts.Reactive;
 using UnityEngine;
 
 namespace Studio.Scripts.CommandRegistry.RootCommands

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.CommandRegistry.Shared;
-using Studio.Scripts.Common;
 using UnityEngine;
 
 namespace Studio.Scripts.CommandRegistry.RootCommands

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
-using Studio.Scripts.SnapSave;
 using UnityEngine;
 using License = Studio.Scripts.Accounts.License;
 

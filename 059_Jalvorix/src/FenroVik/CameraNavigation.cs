@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Scripts.Definitions;
 using Sirenix.OdinInspector;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;

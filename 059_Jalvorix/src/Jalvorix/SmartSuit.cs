@@ -1,15 +1,8 @@
 using UnityEngine;
-using Jalvorix.Core;
 using NorreNix;
-using Jalvorix.Smartsuit.Solver;
 using Jalvorix.Structs;
 using UnityEngine.Video;
-using Jalvorix.Smartsuit.Mags;
-using Jalvorix.Proto;
 using Jalvorix;
-using Jalvorix.Glove;
-using Jalvorix.Glove.UserFacingStructs;
-using Jalvorix.Input;
 
 #if UNITY_EDITOR
 using UnityEditor;

@@ -1,4 +1,3 @@
-using NorreNix.Core;
 using SQLite4Unity3d;
 using UnityEngine;
 

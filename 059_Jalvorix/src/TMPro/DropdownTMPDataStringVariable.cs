@@ -1,4 +1,3 @@
-using ConstantsLibrary.DataContainers;
 using TMPro;
 using UnityEngine;
 

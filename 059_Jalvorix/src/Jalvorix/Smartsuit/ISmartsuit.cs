@@ -1,17 +1,6 @@
-using Jalvorix.Common;
-using Jalvorix.Common.Net;
 using UnityEngine;
-using Jalvorix.Core;
-using Jalvorix.Input;
-using Jalvorix.Smartsuit.Input;
 using TMPro;
 using static Jalvorix.Signals.Signals;
-using Jalvorix.Avatar.Config;
-using Jalvorix.Data;
-using Jalvorix.Hometown;
-using Jalvorix.Input.Axis;
-using Jalvorix.Logging;
-using Jalvorix.Extensions;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 

@@ -1,4 +1,3 @@
-using Jalvorix.Core;
 using Jalvorix.Smartsuit.Studio;
 using System;
 using System.CodeDom;

@@ -4,7 +4,6 @@ using Jalvorix.Smartsuit.Commands;
 using Jalvorix.Smartsuit.Networking;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
-using DefinitionsAssemblyDefinition;
 using Performance = Studio.Scripts.Definitions.Performance.Performance;
 
 namespace Jalvorix.Smartsuit {

@@ -1,5 +1,3 @@
-using DefinitionsAssemblyDefinition;
-using DefinitionsAssemblyDefinition.Tools;
 using Jalvorix.Smartsuit.Networking;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalvorix.Smartsuit.Next;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 

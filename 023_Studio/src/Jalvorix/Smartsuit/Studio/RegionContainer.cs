@@ -1,9 +1,7 @@
 using NorreNix;
 using Studio.Scripts.Definitions.Performance;
 using Jalvorix.Smartsuit.Studio.Filters;
-using NorreNix.Playback;
 using Studio.Scripts.Definitions;
-using Studio.Scripts.Definitions.Command;
 using Studio.Scripts.Jalvorix.Recorder.RecorderScripts.Region;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,6 @@
 using NorreNix;
 using Studio.Scripts.Definitions.Performance;
 using Jalvorix.Smartsuit.Studio.Filters;
-using NorreNix.Playback;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

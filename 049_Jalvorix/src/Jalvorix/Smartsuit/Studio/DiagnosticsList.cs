@@ -1,6 +1,4 @@
-using Jalvorix.Smartsuit.Common.Utils;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Unity;
 
 using Studio.Scripts;
 using Studio.Scripts.Definitions.Performance;

@@ -1,8 +1,6 @@
-using Jalvorix.InputModules;
 using NorreNix;
 using FenroVik;
 using Studio.Scripts.Definitions;
-using Jalvorix.Smartsuit.Communication;
 using Jalvorix.Smartsuit.Networking;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
@@ -11,7 +9,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Studio.Scripts.Definitions.Performance;
-using DataSources;
 
 namespace Jalvorix.Smartsuit.Studio
 {

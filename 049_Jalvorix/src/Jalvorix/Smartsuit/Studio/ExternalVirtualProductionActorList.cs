@@ -4,7 +4,6 @@ using static SSRInfo.VRTransform;
 
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
-using Jalvorix.Smartsuit.Common;
 using Jalvorix.Smartsuit;
 
 namespace Jalvorix.Smartsuit.Studio

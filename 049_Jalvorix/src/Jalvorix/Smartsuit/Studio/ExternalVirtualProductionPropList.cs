@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Common;
 
 using Studio.Scripts.Definitions.DataSourceProvider;
 

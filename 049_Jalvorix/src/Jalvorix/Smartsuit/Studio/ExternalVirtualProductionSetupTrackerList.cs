@@ -5,7 +5,6 @@ using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using System.Linq;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Common;
 using static SSRInfo;
 using static SSRInfo.VRTransform;
 

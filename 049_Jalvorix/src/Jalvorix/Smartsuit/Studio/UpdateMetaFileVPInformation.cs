@@ -1,4 +1,3 @@
-using Jalvorix.Core;
 using Jalvorix.Smartsuit;
 using NorreNix;
 using static SSRInfo;

@@ -1,14 +1,7 @@
-using Jalvorix.Smartsuit.Common;
 using Jalvorix.Smartsuit.Studio;
 
-using Studio.Scripts.ActivityBar.Pages.Properties;
-using Studio.Scripts.ActivityBar.StatusBadge;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using Studio.Scripts.Definitions.Performance;
-using Studio.Scripts.Project.ActionSystem;
-using Studio.Scripts.Project.ActionSystem.Actions;
-using Studio.Scripts.Project.ActionSystem.Actors;
-using Studio.Scripts.Utils;
 using Studio.Scripts.ActivityBar.ControlPanel;
 
 using System.Runtime.CompilerServices;

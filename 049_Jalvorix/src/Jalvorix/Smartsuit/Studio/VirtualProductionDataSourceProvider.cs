@@ -1,5 +1,4 @@
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Common;
 
 using static SSRInfo;
 

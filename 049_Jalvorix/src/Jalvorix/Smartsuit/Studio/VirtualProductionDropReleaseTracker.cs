@@ -1,10 +1,8 @@
-using Jalvorix.Smartsuit.Common;
 using Jalvorix.Smartsuit.Studio;
 
 using System.Linq;
 
 using Studio.Scripts.Definitions.Performance;
-using Studio.Scripts.Definitions.IOService;
 
 using TMPro;
 

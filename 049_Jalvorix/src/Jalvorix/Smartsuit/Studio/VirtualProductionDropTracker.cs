@@ -1,6 +1,5 @@
 using System.Linq;
 using Jalvorix.Smartsuit;
-using NorreNix.Foundation;
 using static SSRInfo;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;

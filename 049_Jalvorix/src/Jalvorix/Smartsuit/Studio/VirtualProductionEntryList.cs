@@ -1,6 +1,4 @@
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Common;
-using Jalvorix.Smartsuit.Common.Utils;
 
 using Studio.Scripts.ActivityBar.ControlPanel;
 

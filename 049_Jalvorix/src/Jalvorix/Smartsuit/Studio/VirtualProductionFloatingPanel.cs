@@ -1,4 +1,3 @@
-using NorreNix.Foundation;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 

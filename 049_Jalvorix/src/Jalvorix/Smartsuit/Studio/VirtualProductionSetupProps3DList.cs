@@ -1,5 +1,3 @@
-using Jalvorix.Smartsuit.Common;
-using Jalvorix.Unity;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using UnityEngine;

@@ -1,12 +1,8 @@
 using Jalvorix.Smartsuit.Studio;
 
-using Studio.Scripts.Project.ActionSystem;
-using Studio.Scripts.Project.ActionSystem.Actions;
-using Studio.Scripts.Project.ActionSystem.Actors;
 using Studio.Scripts.Definitions.Performance;
 
 
-using Jalvorix.Smartsuit.Common;
 using Jalvorix.Smartsuit;
 
 using TMPro;
@@ -14,7 +10,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Studio.Scripts.Definitions.IOService;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using static SSRInfo;
 using static SSRInfo.VRTransform;

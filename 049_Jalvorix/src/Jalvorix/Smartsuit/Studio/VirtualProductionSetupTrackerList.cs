@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Common;
 using Jalvorix.Smartsuit.Studio;
 
 using static SSRInfo;

@@ -6,7 +6,6 @@ using UnityEngine;
 using static SSRInfo.VRTransform;
 
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Common;
 using Studio.Scripts.Definitions.DataSourceProvider;
 using static SSRInfo;
 

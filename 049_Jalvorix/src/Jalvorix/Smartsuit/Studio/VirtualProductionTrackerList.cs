@@ -2,10 +2,8 @@ using static SSRInfo;
 
 using System.Collections.Generic;
 
-using Jalvorix.Smartsuit.Common;
 
 using Studio.Scripts;
-using Studio.Scripts.Utils;
 
 using TMPro;
 

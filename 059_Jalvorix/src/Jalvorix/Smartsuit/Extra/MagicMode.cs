@@ -1,13 +1,9 @@
-using Generated;
 using Smartsuit;
-using Smartspace.Studio;
 using Studio.Scripts.Definitions.Performance;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Posepredictor;
-using Jalvorix.Extra;
 namespace Jalvorix.Smartsuit.Extra
 {
     public class MagicMode : SmartsuitLinked<Smartsuit>

@@ -1,7 +1,6 @@
 using Jalvorix;
 using UnityEngine;
 using Jalvorix.Smartsuit;
-using Jalvorix.Common.Net;
 
 namespace Jalvorix.Smartsuit.Networking {
 /// <summary>

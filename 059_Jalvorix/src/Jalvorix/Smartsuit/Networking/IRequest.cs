@@ -1,6 +1,5 @@
 using System.Net.Sockets;
 using UnityEngine;
-using Jalvorix.Common.Net;
 
 namespace Jalvorix.Smartsuit.Networking {
 /// <summary>

@@ -1,5 +1,4 @@
 using Jalvorix.Smartsuit3.dev.scripts.Shared;
-using Jalvorix.Smartsuit3.Smartsuit.scripts.Shared.UdpData;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,5 +1,3 @@
-using NorreNix.Core;
-using NorreNix.UI;
 
 namespace Jalvorix.Smartsuit.Studio {
 /// <summary>

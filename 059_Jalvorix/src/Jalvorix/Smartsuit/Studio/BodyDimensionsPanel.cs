@@ -4,8 +4,6 @@ namespace Jalvorix.Smartsuit.Studio
     using System.Collections;
     using System.Collections.Generic;
     using Data;
-    using Data.Sources;
-    using Definitions;
     using JetBrains.Annotations;
     using Newtonsoft.Json;
     using NorreNix;

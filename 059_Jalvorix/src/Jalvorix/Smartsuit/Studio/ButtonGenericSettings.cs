@@ -1,6 +1,4 @@
 using System;
-using Studio.Scripts.Enums;
-using Studio.Scripts.UI.Buttons;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Jalvorix.Fentevik;
-using Studio.Scripts.Data;
 using Studio.Scripts.Definitions.Performance;
 using NorreNix;
 using static Jalvorix.Units;

@@ -1,6 +1,4 @@
-using NorreNix.Definitions;
 using NorreNix;
-using Studio.Scripts.Recorder;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,6 +1,4 @@
 using System;
-using Studio.AppManager;
-using Studio.ExtensionMethods;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using NorreNix;
-using NorreNix.Multiuser;
-using Jalvorix.UnityVersionUtils;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
@@ -16,8 +14,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Jalvorix.Smartsuit.Studio.Extensions;
-using Jalvorix.ExtensionMethods;
-using StudioPanels.Rec;
 
 namespace Jalvorix.Smartsuit.Studio
 {

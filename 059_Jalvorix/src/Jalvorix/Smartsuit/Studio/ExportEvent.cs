@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using SQLite4Unity3d;
-using NorreNix.Core;
 
 namespace Jalvorix.Smartsuit.Studio {
 /// <summary>

@@ -1,4 +1,3 @@
-using NorreNix.Interface;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

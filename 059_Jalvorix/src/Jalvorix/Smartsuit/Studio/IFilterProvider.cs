@@ -1,16 +1,11 @@
-using Jalvorix.Smartsuit.Studio.Core;
 using Jalvorix.Smartsuit.Studio.Data;
 using Jalvorix.Smartsuit.Studio.Filters;
-using Jalvorix.Undo.Commands;
 using Jalvorix.UI;
-using Studio.Scripts.Jalvorix.Idents;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static Parameters;
-using Jalvorix.Common;
-using Jalvorix.Village.Data;
 
 namespace Jalvorix.Smartsuit.Studio {
 /// <summary>

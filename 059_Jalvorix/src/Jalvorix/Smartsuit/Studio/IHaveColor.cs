@@ -1,5 +1,3 @@
-using Jalvorix.Data;
-using Jalvorix.Smartsuit.Studio.Core;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio {

@@ -1,16 +1,8 @@
-using Jalvorix.Core;
 using Jalvorix.Smartsuit;
-using Jalvorix.UI.Data;
-using Jalvorix.Utils;
-using Smartsuit.ProgressAction;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using ValidationResult = Jalvorix.Utils.FileName.Validation.ValidationResult;
-using Jalvorix.Common;
-using Jalvorix.Input.VR;
-using Jalvorix.Extensions;
-using Jalvorix.Signals;
 using Jalvorix.UI;
 using static Jalvorix.Signals.Signals;
 using static Parameters;

@@ -1,10 +1,6 @@
 using System;
-using Jalvorix.Data;
-using Jalvorix.Common;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Studio.Core;
 using Jalvorix.Smartsuit.Studio.Data;
-using Jalvorix.Status;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Debug = UnityEngine.Debug;

@@ -1,4 +1,3 @@
-using Jalvorix.Status;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio {

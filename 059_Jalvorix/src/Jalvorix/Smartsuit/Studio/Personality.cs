@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Jalvorix.Smartsuit;
-using NorreNix.Studio.Scripts.GraphPlugin;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
 using static Jalvorix.Smartsuit.BodyModel;
-using StudioFoundation.Store;
 
 namespace Jalvorix.Smartsuit.Studio {
     /// <summary>

@@ -4,7 +4,6 @@ using static Jalvorix.Smartsuit.BodyModel;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
-using StudioFoundation.Store;
 
 namespace Jalvorix.Smartsuit.Studio {
     /// <summary>

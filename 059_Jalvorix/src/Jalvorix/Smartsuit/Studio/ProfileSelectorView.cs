@@ -1,7 +1,4 @@
-using Jalvorix.Smartsuit.Definitions;
 using NorreNix;
-using Studio.Scripts.Definitions.Events;
-using Studio.Scripts.Events;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,10 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using NorreNix;
-using Jalvorix.Structs.Samples;
-using Jalvorix.Ui.Extensions;
 using Jalvorix.Structs;
-using Jalvorix.CsvReading;
 using System;
 using Jalvorix.Smartsuit;
 

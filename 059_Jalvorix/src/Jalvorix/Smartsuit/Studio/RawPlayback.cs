@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalvorix.Interactions.FilterLogic;
-using Jalvorix.Networking;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Networking.Studio;
-using Jalvorix.Smartsuit.Studio.Convert;
 using Jalvorix.Smartsuit.Studio.Filters;
 using NorreNix;
-using Jalvorix.VirtualProduction;
 using FenroVik;
 using Sirenix.OdinInspector;
 using Studio.Scripts.Definitions.Performance;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using NorreNix;
-using NorreNix.Events;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio

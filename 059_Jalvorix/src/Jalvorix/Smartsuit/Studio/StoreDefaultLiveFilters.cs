@@ -1,4 +1,3 @@
-using Studio.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.IO;
 using UnityEngine;
 using System.Text;
 using FFmpeg;
-using Jalvorix.Smartsuit.Studio.Helpers;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,4 +1,3 @@
-using Scripts;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using NorreNix.Definitions;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.EventSystems;

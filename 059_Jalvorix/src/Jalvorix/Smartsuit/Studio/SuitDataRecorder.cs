@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalvorix.Smartsuit.Networking;
 using Jalvorix.Smartsuit.Networking.Studio;
-using Jalvorix.VirtualProduction;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

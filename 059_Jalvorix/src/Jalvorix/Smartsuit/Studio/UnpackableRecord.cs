@@ -1,12 +1,7 @@
 using System.Threading.Tasks;
 using Jalvorix.Smartsuit.Studio.Exporters;
 using Jalvorix.Smartsuit.Studio.Data;
-using Jalvorix.Smartsuit.Offline;
 using NorreNix;
-using Jalvorix.Pipelines;
-using Jalvorix.FPSControllers;
-using Jalvorix.Avatar;
-using Jalvorix.Paths;
 using Sirenix.OdinInspector;
 using Debug = UnityEngine.Debug;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Threading;
-using Studio.Scripts.Advanced.GlovesPanel;
 using UnityEngine;
 using UnityEngine.Video;
 

@@ -1,8 +1,6 @@
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Jalvorix.Common;
-using Jalvorix.Extensions;
 
 namespace Jalvorix.Smartsuit.Studio {
 public enum VrPropType {

@@ -1,5 +1,4 @@
 using Jalvorix.Smartsuit;
-using Studio.Scripts.Definitions.Tools;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio

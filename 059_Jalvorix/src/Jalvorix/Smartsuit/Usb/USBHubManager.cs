@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Jalvorix.Smartsuit.Data;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using Jalvorix.Smartsuit.Data;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
-using Studio.Scripts.Definitions.Actions;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.Serialization;

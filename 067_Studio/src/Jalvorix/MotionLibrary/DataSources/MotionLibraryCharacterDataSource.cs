@@ -1,10 +1,8 @@
 using System;
 using Newtonsoft.Json;
 using Jalvorix.MotionLibrary.DataSources;
-using Jalvorix.MotionLibrary.ForRuntime;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Studio.Scripts.DataSources;
 using UnityEngine;
 
 namespace Jalvorix.MotionLibrary.DataSources {

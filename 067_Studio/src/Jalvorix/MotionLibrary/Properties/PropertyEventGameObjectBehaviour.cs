@@ -1,6 +1,4 @@
 using Studio.Scripts.Properties.PropertyBehaviours;
-using Studio.Scripts.UI.Editor.PropertyDrawers;
-using Studio.Scripts.Utilities;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,5 +1,4 @@
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Network;
 using Jalvorix.Smartsuit.Studio;
 using FenroVik;
 using Studio.Scripts.ActivityBar.ControlPanel;

@@ -1,5 +1,4 @@
 using System.Net;
-using Jalvorix.Settings;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Studio.Scripts.AutoTests;
 using Studio.Scripts.Definitions.Performance;
 using TMPro;
 using UnityEngine;

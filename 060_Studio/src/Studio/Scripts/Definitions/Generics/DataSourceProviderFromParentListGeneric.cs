@@ -4,8 +4,6 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Sirenix.OdinInspector;
 using Studio.Scripts.Definitions.Performance;
-using Studio.Scripts.Utils.Extensions;
-using Studio.Scripts.Utils.Extensions.Linq;
 using UnityEngine;
 
 namespace Studio.Scripts.Definitions.Generics

@@ -7,7 +7,6 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using Valuables;
 using Object = System.Object;
 
 namespace Studio.Scripts.Definitions.Generics

@@ -1,4 +1,3 @@
-using Jalvorix.DebugInterface.Echo;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,10 +1,8 @@
 using System;
-using LinqExtension;
 using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Smartsuit.Studio.UI;
 using Studio.Scripts.Definitions.Performance;
 using TMPro;
-using Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
 

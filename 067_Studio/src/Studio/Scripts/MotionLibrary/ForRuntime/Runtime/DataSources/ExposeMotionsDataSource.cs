@@ -1,7 +1,4 @@
 using Newtonsoft.Json.Linq;
-using Jalvorix.Core;
-using Jalvorix.Json;
-using Jalvorix.Core;
 using Studio.Scripts.Definitions.Generics;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit.Studio;

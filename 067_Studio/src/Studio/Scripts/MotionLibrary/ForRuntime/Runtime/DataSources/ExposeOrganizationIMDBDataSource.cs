@@ -7,7 +7,6 @@ using Sirenix.OdinInspector;
 using Studio.Scripts.Definitions.Generics;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.Variables;
 using UnityEngine;
-using Jalvorix.Json;
 using Jalvorix.MotionLibrary;
 using Studio.Scripts.Definitions.Performance;
 

@@ -7,7 +7,6 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Jalvorix.Json;
 using Jalvorix.MotionLibrary;
 using Studio.Scripts.Definitions.Performance;
 

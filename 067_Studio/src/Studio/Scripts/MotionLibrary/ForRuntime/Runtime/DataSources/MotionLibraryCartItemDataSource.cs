@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.MotionLibrary;
-using Jalvorix.Core;
 using Sirenix.Utilities;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Jalvorix.Json;
-using Jalvorix.Core;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;

@@ -1,5 +1,3 @@
-using Jalvorix.Json;
-using Jalvorix.Core;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;

@@ -1,7 +1,5 @@
 using System;
 using Newtonsoft.Json.Linq;
-using Jalvorix.Json;
-using Jalvorix.Core;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;

@@ -1,4 +1,3 @@
-using Jalvorix.Json;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.MotionLibrary;

@@ -1,6 +1,4 @@
 using Studio.Scripts.Definitions.Generics;
-using Jalvorix.Json;
-using Jalvorix.Core;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.MotionLibrary;

@@ -1,4 +1,3 @@
-using Studio.Scripts.Definitions.Extensions;
 using Jalvorix.Smartsuit.Studio;
 using Sirenix.OdinInspector;
 using UnityEngine;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
-using Studio.Scripts.Extras;
 using UnityEngine;
 using Jalvorix.MotionLibrary;
 using Jalvorix.MotionLibrary.Models;
 using Newtonsoft.Json.Linq;
-using Studio.Scripts.Extras.CustomSerializers;
 
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
   [Serializable]

@@ -5,7 +5,6 @@ using Jalvorix.Smartsuit.Studio;
 using Sirenix.OdinInspector;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Generics;
-using Studio.Scripts.Definitions.Metronome;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources;
 using TMPro;

@@ -1,7 +1,6 @@
 using System;
 using Jalvorix.MotionLibrary;
 using Jalvorix.MotionLibrary.Models;
-using Studio.Scripts.Extras.CustomSerializers;
 using UnityEngine;
 
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {

@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Studio.Helper;
 using UnityEngine;
 
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI 

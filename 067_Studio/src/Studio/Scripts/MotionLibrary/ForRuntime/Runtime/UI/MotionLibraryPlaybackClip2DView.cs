@@ -1,5 +1,4 @@
 using System;
-using Studio.Scripts.Extras;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

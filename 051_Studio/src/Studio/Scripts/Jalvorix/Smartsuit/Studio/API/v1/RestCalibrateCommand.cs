@@ -5,7 +5,6 @@ using Nancy;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.API;
-using Jalvorix.Smartsuit.Statistics;
 
 namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.API.v1
 {
