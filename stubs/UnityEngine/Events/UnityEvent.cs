@@ -46,9 +46,7 @@ namespace UnityEngine.Events
 
         protected void RemoveCall(Delegate call)
         {
-            int i = listeners.FindLastIndex(l => Equals(l, call));
-            if (i >= 0)
-                listeners.RemoveAt(i);
+            listeners.RemoveAll(l => Equals(l, call));
         }
 
         protected Delegate[] Calls()
@@ -110,19 +108,7 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (UnityAction call in Calls())
-                Guard(() => call());
-        }
-
-        internal static void Guard(Action a)
-        {
-            try
-            {
-                a();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+                call();
         }
     }
 
@@ -142,7 +128,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in Calls())
-                UnityEvent.Guard(() => call(arg0));
+                call(arg0);
         }
     }
 
@@ -162,7 +148,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (UnityAction<T0, T1> call in Calls())
-                UnityEvent.Guard(() => call(arg0, arg1));
+                call(arg0, arg1);
         }
     }
 
@@ -182,7 +168,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             foreach (UnityAction<T0, T1, T2> call in Calls())
-                UnityEvent.Guard(() => call(arg0, arg1, arg2));
+                call(arg0, arg1, arg2);
         }
     }
 
@@ -202,7 +188,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
         {
             foreach (UnityAction<T0, T1, T2, T3> call in Calls())
-                UnityEvent.Guard(() => call(arg0, arg1, arg2, arg3));
+                call(arg0, arg1, arg2, arg3);
         }
     }
 }
