@@ -1,5 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem and BaseRaycaster: keeps the selected object, sends select/deselect, and collects hits from the enabled raycasters. It reads no input device.
-using System;
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem and BaseRaycaster: keeps the selected object, sends select/deselect, collects hits from the enabled raycasters and runs its input module each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -139,6 +138,22 @@ namespace UnityEngine.EventSystems
             var results = new List<RaycastResult>();
             RaycastAll(data, results);
             return results.Count > 0;
+        }
+
+        protected virtual void Update()
+        {
+            if (current != this)
+            {
+                return;
+            }
+            foreach (var module in GetComponents<BaseInputModule>())
+            {
+                if (module.IsActive())
+                {
+                    module.Process();
+                    break;
+                }
+            }
         }
 
         protected override void OnEnable()
