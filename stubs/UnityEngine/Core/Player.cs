@@ -34,9 +34,11 @@ namespace UnityEngine.StandIn
             get { return context; }
         }
 
+        // As Unity's player: await continuations come back to the frame loop. A thread that already has
+        // a context (a test runner's) keeps it; a test may install Player.Context itself.
         static void InstallContext()
         {
-            if (SynchronizationContext.Current != context)
+            if (SynchronizationContext.Current == null)
             {
                 context.mainThread = Thread.CurrentThread.ManagedThreadId;
                 SynchronizationContext.SetSynchronizationContext(context);
