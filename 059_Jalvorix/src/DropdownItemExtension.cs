@@ -1,3 +1,4 @@
+using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine.UI;
 

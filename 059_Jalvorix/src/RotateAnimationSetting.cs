@@ -1,3 +1,4 @@
+using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using UnityEngine;
 
