@@ -13,7 +13,7 @@ public class Landscape {
 /// <summary>
 /// Switches landscapes so that at most one is active at a time.
 /// </summary>
-public class LandscapeManager : StudioBehaviour
+public class LandscapeManager : StudioBehavior
 {
 
     public static LandscapeManager I;
