@@ -102,7 +102,12 @@ namespace UnityEngine
             return owner.GetComponentInChildren(type, includeInactive);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
         {
             return owner.GetComponentInChildren<T>(includeInactive);
         }
@@ -112,7 +117,12 @@ namespace UnityEngine
             return owner.GetComponentsInChildren(type, includeInactive);
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return owner.GetComponentsInChildren<T>(includeInactive);
         }
@@ -132,7 +142,12 @@ namespace UnityEngine
             return owner.GetComponentInParent(type, includeInactive);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
+        {
+            return GetComponentInParent<T>(false);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive)
         {
             return owner.GetComponentInParent<T>(includeInactive);
         }
@@ -142,7 +157,12 @@ namespace UnityEngine
             return owner.GetComponentsInParent(type, includeInactive);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T[] GetComponentsInParent<T>()
+        {
+            return GetComponentsInParent<T>(false);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             return owner.GetComponentsInParent<T>(includeInactive);
         }

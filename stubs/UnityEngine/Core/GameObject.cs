@@ -177,7 +177,12 @@ namespace UnityEngine
             return InChildren(type, includeInactive).FirstOrDefault();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
@@ -187,7 +192,12 @@ namespace UnityEngine
             return InChildren(type, includeInactive).ToArray();
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
@@ -208,7 +218,12 @@ namespace UnityEngine
             return InParent(type, includeInactive).FirstOrDefault();
         }
 
-        public T GetComponentInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
+        {
+            return GetComponentInParent<T>(false);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInParent(typeof(T), includeInactive);
         }
@@ -218,7 +233,12 @@ namespace UnityEngine
             return InParent(type, includeInactive).ToArray();
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T[] GetComponentsInParent<T>()
+        {
+            return GetComponentsInParent<T>(false);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             return InParent(typeof(T), includeInactive).Cast<T>().ToArray();
         }
