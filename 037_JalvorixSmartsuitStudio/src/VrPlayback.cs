@@ -75,7 +75,4 @@ namespace Jalvorix.Smartsuit.Studio
             previousFrame = currentFrame;
         }
     }
-
-    [Serializable]
-    public class PlaybackEvent : UnityEvent<PlaybackData> {}
 }

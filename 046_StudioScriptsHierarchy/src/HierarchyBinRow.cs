@@ -11,7 +11,7 @@ namespace Studio.Scripts.Hierarchy
     /// <summary>
     /// Row for a suit group (Bin). Its body model is exposed as Profile for the dimensions editor.
     /// </summary>
-    public class HierarchyBinRow : HierarchyRow<Bin>, IHaveBodyModel
+    public class HierarchyBinRow : HierarchyRow<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin>, IHaveBodyModel
     {
         [Serializable]
         public struct UI

@@ -9,7 +9,7 @@ namespace Studio.Scripts.Hierarchy
     /// <summary>
     /// Row for one glove, with an icon for the left or the right hand.
     /// </summary>
-    public class HierarchySmartGlovesRow : HierarchyRow<SmartGloves>, ISmartGlovesProvider
+    public class HierarchySmartGlovesRow : HierarchyRow<global::Jalvorix.Smartsuit.Studio.SmartGloves>, ISmartGlovesProvider
     {
         [Serializable]
         public struct UI
@@ -37,6 +37,6 @@ namespace Studio.Scripts.Hierarchy
             return _ui.IconRightHand;
         }
 
-        public SmartGloves Gloves => Value;
+        public global::Jalvorix.Smartsuit.Studio.SmartGloves Gloves => Value;
     }
 }

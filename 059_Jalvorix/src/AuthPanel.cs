@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// progress overlay, cancelling, and the Enter key. Subclasses supply Context and the submit
 /// action.
 /// </summary>
-public abstract class AuthPanel : NorreNix.StudioPanel {
+public abstract class AuthPanel : StudioPanel {
     public CognitoHelper cognito;
     public AuthFormInputVariable formInput;
     public GameObject inputForm;

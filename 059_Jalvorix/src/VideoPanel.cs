@@ -3,7 +3,6 @@ using NorreNix;
 using Studio.Scripts.Jalvorix.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ButtonState = NorreNix.Misc.ButtonState;
 using Time = UnityEngine.Time;
 
 

@@ -85,6 +85,3 @@ public class AnimationFloatBehaviour : MonoBehaviour, IHaveAnimation
         ToValue(_expectedValue);
     }
 }
-
-[System.Serializable]
-public class UnityEventFloat : UnityEvent<float> { }

@@ -16,7 +16,7 @@ namespace Studio.Scripts.Face.Recorder
         /// pointers so ReadBins can seek to it. Layout: 20-byte tag, int version, int count, then
         /// per bin 40-byte uid, 40-byte name, colour bytes and fourteen floats.
         /// </summary>
-        public static void WriteBins(string filepath, IReadOnlyList<Bin> bins)
+        public static void WriteBins(string filepath, IReadOnlyList<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> bins)
         {
             long binPointer = 0;
 
@@ -91,7 +91,7 @@ namespace Studio.Scripts.Face.Recorder
         /// startOffset must be the value WriteBins stored; an offset equal to the file length means
         /// no bins were written.
         /// </summary>
-        public static IList<Bin> ReadBins(string filepath, long startOffset)
+        public static IList<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> ReadBins(string filepath, long startOffset)
         {
             var bins = new List<Bin>();
 

@@ -31,7 +31,7 @@ namespace Studio.Scripts.Live.Serializers
         /// Bins come from the parents of live actors, faces and gloves, so a bin with none of these
         /// children is never sent; the global live override gates the whole set.
         /// </summary>
-        private static List<Bin> GetLiveBins(StudioInputData inputData)
+        private static List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> GetLiveBins(StudioInputData inputData)
         {
             var elements = new List<IHierarchyElement>();
             //Live
@@ -45,7 +45,7 @@ namespace Studio.Scripts.Live.Serializers
             // If the override hides live, the list is empty and no live bins are returned.
             return GetBins(elements);
         }
-        private static List<Bin> GetPlaybackBins(StudioInputData inputData)
+        private static List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> GetPlaybackBins(StudioInputData inputData)
         {
             var elements = new List<IHierarchyElement>();
             
@@ -63,7 +63,7 @@ namespace Studio.Scripts.Live.Serializers
         /// A bin that parents several elements (suit, face and gloves) appears once, and elements
         /// without a Bin parent are skipped.
         /// </summary>
-        private static List<Bin> GetBins(List<IHierarchyElement> hierarchyElements)
+        private static List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> GetBins(List<IHierarchyElement> hierarchyElements)
         {
             var binList = new List<Bin>();
 			
@@ -88,7 +88,7 @@ namespace Studio.Scripts.Live.Serializers
         /// Playback bins come first, then live ones; a bin reachable from both lists would appear
         /// twice, since no duplicate check spans the two.
         /// </summary>
-        private static List<Bin> GetAllActiveBins(StudioInputData inputData)
+        private static List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> GetAllActiveBins(StudioInputData inputData)
         {
             List<Bin> bins = GetPlaybackBins(inputData);
             bins.AddRange(GetLiveBins(inputData));
@@ -181,7 +181,7 @@ namespace Studio.Scripts.Live.Serializers
         /// Body comes from the suit if there is one, otherwise from the gloves' body; with neither,
         /// body stays null while hasBody is false.
         /// </summary>
-        private static ActorFrame CreateActorFrame(Bin bin)
+        private static ActorFrame CreateActorFrame(global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin bin)
         {
             ActorFrame actorFrame = new ActorFrame
             {

@@ -39,7 +39,7 @@ namespace Studio.Scripts.Hierarchy.Events {
         private bool _previousHasSuit;
         private bool _previousHasBin;
 
-        private Bin _previousBin;
+        private global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin _previousBin;
         private Definitions.Face.Face _previousFace;
         private SmartsuitStudioActor _previousActor;
 
@@ -81,7 +81,7 @@ namespace Studio.Scripts.Hierarchy.Events {
         /// Resolves the bin for a bin itself, or for a suit actor or face whose direct parent is a
         /// bin; anything else gives null.
         /// </summary>
-        private static Bin GetBin(IHierarchyElement element) {
+        private static global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin GetBin(IHierarchyElement element) {
             switch (element) {
                 case Bin answer:
                     return answer;

@@ -25,7 +25,7 @@ namespace Studio.Scripts.ActivityBar.Profile
         /// <summary>
         /// Null when no bin wraps this profile.
         /// </summary>
-        public Bin MyBin => _bins.FindWrapped(Value);
+        public global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin MyBin => _bins.FindWrapped(Value);
 
         #region IHaveSerializedProperty
 

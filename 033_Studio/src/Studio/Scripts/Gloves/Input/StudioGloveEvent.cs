@@ -9,7 +9,7 @@ namespace Studio.Scripts.Gloves.Input
     /// </summary>
     [CreateAssetMenu(fileName = "StudioEventGlove.Asset", menuName = "Studio/Events/Glove", order = 0)]
     [System.Serializable]
-    public class StudioGloveEvent : StudioEventBaseArgs1<SmartGloves>
+    public class StudioGloveEvent : StudioEventBaseArgs1<global::Jalvorix.Smartsuit.Studio.SmartGloves>
     {
     }
 }

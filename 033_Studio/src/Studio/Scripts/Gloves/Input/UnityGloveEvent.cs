@@ -7,7 +7,7 @@ namespace Studio.Scripts.Gloves.Input
     /// Concrete subclass so a SmartGloves UnityEvent can be serialized and edited in the inspector.
     /// </summary>
     [System.Serializable]
-    public class UnityGloveEvent : UnityEvent<SmartGloves>
+    public class UnityGloveEvent : UnityEvent<global::Jalvorix.Smartsuit.Studio.SmartGloves>
     {
     }
 }

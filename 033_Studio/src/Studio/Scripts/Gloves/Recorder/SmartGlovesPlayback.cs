@@ -122,7 +122,7 @@ namespace Studio.Scripts.Gloves.Recorder
             }
         }
 
-        static private void ApplyGloves(SmartGloves smartGloves, SmartGlovesRaw smartGlovesRaw)
+        static private void ApplyGloves(global::Jalvorix.Smartsuit.Studio.SmartGloves smartGloves, SmartGlovesRaw smartGlovesRaw)
         {
             smartGloves.RawData = smartGlovesRaw;
             smartGloves.PoseHandSkeleton();

@@ -21,7 +21,7 @@ namespace Studio.Scripts.Gloves.Recorder
             _glovesRecordings.Clear();
         }
 
-        public void OnNewGloves(SmartGloves gloves)
+        public void OnNewGloves(global::Jalvorix.Smartsuit.Studio.SmartGloves gloves)
         {
             // Frames are dropped unless recording is active and the glove has a parent.
             if (!_recording) return;

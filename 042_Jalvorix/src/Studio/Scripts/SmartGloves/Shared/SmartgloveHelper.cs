@@ -13,7 +13,7 @@ namespace Studio.Scripts.SmartGloves.Shared
         /// Returns without change when the glove has no bone tree. Only the lower arm takes a world
         /// rotation; the hand and its children take local rotations.
         /// </summary>
-        public static void ApplyGloveToSkeleton(SmartGloves glove, Transform hand, Transform lowerArm, bool useGloveArmRotation = false)
+        public static void ApplyGloveToSkeleton(global::Jalvorix.Smartsuit.Studio.SmartGloves glove, Transform hand, Transform lowerArm, bool useGloveArmRotation = false)
         {
             if (glove.BoneBase == null)
                 return;
@@ -31,7 +31,7 @@ namespace Studio.Scripts.SmartGloves.Shared
         /// Turns every rotation alignment about the vertical so the hand's flattened forward points
         /// along -X for a right glove and +X for a left glove.
         /// </summary>
-        public static void ForwardCalibration(SmartGloves glove)
+        public static void ForwardCalibration(global::Jalvorix.Smartsuit.Studio.SmartGloves glove)
         {
             var forward = glove.BoneBase.children[0].Rotation * Vector3.forward;
 
@@ -48,7 +48,7 @@ namespace Studio.Scripts.SmartGloves.Shared
                 glove.rotationalignments[i] = dir * glove.rotationalignments[i];
         }
 
-        public static void DoCollisions (SmartGloves glove, Transform hand)
+        public static void DoCollisions (global::Jalvorix.Smartsuit.Studio.SmartGloves glove, Transform hand)
         {
             if (glove.UseCollisions)
                 hand.SendMessage("DoCollisions");

@@ -20,7 +20,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
         [SerializeField] private DataSourceActors playbackActors;
         [SerializeField] private DataSourceSmartGloves liveGloves;
         [SerializeField] private DataSourceSmartGloves playbackGloves;
-        private readonly List<Bin> bins = new();
+        private readonly List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin> bins = new();
 
         /// <summary>
         /// Only live actors and live gloves trigger a rebuild directly; playback changes arrive
@@ -108,7 +108,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
             }
         }
 
-        public DiagnosticsProfile FindProfile(Bin bin)
+        public DiagnosticsProfile FindProfile(global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin bin)
         {
             foreach (var profile in Data)
             {
@@ -134,7 +134,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
             return null;
         }
 
-        public DiagnosticsProfile FindProfile(SmartGloves smartGloves)
+        public DiagnosticsProfile FindProfile(global::Jalvorix.Smartsuit.Studio.SmartGloves smartGloves)
         {
             foreach (var profile in Data)
             {
@@ -155,7 +155,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
             return actors;
         }
 
-        private List<SmartGloves> GetAllGloves()
+        private List<global::Jalvorix.Smartsuit.Studio.SmartGloves> GetAllGloves()
         {
             var gloves = new List<SmartGloves>();
             gloves.AddRange(liveGloves.Data);

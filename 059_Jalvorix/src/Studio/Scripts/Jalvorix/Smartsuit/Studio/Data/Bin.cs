@@ -57,7 +57,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
         /// </summary>
         public string PositionId => Children.DataList.FirstOrDefault(e => e.Element is SmartsuitStudioActorValuable)?.Element is SmartsuitStudioActorValuable sa ? sa.hubID : "";
 
-        public Face BinFace => Children.DataList.FirstOrDefault(e => e.Element is Face)?.Element as Face;
+        public global::Studio.Scripts.Definitions.Face.Face BinFace => Children.DataList.FirstOrDefault(e => e.Element is Face)?.Element as Face;
 
         public SmartsuitStudioActorValuable BinSuit => Children.DataList.FirstOrDefault(e => e.Element is SmartsuitStudioActorValuable)?.Element as SmartsuitStudioActorValuable;
 
@@ -263,7 +263,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
             }
         }
 
-        public List<SmartGloves> GetSmartGloves()
+        public List<global::Jalvorix.Smartsuit.Studio.SmartGloves> GetSmartGloves()
         {
             List<SmartGloves> childGloves = new List<SmartGloves>();
             foreach (RowElementWrapper rowElement in Children)
