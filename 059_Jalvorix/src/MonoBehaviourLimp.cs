@@ -1,3 +1,4 @@
+using IKLimp = Jalvorix.MotionLibrary.IKLimp;
 using Jalvorix;
 using UnityEngine;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+using IKLimp = Jalvorix.MotionLibrary.IKLimp;
 using UnityEngine;
 
 using System;
@@ -70,6 +71,18 @@ public class Puppet
         RightFoot = 19,
         RightToe = 20,
         Root = 21,
+        // Names the stick builder (Mocap_ActorSticks) uses for the bones above.
+        Hips = Hip,
+        Spine = Stomach,
+        UpperLegLeft = LeftThigh,
+        LowerLegLeft = LeftShin,
+        FootLeft = LeftFoot,
+        ToesLeft = LeftToe,
+        UpperLegRight = RightThigh,
+        LowerLegRight = RightShin,
+        FootRight = RightFoot,
+        ToesRight = RightToe,
+        LastBone = Root,
     }
 
     private enum ikLimp
