@@ -6,9 +6,10 @@ namespace Jalvorix.Smartsuit
     /// <summary>
     /// Where the suit is: latitude, longitude, the earth's magnetic field and gravity. On the wire
     /// it is 4 header bytes and then the five floats, in the order SmartsuitHubInfo ends with.
+    /// A struct like SmartsuitHubInfo, so a suit that has not answered yet reads as zeros.
     /// </summary>
     [Serializable]
-    public class SmartsuitGeoInfo
+    public struct SmartsuitGeoInfo
     {
         public float latitude;
         public float longitude;
@@ -16,12 +17,12 @@ namespace Jalvorix.Smartsuit
         public float earthMagFieldZ;
         public float gravity;
 
-        private byte[] header = new byte[4];
+        private byte[] header;
 
         public static SmartsuitGeoInfo Parse(byte[] data)
         {
             int offset = 4;
-            var info = new SmartsuitGeoInfo();
+            var info = new SmartsuitGeoInfo { header = new byte[4] };
             Buffer.BlockCopy(data, 0, info.header, 0, 4);
             info.latitude = BitConverter.ToSingle(data, offset);
             info.longitude = BitConverter.ToSingle(data, offset + 4);
@@ -43,7 +44,7 @@ namespace Jalvorix.Smartsuit
         {
             byte[] bytes = new byte[24];
             int offset = 0;
-            header.AddToBuffer(bytes, ref offset);
+            (header ?? new byte[4]).AddToBuffer(bytes, ref offset);
             offset = 4;
             latitude.AddToBuffer(bytes, ref offset);
             longitude.AddToBuffer(bytes, ref offset);
