@@ -9,6 +9,7 @@ using Studio.Scripts.Live.Preset;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.Analytics;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Analytics
 {

@@ -1,6 +1,7 @@
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Jalvorix.Smartsuit.Studio;
 
 namespace Jalvorix.Zalvolin.Studio
 {

@@ -6,6 +6,7 @@ using Studio.Scripts.Face.Shared;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
+using Studio.Scripts.Live.Serializers;
 
 namespace Studio.Scripts.Live
 {

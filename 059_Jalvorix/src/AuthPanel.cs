@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 /// <summary>
 /// Base for each sign-in step panel. It handles validation, timed error and tooltip clearing, the

@@ -1,5 +1,6 @@
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
+using Jalvorix.Smartsuit;
 
 /// <summary>
 /// Returns the same preset arrays for any path, empty by default, so no disk access happens.

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Jalvorix.Smartsuit;
 using Jalvorix.UI;
 using UnityEngine.UI;
+using Jalvorix.MotionLibrary;
 
 /// <summary>
 /// Runs Initiate once for each limp, then Solve every frame, in array order.

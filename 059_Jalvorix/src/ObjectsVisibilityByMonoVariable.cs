@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
-using Variable = Jalvorix.Smartsuit.Studio.Variable;
 
 [ExecuteInEditMode]
 public class ObjectsVisibilityByMonoVariable : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using NorreNix;
 using UnityEngine;
-using Variable = Jalvorix.Smartsuit.Studio.Variable;
 
 [ExecuteInEditMode]
 public class ObjectsVisibilityTransitionByBool : MonoBehaviour

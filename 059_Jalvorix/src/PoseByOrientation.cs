@@ -1,5 +1,4 @@
 using UnityEngine;
-using static Jalvorix.Smartsuit.Kinematics.Sono;
 
 // attempt to blend more controlled poses using orientations (direction vectors) of 
 // spaces and targets.

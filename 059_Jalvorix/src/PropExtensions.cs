@@ -1,5 +1,6 @@
 using static SSRInfo;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 public static class PropExtensions
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System;
+using Jalvorix.MotionLibrary;
 
 [System.Serializable] 
 public class Puppet 

@@ -2,6 +2,7 @@ using System;
 using Jalvorix.Smartsuit;
 using NorreNix;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// Drives the rig's bone rotations from individual sensor addresses. Some bones are averaged from

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Studio.Scripts.Definitions.Performance;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// A button cycling through a list of states. Each state sets an icon, colour and tooltip and runs

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using Jalvorix.Smartsuit.Studio;
 
 [System.Serializable]
 public struct PlaybackData

@@ -5,6 +5,7 @@ using Studio.Scripts.Definitions.Valuables;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// Computes world poses for props: tracked props follow their VR tracker, and untracked props are

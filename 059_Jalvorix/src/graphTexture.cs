@@ -1,5 +1,4 @@
 using UnityEngine;
-using Materials = Jalvorix.Input.Materials;
 
 /// <summary>
 /// A scrolling line graph. Each column is one time step, and the draw offset makes the newest

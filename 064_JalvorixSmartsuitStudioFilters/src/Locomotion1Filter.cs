@@ -5,7 +5,6 @@ using UnityEngine;
 using VRExtension;
 
 using static SkeletonMapping;
-using static Constraints;
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
 

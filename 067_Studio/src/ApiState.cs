@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Jalvorix.MotionLibrary.UnityAPI.Models;
 using static Currency;
 using UnityEngine.Pool;
+using Jalvorix.MotionLibrary;
 
 /// <summary>
 /// Holds the account state: memberships, organizations, orders, entitlements and currency, which

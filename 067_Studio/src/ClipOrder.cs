@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit;
+using Jalvorix.MotionLibrary;
 
     /// <summary>
     /// An order with its clips, built from JSON. The order id is the lookup key.

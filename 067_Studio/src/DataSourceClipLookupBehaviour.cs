@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using Jalvorix.MotionLibrary;
 
 [Serializable]
 internal class DataSourceClipLookupBehaviour : DataSourceLookupBehaviour<MotionLibraryClip>

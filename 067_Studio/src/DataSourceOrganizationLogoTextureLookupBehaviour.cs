@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Jalvorix.MotionLibrary;
 
 [Serializable]
 internal class DataSourceOrganizationLogoTextureLookupBehaviour : DataSourceLookupBehaviour<MotionLibraryOrganization>

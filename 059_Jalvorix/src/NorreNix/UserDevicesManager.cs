@@ -7,6 +7,7 @@ using Debug = UnityEngine.Debug;
 using Environment = System.Environment;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit3.dev.scripts.Shared;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace NorreNix
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using static Jalvorix.Signals.Signals;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using UnityEngine;
 using UnityEngine.Networking;
+using Jalvorix.Smartsuit.Studio;
 
 namespace Jalvorix.MotionLibrary
 {

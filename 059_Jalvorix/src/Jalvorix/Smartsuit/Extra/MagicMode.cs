@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit;
 namespace Jalvorix.Smartsuit.Extra
 {
     public class MagicMode : SmartsuitLinked<Smartsuit>

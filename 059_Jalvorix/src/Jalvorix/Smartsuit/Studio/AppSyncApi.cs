@@ -9,6 +9,7 @@ using TeamSharingMQTTnet.Client;
 using TeamSharingMQTTnet;
 using TeamSharingMQTTnet.ManagedClient;
 using System.Text;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Studio
 {

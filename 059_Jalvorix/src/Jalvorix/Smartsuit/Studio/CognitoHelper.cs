@@ -7,6 +7,7 @@ using Amazon.Extensions.CognitoAuthentication;
 using Amazon.Runtime;
 using System.Collections.Generic;
 using System.Threading;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using System.Security.Cryptography;
 using UnityEngine.Scripting;
+using NorreNix;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static Parameters;
 
 namespace Jalvorix.Smartsuit.Studio {
 /// <summary>

@@ -2,10 +2,7 @@ using Jalvorix.Smartsuit;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ValidationResult = Jalvorix.Utils.FileName.Validation.ValidationResult;
 using Jalvorix.UI;
-using static Jalvorix.Signals.Signals;
-using static Parameters;
 
 namespace Jalvorix.Smartsuit.Studio {
 /// <summary>

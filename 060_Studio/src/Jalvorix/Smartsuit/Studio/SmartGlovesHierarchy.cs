@@ -1,5 +1,6 @@
 using Studio.Scripts.Hierarchy;
 using UnityEngine;
+using Studio.Scripts.Definitions.Valuables;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 namespace Studio.Scripts.Jalvorix.Smartsuit.Studio
 {

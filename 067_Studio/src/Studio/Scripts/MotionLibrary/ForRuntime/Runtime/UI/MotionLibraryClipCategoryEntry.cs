@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Studio.Scripts.Definitions;
 
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
     /// <summary>
