@@ -184,7 +184,6 @@ namespace UnityEngine
 
     public class AnimationClip : Motion
     {
-        public float frameRate = 60f;
     }
 
     // Legacy Animation component: remembers which clip was asked for; plays nothing.

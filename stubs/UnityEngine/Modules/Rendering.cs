@@ -16,7 +16,6 @@ namespace UnityEngine
         Material[] _materials = new Material[0];
         bool _instanced;
         MaterialPropertyBlock _block;
-        public bool isVisible;
 
         public bool enabled
         {
