@@ -76,6 +76,4 @@ namespace Jalvorix.Smartsuit.Studio
         }
     }
 
-    [Serializable]
-    public class PlaybackEvent : UnityEvent<PlaybackData> {}
 }

@@ -85,7 +85,7 @@ public class BodyModelSerializer4
 		{
 			try
 			{
-				if (!StudioSerializer.SameMagic(reader.ReadBytes(profiles_magic_number.Length), profiles_magic_number))
+				if (!NorreNix.StudioSerializer.SameMagic(reader.ReadBytes(profiles_magic_number.Length), profiles_magic_number))
 				{
 					Debug.LogError("Invalid file format");
 					return BodyModel.Default();

@@ -43,7 +43,7 @@ public class RecInfo
   /// <summary>
   /// props in the client that were recorded.
   /// </summary>
-  public List<Prop> props = new List<Prop>();
+  public List<Jalvorix.Smartsuit.Studio.Prop> props = new List<Jalvorix.Smartsuit.Studio.Prop>();
 
   /// <summary>
   /// original data kept in memory, before serialization it going to private files
@@ -305,7 +305,7 @@ public class RecInfo
   /// <summary>
   /// store clones of the live props, marked as playback.
   /// </summary>
-  public void SaveProps(IEnumerable<Prop> liveProps)
+  public void SaveProps(IEnumerable<Jalvorix.Smartsuit.Studio.Prop> liveProps)
   {
     props.Clear();
     liveProps.ForeachAct(p =>
@@ -452,7 +452,7 @@ public class RecInfo
   /// <param name="directory"></param>
   /// <param name="baseFileName"></param>
   /// <returns></returns>
-  public static RecInfo Create(string directory, IEnumerable<Prop> props, string baseFileName = "take-1")
+  public static RecInfo Create(string directory, IEnumerable<Jalvorix.Smartsuit.Studio.Prop> props, string baseFileName = "take-1")
   {
     RecInfo info = new RecInfo();
     // The name is made unique in the directory, then the extension is stripped; Replace removes

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using Unity.Jobs;
-using Logger = Jalvorix.Logger;
 using System.Linq;
 using Jalvorix.Smartsuit;
 using NorreNix;

@@ -183,7 +183,7 @@ public class RecordingSerializer10
 					for (int propIndex = 0; propIndex < numOfProps; propIndex++)
 					{
 
-						Prop prop = new Prop();
+						Jalvorix.Smartsuit.Studio.Prop prop = new Jalvorix.Smartsuit.Studio.Prop();
 						// Prop strings use the same Int32 length prefix, written from ASCII bytes.
 						// Non-ASCII characters become '?' on write.
 						int nameLength = reader.ReadInt32();
@@ -192,7 +192,7 @@ public class RecordingSerializer10
 						int uuidLength = reader.ReadInt32();
 						prop.uuid = Encoding.ASCII.GetString(reader.ReadBytes(uuidLength));
 
-						prop.VisibilityState = reader.ReadBoolean() ? Prop.Visibility.VISIBLE : Prop.Visibility.HIDDEN;
+						prop.VisibilityState = reader.ReadBoolean() ? Jalvorix.Smartsuit.Studio.Prop.Visibility.VISIBLE : Jalvorix.Smartsuit.Studio.Prop.Visibility.HIDDEN;
 						/*forward*/
 						reader.ReadBoolean();
 
@@ -467,7 +467,7 @@ public class RecordingSerializer10
 				writer.Write(rec.props.Count);
 
 				//write props
-				foreach (Prop p in rec.props)
+				foreach (Jalvorix.Smartsuit.Studio.Prop p in rec.props)
 				{
 					byte[] bodyname = Encoding.ASCII.GetBytes(p.name);
 					writer.Write(bodyname.Length);

@@ -192,7 +192,7 @@ public class RecordingSerializer11
                     int propsCount = ReadCount(reader, 98);
                     for (int propIndex = 0; propIndex < propsCount; propIndex++)
                     {
-                        var prop = new Prop();
+                        var prop = new Jalvorix.Smartsuit.Studio.Prop();
                         int nameLength = ReadCount(reader, 1);
                         prop.name = Encoding.ASCII.GetString(reader.ReadBytes(nameLength));
                         int uuidLength = ReadCount(reader, 1);

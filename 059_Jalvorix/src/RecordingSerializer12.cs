@@ -190,7 +190,7 @@ public class RecordingSerializer12
                 int propsCount = reader.ReadInt32();
                 for (int i = 0; i < propsCount; i++)
                 {
-                    Prop prop = new Prop();
+                    Jalvorix.Smartsuit.Studio.Prop prop = new Jalvorix.Smartsuit.Studio.Prop();
                     int nameSize = reader.ReadInt32();
                     prop.name = System.Text.Encoding.ASCII.GetString(reader.ReadBytes(nameSize));
 
@@ -470,7 +470,7 @@ public class RecordingSerializer12
 
             Debug.LogError("Writing props " + rec.props.Count);
             writer.Write(rec.props.Count);
-            foreach (Prop prop in rec.props)
+            foreach (Jalvorix.Smartsuit.Studio.Prop prop in rec.props)
             {
                 // Strings are written as an ASCII byte length followed by the bytes, so the prefix
                 // counts bytes rather than characters.

@@ -5,7 +5,6 @@ using UnityEngine;
 using System.Linq;
 using System.Text;
 using Jalvorix.Smartsuit;
-using Jalvorix.Access;
 using NorreNix;
 using UnityEngine.Rendering;
 using Jalvorix.Smartsuit.Studio;
@@ -250,7 +249,7 @@ public class RecordingSerializer13
                         int props_num = reader.ReadInt32();
                         for (int n = 0; n < props_num; n++)
                         {
-                            Prop prop = new Prop();
+                            Jalvorix.Smartsuit.Studio.Prop prop = new Jalvorix.Smartsuit.Studio.Prop();
                             // Each prop string is an Int32 byte length followed by that many ASCII
                             // bytes.
                             Int32 proname_length = reader.ReadInt32();
@@ -259,7 +258,7 @@ public class RecordingSerializer13
                             prop.uuid = Encoding.ASCII.GetString(reader.ReadBytes(uuid_length));
                             // The first flag maps true to ShowOutsideHmd and false to Hidden; the
                             // second flag is consumed but not used.
-                            prop.VisibilityState = reader.ReadBoolean() ? Prop.Visibility.ShowOutsideHmd : Prop.Visibility.Hidden;
+                            prop.VisibilityState = reader.ReadBoolean() ? Jalvorix.Smartsuit.Studio.Prop.Visibility.ShowOutsideHmd : Jalvorix.Smartsuit.Studio.Prop.Visibility.Hidden;
                             reader.ReadBoolean();
                             prop.profile = new Jalvorix.Smartsuit.Studio.PropProfile();
                             Int32 propname_length = reader.ReadInt32();

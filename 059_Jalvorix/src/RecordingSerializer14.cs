@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Jalvorix.Smartsuit;
-using Jalvorix.Access;
 using NorreNix;
 using UnityEngine.Rendering;
 

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Newtonsoft.Json;
-using Jalvorix.Core;
 using Jalvorix.Smartsuit;
-using Jalvorix.Systems;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using TMPro;
 using UnityEngine;
-using CalibrationPose = Jalvorix.Smartsuit.Studio.CalibrationPose;
 
 /// <summary>
 /// Reads and writes file version 7 recordings: a shared header, then one block per suit. Read and

@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using TMPro;
 using UnityEngine;
-using CalibrationPose = Jalvorix.Smartsuit.Studio.CalibrationPose;
 
 /// <summary>
 /// Reads and writes file version 8 recordings. The layout matches version 7, except that each

@@ -17,6 +17,7 @@ namespace NorreNix
     public class StudioSerializer_v1_1 : StudioSerializer_v1_0 {
         static readonly byte os_version = 5;
         protected const byte file_version = 2;
+        public new const int recordingVersion = file_version;
         /// <summary>
         /// The stream opens in Append mode, so an existing file at path is not cleared and the new
         /// recording is written after its current content.

@@ -26,6 +26,7 @@ namespace NorreNix
 
         // Recording data
         protected const byte file_version = 3;
+        public new const int recordingVersion = file_version;
 
         public static void WriteBodyModel(string path, BodyModel profile)
         {

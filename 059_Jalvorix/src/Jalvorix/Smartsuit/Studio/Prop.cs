@@ -197,5 +197,13 @@ namespace Jalvorix.Smartsuit.Studio
 
         //Ghost
         public int VisibilityState { get; set; } = 2;
+
+        /// <summary>
+        /// VisibilityState values the recordings store as one flag: shown (2) or hidden (0).
+        /// </summary>
+        public static class Visibility
+        {
+            public const int HIDDEN = 0, Hidden = 0, VISIBLE = 2, ShowOutsideHmd = 2;
+        }
     }
 }
