@@ -75,5 +75,4 @@ namespace Jalvorix.Smartsuit.Studio
             previousFrame = currentFrame;
         }
     }
-
 }

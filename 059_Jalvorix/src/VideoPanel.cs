@@ -1,11 +1,8 @@
 using Jalvorix;
 using NorreNix;
-using NorreNix.Misc;
-using Studio.Scripts.Jalvorix.Common;
 using Studio.Scripts.Jalvorix.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ButtonState = NorreNix.Misc.ButtonState;
 using Time = UnityEngine.Time;
 
 

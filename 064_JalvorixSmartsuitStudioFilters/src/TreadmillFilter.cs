@@ -1,5 +1,4 @@
-using Jalvorix.Colors;
-using Jalvorix.Settings;
+using static Jalvorix.Colors;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Canvas, CanvasGroup and RectTransformUtility (namespace UnityEngine) and UnityEngine.UI's CanvasScaler and GraphicRaycaster: a screen-space root canvas covers the screen at its scale factor, and the raycaster hits the raycast-target graphics under the pointer; nothing is drawn.
+// Stand-in for Unity's Canvas, CanvasGroup and RectTransformUtility (namespace UnityEngine) and UnityEngine.UI's CanvasScaler, GraphicRaycaster, Mask, Shadow and Outline: a screen-space root canvas covers the screen at its scale factor, the raycaster hits the raycast-target graphics under the pointer inside their masks; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -74,11 +74,6 @@ namespace UnityEngine
                 }
                 return root;
             }
-        }
-
-        public Rect pixelRect
-        {
-            get { return new Rect(0, 0, Screen.width, Screen.height); }
         }
 
         // As Unity drives it: a root overlay canvas is centred on the screen, sized to the screen divided by its scale.
