@@ -127,9 +127,9 @@ namespace Studio.Scripts.Live
         /// </summary>
         public static int AppendVector3(this byte[] destination, Vector3Frame val, int offset)
         {
-            offset = destination.AppendFloat(val.x, offset);
-            offset = destination.AppendFloat(val.y, offset);
-            offset = destination.AppendFloat(val.z, offset);
+            offset = ByteArrayExtension.AppendFloat(destination, val.x, offset);
+            offset = ByteArrayExtension.AppendFloat(destination, val.y, offset);
+            offset = ByteArrayExtension.AppendFloat(destination, val.z, offset);
             return offset;
         }
 

@@ -13,7 +13,9 @@ namespace Studio.Scripts.Modal
     public enum ModalIdentity
     {
         FORWARD_SINGLE_RECIPIENT_RESTRICTION,
-        FORWARD_SINGLE_INTEGRATION_RESTRICTION
+        FORWARD_SINGLE_INTEGRATION_RESTRICTION,
+        AlertModal,
+        OkayCancel
     }
     public interface IModalManager {
         void DontShowAgain ();

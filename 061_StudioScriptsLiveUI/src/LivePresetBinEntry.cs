@@ -27,7 +27,7 @@ namespace Studio.Scripts.Live.UI
         }
 
         public string Name => Value.Name;
-        public StudioDataSource<LivePreset.LivePreset> PresetSource => Value.PresetSource;
+        public StudioDataSource<LivePreset> PresetSource => Value.PresetSource;
         
         public void CreatePreset() => Value.CreateNewPreset();
 

@@ -31,7 +31,7 @@ namespace Studio.Scripts.Face.Input
         }
     }
 
-    public class JalvorixFaceNetworkInput : Jalvorix.Smartsuit3.dev.scripts.Shared.UDPReceiver,
+    public class JalvorixFaceNetworkInput : global::Jalvorix.Smartsuit3.dev.scripts.Shared.UDPReceiver,
         Shared.IRemoteCommunication
     {
         [field: SerializeField] private IntVariable _commandPort;

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
-using Studio.Scripts.SnapSave;
 using UnityEngine;
-using License = Studio.Scripts.Accounts.License;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Live.Preset {
 	/// <summary>

@@ -10,6 +10,8 @@ using Debug = UnityEngine.Debug;
 
 namespace Studio.Scripts.Live.Serializers
 {
+    using Bin = global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
+    using SmartGloves = global::Jalvorix.Smartsuit.Studio.SmartGloves;
     /// <summary>
     /// Builds the outgoing JSON frame model from the studio scene: visible bins become actors and
     /// visible props are appended, with playback and live read from the same input.

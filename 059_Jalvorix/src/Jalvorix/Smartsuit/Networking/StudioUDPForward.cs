@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Jalvorix.Smartsuit.Studio.Geometry;
 using UnityEngine;
 
 namespace Studio.Scripts.Definitions.Face
