@@ -34,9 +34,11 @@ namespace UnityEngine.StandIn
             get { return context; }
         }
 
+        // As Unity's player: await continuations come back to the frame loop. A thread that already has
+        // a context (a test runner's) keeps it; a test may install Player.Context itself.
         static void InstallContext()
         {
-            if (SynchronizationContext.Current != context)
+            if (SynchronizationContext.Current == null)
             {
                 context.mainThread = Thread.CurrentThread.ManagedThreadId;
                 SynchronizationContext.SetSynchronizationContext(context);
@@ -98,6 +100,8 @@ namespace UnityEngine.StandIn
                 Tick();
             bool finished = co == null || co.done;
             DestroyNow(host.gameObject);
+            if (co != null && co.error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(co.error).Throw();
             return finished;
         }
 
@@ -628,6 +632,7 @@ namespace UnityEngine.StandIn
                 }
                 catch (Exception e)
                 {
+                    co.error = e;
                     Debug.LogException(e);
                     Finish(co);
                     return;
