@@ -1,4 +1,5 @@
 using System;
+using Jalvorix.MotionLibrary;
 using System.Collections.Generic;
 using Jalvorix.MotionLibrary.UnityAPI.Models;
 using static Currency;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Jalvorix.MotionLibrary;
 using UnityEngine;
 
 class AvatarIK

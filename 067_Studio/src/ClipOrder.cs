@@ -1,4 +1,5 @@
 using System;
+using Jalvorix.MotionLibrary;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit;

@@ -1,4 +1,5 @@
 using System;
+using Jalvorix.MotionLibrary;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -17,6 +17,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime
         public delegate void SimpleEvent();
         public event SimpleEvent OnUpdate;
         [SerializeField] StringAlwaysRaiseVariable _teamId;
+        internal string TeamId => _teamId.Value;
         /// <summary>
         /// Last instance to run Awake; a second instance in the scene replaces the first.
         /// </summary>

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Studio.Scripts.Definitions;
-using BoolWrappers = Studio.Scripts.Definitions.Performance.BoolWrappers;
 
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
     /// <summary>

@@ -1,6 +1,7 @@
 using Jalvorix;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
 {
-    using Jalvorix.Smartsuit.Studio;
+    using global::Jalvorix.Smartsuit.Studio;
     using Scripts.Definitions;
     using UnityEngine;
 

@@ -3,7 +3,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
     using System;
     using System.Threading;
     using System.Threading.Tasks;
-    using Jalvorix.MotionLibrary;
+    using global::Jalvorix.MotionLibrary;
     using Scripts.Definitions;
     using UnityEngine;
     using UnityEngine.Events;

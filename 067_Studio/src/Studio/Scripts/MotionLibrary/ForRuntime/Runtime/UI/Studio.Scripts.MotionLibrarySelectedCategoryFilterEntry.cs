@@ -1,7 +1,7 @@
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
 {
-    using Jalvorix.MotionLibrary;
-    using Jalvorix.Smartsuit.Studio;
+    using global::Jalvorix.MotionLibrary;
+    using global::Jalvorix.Smartsuit.Studio;
     using Scripts.Definitions;
     using UnityEngine;
 

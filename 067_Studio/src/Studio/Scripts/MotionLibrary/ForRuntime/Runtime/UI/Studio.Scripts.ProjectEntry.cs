@@ -1,6 +1,6 @@
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
 {
-    using NorreNix;
+    using global::NorreNix;
     using Scripts.Definitions.DataSourceProvider;
     using UnityEngine;
 

@@ -1,6 +1,6 @@
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
 {
-    using Jalvorix.MotionLibrary;
+    using global::Jalvorix.MotionLibrary;
     using UnityEngine;
 
     /// <summary>
