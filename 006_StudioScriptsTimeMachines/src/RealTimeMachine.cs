@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Studio.Scripts.TimeMachines
 {
-    public class RealTimeMachine : Jalvorix.Smartsuit.Studio.ITimeMachine
+    public class RealTimeMachine : global::Jalvorix.Smartsuit.Studio.ITimeMachine
     {
         /// <summary>
         /// Real seconds since startup, so unaffected by timeScale or pauses.

@@ -8,6 +8,6 @@ namespace Studio.Scripts.CommandRegistry
 	public class CMDStandardCommands : MonoBehaviour
 	{
 		[SerializeField] private Shared.CommandRegistry _registry;
-		[SerializeField] private Jalvorix.Smartsuit.Studio.StudioStringData _logs;
+		[SerializeField] private global::Jalvorix.Smartsuit.Studio.StudioStringData _logs;
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace Studio.Scripts.PlaybackSuitSelectorTabs
 {
-    public class PlaybackSuitSelectorTabEntry : Jalvorix.Smartsuit.Studio.DataViewEntry<SmartsuitStudioActorValuable>, IHaveSerializedProperty
+    public class PlaybackSuitSelectorTabEntry : global::Jalvorix.Smartsuit.Studio.DataViewEntry<SmartsuitStudioActorValuable>, IHaveSerializedProperty
     {
         [System.Serializable]
         public struct UI

@@ -8,4 +8,8 @@ using Studio.Scripts.Runtime.Common.Variables.Variables;
 [CreateAssetMenu(fileName = "DhcpModeSetter.Asset", menuName = "Studio/Setters/Dhcp mode setter", order = 0)]
 public class DhcpModeSetter : VariableEnumSetterGeneric<HubConfiguration.DhcpMode, DhcpEnumVariable>
 {
+    public override bool IsTrue()
+    {
+        return variable.Value == value;
+    }
 }

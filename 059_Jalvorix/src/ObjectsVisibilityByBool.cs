@@ -2,7 +2,7 @@ using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 
 [ExecuteInEditMode]
-public class ObjectsVisibilityByBool : Jalvorix.Smartsuit.Studio.ObjectVisibilityByCondition
+public class ObjectsVisibilityByBool : ObjectVisibilityByCondition
 {
 	public BoolReference state;
 	

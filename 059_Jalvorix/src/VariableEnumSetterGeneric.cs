@@ -5,7 +5,7 @@ using Jalvorix.Smartsuit.Networking;
 /// Writes the inspector-chosen enum value into the variable; IsTrue stays abstract, so concrete
 /// subclasses must supply it.
 /// </summary>
-public class VariableEnumSetterGeneric<T, H> : VariableSetter where H : VariableEnumGeneric<T>
+public abstract class VariableEnumSetterGeneric<T, H> : VariableSetter where H : VariableEnumGeneric<T>
 {
     public H variable;
     public T value;

@@ -7,6 +7,6 @@ namespace Studio.Scripts.Definitions
     /// </summary>
     public interface ISmartGlovesProvider
     {
-        Jalvorix.Smartsuit.Studio.SmartGloves Gloves { get; }
+        global::Jalvorix.Smartsuit.Studio.SmartGloves Gloves { get; }
     }
 }

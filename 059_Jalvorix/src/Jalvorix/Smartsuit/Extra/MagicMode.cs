@@ -1,4 +1,3 @@
-using Smartsuit;
 using Studio.Scripts.Definitions.Performance;
 using System;
 using UnityEngine;

@@ -9,6 +9,6 @@ namespace Studio.Scripts.SmartGloves.Shared
     public interface IHaveSmartGlovesDummyBody
     {
         SmartGlovesDummyBody GetDummyBody();
-        List<Jalvorix.Smartsuit.Studio.SmartGloves> GetSmartGloves();
+        List<global::Jalvorix.Smartsuit.Studio.SmartGloves> GetSmartGloves();
     }
 }
