@@ -2,6 +2,7 @@ using IKLimp = Jalvorix.MotionLibrary.IKLimp;
 using UnityEngine;
 
 using System;
+using Jalvorix.MotionLibrary;
 
 [System.Serializable] 
 public class Puppet 

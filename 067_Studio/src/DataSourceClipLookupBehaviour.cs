@@ -1,6 +1,8 @@
 using System;
+using Jalvorix.MotionLibrary;
 using UnityEngine;
 using UnityEngine.Events;
+using Jalvorix.MotionLibrary;
 
 [Serializable]
 internal class DataSourceClipLookupBehaviour : DataSourceLookupBehaviour<MotionLibraryClip>

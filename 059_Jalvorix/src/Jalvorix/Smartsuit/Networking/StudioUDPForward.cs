@@ -3,8 +3,10 @@ using System.Net;
 using System.Net.Sockets;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 using UnityEngine;
 using UnityEngine.Events;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Networking
 {

@@ -1,9 +1,11 @@
 using Jalvorix;
 using Jalvorix.MotionLibrary;
 using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Definitions;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Studio.Scripts.Definitions;
 
 namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
     /// <summary>
