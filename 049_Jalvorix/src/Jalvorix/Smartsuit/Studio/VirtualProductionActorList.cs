@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using static Studio.Scripts.ActivityBar.Pages.Properties.PropertyInstancer;
+using static SSRInfo;
 using static SSRInfo.VRTransform;
 
 namespace Jalvorix.Smartsuit.Studio

@@ -9,6 +9,7 @@ using Studio.Scripts.Definitions.Performance;
 
 using UnityEngine;
 
+using static SSRInfo;
 using static SSRInfo.VRTransform;
 
 
