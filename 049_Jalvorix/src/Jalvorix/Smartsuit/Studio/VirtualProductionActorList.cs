@@ -11,7 +11,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using static Studio.Scripts.ActivityBar.Pages.Properties.PropertyInstancer;
 using static SSRInfo;
 using static SSRInfo.VRTransform;
 
