@@ -37,7 +37,13 @@ public class CalibrationPose : IValuable
 	{
 		I_POSE,
 		SKI_POSE,
-		T_POSE
+		T_POSE,
+		// A calibration the suit is busy with: marks the frame taken when the gloves acknowledge
+		// their calibration command.
+		Busy,
+		// Names the poser and the take readers use for the T pose.
+		T = T_POSE,
+		PoseTpose = T_POSE
 	}
 
 	/// <summary>

@@ -95,6 +95,15 @@ namespace Jalvorix.Smartsuit.Networking
 
         public static CommandSender I;
 
+        /// <summary>
+        /// Command bytes acknowledged by suits and gloves that actors react to. Calibration is the
+        /// A-pose command (0x60) the suits and gloves both take.
+        /// </summary>
+        public enum Command : byte
+        {
+            SMARTGLOVES_CALIBRATION = (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.PERFORM_APOSE
+        }
+
         public bool portOpened;
 
 

@@ -259,11 +259,11 @@ namespace Jalvorix.Smartsuit.Studio
             ShowPanel(keepActor ? actor : null, profile,autoAdd, placement);
         }
 
-        public void ShowPanel(BodyModel profile, bool keepActor, int placement = 1)
+        public void ShowPanel(BodyModel profile, bool keepActor = false, int placement = 1)
         {
             ShowPanel(keepActor ? actor : null, profile, autoAddToProject, placement);
         }
-        public void ShowPanel(SmartsuitActor actor, BodyModel profile, bool autoAdd, int placement = 1)
+        public void ShowPanel(SmartsuitActor actor, BodyModel profile, bool autoAdd = false, int placement = 1)
         {
             ShowPanel((SmartsuitStudioActor)actor, profile, autoAdd, placement);
         }
@@ -502,7 +502,7 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 // The text is parsed in the panel's current units. AutoSize may change other
                 // dimensions from this one before the fields are refreshed.
-                float dimensionValue = f.input.text.Parse(units);
+                float dimensionValue = Units.Parse(f.input.text, units);
                 bufferProfile.setDimension(dimension, dimensionValue);
                 bufferProfile.AutoSize();
                 UpdateValues();

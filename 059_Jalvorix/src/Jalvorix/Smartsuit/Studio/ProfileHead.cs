@@ -103,7 +103,7 @@ namespace Jalvorix.Smartsuit.Studio
 		public void ResetUI()
 		{
 			// Only the alpha changes when dimmed, e.g. 0.7 with the default DimmedValue.
-			colorImg.color = profile._Color.AlphaChange(dimmed ? DimmedValue : 1);
+			colorImg.color = Colors.AlphaChange(profile._Color, dimmed ? DimmedValue : 1);
 
 			// Once SetSizeAndText has been called, the dropped size and short label replace the
 			// defaults and the delete button is hidden.
@@ -142,7 +142,7 @@ namespace Jalvorix.Smartsuit.Studio
 		/// <param name="size"></param>
 		/// <param name="substringLength"></param>
 		/// <param name="fontSize"></param>
-		public void SetSizeAndText(Vector2 size, int substringLength, int fontSize)
+		public void SetSizeAndText(Vector2 size, int substringLength = 1, int fontSize = 11)
 		{
 			this.size					= size;
 			this.substringLength		= substringLength;
