@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// Session-only settings kept in a static dictionary. They are shared by all instances and lost
@@ -58,7 +59,7 @@ public class MemoryBehavior : MonoBehaviour
     /// runtime type throws instead of being converted, so an int stored under a float request
     /// fails.
     /// </summary>
-    public static T GetMemorySetting<T>(StudioMemorySetting setting, T defaultValue)
+    public static T GetMemorySetting<T>(StudioMemorySetting setting, T defaultValue = default)
     {
         if (!memoryValues.ContainsKey(setting))
         {

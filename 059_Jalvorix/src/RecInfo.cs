@@ -218,9 +218,9 @@ public class RecInfo
   /// GetInfo
   /// </summary>
   /// <param name="suitname"></param>
-  /// <param name="createIfNotFound"></param>
+  /// <param name="autoCreate"></param>
   /// <returns></returns>
-  public SSRInfo GetInfo(string suitname, bool createIfNotFound = true)
+  public SSRInfo GetInfo(string suitname, bool autoCreate = true)
   {
     //slow: (should be needed)
     if (!suitToInfo.ContainsKey(suitname))
@@ -237,7 +237,7 @@ public class RecInfo
     }
 
     //create the info if needed
-    if (createIfNotFound && !suitToInfo.ContainsKey(suitname))
+    if (autoCreate && !suitToInfo.ContainsKey(suitname))
     {
       //create info
       suitToInfo.Add(suitname, AddInfo(suitname));

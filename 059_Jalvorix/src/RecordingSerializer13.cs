@@ -407,7 +407,7 @@ public class RecordingSerializer13
                 writer.Write(rec.Duration);
 
                 // Length-prefixed studio version string that Read skips.
-                var str = System.Text.Encoding.ASCII.GetBytes(NorreNix.SmartsuitStudioVersion.Version);
+                var str = System.Text.Encoding.ASCII.GetBytes(SmartsuitStudioVersion.Version);
                 writer.Write(str.Length);
                 writer.Write(str);
 

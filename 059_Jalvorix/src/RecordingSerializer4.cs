@@ -214,7 +214,7 @@ public class RecordingSerializer4
 				writer.Write((byte)(1)); // reserved
 				writer.Write(StudioSerializer_v1_0.Timestamp); // reserved
 				
-				var str = System.Text.Encoding.ASCII.GetBytes(NorreNix.SmartsuitStudioVersion.Version);
+				var str = System.Text.Encoding.ASCII.GetBytes(SmartsuitStudioVersion.Version);
 
 				writer.Write(str.Length);
 				writer.Write(str);

@@ -214,7 +214,7 @@ public class RecordingSerializer5
 
                         var tpose =
                             new Jalvorix.Smartsuit.Studio.CalibrationPoseFrame(time, frame,
-                                CalibrationPose.Pose.PoseTpose);
+                                CalibrationPose.Pose.T_POSE);
                         session.AddTp(tpose);
                     }
                     rec.AddInfo(session);
@@ -257,7 +257,7 @@ public class RecordingSerializer5
             writer.Write((byte)1); //device
             writer.Write(NorreNix.StudioSerializer_v1_0.Timestamp); //timestamp
 
-            var byteVersion = Encoding.ASCII.GetBytes(NorreNix.SmartsuitStudioVersion.Version);
+            var byteVersion = Encoding.ASCII.GetBytes(SmartsuitStudioVersion.Version);
             writer.Write(byteVersion.Length);
             writer.Write(byteVersion);
             

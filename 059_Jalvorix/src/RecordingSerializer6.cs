@@ -208,7 +208,7 @@ public class RecordingSerializer6
 
                         var tpose =
                             new Jalvorix.Smartsuit.Studio.CalibrationPoseFrame(time, frame,
-                                CalibrationPose.Pose.PoseTpose);
+                                CalibrationPose.Pose.T_POSE);
                         session.AddTp(tpose);
                     }
                     rec.AddInfo(session);
@@ -247,7 +247,7 @@ public class RecordingSerializer6
             writer.Write((byte)1); //device
             writer.Write(NorreNix.StudioSerializer_v1_0.Timestamp); //timestamp
 
-            var byteVersion = Encoding.ASCII.GetBytes(NorreNix.SmartsuitStudioVersion.Version);
+            var byteVersion = Encoding.ASCII.GetBytes(SmartsuitStudioVersion.Version);
             writer.Write(byteVersion.Length);
             writer.Write(byteVersion);
 

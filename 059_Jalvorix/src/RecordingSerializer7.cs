@@ -238,7 +238,7 @@ public class RecordingSerializer7
                                 byte[] poseBytes = binaryReader.ReadBytes(BoundedLength(binaryReader, 4L + numOfSensors * 60L));
                                 // This version does not store a pose kind, so every calibration
                                 // pose is read as a T pose.
-                                var tPose = new Jalvorix.Smartsuit.Studio.CalibrationPoseFrame(time, poseBytes, CalibrationPose.Pose.T);
+                                var tPose = new Jalvorix.Smartsuit.Studio.CalibrationPoseFrame(time, poseBytes, CalibrationPose.Pose.T_POSE);
                                 info.AddTp(tPose);
                             }
                         }

@@ -120,7 +120,7 @@ public class SSRInfo : ISearchable<float>
         for (int i = 0; i < FramesCount; i++)
         {
             // Sort keys come from each frame's own timestamp, not from sData.
-            sTime[i] = rawData[i].ParseFrame().timestamp;
+            sTime[i] = StudioUtils.ParseFrame(rawData[i]).timestamp;
             if (i > 0 && sTime[i] <= sTime[i - 1])
             {
                 Debug.Log("<color=yellow>" + sTime[i] + "</color>");

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 
-public class SearchUtils
+public static class SearchUtils
 {
 	/// <summary>
 	/// Expects data sorted ascending by GetValue. Returns an exact match, or the index of the last
 	/// value below the entry; an empty list gives 0.
 	/// </summary>
-	public static int FindIndexApproximateBinarySearch<T>(IList<T> data, float entry) where T : IFloatSearchable
+	public static int FindIndexApproximateBinarySearch<T>(this IList<T> data, float entry) where T : IFloatSearchable
 	{
 		int low = 0;
 		int high = data.Count - 1;

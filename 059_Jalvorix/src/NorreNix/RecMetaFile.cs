@@ -4,6 +4,7 @@ using UnityEngine;
 using System.IO;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio.Filters;
+using Jalvorix;
 
 namespace NorreNix
 {

@@ -22,6 +22,14 @@ namespace NorreNix
         protected const int projectFileVersion = 1;
 
         /// <summary>
+        /// DoctorAnalysis.status values of the sanity checks.
+        /// </summary>
+        public static class SanityStatus
+        {
+            public const int Corrupted = 1;
+        }
+
+        /// <summary>
         /// Seconds since 1970 (UTC) at the time of the call, written into file headers.
         /// </summary>
         public static int Timestamp

@@ -256,7 +256,7 @@ namespace NorreNix
 
                             string SUITNAME = Encoding.ASCII.GetString(charray);
 
-                            info.suitIds = new Smartsuit.SmartsuitHubInfo();
+                            info.suitIds = new SmartsuitHubInfo();
                             info.suitIds.unique_id = new uint[4];
                             info.suitIds.unique_id[0] = reader.ReadUInt32();
                             info.suitIds.unique_id[1] = reader.ReadUInt32();

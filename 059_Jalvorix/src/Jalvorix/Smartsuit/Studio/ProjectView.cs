@@ -146,7 +146,7 @@ public class ProjectView : StudioBehavior, IPointerClickHandler
 		var n = StoreWarehouse.Get<StoreSolution>().CreateSolution(CrossPlatform.Path(SolutionUtils.defaultProjectPath, newProjectNameField.text));
 		// The field takes the folder name of the created solution, which then becomes the project
 		// name below.
-		newProjectNameField.text = n.path.Filename();
+		newProjectNameField.text = CrossPlatform.Filename(n.path);
 		newSolution = n;
 
 		newSolutionPanel.SetActive(false);
