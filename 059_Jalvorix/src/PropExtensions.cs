@@ -4,7 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 
 public static class PropExtensions
 {
-    public static VRTracker GetTracker(this Prop prop)
+    public static VRTracker GetTracker(this Jalvorix.Smartsuit.Studio.Prop prop)
     {
         // Returns null when no VR entry has this prop's uuid as its connection id.
         return GetEnvironmentData(prop.IsLive).Data.FirstOrDefault(d => d.connectionId == prop.uuid)?.Tracker;

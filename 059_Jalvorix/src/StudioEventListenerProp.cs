@@ -5,14 +5,14 @@ using Jalvorix.Smartsuit.Studio;
 /// <summary>
 /// Relays each Prop raised by a StudioEventProp to the response handlers.
 /// </summary>
-public class StudioEventListenerProp : StudioEventListenerGenericArgs1<StudioEventProp, Prop>
+public class StudioEventListenerProp : StudioEventListenerGenericArgs1<StudioEventProp, Jalvorix.Smartsuit.Studio.Prop>
 {
     public UnityEventProp Response;
 
-    public override void OnEventRaised(Prop arg)
+    public override void OnEventRaised(Jalvorix.Smartsuit.Studio.Prop arg)
     {
         Response.Invoke(arg);
     }
 }
 
-[System.Serializable] public class UnityEventProp : UnityEvent<Prop> { }
+[System.Serializable] public class UnityEventProp : UnityEvent<Jalvorix.Smartsuit.Studio.Prop> { }

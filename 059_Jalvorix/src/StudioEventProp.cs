@@ -5,6 +5,6 @@ using UnityEngine;
 /// Event asset carrying a Prop.
 /// </summary>
 [CreateAssetMenu(fileName = "StudioEventProp.Asset", menuName = "Studio/Events/Prop")]
-public class StudioEventProp : StudioEventBaseArgs1<Prop>
+public class StudioEventProp : StudioEventBaseArgs1<Jalvorix.Smartsuit.Studio.Prop>
 {
 }

@@ -171,10 +171,10 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
             {
                 case SmartsuitStudioActorValuable _:
                     return BinSuit == null;
-                case Prop prop:
+                case global::Jalvorix.Smartsuit.Studio.Prop prop:
                     if (prop.IsLive == IsLive)
                     {
-                        return Children.DataList.FirstOrDefault(e => e.Element is Prop) == null;
+                        return Children.DataList.FirstOrDefault(e => e.Element is global::Jalvorix.Smartsuit.Studio.Prop) == null;
                     }
                     return false;
                 case Face face:
