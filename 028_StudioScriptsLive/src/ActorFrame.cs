@@ -55,7 +55,7 @@ namespace Studio.Scripts.Live
         private static ActorJointFrame Joint(IHaveBones body, HumanBodyBones bone)
         {
             Transform transform = body.Bone(bone);
-            return transform == null ? null : transform;
+            return transform == null ? null : (ActorJointFrame) transform;
         }
 
         private static ActorFrame FromBones(IHaveBones body)

@@ -36,9 +36,9 @@ namespace Studio.Scripts.Live
                 case RotSeq.yzx:
                     return new Vector3Frame
                     {
-                        x = Mathf.Atan2(-m20, m00),
-                        y = Mathf.Asin(Mathf.Clamp(m10, -1f, 1f)),
-                        z = Mathf.Atan2(-m12, m11),
+                        x = (float) Math.Atan2(-m20, m00),
+                        y = (float) Math.Asin(Mathf.Clamp(m10, -1f, 1f)),
+                        z = (float) Math.Atan2(-m12, m11),
                     };
                 default:
                     throw new ArgumentOutOfRangeException(nameof(sequence), sequence, null);

@@ -12,6 +12,7 @@ namespace Studio.Scripts.Live.Serializers
 {
     using Bin = global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
     using SmartGloves = global::Jalvorix.Smartsuit.Studio.SmartGloves;
+    using Prop = global::Jalvorix.Smartsuit.Studio.Prop;
     /// <summary>
     /// Builds the outgoing JSON frame model from the studio scene: visible bins become actors and
     /// visible props are appended, with playback and live read from the same input.
