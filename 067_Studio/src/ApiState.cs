@@ -1,8 +1,10 @@
 using System;
+using Jalvorix.MotionLibrary;
 using System.Collections.Generic;
 using Jalvorix.MotionLibrary.UnityAPI.Models;
 using static Currency;
 using UnityEngine.Pool;
+using Jalvorix.MotionLibrary;
 
 /// <summary>
 /// Holds the account state: memberships, organizations, orders, entitlements and currency, which

@@ -1,7 +1,9 @@
 using System;
+using Jalvorix.MotionLibrary;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit;
+using Jalvorix.MotionLibrary;
 
     /// <summary>
     /// An order with its clips, built from JSON. The order id is the lookup key.

@@ -1,6 +1,8 @@
 using System;
+using Jalvorix.MotionLibrary;
 using System.Collections;
 using UnityEngine;
+using Jalvorix.MotionLibrary;
 
 [Serializable]
 internal class DataSourceOrganizationLogoTextureLookupBehaviour : DataSourceLookupBehaviour<MotionLibraryOrganization>
