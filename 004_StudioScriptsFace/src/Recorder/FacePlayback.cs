@@ -85,10 +85,10 @@ namespace Studio.Scripts.Face.Recorder
             {
                 // Both times map to frame indices; results are clamped since a search may fall
                 // outside the list.
-                int previousFrame = SearchUtils.FindIndexApproximateBinarySearch(recording.rawData,
-                    previousTime);
-                int nextFrame = SearchUtils.FindIndexApproximateBinarySearch(recording.rawData,
-                    newTime);
+                int previousFrame = recording.rawData
+                    .FindIndexApproximateBinarySearch(previousTime);
+                int nextFrame = recording.rawData
+                    .FindIndexApproximateBinarySearch(newTime);
 
                 previousFrame = Mathf.Clamp(previousFrame, 0, recording.rawData.Count - 1);
                 nextFrame = Mathf.Clamp(nextFrame, 0, recording.rawData.Count - 1);
