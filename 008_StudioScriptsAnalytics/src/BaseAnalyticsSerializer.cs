@@ -9,6 +9,7 @@ using Studio.Scripts.Live.Preset;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.Analytics;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Analytics
 {
@@ -466,6 +467,8 @@ namespace Studio.Scripts.Analytics
                 // events by that word.
                 case EventAction.Recorded:
                     return "record";
+                case EventAction.Stored:
+                    return "stored";
                 // Any value not listed, including a newly added one, becomes "unknown_" plus its
                 // enum name. For example, a member named Paused would give "unknown_Paused". Add a
                 // case when adding an enum member so it does not fall here.

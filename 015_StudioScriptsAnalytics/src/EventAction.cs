@@ -11,6 +11,13 @@ namespace Studio.Scripts.Analytics
         Deleted,
         Connected,
         Disconnected,
-        Record
+        Record,
+        // The names the serializers use for the same actions.
+        Enabled = On,
+        Disabled = Off,
+        Recorded = Record,
+        EnabledByUser = On,
+        DisabledByUser = Off,
+        Stored,
     }
 }

@@ -3,6 +3,7 @@ using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Zalvolin.Studio
 {

@@ -1,5 +1,6 @@
 using NorreNix;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
 {

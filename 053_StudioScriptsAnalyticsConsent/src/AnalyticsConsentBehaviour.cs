@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.UI;
 using UnityEngine;
 using UnityEngine.Events;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Analytics.Consent
 {

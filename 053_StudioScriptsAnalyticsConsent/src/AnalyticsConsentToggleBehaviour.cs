@@ -1,6 +1,7 @@
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.UI;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Analytics.Consent
 {

@@ -3,13 +3,15 @@ using System.Threading.Tasks;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// Base for each sign-in step panel. It handles validation, timed error and tooltip clearing, the
 /// progress overlay, cancelling, and the Enter key. Subclasses supply Context and the submit
 /// action.
 /// </summary>
-public abstract class AuthPanel : NorreNix.StudioPanel {
+public abstract class AuthPanel : StudioPanel {
     public CognitoHelper cognito;
     public AuthFormInputVariable formInput;
     public GameObject inputForm;

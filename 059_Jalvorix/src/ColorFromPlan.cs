@@ -2,6 +2,7 @@ using Jalvorix;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 [RequireComponent(typeof(Image))]
 public class ColorFromPlan : MonoBehaviour

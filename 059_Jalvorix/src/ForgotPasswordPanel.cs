@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// This panel requests a password reset email, and on success goes on to VerifyPasswordPanel.

@@ -2,6 +2,7 @@ using System;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 public class ObjectVisibilityByPlan : MonoBehaviour
 {

@@ -12,7 +12,7 @@ public class PanelNavigator : MonoBehaviour
 {
 	PanelNavigator previousPanel;
 	public static PanelNavigator top;
-    public NorreNix.StudioPanel panel;
+    public StudioPanel panel;
 	public Selectable[] selectables;
 	public int _index = 0;
 	public bool selectOnEnable;
@@ -61,7 +61,7 @@ public class PanelNavigator : MonoBehaviour
 	public void ClosePanel()
 	{
 		// Escape never hides panels whose type derives from AuthPanel.
-		if(panel&& !panel.GetType().IsSubclassOf(typeof(Jalvorix.Smartsuit.Studio.AuthPanel)))panel.HidePanel();
+		if(panel&& !panel.GetType().IsSubclassOf(typeof(AuthPanel)))panel.HidePanel();
 	}
 
 	public void nextSelectable()
@@ -171,7 +171,7 @@ public class PanelNavigator : MonoBehaviour
 
 	private void Reset()
 	{
-		panel = this.GetComponentPerformance<NorreNix.StudioPanel>();
+		panel = this.GetComponentPerformance<StudioPanel>();
 		getSelectables();
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// This panel requests a new verification code for an email, then goes on to VerifySignUpPanel.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// This is the sign-in form. A caller can set showOnStart before Start to have the panel open at

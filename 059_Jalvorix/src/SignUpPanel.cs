@@ -1,5 +1,6 @@
 using Studio.Scripts.Definitions;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// This is a two-step sign-up. Step 0 is the email, Step 1 is the rest of the details. Context

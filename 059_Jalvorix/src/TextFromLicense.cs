@@ -7,6 +7,7 @@ using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 [RequireComponent(typeof(Text))]
 public class TextFromLicense : MonoBehaviour

@@ -1,6 +1,7 @@
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.UI;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 [RequireComponent(typeof(Text))]
 public class TextFromUserEmail : MonoBehaviour

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// This panel completes a password reset with the emailed code and a new password. On success it

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// This panel confirms a new account with the emailed code. If a password is known, it then signs

@@ -2,6 +2,7 @@ using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 /// <summary>
 /// Refetches the used-trial id list whenever the teams, the current team id or the license change.

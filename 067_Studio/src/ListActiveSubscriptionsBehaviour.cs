@@ -2,6 +2,7 @@ using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 /// <summary>
 /// Keeps the current team's active subscriptions in sync, refetching when the teams, team id,

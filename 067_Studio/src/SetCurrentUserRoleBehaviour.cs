@@ -1,6 +1,7 @@
 using Jalvorix.Smartsuit.Studio;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 /// <summary>
 /// Publishes the user's role code in the current team, recomputed when the teams, team id or

@@ -55,6 +55,8 @@ namespace mixpanel
             }
         }
 
+        internal bool Has(string key) => properties != null && properties.ContainsKey(key);
+
         public static implicit operator Value(string value) => new Value(value);
         public static implicit operator Value(bool value) => new Value(value);
         public static implicit operator Value(int value) => new Value(value);

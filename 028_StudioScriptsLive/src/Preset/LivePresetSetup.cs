@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using UnityEngine;
 using License = Studio.Scripts.Accounts.License;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Live.Preset {
 	/// <summary>

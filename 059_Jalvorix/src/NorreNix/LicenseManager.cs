@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.Networking;
 using Studio.Scripts.Definitions;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace NorreNix
 {

@@ -60,4 +60,33 @@ namespace NorreNix
             return "License File for user " + sub + ": " + string.Join(", ", licenses);
         }
     }
+
+    /// <summary>
+    /// The account of the legacy login panel: signs in through Auth0, or stays a guest.
+    /// </summary>
+    public class User
+    {
+        public static User current = new User();
+
+        public string username;
+        public bool loggedIn;
+
+        public void Login(string user, string password)
+        {
+            username = user;
+            loggedIn = false;
+            if (Auth0.I == null)
+            {
+                UnityEngine.Debug.LogWarning("No Auth0 instance to log in with");
+                return;
+            }
+            Auth0.I.Login(success => loggedIn = success && username == user, user, password);
+        }
+
+        public void LoginAsGuest()
+        {
+            username = null;
+            loggedIn = false;
+        }
+    }
 }

@@ -7,6 +7,7 @@ using Debug = UnityEngine.Debug;
 using Environment = System.Environment;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit3.dev.scripts.Shared;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace NorreNix
 {
@@ -65,7 +66,7 @@ namespace NorreNix
         {
             deviceAccessError.Value = "";
 
-            retryScheduler = new Smartsuit.Studio.RetryScheduler(typeof(UserDevicesManager).Name);
+            retryScheduler = new Jalvorix.Smartsuit.Studio.RetryScheduler(typeof(UserDevicesManager).Name);
             thisDeviceId = MacAddressUtils.GetMostReliableMAC();
 
             // The MAC address is preferred as a stable id. Without one, a stored id is reused, and

@@ -11,5 +11,18 @@ namespace NorreNix
         PLUS = 3,
         PRO = 4,
         ENTERPRISE = 5,
+        // The names other parts use for the same plans.
+        unknown = UNKNOWN,
+        Basic = BASIC,
+        plus = PLUS,
+        pro = PRO,
+        enterprise = ENTERPRISE,
+        // Plans that have no level above.
+        Trial = 6,
+        start,
+        full,
+        edu,
+        Free,
+        SMARTSUIT_PRO_INACTIVE,
     }
 }

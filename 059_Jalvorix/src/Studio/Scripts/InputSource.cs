@@ -10,5 +10,6 @@ namespace Studio.Scripts
         Tracker,
         Prop,
         RemoteControl,
+        Smartsuit = Suit,
     }
 }

@@ -5,6 +5,7 @@ using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using UnityEngine;
 using UnityEngine.Events;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Networking
 {

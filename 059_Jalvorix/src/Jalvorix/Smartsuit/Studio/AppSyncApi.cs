@@ -9,6 +9,7 @@ using TeamSharingMQTTnet.Client;
 using TeamSharingMQTTnet;
 using TeamSharingMQTTnet.ManagedClient;
 using System.Text;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -90,7 +91,7 @@ namespace Jalvorix.Smartsuit.Studio
                     Debug.LogException(e);
                     callback(null);
                 }
-            }, retryWaitSeconds: 10);
+            }, timeout: 10);
         }
 
         public void ListMyTeams(Action<List<RmpTeam>> callback)

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Studio
 {

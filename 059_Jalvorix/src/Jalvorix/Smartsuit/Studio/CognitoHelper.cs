@@ -7,6 +7,7 @@ using Amazon.Extensions.CognitoAuthentication;
 using Amazon.Runtime;
 using System.Collections.Generic;
 using System.Threading;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -43,6 +44,7 @@ namespace Jalvorix.Smartsuit.Studio
             Timeout, // 8
             Cancelled, // 9
             UnknownError, // 10
+            Ok = Success,
         }
 
         public enum ConsentState
@@ -50,6 +52,10 @@ namespace Jalvorix.Smartsuit.Studio
             Unknown,
             Accepted,
             Declined,
+            NotSet = Unknown,
+            OptedIn = Accepted,
+            Yes = Accepted,
+            OptedOut = Declined,
         }
 
         

@@ -1,6 +1,7 @@
 using NorreNix;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Studio
 {

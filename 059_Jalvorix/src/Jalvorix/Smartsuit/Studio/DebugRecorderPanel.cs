@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Jalvorix.Smartsuit.Studio
 {
-    public class DebugRecorderPanel : NorreNix.StudioPanel
+    public class DebugRecorderPanel : StudioPanel
     {
         public RecInfoReference activeRecording;
         public BoolReference isRecording;

@@ -218,7 +218,7 @@ namespace Jalvorix.Smartsuit.Studio
     public class GraphQLResponse
     {
         public dynamic Data { get; set; }
-        public object extensions { get; set; }
+        public dynamic extensions { get; set; }
         public GraphQLError[] Errors { get; set; }
 
         public Type GetDataFieldAs<Type>(string fieldName)

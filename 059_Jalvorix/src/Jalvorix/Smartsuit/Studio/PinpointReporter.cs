@@ -45,7 +45,7 @@ namespace Jalvorix.Smartsuit.Studio
 
 		public PinpointReporter()
 		{
-			appVersion = NorreNix.SmartsuitStudioVersion.Version;
+			appVersion = SmartsuitStudioVersion.Version;
 		}
 
 		/// <summary>
