@@ -32,6 +32,8 @@ public class StudioAwsService : MonoBehaviour
     public string S3BucketName;
     public string accessKeyID = "YOUR_AWS_ACCESS_KEY_ID";
     public string accessKeySecret = "YOUR_AWS_SECRET_ACCESS_KEY";
+    // Empty for the region's own S3 endpoint; otherwise the S3 service to use, e.g. one on this machine.
+    public string S3ServiceURL;
 
     IAmazonS3 _s3Client;
     IAmazonSageMaker _sagemakerClient;
@@ -66,7 +68,9 @@ public class StudioAwsService : MonoBehaviour
         {
             if (_s3Client == null)
             {
-                _s3Client = new AmazonS3Client(Credentials, _S3Region);
+                _s3Client = string.IsNullOrEmpty(S3ServiceURL)
+                    ? new AmazonS3Client(Credentials, _S3Region)
+                    : new AmazonS3Client(Credentials, new AmazonS3Config { ServiceURL = S3ServiceURL, ForcePathStyle = true });
             }
             return _s3Client;
         }
