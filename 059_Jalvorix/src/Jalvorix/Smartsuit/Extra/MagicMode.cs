@@ -1,9 +1,9 @@
-using Smartsuit;
 using Studio.Scripts.Definitions.Performance;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
 using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit;
 namespace Jalvorix.Smartsuit.Extra
 {
     public class MagicMode : SmartsuitLinked<Smartsuit>

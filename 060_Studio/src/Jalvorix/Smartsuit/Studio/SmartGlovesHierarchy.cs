@@ -1,5 +1,7 @@
+using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Hierarchy;
 using UnityEngine;
+using Studio.Scripts.Definitions.Valuables;
 
 namespace Jalvorix.Smartsuit.Studio
 {
