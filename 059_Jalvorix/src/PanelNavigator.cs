@@ -61,7 +61,7 @@ public class PanelNavigator : MonoBehaviour
 	public void ClosePanel()
 	{
 		// Escape never hides panels whose type derives from AuthPanel.
-		if(panel&& !panel.GetType().IsSubclassOf(typeof(Jalvorix.Smartsuit.Studio.AuthPanel)))panel.HidePanel();
+		if(panel&& !panel.GetType().IsSubclassOf(typeof(AuthPanel)))panel.HidePanel();
 	}
 
 	public void nextSelectable()
