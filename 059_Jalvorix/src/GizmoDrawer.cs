@@ -39,7 +39,9 @@ public class GizmoDrawer : MonoBehaviour
         DISC,
         CIRCLE,
         LINE,
-        LINE_DASHED
+        LINE_DASHED,
+        Sphere = SPHERE, Cube = CUBE, box = CUBE, wireBox = CUBE, diamond = CUBE,
+        Disc = DISC, Circle = CIRCLE, circle = CIRCLE, Spike = LINE
     }
 
     public class GizmoTransform

@@ -12,7 +12,8 @@ public class LineDrawer : MonoBehaviour {
 		Default = 0,
 		Floor = 1,
 		Trajectory = 2,
-		Other = 100
+		Other = 100,
+		Dash = Default, DottedLine = Default, SimpleLines = Default, ThinSmoothLine = Trajectory
 	}
 
 	/// <summary>

@@ -23,7 +23,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		protected override void UpdateAlways()
 		{
 			base.UpdateAlways();
-			ttl -= Time.deltaTime;
+			ttl -= UnityEngine.Time.deltaTime;
 			if (!(ttl >= 0f))
 			{
 				UpdateHands();

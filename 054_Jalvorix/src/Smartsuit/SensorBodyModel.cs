@@ -45,7 +45,8 @@ namespace Jalvorix.Smartsuit
 			RightShin,
 			RightFoot,
 
-			Size = 19
+			Size = 19,
+			Spine_Index_3 = LeftChest, Spine_Index_7 = RightChest
 		}
 
 		/// <summary>
@@ -2249,7 +2250,7 @@ namespace Jalvorix.Smartsuit
 			Debug.DrawRay(CenterOfGravity, BodyVelocity, Color.yellow);
 			Debug.DrawRay(CenterOfGravity, _previousVelocity, Color.green);
 			Debug.DrawRay(CenterOfGravity, _nextFreeVelocity, Color.magenta);
-			Debug.DrawRay(Jalvorix.Physics.ShootBallReachLevel(CenterOfGravity, BodyVelocity, 0, yesferic: true),
+			Debug.DrawRay(Jalvorix.Physics.ShootBallReachLevel(CenterOfGravity, BodyVelocity, 0, drawit: true),
 			              new Vector3(BodyVelocity.x, 0.0f, BodyVelocity.z).normalized * 0.25f, Color.yellow);
 
 			Jalvorix.Draw.Circle(LandingZone, Vector3.up, 0.2f, Color.gray);

@@ -69,7 +69,7 @@ namespace Jalvorix {
             return ((Component)sphere).transform.TransformPoint(sphere.center) + Vector3.down * ((Component)sphere).transform.TransformVector(Vector3.down * sphere.radius).magnitude;
         }
 
-        public static Vector3 CenterOfCollider(Collider collider) {
+        public static Vector3 CenterOfCollider(this Collider collider) {
             if (collider is CapsuleCollider) {
                 return ((Component)collider).transform.TransformPoint((collider as CapsuleCollider).center);
             } else if (collider is SphereCollider) {

@@ -12,6 +12,17 @@ namespace Jalvorix.Smartsuit {
     {
         private const int SUPPORTED_WIFI_API_MAJOR = 2;
 
+        /// <summary>
+        /// Sensor addresses (branch * 32 + link) of the pelvis and shoulder sensors: branch roots
+        /// 0 and 128 and spine 160, 161 for the pelvis; chest, shoulder and upper arm for each side.
+        /// </summary>
+        public enum SmartsuitSensorAddr : byte
+        {
+            pelvis = 0, pelvis_ = 160, pelvis2 = 128, pelvis2_ = 161,
+            l_sh1 = 32, l_sh_ = 33, l_sh2_ = 34,
+            r_sh1 = 96, r_sh_ = 97, r_sh2_ = 98
+        }
+
         public Frame CurrentState;
         public InitializingState initializationState;
 

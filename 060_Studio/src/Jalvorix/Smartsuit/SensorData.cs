@@ -18,6 +18,15 @@ namespace Jalvorix.Smartsuit {
 	public struct MCU
 	{
 		/// <summary>
+		/// Addresses (branch * 32 + link) of sensors the filters look for.
+		/// </summary>
+		public enum LOCAL_ADDRESS
+		{
+			LEFT_FOOT = 3,
+			RIGHT_FOOT = 131
+		}
+
+		/// <summary>
 		/// SENSOR ADDRESS
 		/// Position 4 in packet.
 		/// The value in the first (of four) position(s) in the packet

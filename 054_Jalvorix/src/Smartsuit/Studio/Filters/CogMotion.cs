@@ -345,7 +345,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
         private Vector3 EstrimatedDropPoint()
         {
-            return Jalvorix.Physics.ShootBallReachLevel(this.prevPoint, this.velocity, g: 0.0f);
+            return Jalvorix.Physics.ShootBallReachLevel(this.prevPoint, this.velocity, level: 0.0f);
         }
     }
 }

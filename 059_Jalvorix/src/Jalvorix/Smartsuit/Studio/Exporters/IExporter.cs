@@ -15,7 +15,14 @@ public enum ExporterType {
     GeneralFBX = 100,
     GeneralBVH = 101,
     GeneralCSV = 102,
-    GeneralC3D = 103
+    GeneralC3D = 103,
+    BVH = HumanoidBVH,
+    BVH_OBJECT = GeneralBVH,
+    C3D = HumanoidC3D,
+    CSV = HumanoidCSV,
+    CSVObject = GeneralCSV,
+    RawCSV = HumanoidRAW,
+    PosePredictorInput = HumanoidPoseML
 }
 
 public interface IExporter {

@@ -34,7 +34,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		public FilterClass(string title, bool displayInStudio, int order, bool supportsLive, FilterGroup group
 											 , FilterSuitBodyModelMode bodyModelRequirement
 											 , FilterSuitDataMode dataRequirement, bool hiddenFilter, bool hiddenLiveFilter
-											 , bool alwaysOnLiveFilter, bool alwaysOnPlayback, bool persisted, bool requires8G, string description)
+											 , bool alwaysOnLiveFilter, bool alwaysOnPlayback, bool persisted = false, bool requires8G = false, string description = "")
 		{
 			Title = title;
 			DisplayInStudio = displayInStudio;

@@ -24,7 +24,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		public enum SourceType
 		{
 			NONE,
-			ACTOR
+			ACTOR,
+			Smartsuit = ACTOR
 		}
 	}
 

@@ -23,7 +23,7 @@ namespace Jalvorix.Smartsuit.Studio.Widgets {
 			previousValue = Value;
 			screenPoint = Camera.main.WorldToScreenPoint(gameObject.transform.position);
 
-			if(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 100, hitMask)) {
+			if(UnityEngine.Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 100, hitMask)) {
 				allowX = false; allowY = false; allowZ = false;
 				if (hit.collider.name == "Y") {
 					allowY = true;
