@@ -3,7 +3,6 @@ namespace Jalvorix.Smartsuit.Studio.Filters
     using System;
     using Commands;
     using Jalvorix.Smartsuit.Networking;
-    using Smartsuit;
     using Studio;
     using UnityEngine;
 

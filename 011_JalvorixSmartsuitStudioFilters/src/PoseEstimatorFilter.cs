@@ -6,9 +6,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
     using System.Security.Cryptography;
     using System.Text;
     using Exporters.ML.Generators;
-    using FilterJobs;
     using JetBrains.Annotations;
-    using Options;
     using Studio;
     using Studio.Exporters.ML;
     using UnityEngine;

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using VRExtension;
 
-using static SkeletonMapping;
-using static Constraints;
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
 

@@ -1,4 +1,4 @@
-using Jalvorix.Colors;
+using static Jalvorix.Colors;
 using Jalvorix.Settings;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;

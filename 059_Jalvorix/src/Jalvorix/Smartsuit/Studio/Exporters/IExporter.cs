@@ -32,7 +32,7 @@ public interface IExporter {
     /// <summary>
     /// Takes only a time, no frame index, unlike AddKeys.
     /// </summary>
-    void AddKeysTPose(float time);
+    void AddKeysTPose(float time = 0);
     void Clone();
     void Export(string fullExportName);
     void Dispose();
