@@ -3,7 +3,6 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Kinematics;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
-using Jalvorix.Smartsuit.Studio.Meshing;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

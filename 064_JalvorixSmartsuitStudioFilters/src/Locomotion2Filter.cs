@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
-using Studio.Editor;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 

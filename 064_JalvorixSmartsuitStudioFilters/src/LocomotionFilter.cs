@@ -1,6 +1,5 @@
 using System.Linq;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Fuse;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Fuse;
 using Jalvorix.Smartsuit.Kinematics;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;

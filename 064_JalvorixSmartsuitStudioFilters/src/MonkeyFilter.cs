@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Studio.Scripts.Definitions.Filters;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

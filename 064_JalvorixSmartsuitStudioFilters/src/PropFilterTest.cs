@@ -1,6 +1,5 @@
 using Studio.Scripts.Definitions.Performance;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Studio.Shared;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

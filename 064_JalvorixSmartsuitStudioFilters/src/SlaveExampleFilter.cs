@@ -1,6 +1,4 @@
 using Studio.Scripts.Definitions.Performance;
-using Jalvorix.Silicon.FilterPluginS;
-using Jalvorix.BakerPlugin;
 using Studio.Scripts;
 using UnityEngine;
 using Jalvorix.Smartsuit.Kinematics;

@@ -1,12 +1,9 @@
 using UnityEngine;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Studio.Shared;
 using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.SmartGloves.Shared;
-using Jalvorix.BakerPlugin;
 using Studio.Scripts;
 using Jalvorix.Smartsuit.Kinematics;
-using Studio.Scripts.Core.Shared;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

@@ -1,7 +1,5 @@
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Silicon.FilterPluginS;
-using Jalvorix.Smartsuit.Studio.Shared;
 using Studio.Scripts;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Shared;
-using Jalvorix.Silicon.FilterPluginS;
 using Studio.Scripts;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

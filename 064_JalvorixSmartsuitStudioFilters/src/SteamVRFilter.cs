@@ -1,8 +1,6 @@
 using System.Linq;
-using Jalvorix.Settings;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Structures;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

@@ -1,5 +1,4 @@
 using static Jalvorix.Colors;
-using Jalvorix.Settings;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Input;
 using System.Linq;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

@@ -4,7 +4,6 @@ using UnityEngine;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Smartsuit.Kinematics;
-using Jalvorix.Extensions;
 using Studio.Scripts.Definitions.Performance;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

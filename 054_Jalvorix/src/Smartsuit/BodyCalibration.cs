@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalvorix.Definitions;
 using UnityEngine;
 using UnityEngine.Animations;
 using UnityEngine.Assertions;

@@ -7,7 +7,6 @@ using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Exporters;
 using NorreNix;
 using Studio.Scripts.Definitions.Face;
-using Studio.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,5 +1,4 @@
 using Jalvorix.Smartsuit.Studio.Filters;
-using NorreNix.DataProcessing;
 using Studio.Scripts.Definitions;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Jalvorix.Smartsuit.Studio.Plugins;
 using Jalvorix.Smartsuit.Studio.Threads;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;

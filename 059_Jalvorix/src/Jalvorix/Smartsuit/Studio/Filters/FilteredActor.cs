@@ -4,17 +4,11 @@ using System.Text;
 using Studio.Scripts.ActivityBar.ControlPanel.Filters;
 using Studio.Scripts.CommandRegistry.Shared;
 using Studio.Scripts.Definitions.Performance;
-using Studio.Scripts.TimeBar.RecordingData.Shared.RecRegions;
-using Studio.Scripts.UI.RecEditor.Timeline;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
-using Jalvorix.Smartsuit.Filters;
 using Jalvorix.Smartsuit.Kinematics;
 using Jalvorix.Smartsuit.Networking;
 using NorreNix;
-using NorreNix.AppState;
 using Studio.Scripts.Definitions.References;
-using NorreNix.Tools;
-using NorreNix.VrData.Shared;
 using UnityEngine;
 
 #pragma warning disable CS0612
