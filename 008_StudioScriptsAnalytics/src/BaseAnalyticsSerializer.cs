@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DefaultNamespace;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Data.Sources;
 using Jalvorix.Smartsuit.Usb;
 using NorreNix;
 using Studio.Scripts.Face.Shared;
@@ -10,6 +9,7 @@ using Studio.Scripts.Live.Preset;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.Analytics;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;
 using UnityEngine;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Studio.Scripts.Analytics
 {

@@ -6,6 +6,7 @@ using Studio.Scripts.Face.Shared;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
+using Studio.Scripts.Live.Serializers;
 
 namespace Studio.Scripts.Live
 {
@@ -127,9 +128,9 @@ namespace Studio.Scripts.Live
         /// </summary>
         public static int AppendVector3(this byte[] destination, Vector3Frame val, int offset)
         {
-            offset = destination.AppendFloat(val.x, offset);
-            offset = destination.AppendFloat(val.y, offset);
-            offset = destination.AppendFloat(val.z, offset);
+            offset = ByteArrayExtension.AppendFloat(destination, val.x, offset);
+            offset = ByteArrayExtension.AppendFloat(destination, val.y, offset);
+            offset = ByteArrayExtension.AppendFloat(destination, val.z, offset);
             return offset;
         }
 

@@ -1,8 +1,8 @@
 using System;
 using Jalvorix.Smartsuit;
 using NorreNix;
-using Studio.Scripts.Data;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// Drives the rig's bone rotations from individual sensor addresses. Some bones are averaged from
