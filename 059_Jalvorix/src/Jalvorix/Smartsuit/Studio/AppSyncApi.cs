@@ -91,7 +91,7 @@ namespace Jalvorix.Smartsuit.Studio
                     Debug.LogException(e);
                     callback(null);
                 }
-            }, retryWaitSeconds: 10);
+            }, timeout: 10);
         }
 
         public void ListMyTeams(Action<List<RmpTeam>> callback)
