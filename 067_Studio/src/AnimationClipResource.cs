@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Clip resource with no Ready override, so it stays abstract.
 /// </summary>
-class AnimationClipResource : ArbitaryResource<AnimationClip>
+abstract class AnimationClipResource : ArbitaryResource<AnimationClip>
 {
 
 }

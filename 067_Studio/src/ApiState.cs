@@ -2,6 +2,7 @@ using System;
 using Jalvorix.MotionLibrary;
 using System.Collections.Generic;
 using Jalvorix.MotionLibrary.UnityAPI.Models;
+using Order = Jalvorix.MotionLibrary.UnityAPI.Models.Order;
 using static Currency;
 using UnityEngine.Pool;
 using Jalvorix.MotionLibrary;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Genesis.SharedDataModels.Enums;
 using UnityEngine;
 
 namespace Jalvorix.MotionLibrary

@@ -17,7 +17,7 @@ namespace Jalvorix.MotionLibrary.Properties {
 		}
 
 		protected override Studio.Scripts.Properties.PropertyType Conversion { get; } =
-			Studio.Scripts.Properties.PropertyType.GameObjectTypeCache;
+			Studio.Scripts.Properties.PropertyType.Object;
 	}
 
 }

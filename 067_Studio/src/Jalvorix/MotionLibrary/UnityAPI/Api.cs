@@ -186,16 +186,16 @@ namespace Jalvorix.MotionLibrary.UnityAPI {
         /// <summary>
         /// Returns twenty orders per page by default; page with start.
         /// </summary>
-        public System.Threading.Tasks.Task<Result<Order>> GetMerchantOrders(long orgId, int start = 0, int count = 20) {
+        public System.Threading.Tasks.Task<Result<Models.Order>> GetMerchantOrders(long orgId, int start = 0, int count = 20) {
             
-            System.Threading.Tasks.TaskCompletionSource<Result<Order>> tcs =
-                new System.Threading.Tasks.TaskCompletionSource<Result<Order>>();
+            System.Threading.Tasks.TaskCompletionSource<Result<Models.Order>> tcs =
+                new System.Threading.Tasks.TaskCompletionSource<Result<Models.Order>>();
 
             Get(
                 $"/v1/merchant/list/order?orgId={orgId}&start={start}&count={count}", 
                 true, (JsonResult data) => {
                     try {
-                        Result<Order> orders = new Result<Order>(data);
+                        Result<Models.Order> orders = new Result<Models.Order>(data);
                         tcs.SetResult(orders);
                     }
                     catch (Exception e) {
