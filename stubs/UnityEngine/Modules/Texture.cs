@@ -220,6 +220,12 @@ namespace UnityEngine
             this.format = format;
         }
 
+        public RenderTexture(RenderTexture textureToCopy) : this(textureToCopy.width, textureToCopy.height, textureToCopy.depth, textureToCopy.format)
+        {
+            enableRandomWrite = textureToCopy.enableRandomWrite;
+            antiAliasing = textureToCopy.antiAliasing;
+        }
+
         public static RenderTexture active;
         public int depth;
         public RenderTextureFormat format = RenderTextureFormat.ARGB32;
