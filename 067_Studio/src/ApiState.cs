@@ -164,7 +164,7 @@ internal class ApiState : IModel
                 return AssetAccess.Level.DownloadPurchased;
             }
 
-            if (CurrentUserRole == UserRole.RoleType.Organizer)
+            if (CurrentUserRole == UserRole.RoleType.Owner)
             {
                 return AssetAccess.Level.Checkout;
             }
@@ -176,7 +176,7 @@ internal class ApiState : IModel
         // it goes through the cart like a paid one.
         if (clip.IsFree)
         {
-            if (!IsPremiumUser || CurrentUserRole != UserRole.RoleType.Organizer)
+            if (!IsPremiumUser || CurrentUserRole != UserRole.RoleType.Owner)
             {
                 return AssetAccess.Level.DownloadFree;
             }

@@ -16,6 +16,7 @@ class AssetAccess
     internal enum Context
     {
         OrderHistory,
+        Library,
         Preview,
         Thumbnail
     }

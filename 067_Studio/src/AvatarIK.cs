@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Jalvorix.MotionLibrary;
+using Jalvorix.Smartsuit.Kinematics;
 using UnityEngine;
 
 class AvatarIK
