@@ -5,6 +5,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
     using Jalvorix.Smartsuit.Networking;
     using Studio;
     using UnityEngine;
+    using global::Studio.Scripts.Definitions.Performance;
 
     /// <summary>
     /// Calibrates one performer from a reference pose, poses its hands and spreads performers along
@@ -165,7 +166,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             base.OnTPoseFrame(tPoseFrame);
 
             var frame = tPoseFrame.Frame;
-            var pose = tPoseFrame.pose;
+            var pose = tPoseFrame.pose.ToBodyPose();
 
 
             calibration.SetPose(mypose);

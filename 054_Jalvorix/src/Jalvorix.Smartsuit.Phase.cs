@@ -13,6 +13,7 @@ namespace Jalvorix
         /// <summary>
         /// Gait phases for one foot; see the summary for the value ranges of each phase.
         /// </summary>
-        FootFlat, PreSwing, Swing, Loading
+        FootFlat, PreSwing, Swing, Loading,
+        Stance = FootFlat, Acceleration = PreSwing, Strike = Loading
     }
 }

@@ -17,7 +17,8 @@ public class CenterOfMass
         LeftArm,
         RightArm,
         LeftLeg,
-        RightLeg
+        RightLeg,
+        Average = All
     }
 
     [System.Serializable]

@@ -88,7 +88,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
             Frame frame = tPoseFrame.Frame;
 
-            BodyCalibration.Pose pose = tPoseFrame.pose;
+            BodyCalibration.Pose pose = tPoseFrame.pose.ToBodyPose();
 
             int clubi_s = Indexofclubsensor(ref frame);
 

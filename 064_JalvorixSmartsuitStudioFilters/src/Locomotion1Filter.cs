@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
+using static SkeletonMapping;
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
 

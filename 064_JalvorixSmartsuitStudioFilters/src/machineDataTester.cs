@@ -26,7 +26,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         {
             base.OnTPoseFrame(tPoseFrame);
             var frame = tPoseFrame.Frame;
-            var pose = tPoseFrame.pose;
+            var pose = tPoseFrame.pose.ToBodyPose();
             // Each T-pose frame resets the reference, then the actor is told its posture changed.
             _calibration.SetReference(ref frame, pose, true);
             FilteredActor.Actor.SetPostureChanged();

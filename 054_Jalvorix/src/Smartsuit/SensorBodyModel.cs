@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
-using GizmoDrawer = global::GizmoDrawer;
 using Color = UnityEngine.Color;
 using Object = UnityEngine.Object;
 

@@ -119,7 +119,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             // POINT:RATE.
             this.time = time - 100;
 
-            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(useRoot: true))
+            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(includeRoot: true))
             {
                 if (!ValidName(bone.transform.name))
                 {
@@ -154,7 +154,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
         /// </summary>
         public void Clone()
         {
-            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(useRoot: true))
+            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(includeRoot: true))
             {
                 if (!ValidName(bone.transform.name))
                 {
@@ -312,7 +312,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             List<ValueVariables> values = new List<ValueVariables>();
             // Slot 0 of every row is the timestamp, and the rate calculations read it from there.
             values.Add(new ValueVariables(ValueType.TimeStamp, time - FirstFrameTime));
-            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(useRoot: true))
+            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(includeRoot: true))
             {
                 Transform transform = bone.transform;
                 if (!ValidName(transform.name))
@@ -711,7 +711,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
         public void Clone()
         {
             buffer.Append("Timestamp,");
-            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(useRoot: true))
+            foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(includeRoot: true))
             {
                 Transform transform = bone.transform;
                 
@@ -843,8 +843,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             // under its header.
             foreach (Transform bone in new HierarchyEnumerator(transform,
                 new List<Transform>(),
-                depth,
-                includeChildren: true))
+                depth))
             {
                 if (_ignored.Contains(bone.name))
                 {
@@ -880,8 +879,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             buffer.Append("Timestamp,");
             foreach (Transform bone in new HierarchyEnumerator(transform,
                 new List<Transform>(),
-                depth,
-                includeChildren: true))
+                depth))
             {
                 if (_ignored.Contains(bone.name))
                 {

@@ -11,6 +11,7 @@ namespace Jalvorix.Smartsuit
         RightArm,
         RightLeg,
         Spine,
-        OutOfRange
+        OutOfRange,
+        Left = LeftLeg, Right = RightLeg, Center = Head, Top = Spine
     }
 }

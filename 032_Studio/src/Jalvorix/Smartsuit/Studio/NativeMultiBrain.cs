@@ -9,7 +9,7 @@ namespace Jalvorix.Smartsuit.Studio
 	{
         BrainSession[] sessions;
 
-        public NativeMultiBrain(BrainBehavior.ModelSettings[] modelsSettings)
+        public NativeMultiBrain(params BrainBehavior.ModelSettings[] modelsSettings)
         {
             // An empty settings array gives no sessions, and Predict then returns an empty array.
             sessions = new BrainSession[modelsSettings.Length];

@@ -19,7 +19,7 @@ namespace Jalvorix.Smartsuit.Studio
         protected override IList<float> Values => values;
         protected override IList<float> Timestamps => timestamps;
 
-        public GraphWrapper(string id, int size, Color color, float totalTime, bool useFilling) : base(id, color, useFilling)
+        public GraphWrapper(string id, int size, Color color, float totalTime, bool useFilling = false) : base(id, color, useFilling)
         {
             this.totalTime = totalTime;
             this.values = new float[size];

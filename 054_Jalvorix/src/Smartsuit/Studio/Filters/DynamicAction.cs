@@ -11,6 +11,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         Pirouette,
         IdleUneasy,
         Transition,
+        Slide,
+        BackKick,
+        StandUp,
+        ChickenDance,
+        Mbappe,
+        SitDown,
         /// <summary>
         /// Used as the count of actions, so new actions must go before it.
         /// </summary>

@@ -9,6 +9,12 @@ public enum SkeletonTarget {
     HUMANIK = 10,
     NEWTON = 100,
     CLASSIC = 101,
+    UnityCharacter = 200,
+    UnrealCharacter = 201,
+    /// <summary>
+    /// The exported actor's own rig rather than one of its personalities.
+    /// </summary>
+    THIS_ACTOR = 300,
     /// <summary>
     /// NONE is not zero; DEFAULT is what an unset SkeletonTarget field holds.
     /// </summary>

@@ -16,7 +16,7 @@ namespace Studio.Scripts.Graphs.GraphShared
         protected override IList<float> Values => values;
         protected override IList<float> Timestamps => timestamps;
 
-        public GraphWrapperResizable(string id, Color color, float totalTime, bool useFilling) : base(id, color, useFilling)
+        public GraphWrapperResizable(string id, Color color, float totalTime, bool useFilling = false) : base(id, color, useFilling)
         {
             this.totalTime = totalTime;
             this.values = new List<float>();

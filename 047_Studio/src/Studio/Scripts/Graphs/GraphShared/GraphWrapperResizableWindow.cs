@@ -18,7 +18,7 @@ namespace Studio.Scripts.Graphs.GraphShared
         protected override IList<float> Values => values;
         protected override IList<float> Timestamps => timestamps;
         
-        public GraphWrapperResizableWindow(string id, float timeWindow, Color color, bool useFilling) : base(id, color, useFilling)
+        public GraphWrapperResizableWindow(string id, float timeWindow, Color color, bool useFilling = false) : base(id, color, useFilling)
         {
             this.values = new List<float>();
             timestamps = new List<float>();

@@ -5,7 +5,8 @@ namespace Jalvorix.Smartsuit.Studio.Drawing
 {
     /// <summary>
     /// A brush that draws nothing until a subclass overrides its columns. DirtyBrush bumps the
-    /// refresh id, so drawings that show this brush paint it again.
+    /// refresh id, so drawings that show this brush paint it again. Brushes find scene objects
+    /// as Unity objects do.
     /// </summary>
     [Serializable]
     public abstract class RelativeBrushNull : IRelativeBrush
@@ -40,6 +41,11 @@ namespace Jalvorix.Smartsuit.Studio.Drawing
         protected void DirtyBrush()
         {
             _refreshId++;
+        }
+
+        protected static T FindObjectOfType<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
         }
     }
 }

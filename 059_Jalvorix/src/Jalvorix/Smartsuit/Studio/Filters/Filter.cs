@@ -18,6 +18,7 @@ using Studio.Scripts.Graphs.GraphShared;
 using UnityEngine;
 using UnityEngine.Profiling;
 using Random = NorreNix.Random;
+using Debug = UnityEngine.Debug;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
