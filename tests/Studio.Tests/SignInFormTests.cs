@@ -16,7 +16,7 @@ namespace Studio.Tests
             return v;
         }
 
-        static AuthFormInputVariable Form()
+        internal static AuthFormInputVariable Form()
         {
             var form = ScriptableObject.CreateInstance<AuthFormInputVariable>();
             var policy = ScriptableObject.CreateInstance<PasswordPolicyVariable>();

@@ -5,6 +5,10 @@ public enum FeatureValueType {
     /// </summary>
     BOOL,
     INT,
-    STRING
+    STRING,
+    // The names InteractableByLicenseFeature uses.
+    Bool = BOOL,
+    Int = INT,
+    String = STRING,
 }
 }
