@@ -83,6 +83,19 @@ namespace UnityEngine
         {
             dest.CopyFrom(_block);
         }
+
+        // Per-material blocks, kept apart from the renderer-wide one.
+        readonly Dictionary<int, MaterialPropertyBlock> _materialBlocks = new Dictionary<int, MaterialPropertyBlock>();
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
+        {
+            _materialBlocks[materialIndex] = properties == null ? null : properties.Copy();
+        }
+
+        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex)
+        {
+            dest.CopyFrom(_materialBlocks.TryGetValue(materialIndex, out var block) ? block : null);
+        }
     }
 
     public class MeshRenderer : Renderer
