@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Studio.Scripts.Graphs.GraphShared
 {
     [System.Serializable]
-    public abstract class GraphWrapperAbstract : Jalvorix.Smartsuit.Studio.IGraphBrush, IRelativeBrush
+    public abstract class GraphWrapperAbstract : global::Jalvorix.Smartsuit.Studio.IGraphBrush, IRelativeBrush
     {
         /// <summary>
         /// Multiplier applied to the colour of non-highlighted series, alpha included, so dimmed
