@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Studio.Scripts.Live
 {
+	using Prop = global::Jalvorix.Smartsuit.Studio.Prop;
 	[Serializable]
 	public class PropFrame
 	{

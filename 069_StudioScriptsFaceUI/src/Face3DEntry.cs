@@ -7,9 +7,9 @@ using Studio.Scripts.Definitions.References;
 using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Definitions.Variables;
 using UnityEngine;
-using Bin = Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
 
 namespace Studio.Scripts.Face.UI {
+    using Bin = global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
 /// <summary>
 /// Places a face model on its performer's head, or parks it in a row when unpaired.
 /// </summary>

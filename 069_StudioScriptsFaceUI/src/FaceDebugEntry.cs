@@ -1,6 +1,7 @@
 using Jalvorix;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Definitions;
+using Studio.Scripts.Definitions.Performance;
 using Studio.Scripts.Graphs.GraphShared;
 using UnityEngine;
 using UnityEngine.UI;

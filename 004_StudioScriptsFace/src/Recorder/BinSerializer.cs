@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace Studio.Scripts.Face.Recorder
 {
+    using Bin = global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
     public class BinSerializer
     {
         /// <summary>
