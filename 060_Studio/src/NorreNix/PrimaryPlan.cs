@@ -17,7 +17,7 @@ namespace NorreNix
         plus = PLUS,
         pro = PRO,
         enterprise = ENTERPRISE,
-        // Plans that have no level above.
+        // Plans outside the levels above.
         Trial = 6,
         start,
         full,
