@@ -101,9 +101,9 @@ namespace Jalvorix.Smartsuit.Studio
 
         private void RawPlaybackOnBeforeFrame(PlaybackData data)
         {
-            // && binds tighter than ||, so Always fires regardless, and OnlyWithSuit fires only
+            // && binds tighter than ||, so ALWAYS fires regardless, and PLAYBACK_ACTORS fires only
             // when the recording has at least one suit entry.
-            if(_fireMode == FireMode.Always || _fireMode == FireMode.OnlyWithSuit && RawPlayback.currentRecording.ssrInfo.Count > 0)
+            if(_fireMode == FireMode.ALWAYS || _fireMode == FireMode.PLAYBACK_ACTORS && RawPlayback.currentRecording.ssrInfo.Count > 0)
             {
                 if(_debug)
                 {

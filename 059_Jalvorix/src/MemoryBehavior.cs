@@ -27,6 +27,12 @@ public class MemoryBehavior : MonoBehaviour
         SELECTED_PLAYBACK_SUIT,
         SELECTED_VIDEO_CAMERA,
         SELECTED_AUDIO_CHANNEL,
+
+        // The same settings under the names other panels read and set them by
+        SliderStartTime = ZOOM_START,
+        SliderEndTime = ZOOM_END,
+        PlaybackValuable = SELECTED_PLAYBACK_SUIT,
+        CameraLive = SELECTED_VIDEO_CAMERA,
     }
 
     private static Dictionary<StudioMemorySetting, object> memoryValues = new Dictionary<StudioMemorySetting, object>();

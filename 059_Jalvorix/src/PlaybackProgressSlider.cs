@@ -1,6 +1,7 @@
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Jalvorix.Smartsuit.Studio;
 
 [RequireComponent(typeof(UnityEngine.UI.Slider))]
 public class PlaybackProgressSlider : MonoBehaviour, IPointerDownHandler, IPointerUpHandler

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 public class PlaybackRegion : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 
 [RequireComponent(typeof(UnityEngine.UI.Text))]
