@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using VRExtension;
 
-using static SkeletonMapping;
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
 

@@ -2,6 +2,7 @@ using System;
 using Jalvorix.MotionLibrary;
 using System.Collections.Generic;
 using Jalvorix.MotionLibrary.UnityAPI.Models;
+using Order = Jalvorix.MotionLibrary.UnityAPI.Models.Order;
 using static Currency;
 using UnityEngine.Pool;
 using Jalvorix.MotionLibrary;
@@ -163,7 +164,7 @@ internal class ApiState : IModel
                 return AssetAccess.Level.DownloadPurchased;
             }
 
-            if (CurrentUserRole == UserRole.RoleType.Organizer)
+            if (CurrentUserRole == UserRole.RoleType.Owner)
             {
                 return AssetAccess.Level.Checkout;
             }
@@ -175,7 +176,7 @@ internal class ApiState : IModel
         // it goes through the cart like a paid one.
         if (clip.IsFree)
         {
-            if (!IsPremiumUser || CurrentUserRole != UserRole.RoleType.Organizer)
+            if (!IsPremiumUser || CurrentUserRole != UserRole.RoleType.Owner)
             {
                 return AssetAccess.Level.DownloadFree;
             }

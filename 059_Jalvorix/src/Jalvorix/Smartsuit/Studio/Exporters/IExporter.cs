@@ -15,7 +15,14 @@ public enum ExporterType {
     GeneralFBX = 100,
     GeneralBVH = 101,
     GeneralCSV = 102,
-    GeneralC3D = 103
+    GeneralC3D = 103,
+    BVH = HumanoidBVH,
+    BVH_OBJECT = GeneralBVH,
+    C3D = HumanoidC3D,
+    CSV = HumanoidCSV,
+    CSVObject = GeneralCSV,
+    RawCSV = HumanoidRAW,
+    PosePredictorInput = HumanoidPoseML
 }
 
 public interface IExporter {
@@ -25,7 +32,7 @@ public interface IExporter {
     /// <summary>
     /// Takes only a time, no frame index, unlike AddKeys.
     /// </summary>
-    void AddKeysTPose(float time);
+    void AddKeysTPose(float time = 0);
     void Clone();
     void Export(string fullExportName);
     void Dispose();
