@@ -8,7 +8,7 @@ namespace Jalvorix.MotionLibrary
     /// next. It rotates Bone1 and Bone2 so BoneEnd reaches a point.
     /// </summary>
     [Serializable]
-    class IKLimp
+    public class IKLimp
     {
         public string name;
         private Transform Root;
