@@ -44,6 +44,7 @@ namespace Jalvorix.Smartsuit.Studio
             Timeout, // 8
             Cancelled, // 9
             UnknownError, // 10
+            Ok = Success,
         }
 
         public enum ConsentState
@@ -51,6 +52,10 @@ namespace Jalvorix.Smartsuit.Studio
             Unknown,
             Accepted,
             Declined,
+            NotSet = Unknown,
+            OptedIn = Accepted,
+            Yes = Accepted,
+            OptedOut = Declined,
         }
 
         
