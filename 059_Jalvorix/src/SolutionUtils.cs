@@ -4,13 +4,13 @@ using System.IO;
 using Jalvorix;
 using NorreNix;
 
-public class SolutionUtils
+public static class SolutionUtils
 {
     /// <summary>
     /// A leading separator means a path relative to the solution folder; anything else, including
     /// empty, is returned unchanged.
     /// </summary>
-    public static string FullExportFolder(Solution solution, ProjectFile projectFile)
+    public static string FullExportFolder(this Solution solution, ProjectFile projectFile)
     {
         // if exportFolder starts with a '/' it is relative to the project folder
         if (projectFile.exportFolder.Length > 0 && projectFile.exportFolder[0] == CrossPlatform.pathSeperator)
