@@ -6,6 +6,7 @@ using System.Text;
 using Microsoft.Win32;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace Jalvorix
 {
@@ -27,11 +28,11 @@ namespace Jalvorix
         /// </summary>
         public static bool DeleteFolder(string path)
         {
-            return path.SendPathToRecycleBin();
+            return WindowsExtensions.SendPathToRecycleBin(path);
         }
         public static bool DeleteFile(string path)
         {
-            return path.SendPathToRecycleBin();
+            return WindowsExtensions.SendPathToRecycleBin(path);
         }
         public static void OpenInExplorer(string path)
         {

@@ -183,7 +183,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void OnSelectSolution(Solution solution)
         {
-            filename = solution.FullExportFolder(currentProjectFile.Value);
+            filename = SolutionUtils.FullExportFolder(solution, currentProjectFile.Value);
         }
 
         void OnDestroy()
