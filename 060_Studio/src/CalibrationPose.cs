@@ -37,7 +37,11 @@ public class CalibrationPose : IValuable
 	{
 		I_POSE,
 		SKI_POSE,
-		T_POSE
+		T_POSE,
+		/// <summary>
+		/// A pose the hub takes for the gloves' calibration while the actor holds still.
+		/// </summary>
+		Busy
 	}
 
 	/// <summary>
