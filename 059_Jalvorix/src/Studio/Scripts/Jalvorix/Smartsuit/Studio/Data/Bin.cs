@@ -57,7 +57,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
         /// </summary>
         public string PositionId => Children.DataList.FirstOrDefault(e => e.Element is SmartsuitStudioActorValuable)?.Element is SmartsuitStudioActorValuable sa ? sa.hubID : "";
 
-        public global::Studio.Scripts.Definitions.Face.Face BinFace => Children.DataList.FirstOrDefault(e => e.Element is Face)?.Element as Face;
+        public global::Studio.Scripts.Definitions.Face.Face BinFace => Children.DataList.FirstOrDefault(e => e.Element is global::Studio.Scripts.Definitions.Face.Face)?.Element as global::Studio.Scripts.Definitions.Face.Face;
 
         public SmartsuitStudioActorValuable BinSuit => Children.DataList.FirstOrDefault(e => e.Element is SmartsuitStudioActorValuable)?.Element as SmartsuitStudioActorValuable;
 
@@ -123,7 +123,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
                     
                     break;
                 }
-                case Face face:
+                case global::Studio.Scripts.Definitions.Face.Face face:
                     // A face is tied to this bin through its connection id.
                     face.connectionId = ElementUid;
                     break;
@@ -146,7 +146,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
                     actor.Actor.SetBody(BodyModel.Default().body);
                     break;
                 }
-                case Face face:
+                case global::Studio.Scripts.Definitions.Face.Face face:
                     if (IsLive)
                         face.connectionId = "";
                     break;
@@ -177,11 +177,11 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
                         return Children.DataList.FirstOrDefault(e => e.Element is global::Jalvorix.Smartsuit.Studio.Prop) == null;
                     }
                     return false;
-                case Face face:
+                case global::Studio.Scripts.Definitions.Face.Face face:
                     if (face.IsLive == IsLive)
                         return BinFace == null;
                     return false;
-                case SmartGloves gloves:
+                case global::Jalvorix.Smartsuit.Studio.SmartGloves gloves:
                     return gloves.IsLive == IsLive;
                     
                 // The placeholder glove body is always accepted; CheckUpdateSmartGlovesDummyBody
@@ -230,10 +230,10 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
         /// </summary>
         public void CheckUpdateSmartGlovesDummyBody()
         {
-            List<SmartGloves> childGloves = new List<SmartGloves>();
+            List<global::Jalvorix.Smartsuit.Studio.SmartGloves> childGloves = new List<global::Jalvorix.Smartsuit.Studio.SmartGloves>();
             foreach (RowElementWrapper rowElement in Children)
             {
-                if (rowElement.Element is SmartGloves smartGloves)
+                if (rowElement.Element is global::Jalvorix.Smartsuit.Studio.SmartGloves smartGloves)
                 {
                     childGloves.Add(smartGloves);
                 }
@@ -265,10 +265,10 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
 
         public List<global::Jalvorix.Smartsuit.Studio.SmartGloves> GetSmartGloves()
         {
-            List<SmartGloves> childGloves = new List<SmartGloves>();
+            List<global::Jalvorix.Smartsuit.Studio.SmartGloves> childGloves = new List<global::Jalvorix.Smartsuit.Studio.SmartGloves>();
             foreach (RowElementWrapper rowElement in Children)
             {
-                if (rowElement.Element is SmartGloves smartGloves)
+                if (rowElement.Element is global::Jalvorix.Smartsuit.Studio.SmartGloves smartGloves)
                 {
                     childGloves.Add(smartGloves);
                 }
