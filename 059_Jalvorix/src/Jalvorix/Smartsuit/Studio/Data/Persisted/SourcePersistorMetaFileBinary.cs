@@ -37,7 +37,7 @@ namespace Jalvorix.Smartsuit.Studio.Data.Persisted
 				RecMetaFile metaFile = null;
 				if (StudioSerializerUtility.LooksLikeValidToMe(content))
 				{
-					metaFile = content.FromJSon<RecMetaFile>();
+					metaFile = StudioSerializerUtility.FromJSon<RecMetaFile>(content);
 				}
 
 				if (metaFile == null)
