@@ -18,6 +18,6 @@ namespace Studio.Scripts.Analytics
         Recorded = Record,
         EnabledByUser = On,
         DisabledByUser = Off,
-        Stored,
+        Stored = 7,
     }
 }

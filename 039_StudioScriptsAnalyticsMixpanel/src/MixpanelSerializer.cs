@@ -197,7 +197,7 @@ namespace Studio.Scripts.Analytics.Mixpanel
                 trackerIds.Add(tracker.id);
             }
 
-            foreach (Prop prop in _props)
+            foreach (var prop in _props)
             {
                 propIds.Add(prop.name);
             }
@@ -411,10 +411,10 @@ namespace Studio.Scripts.Analytics.Mixpanel
                 case HubAction.SetupWifi:
                     action = "setup_wifi";
                     break;
-                case HubAction.FirmwareUpgradeStart:
+                case HubAction.UpgradeStart:
                     action = "upgrade_start";
                     break;
-                case HubAction.FirmwareUpgradeFinish:
+                case HubAction.UpgradeFinish:
                     action = "upgrade_finish";
                     break;
             }

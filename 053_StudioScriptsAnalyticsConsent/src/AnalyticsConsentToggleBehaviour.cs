@@ -21,8 +21,8 @@ namespace Studio.Scripts.Analytics.Consent
             localToggle.SilentState =
                 (_session.Value.analyticsConsent ==
                  CognitoHelper.ConsentState.OptedIn)
-                    ? (int)StudioToggle.State.On
-                    : (int)StudioToggle.State.Off;
+                    ? 0
+                    : 1;
         }
     }
 }
