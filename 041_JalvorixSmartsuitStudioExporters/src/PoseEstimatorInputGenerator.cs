@@ -252,5 +252,13 @@ namespace Jalvorix.Smartsuit.Studio.Exporters.ML.Generators
             // calibration provider.
             return _filteredActor.GetFilterAtIndex(0).GetFilterWithSupport<ICalibrationProvider>().Calibration.calibrations[(int)bone];
         }
+
+        /// <summary>
+        /// The raw sensor of the actor's current frame at the same index as its calibration.
+        /// </summary>
+        private MCU GetSensor(HumanBodyBones bone)
+        {
+            return actor.CurrentState.sensors[(int)bone];
+        }
     }
 }

@@ -856,8 +856,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     // Each foot's estimate of the body position is the current hip position moved
                     // by the hip offset seen from that foot's contact points, plus the
                     // centre-of-mass offset.
-                    leftfootmotion.UpdateVelocity((hipPosition - monkey.HipPositionWithMask("Left", RenderGuiZone)) + cogOffset, 0 * LEFT_FOOT_FILTER);
-                    rightfootmotion.UpdateVelocity((hipPosition - monkey.HipPositionWithMask("Right", RenderGuiZone)) + cogOffset, 0 * RIGHT_FOOT_FILTER);
+                    leftfootmotion.UpdateVelocity((hipPosition - monkey.HipPositionWithMask(new[] { "Left" }, RenderGuiZone)) + cogOffset, 0 * LEFT_FOOT_FILTER);
+                    rightfootmotion.UpdateVelocity((hipPosition - monkey.HipPositionWithMask(new[] { "Right" }, RenderGuiZone)) + cogOffset, 0 * RIGHT_FOOT_FILTER);
 
 
                     if (UseVP && IsVPTrackerAttached) {

@@ -49,7 +49,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 						smartGloves.PoseHandSkeleton();
 					}
 					Transform val = (smartGloves.Left ? ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.LeftHand) : ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.RightHand));
-					SmartgloveHelper.ApplyGloveToSkeleton(smartGloves, val);
+					SmartgloveHelper.ApplyGloveToSkeleton(smartGloves, val, null);
 					SmartgloveHelper.DoCollisions(smartGloves, val);
 					Vector3 val2 = Quaternion.Inverse(smartGloves.BoneBase.children[0].Rotation) * Vector3.down;
 					Quaternion val3 = Quaternion.FromToRotation(val.rotation * val2, Vector3.down);

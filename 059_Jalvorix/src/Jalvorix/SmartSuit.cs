@@ -161,7 +161,7 @@ namespace Jalvorix
                                 });
                                 geoInfo = Sources.mags.GetGeoInfo(city.latitude, city.longitude);
                                 actor.ApplyGeoInfo(geoInfo,
-                                    OnSuccess: delegate (SmartsuitGeoInfo info)
+                                    onResponse: delegate (SmartsuitGeoInfo info)
                                     {
                                         state = State.ASKING;
                                         if (info.latitude == geoInfo.latitude && info.longitude == geoInfo.longitude && geoInfo.earthMagFieldX == info.earthMagFieldX && geoInfo.earthMagFieldZ == info.earthMagFieldZ && geoInfo.gravity == info.gravity)
@@ -185,7 +185,7 @@ namespace Jalvorix
                                             );
                                         }
                                     },
-                                    OnFail: delegate ()
+                                    onFail: delegate ()
                                     {
                                         state = State.LOCALIZE;
                                         resultNotif = NotificationManager.I.ShowNotification(new NotificationOptions(

@@ -20,6 +20,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         /// <summary>
         /// Used as the count of actions, so new actions must go before it.
         /// </summary>
-        Last
+        Last,
+        /// <summary>
+        /// No action recognised; not counted in Last.
+        /// </summary>
+        Unknown
     }
 }

@@ -24,6 +24,7 @@ namespace Jalvorix.Smartsuit.Studio
             ET_C3D,
             ET_CSV_POSE_PREDICTOR,
             ET_RAW_CSV,
+            CSV = ET_CSV,
         }
 
         [Header("CSV Values")] [SerializeField] protected BoolReference usePosition;

@@ -60,7 +60,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         protected BodyDimensionsPanel Panel_BodyDimensions => BodyDimensionsPanel.I;
 
-        protected static ColorPicker Panel_ColorPicker => ColorPicker.I;
+        protected static NorreNix.ColorPicker Panel_ColorPicker => NorreNix.ColorPicker.I;
 
         protected UsbInterfacePanel Panel_UsbInterface => UsbInterfacePanel.I;
 

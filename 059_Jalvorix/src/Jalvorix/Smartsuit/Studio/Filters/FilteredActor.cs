@@ -762,7 +762,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
     #endregion
 
-    public void PreprocessAllFilters(bool fullScope)
+    public void PreprocessAllFilters(bool fullScope = true)
     {
       // Time and speed are stored so PreprocessAllDone can return the playhead where the user left
       // it.
