@@ -1,6 +1,10 @@
 // Stand-in for Unity's physics module: colliders, rigidbodies and joints keep their settings; there is no simulation, and scene queries find nothing. A lone collider answers Raycast and ClosestPoint with real geometry.
 namespace UnityEngine
 {
+    public struct ContactPoint
+    {
+    }
+
     public struct RaycastHit
     {
         public Vector3 point;
