@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
+using Jalvorix;
 using Studio.Scripts.Definitions;
 using Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.FloatingPanelShared;
 using TMPro;

@@ -23,7 +23,7 @@ namespace Jalvorix
         /// 0.01, so "12" becomes 0.3048 as inches or 0.12 otherwise. float.Parse follows the
         /// current culture and throws on empty or non-numeric text.
         /// </summary>
-        public static float Parse(string text, UnitType type = UnitType.Meter)
+        public static float Parse(this string text, UnitType type = UnitType.Meter)
         {
             if (type == UnitType.Inch)
             {

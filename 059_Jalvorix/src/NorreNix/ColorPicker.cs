@@ -94,7 +94,7 @@ namespace NorreNix
             HidePanel();
         }
 
-        public void ShowPanel(RectTransform place, ColorPickerEvent OnChange, ColorPickerEvent OnDone)
+        public void ShowPanel(RectTransform place, ColorPickerEvent OnChange, ColorPickerEvent OnDone = null)
         {
             base.ShowPanel();
             // Every ShowPanel starts minified, so the colour image needs an expand before it can

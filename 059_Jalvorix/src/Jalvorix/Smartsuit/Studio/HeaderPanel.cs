@@ -73,7 +73,7 @@ namespace Jalvorix.Smartsuit.Studio
         public void CalibrateSuit()
         {
             Debug.Log("Will calibrate with A-Pose");
-            ActorTPoser.I.StartAPose(positionTime: 3f);
+            ActorTPoser.I.StartAPose(seconds: 3f);
         }
 
         public void CalibrationMarkerPeak()
