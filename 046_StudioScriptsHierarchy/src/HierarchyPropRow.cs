@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy
 {
+    using Prop = global::Jalvorix.Smartsuit.Studio.Prop;
     /// <summary>
     /// Row for a prop, stick or camera, with the icon chosen by the profile's prop type.
     /// </summary>
