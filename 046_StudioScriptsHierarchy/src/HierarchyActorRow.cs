@@ -56,7 +56,7 @@ namespace Studio.Scripts.Hierarchy
                 ActorsManager.I.KillDeadLive(Actor);
                 // After the kill, the actor is also taken out of a parent Bin so that no orphaned
                 // child row is left.
-                if (Value.Parent is Bin bin)
+                if (Value.Parent is global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin bin)
                 {
                     bin.RemoveChild(Value);
                 }

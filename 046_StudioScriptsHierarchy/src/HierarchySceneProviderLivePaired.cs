@@ -30,8 +30,8 @@ namespace Studio.Scripts.Hierarchy
             _props.OnRemoveItem += _source.RemoveWrapped<Prop>;
 
             _source.AddAndWrapObjects(_bins.Data);
-            _bins.OnAddItem += _source.AddAndWrap<Bin>;
-            _bins.OnRemoveItem += _source.RemoveWrapped<Bin>;
+            _bins.OnAddItem += _source.AddAndWrap<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin>;
+            _bins.OnRemoveItem += _source.RemoveWrapped<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin>;
         }
     }
 }

@@ -45,8 +45,8 @@ namespace Studio.Scripts.Hierarchy
             _faces.OnRemoveItem += _source.RemoveWrapped<Definitions.Face.Face>;
 
             _source.AddAndWrapObjects(_gloves.Data);
-            _gloves.OnAddItem += _source.AddAndWrap<SmartGloves>;
-            _gloves.OnRemoveItem += _source.RemoveWrapped<SmartGloves>;
+            _gloves.OnAddItem += _source.AddAndWrap<global::Jalvorix.Smartsuit.Studio.SmartGloves>;
+            _gloves.OnRemoveItem += _source.RemoveWrapped<global::Jalvorix.Smartsuit.Studio.SmartGloves>;
 
             // An empty handler, so the event always has at least one subscriber.
             _source.OnRemoveItem += item => { };

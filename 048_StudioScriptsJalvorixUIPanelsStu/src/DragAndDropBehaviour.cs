@@ -90,7 +90,7 @@ public class DragAndDropBehaviour : MonoBehaviour
     private static GameObject IdentifyTarget()
     {
         // Only hits within 100 units count as a target.
-        if (!Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hit, 100f))
+        if (!UnityEngine.Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hit, 100f))
             return null;
 
         return hit.transform.gameObject;

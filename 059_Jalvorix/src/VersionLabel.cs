@@ -8,6 +8,6 @@ public class VersionLabel : MonoBehaviour
     void Start()
     {
         // Filled in once at startup. Later changes to the version value are not shown.
-        GetComponent<Text>().text = NorreNix.SmartsuitStudioVersion.Version;
+        GetComponent<Text>().text = SmartsuitStudioVersion.Version;
     }
 }

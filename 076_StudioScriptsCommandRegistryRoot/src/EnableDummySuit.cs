@@ -58,7 +58,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
             for (int i = 0; i < _numberOfSuits; i++)
             {
                 // Requires at least one entry in playbackPool; Last() throws on an empty pool.
-                var frame = Jalvorix.Smartsuit.Actor2HubFrame.FromActor( ActorsManager.I.playbackPool.Last().Actor.Actor, false);
+                var frame = global::Jalvorix.Smartsuit.Actor2HubFrame.FromActor( ActorsManager.I.playbackPool.Last().Actor.Actor, false);
 
                 // Suit names run 121M, 122M and so on, one per suit index.
                 frame.name = $"12{i+1}M";
@@ -71,7 +71,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
                     frame.sensors[j] = sensor;
                 }
 
-                var message = Jalvorix.Smartsuit.Actor2HubFrame.PackFrame(frame);
+                var message = global::Jalvorix.Smartsuit.Actor2HubFrame.PackFrame(frame);
                 _client.Send(message, message.Length, "127.0.0.1", _suitPort.Value);
             
             }

@@ -28,7 +28,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
 
             foreach (var actor in _actors)
             {
-                var frame = Jalvorix.Smartsuit.Actor2HubFrame.FromActor(actor.Actor, false);
+                var frame = global::Jalvorix.Smartsuit.Actor2HubFrame.FromActor(actor.Actor, false);
                 var bytes = Actor2HubFrame.PackFrame(frame);
 
                 // L marks live actors and P marks playback ones; files with the same hub ID are
@@ -42,7 +42,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
             
             foreach (var actor in _playbackActors)
             {
-                var frame = Jalvorix.Smartsuit.Actor2HubFrame.FromActor(actor.Actor, false);
+                var frame = global::Jalvorix.Smartsuit.Actor2HubFrame.FromActor(actor.Actor, false);
                 var bytes = Actor2HubFrame.PackFrame(frame);
 
                 System.IO.File.WriteAllBytes(CrossPlatform.Path(SolutionManager.UsbLogsPath, $"frame_P_{actor.hubID}.bin"), bytes);

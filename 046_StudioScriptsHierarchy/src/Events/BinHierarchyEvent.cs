@@ -83,11 +83,11 @@ namespace Studio.Scripts.Hierarchy.Events {
         /// </summary>
         private static global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin GetBin(IHierarchyElement element) {
             switch (element) {
-                case Bin answer:
+                case global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin answer:
                     return answer;
-                case SmartsuitStudioActor smartsuitStudioActor when smartsuitStudioActor.Parent is Bin answer1:
+                case SmartsuitStudioActor smartsuitStudioActor when smartsuitStudioActor.Parent is global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin answer1:
                     return answer1;
-                case Definitions.Face.Face _ when element.Parent is Bin answer2:
+                case Definitions.Face.Face _ when element.Parent is global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin answer2:
                     return answer2;
             }
 

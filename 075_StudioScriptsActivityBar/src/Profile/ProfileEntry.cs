@@ -60,7 +60,7 @@ namespace Studio.Scripts.ActivityBar.Profile
         /// </summary>
         protected override void LateUpdatePerformance()
         {
-            Bin myBin = MyBin;
+            global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin myBin = MyBin;
             _ui.ToggleButton.interactable = myBin == null || myBin.Children.Count == 0;
             _ui.LockedIndicator.SetActive(myBin != null && myBin.Children.Count > 0);
             _ui.AddedIndicator.SetActive(myBin != null);

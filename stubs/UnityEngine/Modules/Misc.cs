@@ -34,7 +34,6 @@ namespace UnityEngine.Animations { internal static class ImportedNamespace { } }
 namespace UnityEngine.Animations.Rigging { internal static class ImportedNamespace { } }
 namespace UnityEngine.Collections { internal static class ImportedNamespace { } }
 namespace UnityEngine.Profiling { internal static class ImportedNamespace { } }
-namespace UnityEngine.Rendering { internal static class ImportedNamespace { } }
 namespace UnityEngine.Pool { internal static class ImportedNamespace { } }
 namespace UnityEngine.TextCore { internal static class ImportedNamespace { } }
 namespace Unity.Jobs { internal static class ImportedNamespace { } }

@@ -680,3 +680,17 @@ namespace UnityEngine.Sprites
         }
     }
 }
+
+namespace UnityEngine.Rendering
+{
+    public enum BlendMode
+    {
+        SrcAlpha = 5,
+        OneMinusSrcAlpha = 10
+    }
+
+    public enum RenderQueue
+    {
+        Transparent = 3000
+    }
+}

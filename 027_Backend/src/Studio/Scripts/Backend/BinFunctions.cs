@@ -37,7 +37,7 @@ namespace Studio.Scripts.Backend
             _currentProject.Value.defaultProfileNames.Add(model.uuid);
             global::Jalvorix.Smartsuit.Studio.StoreWarehouse.Get<global::Jalvorix.Smartsuit.Studio.StoreSolutionProject>().
                 Store(_currentSolution, _currentProject.Value);
-            _bins.Add(new Bin(model) {IsLive = true});
+            _bins.Add(new global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin(model) {IsLive = true});
         }
         
         public void RemoveProfileFromProject(GameObject caller)

@@ -16,8 +16,8 @@ namespace Studio.Scripts.Smartgloves.UI
         {
 	        // Anything that is not a glove is always accepted.
 	        SmartGloves glove = valuable as SmartGloves;
-	        var suitConnected = (glove?.Parent as Bin)?.BinSuit?.Actor != null;
-	        var dummyConnected = (glove?.Parent as Bin)?.SmartGlovesBody;
+	        var suitConnected = (glove?.Parent as global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin)?.BinSuit?.Actor != null;
+	        var dummyConnected = (glove?.Parent as global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin)?.SmartGlovesBody;
 	        if (glove != null)
 	        {
 		        // A glove with no parent bin is accepted.

@@ -155,7 +155,7 @@ namespace Studio.Scripts.Smartgloves.UI
 
         private SmartGlovesDummyBody3DEntry FindPairedDummyBody()
         {
-            if ((Value.Parent as Bin)?.SmartGlovesBody is not { } smartGlovesDummyBody) return null;
+            if ((Value.Parent as global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin)?.SmartGlovesBody is not { } smartGlovesDummyBody) return null;
             // Scans every scene object each call; this runs several times per update.
             var smartGlovesDummyBodies = FindObjectsOfType<SmartGlovesDummyBody3DEntry>();
             foreach (var body3DEntry in smartGlovesDummyBodies)
@@ -171,7 +171,7 @@ namespace Studio.Scripts.Smartgloves.UI
 
         private Filters.FilteredActor FindPairedActor()
         {
-            if ((Value.Parent as Bin)?.BinSuit is not { } actor) return null;
+            if ((Value.Parent as global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin)?.BinSuit is not { } actor) return null;
             var filteredActors = FindObjectsOfType<Filters.FilteredActor>();
             foreach (var filteredActor in filteredActors)
             {

@@ -52,7 +52,7 @@ namespace Studio.Scripts.Gloves.Recorder
             {
                 // Each glove is seeded from its first frame, so a recording with no frames fails
                 // here.
-                SmartGloves smartGloves = new SmartGloves(recording.rawData[0]) {IsPlayback = true, gloveID = recording.connectionId};
+                global::Jalvorix.Smartsuit.Studio.SmartGloves smartGloves = new global::Jalvorix.Smartsuit.Studio.SmartGloves(recording.rawData[0]) {IsPlayback = true, gloveID = recording.connectionId};
                 // The recorded handedness of the first frame decides which hand template the
                 // skeleton is built on.
                 var handtemplate = smartGloves.RawData.right ? RightHandTemplate.transform : LeftHandTemplate.transform;
@@ -89,7 +89,7 @@ namespace Studio.Scripts.Gloves.Recorder
                 // only its timestamp.
                 if (newIndex <= oldIndex)
                 {
-                    foreach (SmartGloves glove in _playbackGloves)
+                    foreach (global::Jalvorix.Smartsuit.Studio.SmartGloves glove in _playbackGloves)
                     {
                         // Playback gloves carry the connection id as gloveID while this compares
                         // against the recording's glove name, so a glove is posed only where the
@@ -108,7 +108,7 @@ namespace Studio.Scripts.Gloves.Recorder
                     // from frame 3 to 6 it raises for 4, 5 and 6.
                     for (int i = oldIndex + 1; i <= newIndex; i++)
                     {
-                        foreach (SmartGloves glove in _playbackGloves)
+                        foreach (global::Jalvorix.Smartsuit.Studio.SmartGloves glove in _playbackGloves)
                         {
                             if (glove.gloveID == rec.gloveName)
                             {

@@ -38,7 +38,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
         {
             // Subscribes once to each newly seen bin; the Contains check keeps a bin from being
             // subscribed twice across updates.
-            var allBins = new List<Bin>(liveBins.Data);
+            var allBins = new List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin>(liveBins.Data);
             allBins.AddRange(playbackBins.Data);
             for (int i = 0; i < allBins.Count; i++)
             {
@@ -50,7 +50,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
             }
 
             // Iterates a copy because bins is modified inside the loop.
-            foreach (var b in new List<Bin>(bins))
+            foreach (var b in new List<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin>(bins))
             {
                 if (!allBins.Contains(b))
                 {
@@ -77,7 +77,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
                 profile.actor = actor;
                 // Actor profiles are not merged by bin, so two actors in one bin give two
                 // profiles.
-                profile.bin = actor.Parent as Bin;
+                profile.bin = actor.Parent as global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
                 Add(profile);
             }
 
@@ -87,7 +87,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
             {
                 // A glove joins the first profile with the same bin, possibly an actor profile; a
                 // glove without a bin parent matches a profile whose bin is null.
-                var b = glove.Parent as Bin;
+                var b = glove.Parent as global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
                 var profile = FindProfile(b);
                 if (profile == null)
                 {
@@ -157,7 +157,7 @@ namespace Studio.Scripts.ActivityBar.ControlPanel
 
         private List<global::Jalvorix.Smartsuit.Studio.SmartGloves> GetAllGloves()
         {
-            var gloves = new List<SmartGloves>();
+            var gloves = new List<global::Jalvorix.Smartsuit.Studio.SmartGloves>();
             gloves.AddRange(liveGloves.Data);
             gloves.AddRange(playbackGloves.Data);
             return gloves;
