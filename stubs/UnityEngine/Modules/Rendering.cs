@@ -414,6 +414,23 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { _props.SetTexture(name, value); }
         public void SetTexture(int id, Texture value) { _props.SetTexture(id, value); }
         public Texture GetTexture(string name) { return _props.Get<Texture>(Shader.PropertyToID(name)); }
+
+        // A texture's scale and offset share one "<name>_ST" vector: scale in x, y, offset in z, w.
+        Vector4 GetST(string name)
+        {
+            return _props.values.TryGetValue(Shader.PropertyToID(name + "_ST"), out var v) ? (Vector4)v : new Vector4(1, 1, 0, 0);
+        }
+
+        public Vector2 GetTextureScale(string name) { var st = GetST(name); return new Vector2(st.x, st.y); }
+        public void SetTextureScale(string name, Vector2 value) { var st = GetST(name); _props.SetVector(name + "_ST", new Vector4(value.x, value.y, st.z, st.w)); }
+        public void SetTextureOffset(string name, Vector2 value) { var st = GetST(name); _props.SetVector(name + "_ST", new Vector4(st.x, st.y, value.x, value.y)); }
+
+        public Vector2 mainTextureScale
+        {
+            get { return GetTextureScale("_MainTex"); }
+            set { SetTextureScale("_MainTex", value); }
+        }
+
         public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
         public void SetOverrideTag(string tag, string value) { _tags[tag] = value; }

@@ -187,6 +187,7 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private Font m_Font;
         [SerializeField] private int m_FontSize = 14;
+        [SerializeField] private float m_LineSpacing = 1;
 
         public virtual string text
         {
@@ -204,6 +205,12 @@ namespace UnityEngine.UI
         {
             get { return m_FontSize; }
             set { m_FontSize = value; }
+        }
+
+        public float lineSpacing
+        {
+            get { return m_LineSpacing; }
+            set { m_LineSpacing = value; }
         }
     }
 }
