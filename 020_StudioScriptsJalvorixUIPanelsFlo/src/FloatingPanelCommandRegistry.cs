@@ -52,13 +52,13 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.CommandRegistry
                 }
                 else
                 {
-                    allCommands.Add(new CommandDefinition($"Panel {identity} open", delegate
+                    allCommands.Add(new CommandDefinition($"Panel {identity} open", delegate ()
                     {
                         SetPanelVisibility(identity, true);
                     }));
                 }
 
-                allCommands.Add(new CommandDefinition($"Panel {identity} close", delegate
+                allCommands.Add(new CommandDefinition($"Panel {identity} close", delegate ()
                 {
                     SetPanelVisibility(identity, false);
                 }));

@@ -25,7 +25,7 @@ public class ColorField : Button
 
     private void OpenPicker()
     {
-        ColorPicker.I.ShowPanel(positionReference, (c) =>
+        NorreNix.ColorPicker.I.ShowPanel(positionReference, (c) =>
         {
             value = c;
             img.color = value;

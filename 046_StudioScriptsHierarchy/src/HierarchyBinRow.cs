@@ -30,7 +30,7 @@ namespace Studio.Scripts.Hierarchy
 
         public void OpenEditor()
         {
-            BodyDimensionsPanel.I.ShowPanel(Value.Model, true, false, BodyDimensionsPanel.PanelOpenModes.SingleEdit);
+            BodyDimensionsPanel.I.ShowPanel(Value.Model, true, false, MenuIndex.IndexEdit);
         }
 
         void LateUpdate()

@@ -27,11 +27,11 @@ namespace Studio.Scripts.Hierarchy
         {
             switch (Value.profile.propType)
             {
-                case VrPropType.Controller:
+                case VrPropType.STICK:
                     return _ui.stickIcon;
-                case VrPropType.Camera:
+                case VrPropType.CAMERA:
                     return _ui.cameraIcon;
-                case VrPropType.Prop:
+                case VrPropType.NORMAL:
                 // Prop and any unrecognised type share the default icon.
                 default:
                     return _ui.icon;

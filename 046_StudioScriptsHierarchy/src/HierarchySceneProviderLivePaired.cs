@@ -26,8 +26,8 @@ namespace Studio.Scripts.Hierarchy
             // The existing items are wrapped first, and the handlers then keep later additions and
             // removals in sync.
             _source.AddAndWrapObjects(_props.Data);
-            _props.OnAddItem += _source.AddAndWrap<Prop>;
-            _props.OnRemoveItem += _source.RemoveWrapped<Prop>;
+            _props.OnAddItem += _source.AddAndWrap<global::Jalvorix.Smartsuit.Studio.Prop>;
+            _props.OnRemoveItem += _source.RemoveWrapped<global::Jalvorix.Smartsuit.Studio.Prop>;
 
             _source.AddAndWrapObjects(_bins.Data);
             _bins.OnAddItem += _source.AddAndWrap<global::Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin>;

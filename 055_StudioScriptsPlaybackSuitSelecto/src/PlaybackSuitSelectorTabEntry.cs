@@ -30,12 +30,12 @@ namespace Studio.Scripts.PlaybackSuitSelectorTabs
         {
             // Choosing is stored in the shared memory setting, not on the tab, so the last tab
             // clicked wins.
-            MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SelectedActor, Value);
+            MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_PLAYBACK_SUIT, Value);
         }
         /// <summary>
         /// Equals(object, object) treats two nulls as equal and a single null as unequal.
         /// </summary>
-        public bool Selected => Equals(MemoryBehavior.GetMemorySetting<SmartsuitStudioActorValuable>(MemoryBehavior.StudioMemorySetting.SelectedActor), Value);
+        public bool Selected => Equals(MemoryBehavior.GetMemorySetting<SmartsuitStudioActorValuable>(MemoryBehavior.StudioMemorySetting.SELECTED_PLAYBACK_SUIT), Value);
 
         GameObject IHaveSerializedProperty.gameObject => gameObject;
     }

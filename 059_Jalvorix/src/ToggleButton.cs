@@ -62,6 +62,15 @@ public class ToggleButton : MonoBehaviour, ITestable, IInputIntState
             return error;
         }
     }
+    /// <summary>
+    /// State indexes: the first state is the toggled one, as the callers of SilentState set it.
+    /// </summary>
+    public static class ToggleButtonState
+    {
+        public const int Toggled = 0;
+        public const int Untoggled = 1;
+    }
+
     public List<ToggleState> _states;
     [SerializeField] int currentState;
     public Image bgImg;

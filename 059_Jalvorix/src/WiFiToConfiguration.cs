@@ -19,7 +19,7 @@ public class WiFiToConfiguration : MonoBehaviour
         ssid.Value = wifi.ssid;
         securityType.SetValue(wifi.security_mode);
         // Channels below 12 are treated as 2.4 GHz, all others as 5 GHz.
-        rsiBand.Value = wifi.rf_channel < 12 ? RsiBand.BAND_2_4G : RsiBand.BAND_5G;
+        rsiBand.Value = wifi.rf_channel < 12 ? RsiBand.RSI_BAND_2_4GHZ : RsiBand.RSI_BAND_5GHZ;
 
         dhcpModeSetter.SetValue();
 

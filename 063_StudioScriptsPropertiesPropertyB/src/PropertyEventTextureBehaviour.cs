@@ -22,6 +22,6 @@ namespace Studio.Scripts.Properties.PropertyBehaviours
             _onValue.Invoke(value);
         }
         
-        protected override PropertyType Conversion { get; } = PropertyType.Texture;
+        protected override PropertyType Conversion { get; } = PropertyType.Texture2D;
     }
 }

@@ -18,7 +18,7 @@ namespace Studio.Scripts.Dialog
 
         private void Start()
         {
-            overlay = GetComponentPerformance<Image>();
+            overlay = this.GetComponentPerformance<Image>();
             overlay.enabled = false;
 
             // Start with empty options so Property is never null before the first Show.

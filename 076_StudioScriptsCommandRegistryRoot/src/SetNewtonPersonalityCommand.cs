@@ -17,7 +17,7 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
             // Objects created later are left unchanged.
             foreach (var personality in GameObject.FindObjectsOfType<ActorPersonalities>())
             {
-                personality.SetPersonality(Persona.Newton);
+                personality.SetPersonality(Persona.GUY);
             }
         }
     }

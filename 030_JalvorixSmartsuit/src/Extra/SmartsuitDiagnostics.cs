@@ -205,12 +205,12 @@ namespace Jalvorix.Smartsuit.Extra
 
             if (GUI.Button(new Rect(j + 0, screenY + 20, buttonsWidth / x, 20), "100fps"))
             {
-                actor.SetFPS(FrameRateValue._100fps);
+                actor.SetFPS(FrameRateValue.FPS_100);
             }
 
             if (GUI.Button(new Rect(screenX + totalWidth - buttonsWidth + buttonsWidth / x, screenY + 20, buttonsWidth / x, 20), "200fps"))
             {
-                actor.SetFPS(FrameRateValue._200fps);
+                actor.SetFPS(FrameRateValue.FPS_200);
             }
 
             if (GUI.Button(new Rect(screenX + totalWidth - buttonsWidth + buttonsWidth / x * 2, screenY + 20, buttonsWidth / x, 20), "Set 2G"))

@@ -47,7 +47,7 @@ namespace Jalvorix {
         /// <summary>
         /// The colour argument is ignored; fixed colours and lengths tell the axes apart.
         /// </summary>
-        public static void Axis(Vector3 pos, Quaternion rot, Color colorNotUsed, float duration) {
+        public static void Axis(Vector3 pos, Quaternion rot, Color colorNotUsed, float duration = 0) {
             Debug.DrawLine(pos, pos + rot * Vector3.forward * .2f, Color.blue, duration);
             Debug.DrawLine(pos, pos + rot * Vector3.up * .15f, Color.green, duration);
             Debug.DrawLine(pos, pos + rot * Vector3.right * .1f, Color.red, duration);

@@ -1,4 +1,5 @@
 using System;
+using Jalvorix.Smartsuit.Kinematics;
 using UnityEngine;
 
 namespace Jalvorix.MotionLibrary
@@ -14,11 +15,11 @@ namespace Jalvorix.MotionLibrary
         public Shoulder LeftShoulder;
         public Shoulder RightShoulder;
 
-        public Limp LeftArm;
-        public Limp RightArm;
+        public Smartsuit.Kinematics.Limp LeftArm;
+        public Smartsuit.Kinematics.Limp RightArm;
 
-        public Limp LeftLeg;
-        public Limp RightLeg;
+        public Smartsuit.Kinematics.Limp LeftLeg;
+        public Smartsuit.Kinematics.Limp RightLeg;
 
 
         //Generally speaking I like to keep the targets in the same objects as the limbroots
@@ -129,22 +130,22 @@ namespace Jalvorix.MotionLibrary
             Spine[2] = animator.GetBoneTransform(HumanBodyBones.Chest);
             Spine[3] = animator.GetBoneTransform(HumanBodyBones.Neck);
 
-            LeftArm = new Limp(animator.GetBoneTransform(HumanBodyBones.LeftUpperArm),
+            LeftArm = new Smartsuit.Kinematics.Limp(animator.GetBoneTransform(HumanBodyBones.LeftUpperArm),
                                 animator.GetBoneTransform(HumanBodyBones.LeftLowerArm),
                                 animator.GetBoneTransform(HumanBodyBones.LeftHand),
                                 defaultHinge, true);
 
-            RightArm = new Limp(animator.GetBoneTransform(HumanBodyBones.RightUpperArm),
+            RightArm = new Smartsuit.Kinematics.Limp(animator.GetBoneTransform(HumanBodyBones.RightUpperArm),
                                 animator.GetBoneTransform(HumanBodyBones.RightLowerArm),
                                 animator.GetBoneTransform(HumanBodyBones.RightHand),
                                 defaultHinge, false);
 
-            LeftLeg = new Limp(animator.GetBoneTransform(HumanBodyBones.LeftUpperLeg),
+            LeftLeg = new Smartsuit.Kinematics.Limp(animator.GetBoneTransform(HumanBodyBones.LeftUpperLeg),
                                 animator.GetBoneTransform(HumanBodyBones.LeftLowerLeg),
                                 animator.GetBoneTransform(HumanBodyBones.LeftFoot),
                                 defaultHinge, false);
 
-            RightLeg = new Limp(animator.GetBoneTransform(HumanBodyBones.RightUpperLeg),
+            RightLeg = new Smartsuit.Kinematics.Limp(animator.GetBoneTransform(HumanBodyBones.RightUpperLeg),
                                 animator.GetBoneTransform(HumanBodyBones.RightLowerLeg),
                                 animator.GetBoneTransform(HumanBodyBones.RightFoot),
                                 defaultHinge, true);

@@ -25,7 +25,7 @@ namespace Jalvorix.Smartsuit.Studio
             Ray ray = _camera.ScreenPointToRay(pos, Camera.MonoOrStereoscopicEye.Mono);
             Debug.DrawRay(ray.origin, ray.direction, Color.yellow);
             
-            if (Physics.Raycast(ray, out RaycastHit raycastHit))
+            if (UnityEngine.Physics.Raycast(ray, out RaycastHit raycastHit))
             {
                 // Only hits on a collider with a rigidbody can select; a selectable found on that
                 // rigidbody's object is the target.

@@ -12,6 +12,7 @@ namespace Studio.Scripts.Properties
 		Bool,
 		Color,
 		Object,
-		Texture2D
+		Texture2D,
+		AnimationCurve
 	}
 }

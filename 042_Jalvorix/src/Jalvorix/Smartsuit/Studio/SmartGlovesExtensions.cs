@@ -548,10 +548,10 @@ namespace Jalvorix.Smartsuit.Studio
 			}
 
 			// Adjust the position of the dummy body if applicable
-			Vector3 position = -glove.BoneBase.children[0].Position;
+			Vector3 wristPos = -glove.BoneBase.children[0].Position;
 			// Places the hand so its wrist joint sits at a fixed point: 0.2 to the right (or
 			// left), 1.5 up and 0.5 forward.
-			glove.BoneBase.localPosition = (position + new Vector3(glove.Right ? 0.2f : -0.2f, 1.5f, 0.5f));
+			glove.BoneBase.localPosition = (wristPos + new Vector3(glove.Right ? 0.2f : -0.2f, 1.5f, 0.5f));
 			glove.SetPosed();
 		}
 	}

@@ -5,6 +5,7 @@ using Jalvorix.Smartsuit;
 using NorreNix;
 using UnityEngine;
 using UnityEngine.UI;
+using Studio.Scripts.Definitions.Performance;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -137,7 +138,7 @@ namespace Jalvorix.Smartsuit.Studio
             // "someone else".
             otherProfile.text = (heads.Count == 0) ? selectProfileTxt : otherProfileTxt;
 
-            GetComponentPerformance<RectTransform>().sizeDelta = (heads.Count == 0) ? smallDimensions : bigDimensions;
+            this.GetComponentPerformance<RectTransform>().sizeDelta = (heads.Count == 0) ? smallDimensions : bigDimensions;
         }
 
         public void setBody(Body body)

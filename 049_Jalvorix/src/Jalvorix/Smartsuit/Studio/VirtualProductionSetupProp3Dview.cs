@@ -45,7 +45,7 @@ namespace Jalvorix.Smartsuit.Studio
 		private void EnableIt()
 		{
 			Visibility();
-			renderers = GetComponentsInChildrenPerformance<Renderer>();
+			renderers = this.GetComponentsInChildrenPerformance<Renderer>();
 			SetRenderTexture();
 
 			// Adds tracker type and id to the object name only when a tracker is connected;

@@ -52,11 +52,11 @@ namespace Jalvorix.Smartsuit.Studio
 					ui.typeIcon.sprite = sprites.typeCamera.sprite;
 					ui.typeIcon.color = sprites.typeCamera.color;
 					break;
-				case VrPropType.DIRECTIONAL:
+				case VrPropType.STICK:
 					ui.typeIcon.sprite = sprites.typeStick.sprite;
 					ui.typeIcon.color = sprites.typeStick.color;
 					break;
-				case VrPropType.OBJECT:
+				case VrPropType.NORMAL:
 					ui.typeIcon.sprite = sprites.typeCube.sprite;
 					ui.typeIcon.color = sprites.typeCube.color;
 					break;

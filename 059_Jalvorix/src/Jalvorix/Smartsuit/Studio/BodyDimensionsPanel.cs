@@ -263,7 +263,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             ShowPanel(keepActor ? actor : null, profile, autoAddToProject, placement);
         }
-        public void ShowPanel(SmartsuitActor actor, BodyModel profile, bool autoAdd, int placement = 1)
+        public void ShowPanel(SmartsuitActor actor, BodyModel profile, bool autoAdd = false, int placement = 1)
         {
             ShowPanel((SmartsuitStudioActor)actor, profile, autoAdd, placement);
         }

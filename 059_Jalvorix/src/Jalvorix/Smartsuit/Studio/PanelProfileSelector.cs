@@ -26,7 +26,7 @@ public class PanelProfileSelector : StudioPanel
         HidePanel();
         if (!profileview)
         {
-            profileview = GetComponentPerformance<ProfileView>();
+            profileview = this.GetComponentPerformance<ProfileView>();
         }
     }
 

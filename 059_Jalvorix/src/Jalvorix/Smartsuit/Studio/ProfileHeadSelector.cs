@@ -73,7 +73,7 @@ namespace Jalvorix.Smartsuit.Studio
             if (BodyDimensionsPanel.I.gameObject.activeInHierarchy)
             {
                 Debug.Log("Open profile from shortpress");
-                SmartsuitActor actor = GetComponentInParentPerformance<PanelProfileSelector>().actor;
+                SmartsuitActor actor = this.GetComponentInParentPerformance<PanelProfileSelector>().actor;
                 BodyDimensionsPanel.I.ShowPanel(actor, profile);
             }
             else
@@ -86,13 +86,13 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void LongPressAction()
         {
-            var longpresscontainer = GetComponentInParentPerformance<PanelProfileSelector>().longPressContainer;
+            var longpresscontainer = this.GetComponentInParentPerformance<PanelProfileSelector>().longPressContainer;
             Debug.Log("Long Pressed");
             PanelProfileSelector.I.profile = profile;
             Debug.Log(profile._Color);
             longpresscontainer.ShowPanel(new PanelRegionManager.PanelHook
             {
-                frame = GetComponentPerformance<RectTransform>(),
+                frame = this.GetComponentPerformance<RectTransform>(),
                 frameAnchor = TextAnchor.MiddleCenter,
                 panelAnchor = TextAnchor.MiddleCenter
             });
@@ -106,13 +106,13 @@ namespace Jalvorix.Smartsuit.Studio
                 Debug.Log("Apply to suit");
                 // The cast needs the selector's actor to be a SmartsuitStudioActor; any exception
                 // is only logged, and the panel closes below either way.
-                BodyDimensionsPanel.ApplyBodyDimensions((SmartsuitStudioActor)GetComponentInParentPerformance<PanelProfileSelector>().actor, profile);
+                BodyDimensionsPanel.ApplyBodyDimensions((SmartsuitStudioActor)this.GetComponentInParentPerformance<PanelProfileSelector>().actor, profile);
             }
             catch
             {
                 Debug.LogWarning("Apply to suit failed for " + profile.name);
             }
-            GetComponentInParentPerformance<PanelProfileSelector>().HidePanel();
+            this.GetComponentInParentPerformance<PanelProfileSelector>().HidePanel();
 
 
         }

@@ -51,7 +51,7 @@ namespace Jalvorix.Smartsuit.Studio
         public void CreateProp(VrPropType propType)
         {
             var result = new Prop();
-            result.profile = profiles.Data.FirstOrDefault(p => p.propType == propType)?.Clone(deep:true);
+            result.profile = profiles.Data.FirstOrDefault(p => p.propType == propType)?.Clone(fullCopy:true);
             if (result.profile != null)
             {
                 result.name =
@@ -100,7 +100,7 @@ namespace Jalvorix.Smartsuit.Studio
         public void CreateProp(string profileId)
         {
             var result = new Prop();
-            result.profile = profiles.Data.FirstOrDefault(p => p.uuid == profileId)?.Clone(deep:true);
+            result.profile = profiles.Data.FirstOrDefault(p => p.uuid == profileId)?.Clone(fullCopy:true);
             if (result.profile == null)
                 return;
             

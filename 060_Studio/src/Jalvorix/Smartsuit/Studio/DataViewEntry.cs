@@ -28,7 +28,7 @@ namespace Jalvorix.Smartsuit.Studio
         /// Entries that implement IDeInit run their start hook here, on every Init, because they
         /// may be reused after DeInit and Start runs only once.
         /// </summary>
-        public void Init(int index, T setup, IRemoveEntry<T> manager)
+        public void Init(int index, T setup, IRemoveEntry<T> manager = null)
         {
             this.manager = manager;
             Value = setup;

@@ -36,7 +36,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             // Uses the first playback's current actor. This needs at least one entry in
             // playbacks.Data.
-            var data = MemoryBehavior.GetMemorySetting<SmartsuitStudioActorValuable>(MemoryBehavior.StudioMemorySetting.CurrentActor, playbacks.Data[0]);
+            var data = MemoryBehavior.GetMemorySetting<SmartsuitStudioActorValuable>(MemoryBehavior.StudioMemorySetting.SELECTED_PLAYBACK_SUIT, playbacks.Data[0]);
             ShowPanel(data.Actor.GetComponentInChildrenPerformance<FilteredActor>());
         }
 

@@ -92,7 +92,7 @@ namespace Studio.Scripts.Smartgloves.UI
                 UpdateSkeleton(Value.BoneBase);
             }
 
-            var visible = Value.VisibilityState == VisibilityState.AlwaysVisible;
+            var visible = Value.VisibilityState == VisibilityMode.AlwaysShow;
 
             arm.SetActive(visible);
 
