@@ -6,7 +6,7 @@ namespace Studio.Scripts.Behaviours
     {
         [SerializeField] private Renderer _renderer;
         [SerializeField] private int _queue;
-        [SerializeField] private bool _doItOnStart = true;
+        [SerializeField] private bool _doItOnStart;
         [SerializeField] private bool _doItAlways;
     }
 }
