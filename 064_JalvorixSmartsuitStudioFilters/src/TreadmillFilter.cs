@@ -1,4 +1,3 @@
-using static Jalvorix.Colors;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;

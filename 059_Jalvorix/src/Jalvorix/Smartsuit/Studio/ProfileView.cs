@@ -191,7 +191,7 @@ namespace Jalvorix.Smartsuit.Studio{
       [StudioGenericMethod]
       public void AddProfileAndAssignProject()
       {
-         BodyDimensionsPanel.I.ShowPanel(null,addToProject:true, setColor: 1);
+         BodyDimensionsPanel.I.ShowPanel(null, keepActor: false, autoAdd: true, placement: 1);
       }
 
    }
