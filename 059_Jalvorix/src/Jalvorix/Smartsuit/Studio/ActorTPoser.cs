@@ -231,7 +231,7 @@ namespace Jalvorix.Smartsuit.Studio
                 {
                     // For a T pose, an actor already running its body model uses Calibrate. Every
                     // other case sends the pose itself.
-                    if (pose.ThePose == CalibrationPose.Pose.T)
+                    if (pose.ThePose == CalibrationPose.Pose.T_POSE)
                     {
                         if (actor.CurrentState.isRunningBodyModel)
                             actor.Calibrate();
