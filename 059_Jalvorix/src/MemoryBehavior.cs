@@ -32,6 +32,7 @@ public class MemoryBehavior : MonoBehaviour
         SliderStartTime = ZOOM_START,
         SliderEndTime = ZOOM_END,
         PlaybackValuable = SELECTED_PLAYBACK_SUIT,
+        SelectedActor = SELECTED_PLAYBACK_SUIT,
         CameraLive = SELECTED_VIDEO_CAMERA,
     }
 
