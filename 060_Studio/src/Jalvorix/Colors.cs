@@ -189,7 +189,7 @@ namespace Jalvorix {
             return new Color32(r, g, b, 255);
         }
         
-        public static Color AlphaChange(UnityEngine.Color color, float alpha)
+        public static Color AlphaChange(this UnityEngine.Color color, float alpha)
         {
             return new Color(color.r, color.g, color.b, alpha);
         }

@@ -192,7 +192,7 @@ namespace Jalvorix.Smartsuit
                 {
                     // Bone transforms from the actor are not usable until it has started, so setup
                     // waits for OnActorStart.
-                    actor.OnActorStart += new Jalvorix.Smartsuit.ActorEvent(this.InitializeBones);
+                    actor.OnActorStart += new Jalvorix.Smartsuit.Smartsuit.ActorEvent(this.InitializeBones);
                 }
             }
             else
@@ -224,7 +224,7 @@ namespace Jalvorix.Smartsuit
             UserInput.body = bodydim;
             if (actor)
             {
-                actor.OnSetBodyModel += new Jalvorix.Smartsuit.ActorEvent(OnSetBodyModel);
+                actor.OnSetBodyModel += new Jalvorix.Smartsuit.Smartsuit.ActorEvent(OnSetBodyModel);
             }
             _initializedbones = true;
         }

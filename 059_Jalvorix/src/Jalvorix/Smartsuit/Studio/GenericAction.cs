@@ -16,7 +16,7 @@ namespace Jalvorix.Smartsuit.Studio
         
         public void Execute()
         {
-            if (String.IsNullOrEmpty(component)) return;
+            if (String.IsNullOrEmpty(this.component)) return;
 
             var method = GetMethod();
             var component = GetComponent();

@@ -237,7 +237,7 @@ namespace Jalvorix.Smartsuit.Studio
 			}
             else
             {
-                BodyDimensionsPanel.I.ShowPanel(this.profile);
+                BodyDimensionsPanel.I.ShowPanel(this.profile, false);
 			}
 		}
 

@@ -12,6 +12,9 @@ using UnityEngine;
 
 namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
 {
+    using Face = global::Studio.Scripts.Definitions.Face.Face;
+    using SmartGloves = global::Jalvorix.Smartsuit.Studio.SmartGloves;
+
     /// <summary>
     /// An actor slot grouping a suit, face, props and gloves under one body profile; equality and
     /// hash use only ElementUid.
