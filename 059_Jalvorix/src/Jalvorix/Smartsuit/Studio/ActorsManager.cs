@@ -327,7 +327,7 @@ namespace Jalvorix.Smartsuit.Studio
 
                 // Uses HubID, which is not reset here, so the port entry for the old suit name is
                 // removed.
-                actorPorts.RemoveEntryIfExists(actor.HubID);
+                actorPorts.RemoveEntryIfExists(actor.HubID, true);
             }
         }
 
