@@ -41,7 +41,8 @@ public class CalibrationPose : IValuable
 		/// <summary>
 		/// A pose the hub takes for the gloves' calibration while the actor holds still.
 		/// </summary>
-		Busy
+		Busy,
+		T = T_POSE
 	}
 
 	/// <summary>
