@@ -89,7 +89,7 @@ namespace Jalvorix.Smartsuit.Studio
 				return;
 			}
 			Reset();
-			outline = GetComponentPerformance<Outline>();
+			outline = this.GetComponentPerformance<Outline>();
 		}
 
 		Outline outline;
@@ -97,7 +97,7 @@ namespace Jalvorix.Smartsuit.Studio
 		{
 			if (!outline)
 			{
-				outline = GetComponentPerformance<Outline>();
+				outline = this.GetComponentPerformance<Outline>();
 			}
 
 			if (outline)
@@ -168,7 +168,7 @@ namespace Jalvorix.Smartsuit.Studio
 			var head = Instantiate(headPrefab);
 
 			head.Init(profile);
-			head.SetSizeAndText(new Vector2(profileSize, profileSize));
+			head.SetSizeAndText(new Vector2(profileSize, profileSize), 1, 11);
 			head.transform.SetParent(profilesContainer, false);
 
 			heads.Add(head);
