@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Studio.Scripts.Hierarchy
 {
+    using Prop = global::Jalvorix.Smartsuit.Studio.Prop;
     /// <summary>
     /// Row for a prop, stick or camera, with the icon chosen by the profile's prop type.
     /// </summary>
@@ -26,11 +27,11 @@ namespace Studio.Scripts.Hierarchy
         {
             switch (Value.profile.propType)
             {
-                case VrPropType.Controller:
+                case VrPropType.STICK:
                     return _ui.stickIcon;
-                case VrPropType.Camera:
+                case VrPropType.CAMERA:
                     return _ui.cameraIcon;
-                case VrPropType.Prop:
+                case VrPropType.NORMAL:
                 // Prop and any unrecognised type share the default icon.
                 default:
                     return _ui.icon;

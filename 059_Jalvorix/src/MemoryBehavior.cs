@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Jalvorix.Smartsuit.Studio;
 
 /// <summary>
 /// Session-only settings kept in a static dictionary. They are shared by all instances and lost
@@ -26,6 +27,13 @@ public class MemoryBehavior : MonoBehaviour
         SELECTED_PLAYBACK_SUIT,
         SELECTED_VIDEO_CAMERA,
         SELECTED_AUDIO_CHANNEL,
+
+        // The same settings under the names other panels read and set them by
+        SliderStartTime = ZOOM_START,
+        SliderEndTime = ZOOM_END,
+        PlaybackValuable = SELECTED_PLAYBACK_SUIT,
+        SelectedActor = SELECTED_PLAYBACK_SUIT,
+        CameraLive = SELECTED_VIDEO_CAMERA,
     }
 
     private static Dictionary<StudioMemorySetting, object> memoryValues = new Dictionary<StudioMemorySetting, object>();
@@ -58,7 +66,7 @@ public class MemoryBehavior : MonoBehaviour
     /// runtime type throws instead of being converted, so an int stored under a float request
     /// fails.
     /// </summary>
-    public static T GetMemorySetting<T>(StudioMemorySetting setting, T defaultValue)
+    public static T GetMemorySetting<T>(StudioMemorySetting setting, T defaultValue = default)
     {
         if (!memoryValues.ContainsKey(setting))
         {

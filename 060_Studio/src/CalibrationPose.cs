@@ -38,12 +38,11 @@ public class CalibrationPose : IValuable
 		I_POSE,
 		SKI_POSE,
 		T_POSE,
-		// A calibration the suit is busy with: marks the frame taken when the gloves acknowledge
-		// their calibration command.
+		/// <summary>
+		/// A pose the hub takes for the gloves' calibration while the actor holds still.
+		/// </summary>
 		Busy,
-		// Names the poser and the take readers use for the T pose.
-		T = T_POSE,
-		PoseTpose = T_POSE
+		T = T_POSE
 	}
 
 	/// <summary>

@@ -11,9 +11,19 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         Pirouette,
         IdleUneasy,
         Transition,
+        Slide,
+        BackKick,
+        StandUp,
+        ChickenDance,
+        Mbappe,
+        SitDown,
         /// <summary>
         /// Used as the count of actions, so new actions must go before it.
         /// </summary>
-        Last
+        Last,
+        /// <summary>
+        /// No action recognised; not counted in Last.
+        /// </summary>
+        Unknown
     }
 }
