@@ -142,7 +142,7 @@ namespace Jalvorix.Smartsuit.Studio
 		/// <param name="size"></param>
 		/// <param name="substringLength"></param>
 		/// <param name="fontSize"></param>
-		public void SetSizeAndText(Vector2 size, int substringLength = 1, int fontSize = 11)
+		public void SetSizeAndText(Vector2 size, int substringLength, int fontSize)
 		{
 			this.size					= size;
 			this.substringLength		= substringLength;
