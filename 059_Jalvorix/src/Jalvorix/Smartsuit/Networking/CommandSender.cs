@@ -17,14 +17,6 @@ namespace Jalvorix.Smartsuit.Networking
     public sealed class CommandSender : Threadable
     {
         /// <summary>
-        /// Acknowledgement codes of commands the hub runs itself.
-        /// </summary>
-        public enum Command : byte
-        {
-            SMARTGLOVES_CALIBRATION = 0xC1
-        }
-
-        /// <summary>
         /// The port the plugin will use to send commands to the Smartsuit. 5000 is the default.
         /// </summary>
         [Tooltip("The port the plugin will use to send commands to the Smartsuit. 5000 is the default.")]
@@ -104,7 +96,8 @@ namespace Jalvorix.Smartsuit.Networking
 
         /// <summary>
         /// Command bytes acknowledged by suits and gloves that actors react to. Calibration is the
-        /// A-pose command (0x60) the suits and gloves both take.
+        /// A-pose command (0x60): the simulator answers it after forwarding the T-pose frame, and
+        /// the actor stores its current frame as a calibration pose on that acknowledgement.
         /// </summary>
         public enum Command : byte
         {
