@@ -149,5 +149,60 @@ namespace Studio.Tests
             Assert.Equal(0, manager.allowedFaceInputs.Value);
             Assert.False(manager.faceLicenseActive.Value);
         }
+
+        [Fact]
+        public void AnUnreachableAccountServiceKeepsTheCachedUserAndTeams()
+        {
+            Player.Reset();
+            var session = Asset<UserSessionVariable>();
+            var config = LocalConfig();
+            var cognito = Asset<CognitoHelper>();
+            cognito.sessionVariable = session;
+            cognito.configVariable = config;
+            cognito.generalError = Asset<StringVariable>();
+            cognito.passwordError = Asset<StringVariable>();
+            cognito.passwordPolicyVariable = Asset<PasswordPolicyVariable>();
+            var appSync = Asset<AppSyncApi>();
+            appSync.session = session;
+            var teams = Asset<DataSourceTeams>();
+            teams.Add(new RmpTeam { team_id = "team-1", name = "Motion", type = "TEAM" });
+
+            var go = new GameObject("Session");
+            go.SetActive(false);
+            var manager = go.AddComponent<UserSessionManager>();
+            manager.cognito = cognito;
+            manager.cognitoConfig = config;
+            manager.appSync = appSync;
+            manager.session = session;
+            manager.teams = teams;
+            manager.currentTeamId = Asset<StringAlwaysRaiseVariable>();
+            manager.attemptSignIn = Asset<BoolVariable>();
+            var storesGo = new GameObject("Stores");
+            storesGo.SetActive(false);
+            var warehouse = storesGo.AddComponent<StoreWarehouse>();
+            Wire(warehouse, "stores", new SourceStore[] { Asset<StoreUserSession>() });
+            storesGo.SetActive(true);
+            go.SetActive(true);
+            Player.Tick(0.02f);
+
+            // A user signed in on an earlier run, with only the refresh token kept.
+            session.Value = new UserSession { userId = "user-1", email = "someone@example.com", refreshToken = "refresh" };
+            manager.attemptSignIn.Value = !manager.attemptSignIn.Value;
+            manager.RefreshTeams();
+            for (int i = 0; i < 50; i++)
+            {
+                Player.Tick(0.02f);
+                Thread.Sleep(5);
+            }
+
+            Assert.Equal("user-1", session.Value.userId);
+            Assert.Null(session.Value.accessToken);
+            Assert.Equal(1, teams.Count);
+
+            manager.currentTeamId.Value = "team-1";
+            Assert.Equal("team-1", session.Value.storedTeamId);
+            cognito.SignOut();
+            Assert.Equal(0, teams.Count);
+        }
     }
 }
