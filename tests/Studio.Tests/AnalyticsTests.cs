@@ -1,5 +1,8 @@
 using System;
 using System.Reflection;
+using System.Threading;
+using Studio.Scripts.Analytics.Consent;
+using UnityEngine.Events;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.Analytics;
 using Studio.Scripts.Analytics.Mixpanel;
@@ -62,6 +65,76 @@ namespace Studio.Tests
             session.Value.analyticsConsent = CognitoHelper.ConsentState.Declined;
             analytics.TrackSessionStarted();
             Assert.Null(MixpanelClient.DistinctId);
+        }
+
+        sealed class Counter : IStudioEventListenerBaseArgs0
+        {
+            public int Count;
+            public void OnEventRaised() => Count++;
+        }
+
+        [Fact]
+        public void AConsentAnswerStartsTheSessionAndIsSavedWhileCognitoIsUnreachable()
+        {
+            Player.Reset();
+            var session = ScriptableObject.CreateInstance<UserSessionVariable>();
+            session.Value = new UserSession { userId = "user-1", accessToken = "token" };
+            var config = ScriptableObject.CreateInstance<CognitoConfigVariable>();
+            Wire(config, "_prod", new CognitoConfig { domain = "localhost", cognitoServiceUrl = "http://127.0.0.1:9" });
+            var cognito = ScriptableObject.CreateInstance<CognitoHelper>();
+            cognito.sessionVariable = session;
+            cognito.configVariable = config;
+            cognito.generalError = ScriptableObject.CreateInstance<StringVariable>();
+            cognito.passwordError = ScriptableObject.CreateInstance<StringVariable>();
+            cognito.passwordPolicyVariable = ScriptableObject.CreateInstance<PasswordPolicyVariable>();
+            cognito.Init();
+
+            var sessionStarts = new Counter();
+            var saves = new Counter();
+            var sessionStart = ScriptableObject.CreateInstance<StudioEvent>();
+            sessionStart.RegisterListener(sessionStarts);
+            var save = ScriptableObject.CreateInstance<StudioEvent>();
+            save.RegisterListener(saves);
+            int shown = 0, optIns = 0;
+            var go = new GameObject("Consent");
+            go.SetActive(false);
+            var consent = go.AddComponent<AnalyticsConsentBehaviour>();
+            var showConsent = new UnityEvent();
+            showConsent.AddListener(() => shown++);
+            var explicitOptIn = new UnityEvent();
+            explicitOptIn.AddListener(() => optIns++);
+            Wire(consent, "_showConsent", showConsent);
+            Wire(consent, "_onConsentChanged", new UnityEvent());
+            Wire(consent, "_onExplicitOptIn", explicitOptIn);
+            Wire(consent, "_sessionStartEvent", sessionStart);
+            Wire(consent, "_saveUserSessionEvent", save);
+            Wire(consent, "_cognito", cognito);
+            Wire(consent, "_session", session);
+            go.SetActive(true);
+            Player.Tick(0.02f);
+
+            // The stored answer can't be read: the session waits and nothing is asked yet.
+            consent.OnSignIn();
+            for (int i = 0; i < 20; i++)
+            {
+                Player.Tick(0.02f);
+                Thread.Sleep(5);
+            }
+            Assert.Equal(0, sessionStarts.Count);
+            Assert.Equal(0, shown);
+
+            consent.OnConsentResult(0);
+            Assert.Equal(CognitoHelper.ConsentState.OptedIn, session.Value.analyticsConsent);
+            Assert.Equal(1, saves.Count);
+            Assert.Equal(1, sessionStarts.Count);
+            Assert.Equal(1, optIns);
+            for (int i = 0; i < 400 && cognito.generalError.Value == ""; i++)
+            {
+                Player.Tick(0.02f);
+                Thread.Sleep(5);
+            }
+            // The answer went to the account attribute, which the stand-in can't reach.
+            Assert.Equal("Unknown Error", cognito.generalError.Value);
         }
     }
 }
