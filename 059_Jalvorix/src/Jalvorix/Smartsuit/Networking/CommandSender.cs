@@ -16,13 +16,6 @@ namespace Jalvorix.Smartsuit.Networking
     [DisallowMultipleComponent]
     public sealed class CommandSender : Threadable
     {
-        /// <summary>
-        /// Acknowledgement codes of commands the hub runs itself.
-        /// </summary>
-        public enum Command : byte
-        {
-            SMARTGLOVES_CALIBRATION = 0xC1
-        }
 
         /// <summary>
         /// The port the plugin will use to send commands to the Smartsuit. 5000 is the default.
