@@ -259,7 +259,7 @@ namespace Jalvorix.Smartsuit.Studio
             ShowPanel(keepActor ? actor : null, profile,autoAdd, placement);
         }
 
-        public void ShowPanel(BodyModel profile, bool keepActor = false, int placement = 1)
+        public void ShowPanel(BodyModel profile, bool keepActor, int placement = 1)
         {
             ShowPanel(keepActor ? actor : null, profile, autoAddToProject, placement);
         }
