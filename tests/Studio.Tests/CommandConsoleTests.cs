@@ -4,6 +4,7 @@ using Studio.Scripts.CommandRegistry.RootCommands;
 using Studio.Scripts.CommandRegistry.Shared;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Studio.Tests
@@ -54,6 +55,30 @@ namespace Studio.Tests
             go.SetActive(false);
             registry.Execute("print speed");
             Assert.Single(logs.Data);
+        }
+
+        [Fact]
+        public void CommandRegistryButtonClicksItsButtonWhenItsCommandRuns()
+        {
+            Player.Reset();
+            var registry = ScriptableObject.CreateInstance<CommandRegistry>();
+            var go = new GameObject("Record button");
+            go.SetActive(false);
+            var button = go.AddComponent<Button>();
+            var clicks = 0;
+            button.onClick.AddListener(() => clicks++);
+            var command = go.AddComponent<Studio.Scripts.CommandRegistry.CommandRegistryButton>();
+            Wire(command, "_registry", registry);
+            Wire(command, "commandString", "record");
+            go.SetActive(true);
+            Player.Tick(0.02f);
+
+            registry.Execute("record");
+            Assert.Equal(1, clicks);
+
+            go.SetActive(false);
+            registry.Execute("record");
+            Assert.Equal(1, clicks);
         }
     }
 }
