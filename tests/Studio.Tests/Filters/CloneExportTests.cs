@@ -1,0 +1,233 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using DefaultNamespace;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
+using NorreNix;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Filters
+{
+    [Collection("Player")]
+    public class CloneExportTests
+    {
+        static void Wire(object target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        static T Asset<T, TV>(TV value) where T : Variable<TV>
+        {
+            var v = ScriptableObject.CreateInstance<T>();
+            v.Value = value;
+            return v;
+        }
+
+        static Transform Bone(string name, Transform parent, Vector3 local)
+        {
+            var t = new GameObject(name).transform;
+            t.SetParent(parent, false);
+            t.localPosition = local;
+            return t;
+        }
+
+        // A take of one actor exported the way the export panel runs it: the options component,
+        // the actor's CloneActor keying every frame after the filters, the exporter the factory
+        // picks for the format, and the file written when the take ends.
+        static (string dir, Transform shin, Vector3[] positions, float[] knee) ExportTake(CloneActor.ExportType type)
+        {
+            Player.Reset();
+            string dir = Path.Combine(Path.GetTempPath(), "studio-export-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+
+            var targets = ScriptableObject.CreateInstance<DataSourceExportTargetOption>();
+            targets.Add(new SkeletonTargetOption { name = "This actor", enumValue = SkeletonTarget.THIS_ACTOR, use = true, useRoot = true });
+
+            var optionsGo = new GameObject("ExportOptions");
+            optionsGo.SetActive(false);
+            var options = optionsGo.AddComponent<CloneExportOptions>();
+            Wire(options, "_fps", Asset<FloatVariable, float>(10f));
+            Wire(options, "_hierarchy", Asset<BoolVariable, bool>(false));
+            Wire(options, "_skeletonTarget", Asset<IntVariable, int>(0));
+            Wire(options, "_version", Asset<IntVariable, int>(0));
+            Wire(options, "skeletonOptions", targets);
+            optionsGo.SetActive(true);
+
+            var managerGo = new GameObject("ActorsManager");
+            managerGo.SetActive(false);
+            var manager = managerGo.AddComponent<ActorsManager>();
+            manager.livePoolSize = 0;
+            manager.playbackPoolSize = 0;
+            manager.liveActorsData = ScriptableObject.CreateInstance<DataSourcePlaybackActors>();
+            manager.livePlaybackData = ScriptableObject.CreateInstance<DataSourcePlaybackActors>();
+            managerGo.SetActive(true);
+
+            var actorGo = new GameObject("Actor");
+            actorGo.SetActive(false);
+            var actor = actorGo.AddComponent<SmartsuitStudioActor>();
+            actor.HubID = "Anna";
+            actor.isPlayback = true;
+            manager.playbackActors.Add(actor);
+
+            var rig = Bone("Rig", actorGo.transform, Vector3.zero);
+            var hips = Bone("Hips", rig, new Vector3(0, 1, 0));
+            var thigh = Bone("LeftThigh", hips, new Vector3(-0.1f, 0, 0));
+            var shin = Bone("LeftShin", thigh, new Vector3(0, -0.45f, 0));
+            var foot = Bone("LeftFoot", shin, new Vector3(0, -0.45f, 0));
+            Bone("LeftToe", foot, new Vector3(0, 0, 0.1f));
+            foreach (var b in new[] { hips, thigh, shin, foot })
+            {
+                b.gameObject.AddComponent<Jalvorix.Smartsuit.Studio.Exporters.CoordinateSystems>();
+            }
+            var animator = rig.gameObject.AddComponent<Animator>();
+            animator.avatar = AvatarBuilder.BuildHumanAvatar(rig.gameObject, new HumanDescription
+            {
+                human = new[]
+                {
+                    new HumanBone { humanName = "Hips", boneName = "Hips" },
+                    new HumanBone { humanName = "LeftUpperLeg", boneName = "LeftThigh" },
+                    new HumanBone { humanName = "LeftLowerLeg", boneName = "LeftShin" },
+                    new HumanBone { humanName = "LeftFoot", boneName = "LeftFoot" },
+                    new HumanBone { humanName = "LeftToes", boneName = "LeftToe" },
+                }
+            });
+            var personality = rig.gameObject.AddComponent<Personality>();
+            Wire(personality, "animator", animator);
+            personality.Actor = actor;
+            var clone = rig.gameObject.AddComponent<CloneActor>();
+            Wire(clone, "skeletonOptions", targets);
+            clone.currentSolution.Value = new Solution { path = dir };
+            clone.currentProjectFile.Value = new ProjectFile { projectName = "Dance" };
+            actorGo.SetActive(true);
+            Player.Tick(0.02f);
+            Player.Tick(0.02f);
+
+            RawPlayback.currentRecording = new RecInfo { fullpath = Path.Combine(dir, "Take1.srec") };
+            CloneExportOptions.filename = dir;
+            CloneExportOptions.region = null;
+            CloneExportOptions.exportType = type;
+            CloneExportOptions._Cloning = true;
+
+            const int frames = 5;
+            var positions = new Vector3[frames];
+            var knee = new float[frames];
+            for (int k = 0; k < frames; k++)
+            {
+                // The take: the hips travel forward and the knee bends 10 degrees more each frame.
+                hips.localPosition = new Vector3(0, 1, 0.2f * k);
+                shin.localRotation = Quaternion.Euler(10f * k, 0, 0);
+                positions[k] = shin.position;
+                knee[k] = 10f * k;
+                var hub = new Frame { state = new SuitDataState { isPlayback = true, playbackTime = k == 0 ? 0 : 0.1f * k + 0.05f } };
+                actor.FiltersApplied(ref hub);
+            }
+            clone.FinishExport();
+            CloneExportOptions._Cloning = false;
+            return (dir, shin, positions, knee);
+        }
+
+        [Fact]
+        public void C3dExportWritesTheJointPositionsOfEveryFrame()
+        {
+            var (dir, _, positions, _) = ExportTake(CloneActor.ExportType.ET_C3D);
+
+            string file = Directory.GetFiles(dir, "*.c3d").Single();
+            var c3d = ReadC3d(File.ReadAllBytes(file));
+
+            // The first frame only starts the clock; every later frame is one key.
+            Assert.Equal(positions.Length - 1, c3d.frames.Length);
+            int shin = System.Array.IndexOf(c3d.labels, "LeftShin");
+            Assert.True(shin >= 0);
+            for (int k = 1; k < positions.Length; k++)
+            {
+                var p = c3d.frames[k - 1][shin];
+                // Millimetres, with height as the C3D z axis.
+                Assert.Equal(positions[k].x * 1000f, p.x, 1);
+                Assert.Equal(positions[k].z * 1000f, p.y, 1);
+                Assert.Equal(positions[k].y * 1000f, p.z, 1);
+            }
+        }
+
+        [Fact]
+        public void CsvExportWritesTheJointAnglesOfEveryFrame()
+        {
+            var (dir, _, _, knee) = ExportTake(CloneActor.ExportType.ET_CSV);
+
+            string[] lines = File.ReadAllLines(Directory.GetFiles(dir, "*.csv").Single());
+            string[] header = lines[0].Split(',');
+            int flexion = System.Array.IndexOf(header, "LeftKnee_flexion");
+            Assert.True(flexion > 0);
+            Assert.Equal(knee.Length - 1, lines.Length - 1);
+            for (int k = 1; k < knee.Length; k++)
+            {
+                Assert.Equal(knee[k], float.Parse(lines[k].Split(',')[flexion]), 2);
+            }
+        }
+
+        // Reads back what a C3D reader needs: the point labels and the float frames.
+        static (string[] labels, Vector3[][] frames) ReadC3d(byte[] bytes)
+        {
+            var r = new BinaryReader(new MemoryStream(bytes));
+            int paramBlock = bytes[0];
+            Assert.Equal(0x50, bytes[1]);
+            int points = System.BitConverter.ToInt16(bytes, 2);
+            int last = System.BitConverter.ToInt16(bytes, 8);
+            float scale = System.BitConverter.ToSingle(bytes, 12);
+            int dataStart = System.BitConverter.ToInt16(bytes, 16);
+            Assert.True(scale < 0);
+
+            string[] labels = null;
+            int at = (paramBlock - 1) * 512 + 4;
+            int pointGroup = 0;
+            while (true)
+            {
+                int nameLength = (sbyte)bytes[at];
+                int id = (sbyte)bytes[at + 1];
+                string name = Encoding.ASCII.GetString(bytes, at + 2, System.Math.Abs(nameLength));
+                int offsetAt = at + 2 + System.Math.Abs(nameLength);
+                int next = System.BitConverter.ToInt16(bytes, offsetAt);
+                if (id < 0 && name == "POINT")
+                {
+                    pointGroup = -id;
+                }
+                else if (id == pointGroup && name == "LABELS")
+                {
+                    int length = bytes[offsetAt + 4];
+                    int count = bytes[offsetAt + 5];
+                    labels = Enumerable.Range(0, count).Select(i => Encoding.ASCII.GetString(bytes, offsetAt + 6 + i * length, length).Trim()).ToArray();
+                }
+                if (next == 0)
+                {
+                    break;
+                }
+                at = offsetAt + next;
+            }
+
+            r.BaseStream.Position = (dataStart - 1) * 512;
+            var frames = new Vector3[last][];
+            for (int f = 0; f < last; f++)
+            {
+                frames[f] = new Vector3[points];
+                for (int p = 0; p < points; p++)
+                {
+                    frames[f][p] = new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
+                    r.ReadSingle();
+                }
+            }
+            return (labels, frames);
+        }
+    }
+}
