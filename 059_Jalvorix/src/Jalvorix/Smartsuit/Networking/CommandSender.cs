@@ -16,6 +16,7 @@ namespace Jalvorix.Smartsuit.Networking
     [DisallowMultipleComponent]
     public sealed class CommandSender : Threadable
     {
+
         /// <summary>
         /// The port the plugin will use to send commands to the Smartsuit. 5000 is the default.
         /// </summary>
@@ -96,8 +97,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         /// <summary>
         /// Command bytes acknowledged by suits and gloves that actors react to. Calibration is the
-        /// A-pose command (0x60): the simulator answers it after forwarding the T-pose frame, and
-        /// the actor stores its current frame as a calibration pose on that acknowledgement.
+        /// A-pose command (0x60) the suits and gloves both take.
         /// </summary>
         public enum Command : byte
         {
