@@ -18,9 +18,9 @@ namespace Studio.Scripts.NorreNix.API
                 using (BinaryReader reader = new BinaryReader(source))
                 {
                     // Skips the 19 fixed header bytes plus the version-dependent pointer table to
-                    // read the 9 recorded-data bytes.
+                    // read the 10 recorded-data bytes.
                     reader.BaseStream.Seek(RecInfo.FilePointers.GetPointerDataSize(version) + 19, SeekOrigin.Begin);
-                    recordedData = RecordedData.FromByteArray(reader.ReadBytes(9));
+                    recordedData = RecordedData.FromByteArray(reader.ReadBytes(10));
                 }
             }
 
