@@ -6,7 +6,6 @@ using NorreNix;
 using Studio.Scripts.Runtime.Common.Variables.Variables;
 using UnityEngine;
 using UnityEngine.Events;
-using Studio.Scripts.Runtime.Common.Variables.Variables;
 
 namespace Jalvorix.Smartsuit.Networking
 {
