@@ -16,13 +16,6 @@ namespace Jalvorix.Smartsuit.Networking
     [DisallowMultipleComponent]
     public sealed class CommandSender : Threadable
     {
-        /// <summary>
-        /// Acknowledgement codes of commands the hub runs itself.
-        /// </summary>
-        public enum Command : byte
-        {
-            SMARTGLOVES_CALIBRATION = 0xC1
-        }
 
         /// <summary>
         /// The port the plugin will use to send commands to the Smartsuit. 5000 is the default.
@@ -101,6 +94,15 @@ namespace Jalvorix.Smartsuit.Networking
 
 
         public static CommandSender I;
+
+        /// <summary>
+        /// Command bytes acknowledged by suits and gloves that actors react to. Calibration is the
+        /// A-pose command (0x60) the suits and gloves both take.
+        /// </summary>
+        public enum Command : byte
+        {
+            SMARTGLOVES_CALIBRATION = (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.PERFORM_APOSE
+        }
 
         public bool portOpened;
 

@@ -103,7 +103,7 @@ namespace Jalvorix.Smartsuit.Studio
 		public void ResetUI()
 		{
 			// Only the alpha changes when dimmed, e.g. 0.7 with the default DimmedValue.
-			colorImg.color = profile._Color.AlphaChange(dimmed ? DimmedValue : 1);
+			colorImg.color = Colors.AlphaChange(profile._Color, dimmed ? DimmedValue : 1);
 
 			// Once SetSizeAndText has been called, the dropped size and short label replace the
 			// defaults and the delete button is hidden.
