@@ -136,6 +136,7 @@ namespace Studio.Tests.Filters
             }
             clone.FinishExport();
             CloneExportOptions._Cloning = false;
+            RawPlayback.currentRecording = null;
             return (dir, shin, positions, knee);
         }
 
@@ -146,6 +147,7 @@ namespace Studio.Tests.Filters
 
             string file = Directory.GetFiles(dir, "*.c3d").Single();
             var c3d = ReadC3d(File.ReadAllBytes(file));
+            Directory.Delete(dir, true);
 
             // The first frame only starts the clock; every later frame is one key.
             Assert.Equal(positions.Length - 1, c3d.frames.Length);
@@ -167,6 +169,7 @@ namespace Studio.Tests.Filters
             var (dir, _, _, knee) = ExportTake(CloneActor.ExportType.ET_CSV);
 
             string[] lines = File.ReadAllLines(Directory.GetFiles(dir, "*.csv").Single());
+            Directory.Delete(dir, true);
             string[] header = lines[0].Split(',');
             int flexion = System.Array.IndexOf(header, "LeftKnee_flexion");
             Assert.True(flexion > 0);
