@@ -81,6 +81,52 @@ namespace Studio.Tests.Suit
             Player.Reset();
         }
 
+        // A glove datagram (first byte below 30) on the suit port reaches the glove receiver and
+        // becomes a live glove with its hand and sensor rotations.
+        [Fact]
+        public void GlovePacketsBecomeALiveGlove()
+        {
+            var (receiver, _, _) = StartStudio();
+            var gloveObject = new GameObject("gloves");
+            gloveObject.SetActive(false);
+            var gloveReceiver = gloveObject.AddComponent<SmartgloveReceiver>();
+            gloveReceiver.autoStart = false;
+            var gloves = ScriptableObject.CreateInstance<DataSourceSmartGloves>();
+            typeof(SmartgloveReceiver).GetField("smartglovesDataSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(gloveReceiver, gloves);
+            gloveObject.SetActive(true);
+            Player.Tick(0.02f);
+
+            var packet = new byte[36 + 60];
+            BitConverter.GetBytes(1u).CopyTo(packet, 0);
+            BitConverter.GetBytes(36u).CopyTo(packet, 4);
+            System.Text.Encoding.ASCII.GetBytes("GLV1").CopyTo(packet, 8);
+            BitConverter.GetBytes(1u).CopyTo(packet, 20);
+            BitConverter.GetBytes(60u).CopyTo(packet, 28);
+            BitConverter.GetBytes(7u).CopyTo(packet, 36);
+            BitConverter.GetBytes(0.5f).CopyTo(packet, 36 + 16);
+            BitConverter.GetBytes(0.5f).CopyTo(packet, 36 + 20);
+            BitConverter.GetBytes(0.5f).CopyTo(packet, 36 + 24);
+            BitConverter.GetBytes(0.5f).CopyTo(packet, 36 + 28);
+            using (var glove = new UdpClient())
+            {
+                for (int i = 0; i < 50 && gloves.Count == 0; i++)
+                {
+                    glove.Send(packet, packet.Length, new IPEndPoint(IPAddress.Loopback, receiver.portRangeStart));
+                    System.Threading.Thread.Sleep(10);
+                    Player.Tick(0.01f);
+                }
+            }
+            var received = Assert.Single(gloves.Data);
+            Assert.Equal("GLV1", received.gloveID);
+            Assert.True(received.IsLive);
+            Assert.False(received.RawData.right);
+            Assert.Equal(7, received.RawData.Sensors[0].id);
+            Assert.Equal(new Quaternion(0.5f, 0.5f, 0.5f, 0.5f), received.RawData.Sensors[0].rotation);
+            Assert.Empty(receiver.LiveSuits);
+            Player.Reset();
+        }
+
         // A position query sent by the CommandSender to a suit simulated on this machine comes back
         // parsed: the simulator answers with the suit's actor's ground position.
         [Fact]
