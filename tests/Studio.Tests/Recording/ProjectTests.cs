@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using Jalvorix.Smartsuit.Studio;
+using NorreNix;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Recording
+{
+    [Collection("Player")]
+    public class ProjectTests
+    {
+        // The start screen makes a project from the typed name: its folder under the default
+        // project path (Documents, here a temporary home), the scene folder, the project file,
+        // the project list projects.ssproj in persistent data, and, once the project is the
+        // current one, its row in projects.db.
+        [Fact]
+        public void NewProjectMakesItsFolderTheProjectListAndItsDatabaseRow()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-project-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(root, "home", "Documents"));
+            var home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(root, "home"));
+            try
+            {
+                Application.DataFolder = Path.Combine(root, "data");
+                Player.Reset();
+                var scene = RecordingScene.Build();
+                var view = RecordingScene.ProjectView(scene);
+                var database = new GameObject("Database").AddComponent<DatabaseBehaviour>();
+                var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
+                database.databaseHelper = helper;
+                database.solution = scene.Solution;
+                database.projectFile = scene.Project;
+                var initializer = database.GetComponent<ProjectInitializer>();
+                initializer.databaseHelper = helper;
+                initializer.solution = scene.Solution;
+                initializer.project = scene.Project;
+                Player.RunFrames(2);
+
+                view.newProjectNameField.text = " Dance ";
+                view.OpenNewProject();
+                // The project becomes the current one as when it is opened from its row.
+                scene.Project.Value = StoreWarehouse.Get<StoreSolutionProject>().Load(scene.Solution.Value);
+                Player.RunFrames(2);
+
+                var folder = Path.Combine(SolutionUtils.defaultProjectPath, "Dance");
+                Assert.Equal(folder, scene.Solution.Value.path);
+                Assert.True(Directory.Exists(Path.Combine(folder, "scene-1")));
+                Assert.True(File.Exists(Path.Combine(folder, "Dance.ss")));
+                var list = StudioSerializer_v1_1.ReadSettings(Path.Combine(Application.persistentDataPath, "projects.ssproj"));
+                Assert.Equal(new[] { folder }, list.solutions.ConvertAll(s => s.path));
+
+                Assert.NotEqual(Guid.Empty, scene.Project.Value.Guid);
+                Assert.Equal(scene.Project.Value.Guid, helper.ReadProjectGuid(folder));
+                Assert.Empty(helper.ReadRecordings(scene.Project.Value.Guid));
+                Assert.Equal("Dance", StudioSerializer_v1_0.ReadProjectFile(Path.Combine(folder, "Dance.ss")).projectName);
+                Player.Quit();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+            }
+        }
+
+        // The project file keeps what the project screen stores; renaming the project leaves one
+        // project file in the folder, and a file that does not read gives the default project.
+        [Fact]
+        public void ProjectFileIsKeptUnderTheProjectsNameAndAnUnreadableOneGivesTheDefault()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "studio-projectfile-" + Path.GetRandomFileName(), "Dance");
+            Directory.CreateDirectory(folder);
+            var solution = new Solution { path = folder };
+            var persistor = ScriptableObject.CreateInstance<Jalvorix.Smartsuit.Studio.Data.Persisted.SourcePersistorProjectFileBinary>();
+            var project = new ProjectFile
+            {
+                projectName = "Dance", exportFolder = "/Export", numOfRecordings = 3, Guid = Guid.NewGuid(),
+                defaultProfileNames = new System.Collections.Generic.List<string> { "anna", "bo" },
+            };
+            persistor.Save(solution, project);
+            project.projectName = "Ballet";
+            persistor.Save(solution, project);
+
+            Assert.Equal(new[] { Path.Combine(folder, "Ballet.ss") }, Directory.GetFiles(folder, "*.ss"));
+            var read = persistor.Load(solution);
+            Assert.Equal(("Ballet", "/Export", 3, project.Guid), (read.projectName, read.exportFolder, read.numOfRecordings, read.Guid));
+            Assert.Equal(project.defaultProfileNames, read.defaultProfileNames);
+
+            File.WriteAllText(Path.Combine(folder, "Ballet.ss"), "not a project");
+            read = persistor.Load(solution);
+            Assert.Equal("Dance", read.projectName);
+            Assert.Equal(Path.DirectorySeparatorChar + "Export", read.exportFolder);
+        }
+
+        // Takes are indexed by the SHA1 of their content: a take moved inside the project is
+        // still found, and a version change reaches the row through the given SQL.
+        [Fact]
+        public void ProjectDatabaseFindsTakesByContentAndUpdatesTheirVersion()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-projectdb-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(Path.Combine(folder, "scene-1"));
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            var live = RecordTakeTests.LiveScene(Path.Combine(folder, "scene-1"));
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            live.Send(20);
+            live.Recorder.StopCapture();
+
+            var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
+            helper.Init("projects.db");
+            var solution = new Solution { path = folder };
+            var project = new ProjectFile { projectName = "Dance" };
+            var take = Path.Combine(folder, "scene-1", "take-1" + RecInfo.extension);
+            helper.InsertProject(project, solution);
+            helper.InsertRecording(RecInfo.Load(take), solution.recordingsPath, project.Guid, HashComputer.ComputeSHA1(take));
+
+            var stored = Assert.Single(helper.ReadRecordings(project.Guid));
+            Assert.Equal(take, stored.fullpath);
+            Assert.Equal(RecordingSerializer14.file_version, stored.Version);
+            var moved = Path.Combine(folder, "take-1" + RecInfo.extension);
+            File.Move(take, moved);
+            Assert.Equal(stored.Guid, helper.ReadRecordingGuid(moved));
+
+            Assert.Equal(1, helper.UpdateRecordingVersion(stored.Guid, 21));
+            Assert.Equal(21, Assert.Single(helper.ReadRecordings(project.Guid, folder)).Version);
+            helper.Close();
+            Player.Quit();
+        }
+    }
+}
