@@ -189,7 +189,7 @@ namespace Jalvorix.Smartsuit {
 	
 	public static class ReferenceSpace
 	{
-		static Quaternion unitydefault;
+		static Quaternion unitydefault = Quaternion.identity;
 
 		public static HumanBodyBones[] HumanBodyMirrorBones = new HumanBodyBones[]
 		{
