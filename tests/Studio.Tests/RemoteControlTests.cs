@@ -1,0 +1,141 @@
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.API;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests
+{
+    /// <summary>
+    /// The REST remote control as the program joins it: RemoteControl starts the Nancy host with
+    /// StudioRestBootstrapper, whose container hands the recorder, MainThread and the API key to
+    /// StudioRestAPIv1. The port variable points the host at a free port on this machine.
+    /// </summary>
+    [Collection("Player")]
+    public class RemoteControlTests : IDisposable
+    {
+        const string Key = "test-key";
+        readonly int port = FreePort();
+        readonly HttpClient http = new HttpClient();
+        readonly List<GameObject> objects = new List<GameObject>();
+        readonly SuitDataRecorder recorder;
+
+        public RemoteControlTests()
+        {
+            Player.Reset();
+            Add<MainThread>("MainThread", c => { });
+            recorder = Add<SuitDataRecorder>("Recorder", c => { });
+            SetField(recorder, "canRecord", new BoolReference { constantValue = true });
+            Add<StoreWarehouse>("Stores", c => SetField(c, "stores", new SourceStore[] { ScriptableObject.CreateInstance<StoreBodyModel>() }));
+            Add<RemoteControl>("RemoteControl", c =>
+            {
+                SetField(c, "_port", Variable<IntVariable, int>(port));
+                SetField(c, "_apiKey", Variable<StringVariable, string>(Key));
+                SetField(c, "_commandApiOn", Variable<BoolVariable, bool>(true));
+            });
+            Player.Tick(0.02f); // Start: the host begins listening
+        }
+
+        public void Dispose()
+        {
+            foreach (var o in objects)
+                UnityEngine.Object.DestroyImmediate(o);
+            http.Dispose();
+        }
+
+        [Fact]
+        public void AcknowledgesTheKeyWithCorsHeaders()
+        {
+            var (status, body, reply) = Send(HttpMethod.Get, "/v1/" + Key);
+
+            Assert.Equal(HttpStatusCode.OK, status);
+            Assert.Contains("\"response_code\":\"OK\"", body);
+            Assert.Equal("*", reply.Headers.GetValues("Access-Control-Allow-Origin").Single());
+        }
+
+        [Fact]
+        public void RecordingStartReachesTheRecorderOnTheMainThread()
+        {
+            var (status, _, _) = Send(HttpMethod.Post, "/v1/" + Key + "/recording/start", "{\"filename\":\"take-api\"}");
+
+            Assert.Equal(HttpStatusCode.OK, status);
+            Assert.False(recorder.IsRecording()); // queued for the main thread, not run yet
+            Player.Tick(0.02f);
+            Assert.True(recorder.IsRecording());
+        }
+
+        [Fact]
+        public void WrongKeyAnswersNotFoundThroughTheStatusCodeHandler()
+        {
+            var (status, body, _) = Send(HttpMethod.Get, "/v1/wrong-key");
+
+            Assert.Equal(HttpStatusCode.NotFound, status);
+            Assert.Contains("INVALID_REQUEST", body);
+        }
+
+        [Fact]
+        public void IntentionalErrorIsCaughtByTheCommandBase()
+        {
+            // The base handler turns the exception into a 406; the status code handler lets that code pass.
+            var (status, body, _) = Send(HttpMethod.Get, "/v1/intentional/server/error");
+
+            Assert.Equal(HttpStatusCode.NotAcceptable, status);
+            Assert.Contains("UNEXPECTED_ERROR", body);
+        }
+
+        (HttpStatusCode, string, HttpResponseMessage) Send(HttpMethod method, string path, string content = null)
+        {
+            var request = new HttpRequestMessage(method, "http://localhost:" + port + path);
+            if (content != null)
+                request.Content = new StringContent(content);
+            var reply = http.Send(request);
+            using var reader = new StreamReader(reply.Content.ReadAsStream());
+            return (reply.StatusCode, reader.ReadToEnd(), reply);
+        }
+
+        T Add<T>(string name, Action<T> setUp) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            setUp(component);
+            go.SetActive(true);
+            objects.Add(go);
+            return component;
+        }
+
+        static TV Variable<TV, T>(T value) where TV : Variable<T>
+        {
+            var variable = ScriptableObject.CreateInstance<TV>();
+            variable.Value = value;
+            return variable;
+        }
+
+        static void SetField(object target, string name, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
