@@ -58,6 +58,15 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ClientRouteServesTheViewUnderStreamingAssets()
+        {
+            var (status, body, _) = Send(HttpMethod.Get, "/v1/" + Key + "/client");
+
+            Assert.Equal(HttpStatusCode.OK, status);
+            Assert.Contains("Studio remote control", body);
+        }
+
+        [Fact]
         public void RecordingStartReachesTheRecorderOnTheMainThread()
         {
             var (status, _, _) = Send(HttpMethod.Post, "/v1/" + Key + "/recording/start", "{\"filename\":\"take-api\"}");
