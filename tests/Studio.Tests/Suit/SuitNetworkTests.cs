@@ -81,6 +81,35 @@ namespace Studio.Tests.Suit
             Player.Reset();
         }
 
+        // A suit that never answers: the sender retries the query until its tries run out and
+        // then reports the failure instead of a value.
+        [Fact]
+        public void UnansweredSuitCommandFailsAfterItsRetries()
+        {
+            var (receiver, sender, actors) = StartStudio();
+            bool failed = false, answered = false, asked = false;
+            using (var suit = new UdpClient())
+            {
+                for (int i = 0; i < 600 && !failed; i++)
+                {
+                    var frame = SuitFrame("ABC", (uint)(i * 10000));
+                    suit.Send(frame, frame.Length, new IPEndPoint(IPAddress.Loopback, receiver.portRangeStart));
+                    var actor = actors.GetLiveByName("ABC");
+                    if (actor != null && !asked && actor.IpAddress() != "")
+                    {
+                        actor.GetSmartsuitTransform(t => answered = true, () => failed = true);
+                        asked = true;
+                    }
+                    System.Threading.Thread.Sleep(2);
+                    Player.Tick(0.25f);
+                }
+            }
+            Assert.True(failed);
+            Assert.False(answered);
+            Assert.Contains(sender.OldSuitRequests, r => r.GetCommand() == 103 && !r.Succeeded());
+            Player.Reset();
+        }
+
         // A glove datagram (first byte below 30) on the suit port reaches the glove receiver and
         // becomes a live glove with its hand and sensor rotations.
         [Fact]
