@@ -1,0 +1,119 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.MotionLibrary.ForRuntime.Runtime;
+using Studio.Scripts.MotionLibrary.Functions;
+using Studio.Scripts.Runtime.Common.Variables.Variables;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.MotionLibrary
+{
+    [Collection("Player")]
+    public class MotionLibraryStartTests
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        static readonly Assembly Program = typeof(MotionLibraryRuntime).Assembly;
+
+        // The container and its classes are internal to the program; the test reaches them by name.
+        static Type Internal(string name)
+        {
+            return Program.GetType("Jalvorix.MotionLibrary." + name, true);
+        }
+
+        static object Get(Type type)
+        {
+            return Internal("DependencyInitializer").GetMethod("Get", new[] { typeof(Type) }).Invoke(null, new object[] { type });
+        }
+
+        static object Read(object target, string property)
+        {
+            return target.GetType().GetProperty(property, Members).GetValue(target);
+        }
+
+        // Sets a serialized field as the scene file does.
+        static void Serialize(object target, string field, object value)
+        {
+            target.GetType().GetField(field, Members).SetValue(target, value);
+        }
+
+        static T Asset<T>() where T : ScriptableObject
+        {
+            return ScriptableObject.CreateInstance<T>();
+        }
+
+        // Signed in with a team, the runtime starts the container and every initializer; the
+        // gateway and the search service are not on this machine, so the loads go out and a search
+        // ends in the logged error, with no results.
+        [Fact]
+        public void SignedInRuntimeStartsTheLibraryAndASearchEndsInTheErrorState()
+        {
+            Player.Reset();
+            var logs = new List<string>();
+            Application.LogCallback collect = (message, trace, type) => logs.Add(type + ": " + message);
+            Application.logMessageReceived += collect;
+            try
+            {
+                Asset<UserSessionVariable>().Value = new UserSession { idToken = "id-token" };
+                var team = Asset<StringAlwaysRaiseVariable>();
+                team.Value = "team-1";
+
+                var parameters = Asset<SearchParametersVariable>();
+                parameters.Value = new SearchParameters();
+                var search = Asset<MotionLibrarySearchFunctions>();
+                Serialize(search, "_parameters", parameters);
+                Serialize(search, "publisher", ScriptableObject.CreateInstance("PublisherVariable"));
+                var cart = Asset<CartFunctions>();
+                var orders = Asset<OrderFunctions>();
+                Serialize(orders, "_teamId", team);
+                var import = Asset<MotionLibraryImportFunctions>();
+                var importing = (IList)import.GetType().GetField("_importingClips", Members).GetValue(import);
+                importing.Add(null);
+                Serialize(import, "_selectedClips", ScriptableObject.CreateInstance("MotionLibraryClipDataSource"));
+
+                var runtime = new GameObject("MotionLibrary").AddComponent<MotionLibraryRuntime>();
+                Serialize(runtime, "_teamId", team);
+                Serialize(runtime, "_initializers", new List<IInit> { search, cart, orders, import });
+                Player.RunFrames(3);
+
+                var state = Get(Internal("MotionLibraryStateStore"));
+                Assert.NotNull(state);
+                Assert.Same(Get(Internal("Env")), Get(Internal("IMotionLibraryEnvironment")));
+                Assert.IsType(Internal("ServerFetchController"), Get(Internal("IFetchController")));
+                foreach (var name in new[] { "AlgoliaConnection", "ApiController", "SearchController", "SelectClipController" })
+                {
+                    var controller = Get(Internal(name));
+                    foreach (var property in controller.GetType().GetProperties(Members))
+                    {
+                        if (property.IsDefined(Internal("MotionLibraryInject"), true))
+                        {
+                            Assert.NotNull(property.GetValue(controller));
+                            Assert.Same(Get(property.PropertyType), property.GetValue(controller));
+                        }
+                    }
+                }
+
+                Assert.NotNull(search.LastCategorySelection);
+                Assert.Contains(logs, l => l.Contains("listOrganizations"));
+                Assert.Contains(logs, l => l.Contains("getActiveCart"));
+                Assert.Contains(logs, l => l.Contains("listTeamItemEntitlements"));
+                Assert.Empty(importing);
+
+                search.Search();
+                Assert.Contains("Error: Search result is unexpectedly null", logs);
+                Assert.False((bool)Read(Read(Read(state, "Data"), "SearchState"), "Ready"));
+
+                UnityEngine.Object.Destroy(runtime.gameObject);
+                Player.Tick();
+                Assert.Null(Get(Internal("MotionLibraryStateStore")));
+            }
+            finally
+            {
+                Application.logMessageReceived -= collect;
+            }
+        }
+    }
+}
