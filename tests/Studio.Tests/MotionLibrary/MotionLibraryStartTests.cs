@@ -55,6 +55,8 @@ namespace Studio.Tests.MotionLibrary
             var logs = new List<string>();
             Application.LogCallback collect = (message, trace, type) => logs.Add(type + ": " + message);
             Application.logMessageReceived += collect;
+            // The gateway the code names is pointed at a closed port on this machine.
+            UnityEngine.StandIn.WebRedirect.Host = "127.0.0.1:9";
             try
             {
                 Asset<UserSessionVariable>().Value = new UserSession { idToken = "id-token" };
@@ -112,6 +114,7 @@ namespace Studio.Tests.MotionLibrary
             }
             finally
             {
+                UnityEngine.StandIn.WebRedirect.Host = null;
                 Application.logMessageReceived -= collect;
             }
         }
