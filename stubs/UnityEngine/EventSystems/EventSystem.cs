@@ -140,22 +140,6 @@ namespace UnityEngine.EventSystems
             return results.Count > 0;
         }
 
-        protected virtual void Update()
-        {
-            if (current != this)
-            {
-                return;
-            }
-            foreach (var module in GetComponents<BaseInputModule>())
-            {
-                if (module.IsActive())
-                {
-                    module.Process();
-                    break;
-                }
-            }
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();

@@ -206,15 +206,6 @@ namespace UnityEngine
             return _blendShapes[index];
         }
 
-        // Only the shape's name is kept; frames are not applied.
-        public void AddBlendShapeFrame(string name, float weight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
-        {
-            if (!_blendShapes.Contains(name))
-            {
-                _blendShapes.Add(name);
-            }
-        }
-
         public void Clear()
         {
             vertices = new Vector3[0];
