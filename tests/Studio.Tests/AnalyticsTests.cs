@@ -12,26 +12,13 @@ using UnityEngine.StandIn;
 using Xunit;
 using MixpanelClient = mixpanel.Mixpanel;
 using StudioAnalyticsAsset = Studio.Scripts.Analytics.StudioAnalytics;
+using static Studio.Tests.Scene;
 
 namespace Studio.Tests
 {
     [Collection("Player")]
     public class AnalyticsTests
     {
-        static void Wire(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
-
         [Fact]
         public void ASessionEventReachesMixpanelWithTheUserAndTeamOfAConsentingUser()
         {

@@ -6,27 +6,13 @@ using Studio.Scripts.Runtime.Common.Variables.Variables;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static Studio.Tests.Scene;
 
 namespace Studio.Tests
 {
     [Collection("Player")]
     public class LicenseGateTests
     {
-        // What a scene does for the inspector-wired private fields.
-        static void Wire(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
-
         [Fact]
         public void WithoutALicenseTheParserRefusesAndThePlanGatesStayClosed()
         {

@@ -29,13 +29,13 @@ namespace Studio.Tests
             Player.Reset();
             Add<MainThread>("MainThread", c => { });
             recorder = Add<SuitDataRecorder>("Recorder", c => { });
-            SetField(recorder, "canRecord", new BoolReference { constantValue = true });
-            Add<StoreWarehouse>("Stores", c => SetField(c, "stores", new SourceStore[] { ScriptableObject.CreateInstance<StoreBodyModel>() }));
+            Scene.Wire(recorder, "canRecord", new BoolReference { constantValue = true });
+            Add<StoreWarehouse>("Stores", c => Scene.Wire(c, "stores", new SourceStore[] { ScriptableObject.CreateInstance<StoreBodyModel>() }));
             Add<RemoteControl>("RemoteControl", c =>
             {
-                SetField(c, "_port", Variable<IntVariable, int>(port));
-                SetField(c, "_apiKey", Variable<StringVariable, string>(Key));
-                SetField(c, "_commandApiOn", Variable<BoolVariable, bool>(true));
+                Scene.Wire(c, "_port", Variable<IntVariable, int>(port));
+                Scene.Wire(c, "_apiKey", Variable<StringVariable, string>(Key));
+                Scene.Wire(c, "_commandApiOn", Variable<BoolVariable, bool>(true));
             });
             Player.Tick(0.02f); // Start: the host begins listening
         }
@@ -122,20 +122,6 @@ namespace Studio.Tests
             var variable = ScriptableObject.CreateInstance<TV>();
             variable.Value = value;
             return variable;
-        }
-
-        static void SetField(object target, string name, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
         }
 
         static int FreePort()

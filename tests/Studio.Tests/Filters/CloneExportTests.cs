@@ -9,25 +9,13 @@ using NorreNix;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static Studio.Tests.Scene;
 
 namespace Studio.Tests.Filters
 {
     [Collection("Player")]
     public class CloneExportTests
     {
-        static void Wire(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
 
         static T Asset<T, TV>(TV value) where T : Variable<TV>
         {

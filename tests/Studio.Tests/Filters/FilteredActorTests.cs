@@ -11,25 +11,13 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Bin = Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
+using static Studio.Tests.Scene;
 
 namespace Studio.Tests.Filters
 {
     [Collection("Player")]
     public class FilteredActorTests
     {
-        static void Wire(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
 
         static Transform Bone(string name, Transform parent, Vector3 local)
         {

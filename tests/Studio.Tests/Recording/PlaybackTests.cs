@@ -41,8 +41,8 @@ namespace Studio.Tests.Recording
             timer.timeScale = new FloatReference { constantValue = 1f };
             timer.loop = RecordingScene.Reference<BoolReference>(ScriptableObject.CreateInstance<BoolVariable>());
             timer.playing = RecordingScene.Reference<BoolReference>(ScriptableObject.CreateInstance<BoolVariable>());
-            RecordingScene.Set(timer, "LoopStarted", ScriptableObject.CreateInstance<StudioEvent>());
-            RecordingScene.Set(timer, "LoopEnded", ScriptableObject.CreateInstance<StudioEvent>());
+            Scene.Wire(timer, "LoopStarted", ScriptableObject.CreateInstance<StudioEvent>());
+            Scene.Wire(timer, "LoopEnded", ScriptableObject.CreateInstance<StudioEvent>());
             timerObject.SetActive(true);
 
             var actorObject = RecordTakeTests.Rig("P_S01");

@@ -114,8 +114,8 @@ namespace Studio.Tests.Recording
             recorder.directory = takes;
             recorder.isRecording = RecordingScene.Reference<BoolReference>(ScriptableObject.CreateInstance<BoolVariable>());
             recorder.vpStarted = new BoolReference();
-            RecordingScene.Set(recorder, "canRecord", new BoolReference { constantValue = true });
-            RecordingScene.Set(recorder, "activeRecording", RecordingScene.Reference<RecInfoReference>(ScriptableObject.CreateInstance<RecInfoVariable>()));
+            Scene.Wire(recorder, "canRecord", new BoolReference { constantValue = true });
+            Scene.Wire(recorder, "activeRecording", RecordingScene.Reference<RecInfoReference>(ScriptableObject.CreateInstance<RecInfoVariable>()));
             recorder.recordingStartedEvent = ScriptableObject.CreateInstance<StudioEvent>();
             recorder.recordingFinishedEvent = ScriptableObject.CreateInstance<StudioEvent>();
             recorder.OnFlush = ScriptableObject.CreateInstance<StudioEventRecording>();

@@ -33,7 +33,7 @@ namespace Studio.Tests.Recording
 
             var warehouse = new GameObject("Stores");
             warehouse.SetActive(false);
-            Set(warehouse.AddComponent<StoreWarehouse>(), "stores", new SourceStore[] { metaFiles, solutions, projects });
+            Scene.Wire(warehouse.AddComponent<StoreWarehouse>(), "stores", new SourceStore[] { metaFiles, solutions, projects });
             warehouse.SetActive(true);
             return scene;
         }
@@ -56,7 +56,7 @@ namespace Studio.Tests.Recording
             view.errorOutlineSceneName = new GameObject("SceneOutline").AddComponent<Outline>();
             view.currentSolution = scene.Solution;
             view.currentProjectFile = scene.Project;
-            Set(view, "_currentView", ScriptableObject.CreateInstance<IntVariable>());
+            Scene.Wire(view, "_currentView", ScriptableObject.CreateInstance<IntVariable>());
             go.SetActive(true);
             return view;
         }
@@ -64,23 +64,9 @@ namespace Studio.Tests.Recording
         public static T Reference<T>(object variable) where T : new()
         {
             var reference = new T();
-            Set(reference, "useConstant", false);
-            Set(reference, "variable", variable);
+            Scene.Wire(reference, "useConstant", false);
+            Scene.Wire(reference, "variable", variable);
             return reference;
-        }
-
-        public static void Set(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var f = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }

@@ -1,7 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 
-namespace Studio.Tests.Live
+namespace Studio.Tests
 {
     // What a scene does for inspector-wired fields: each asset reference gets its own fresh asset.
     static class Scene
