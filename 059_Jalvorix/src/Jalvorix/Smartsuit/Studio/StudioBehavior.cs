@@ -382,9 +382,8 @@ namespace Jalvorix.Smartsuit.Studio
                 System.Reflection.BindingFlags.Instance |
                 System.Reflection.BindingFlags.NonPublic);
 
-            // GetBaseDefinition returns the method itself unless it overrides, so inequality means
-            // the derived class overrides the hook.
-            return methodInfo.GetBaseDefinition() != methodInfo;
+            // The base definition is declared in another class only when the hook is overridden.
+            return methodInfo.GetBaseDefinition().DeclaringType != methodInfo.DeclaringType;
         }
 
         public static bool StudioBehaviorAcceptMethod(this object objectToCheck, Type rootType, string method)
