@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static Studio.Tests.Scene;
+
+namespace Studio.Tests.Framework
+{
+    [Collection("Player")]
+    public class VariableTests
+    {
+        static StringVariable KeptVariable(string suffix)
+        {
+            var variable = ScriptableObject.CreateInstance<StringVariable>();
+            Wire(variable, "_requiresInit", true);
+            Wire(variable, "_persistInPlayerPrefs", true);
+            Wire(variable, "_playerPrefsSuffix", suffix);
+            Wire(variable, "_defaultValue", "none");
+            return variable;
+        }
+
+        // GenericVariableInitializer sets its variables at Start; a kept variable raises OnChange
+        // once per real change, stores the value under variable_<suffix>, and another asset with
+        // that suffix reads it back in a later run.
+        [Fact]
+        public void InitializerSetsKeptVariableThatIsReadBackUnderItsKey()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-variables-" + Path.GetRandomFileName());
+            Player.Reset();
+            var city = KeptVariable("city");
+            var changes = new List<string>();
+            city.OnChange.AddListener(changes.Add);
+            Assert.Equal("none", city.Value);
+
+            var go = new GameObject("Initializer");
+            go.SetActive(false);
+            go.AddComponent<GenericVariableInitializer>().stringVariableInitializers =
+                new[] { new StringVariableInitializer { variable = city, defaultValue = "Aarhus" } };
+            go.SetActive(true);
+            Player.Tick(0.02f);
+            city.Value = "Aarhus";
+
+            Assert.Equal(new[] { "Aarhus" }, changes);
+            Assert.True(PlayerPrefs.HasKey("variable_city"));
+            Assert.Equal("Aarhus", KeptVariable("city").Value);
+            Assert.Equal("none", KeptVariable("country").Value);
+        }
+
+        // A setter asset writes its preset into a bool variable; ObjectsVisibilityByBool shows its
+        // objects while the variable is true (or false, with inverseLogic), applied in LateUpdate.
+        [Fact]
+        public void SetterDrivesBoolVisibilityRule()
+        {
+            Player.Reset();
+            var advanced = ScriptableObject.CreateInstance<BoolVariable>();
+            var setter = ScriptableObject.CreateInstance<VariableSetterBool>();
+            setter.variable = advanced;
+            setter.value = true;
+            var shown = new GameObject("Shown when on");
+            var hidden = new GameObject("Hidden when on");
+            var rules = new GameObject("Rules");
+            foreach (var (target, inverse) in new[] { (shown, false), (hidden, true) })
+            {
+                var rule = rules.AddComponent<ObjectsVisibilityByBool>();
+                rule.state = new BoolReference { useConstant = false, variable = advanced };
+                rule.objects = new List<GameObject> { target };
+                rule.inverseLogic = inverse;
+            }
+
+            Player.Tick(0.02f);
+            Assert.False(shown.activeSelf);
+            Assert.True(hidden.activeSelf);
+            Assert.False(setter.IsTrue());
+
+            setter.SetValue();
+            Player.Tick(0.02f);
+            Assert.True(setter.IsTrue());
+            Assert.True(shown.activeSelf);
+            Assert.False(hidden.activeSelf);
+        }
+    }
+}
