@@ -1,0 +1,83 @@
+using Studio.Scripts.Jalvorix.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using static Studio.Tests.Scene;
+
+namespace Studio.Tests.Framework
+{
+    [Collection("Player")]
+    public class NotificationTests
+    {
+        static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent(parent.transform);
+            return child;
+        }
+
+        // The studio's toast area: the manager stacks notifications above the bottom panel, from
+        // a hidden template.
+        static NotificationManager Manager()
+        {
+            var bottom = new GameObject("Bottom", typeof(RectTransform));
+            Child(bottom, "Recorder").AddComponent<RecorderPanel>();
+            var scaler = new GameObject("Scaler");
+            scaler.SetActive(false);
+            FillAssets(scaler.AddComponent<UIScaler>());
+            scaler.SetActive(true);
+
+            var template = new GameObject("Notification", typeof(RectTransform));
+            template.SetActive(false);
+            var notification = template.AddComponent<Notification>();
+            notification.group = template.AddComponent<CanvasGroup>();
+            notification.notifText = Child(template, "Text").AddComponent<TextMeshProUGUI>();
+            notification.underline = Child(template, "Underline").AddComponent<Image>();
+            notification.loadingIndicatorContainer = Child(template, "Loading");
+            notification.imgIndicatorContainer = Child(template, "Image");
+            notification.img = notification.imgIndicatorContainer.AddComponent<Image>();
+            notification.buttonsContainer = Child(template, "Buttons");
+            notification.errorColor = Color.red;
+
+            var go = new GameObject("Notifications");
+            go.SetActive(false);
+            var manager = go.AddComponent<NotificationManager>();
+            manager.notificationTemplate = notification;
+            manager.container = Child(go, "Container").GetComponent<RectTransform>();
+            go.SetActive(true);
+            return manager;
+        }
+
+        // A toast with a ttl shows its text and type, then closes itself; one without a ttl stays
+        // until clicked, which runs its action and closes it.
+        [Fact]
+        public void ToastExpiresAfterItsTtlAndAClickRunsTheAction()
+        {
+            Player.Reset();
+            var manager = Manager();
+            var clicks = 0;
+            var toast = NotificationManager.I.ShowNotification(new NotificationOptions("Recording saved", 1f, type: NotificationType.ERROR));
+            var question = manager.ShowNotification(new NotificationOptions("Upload now?", () => clicks++));
+            Player.Tick(0.02f);
+
+            Assert.Equal(2, manager.container.childCount);
+            Assert.Equal("Recording saved", toast.notifText.text);
+            Assert.Equal(Color.red, toast.underline.color);
+            Assert.False(toast.buttonsContainer.activeSelf);
+
+            for (int i = 0; i < 40; i++)
+                Player.Tick(0.1f);
+            Assert.True(toast == null);
+            Assert.False(question == null);
+
+            question.OnPointerClick(null);
+            for (int i = 0; i < 15; i++)
+                Player.Tick(0.1f);
+            Assert.Equal(1, clicks);
+            Assert.True(question == null);
+            Assert.Equal(0, manager.container.childCount);
+        }
+    }
+}
