@@ -1,0 +1,46 @@
+using System.IO;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.Functions;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Framework
+{
+    [Collection("Player")]
+    public class FloatingPanelTests
+    {
+        // A started panel is found by its identity: the functions asset shows, hides and toggles
+        // it, and each change is stored under FloatingPanel_Visibility_<Identity>.
+        [Fact]
+        public void FunctionsShowHideAndToggleAPanelByIdentity()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-panels-" + Path.GetRandomFileName());
+            Player.Reset();
+            var go = new GameObject("Panel", typeof(RectTransform));
+            var panel = go.AddComponent<JustaFloatingPanel>();
+            var functions = ScriptableObject.CreateInstance<FloatingPanelFunctions>();
+            Player.Tick(0.02f);
+            Assert.False(go.activeSelf);
+            Assert.Same(panel, FloatingPanel.Get(FloatingPanelIdentity.NONE));
+
+            functions.ShowPanel(FloatingPanelIdentity.NONE);
+            Assert.True(go.activeSelf);
+            Assert.Equal(1, PlayerPrefs.GetInt("FloatingPanel_Visibility_NONE", -1));
+
+            functions.TogglePanel(FloatingPanelIdentity.NONE);
+            Assert.False(go.activeSelf);
+            Assert.Equal(0, PlayerPrefs.GetInt("FloatingPanel_Visibility_NONE", -1));
+
+            functions.TogglePanel(FloatingPanelIdentity.NONE);
+            functions.HidePanel(FloatingPanelIdentity.NONE);
+            Assert.False(panel.PanelVisibility);
+            Assert.False(go.activeSelf);
+
+            // A destroyed panel leaves the registry.
+            UnityEngine.Object.Destroy(go);
+            Player.Tick(0.02f);
+            Assert.Null(FloatingPanel.Get(FloatingPanelIdentity.NONE));
+        }
+    }
+}
