@@ -1,0 +1,57 @@
+using System.Linq;
+using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.CommandRegistry.Shared;
+using Studio.Scripts.CommandRegistry.UI;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static Studio.Tests.Scene;
+
+namespace Studio.Tests.Framework
+{
+    [Collection("Player")]
+    public class DataSourceListTests
+    {
+        // The console's log list finds its provider in a parent and keeps one entry per log line
+        // in the container, in step with the data source; the placeholder shows when it is empty.
+        [Fact]
+        public void ListKeepsOneEntryPerItemOfItsSource()
+        {
+            Player.Reset();
+            var logs = ScriptableObject.CreateInstance<StudioStringData>();
+            var console = new GameObject("Console");
+            console.SetActive(false);
+            Wire(console.AddComponent<StringValuableSourceProvider>(), "_source", logs);
+            var template = new GameObject("Log line");
+            template.SetActive(false);
+            var listObject = new GameObject("Log list");
+            listObject.transform.SetParent(console.transform);
+            var container = new GameObject("Content").transform;
+            var list = listObject.AddComponent<StringValuableList>();
+            Wire(list, "_container", container);
+            Wire(list, "_prefab", template.AddComponent<CommandLogsEntry>());
+            list.placeholder = new GameObject("No logs");
+            console.SetActive(true);
+
+            var first = new StringValuable { value = "recording started" };
+            logs.Add(first);
+            logs.Add(new StringValuable { value = "recording stopped" });
+            Player.Tick(0.02f);
+            Assert.Equal(2, list.Count);
+            Assert.Equal(new[] { "Entry:recording started", "Entry:recording stopped" },
+                Enumerable.Range(0, container.childCount).Select(i => container.GetChild(i).name));
+            Assert.Same(first, container.GetChild(0).GetComponent<CommandLogsEntry>().Value);
+            Assert.False(list.placeholder.activeSelf);
+
+            logs.Remove(first);
+            Player.Tick(0.02f);
+            Assert.Equal("Entry:recording stopped", container.GetChild(0).name);
+            Assert.Equal(1, container.childCount);
+
+            logs.Clear();
+            Player.Tick(0.02f);
+            Assert.Equal(0, container.childCount);
+            Assert.True(list.placeholder.activeSelf);
+        }
+    }
+}
