@@ -47,6 +47,17 @@ namespace Studio.Tests.Framework
             Assert.Equal("none", KeptVariable("country").Value);
         }
 
+        // A stored value that cannot be read back gives the default instead of failing.
+        [Fact]
+        public void UnreadableStoredValueFallsBackToTheDefault()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-variables-" + Path.GetRandomFileName());
+            Player.Reset();
+            PlayerPrefs.SetString("variable_city", "not a stored variable");
+
+            Assert.Equal("none", KeptVariable("city").Value);
+        }
+
         // A setter asset writes its preset into a bool variable; ObjectsVisibilityByBool shows its
         // objects while the variable is true (or false, with inverseLogic), applied in LateUpdate.
         [Fact]
