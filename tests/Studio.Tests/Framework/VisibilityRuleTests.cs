@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using Jalvorix.Smartsuit.Studio;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Framework
+{
+    [Collection("Player")]
+    public class VisibilityRuleTests
+    {
+        // When the condition turns true, the transition object shows for transitionTime first and
+        // the objects appear only after it; on enabling, objects take their state at once.
+        [Fact]
+        public void TransitionShowsBeforeTheObjectsAppear()
+        {
+            Player.Reset();
+            var connected = ScriptableObject.CreateInstance<BoolVariable>();
+            var panel = new GameObject("Live panel");
+            var spinner = new GameObject("Connecting");
+            spinner.SetActive(false);
+            var rule = new GameObject("Rule").AddComponent<ObjectsVisibilityByBool>();
+            rule.state = new BoolReference { useConstant = false, variable = connected };
+            rule.objects = new List<GameObject> { panel };
+            rule.transition = spinner;
+            rule.transitionTime = 0.5f;
+            Player.Tick(0.1f);
+            Assert.False(panel.activeSelf);
+            Assert.False(spinner.activeSelf);
+
+            connected.Value = true;
+            Player.Tick(0.1f);
+            Assert.True(spinner.activeSelf);
+            Assert.False(panel.activeSelf);
+            for (int i = 0; i < 5; i++)
+                Player.Tick(0.1f);
+            Assert.False(spinner.activeSelf);
+            Assert.True(panel.activeSelf);
+        }
+
+        // Objects shown by a data source's emptiness follow it each frame, either way round.
+        [Fact]
+        public void DataSourceRuleFollowsEmptiness()
+        {
+            Player.Reset();
+            var logs = ScriptableObject.CreateInstance<StudioStringData>();
+            var emptyHint = new GameObject("No logs");
+            var clearButton = new GameObject("Clear");
+            var rules = new GameObject("Rules");
+            foreach (var (target, visibleIfEmpty) in new[] { (emptyHint, true), (clearButton, false) })
+            {
+                var rule = rules.AddComponent<ObjectsVisibilityByDataSource>();
+                rule.source = logs;
+                rule.visibleIfEmpty = visibleIfEmpty;
+                rule.objects = new List<GameObject> { target };
+            }
+            Player.Tick(0.02f);
+            Assert.True(emptyHint.activeSelf);
+            Assert.False(clearButton.activeSelf);
+
+            logs.Add(new StringValuable { value = "connected" });
+            Player.Tick(0.02f);
+            Assert.False(emptyHint.activeSelf);
+            Assert.True(clearButton.activeSelf);
+        }
+    }
+}
