@@ -43,6 +43,7 @@ namespace Studio.Tests.Framework
 
             var go = new GameObject("Notifications");
             go.SetActive(false);
+            go.AddComponent<Canvas>().sortingOrder = 3;
             var manager = go.AddComponent<NotificationManager>();
             manager.notificationTemplate = notification;
             manager.container = Child(go, "Container").GetComponent<RectTransform>();
@@ -78,6 +79,24 @@ namespace Studio.Tests.Framework
             Assert.Equal(1, clicks);
             Assert.True(question == null);
             Assert.Equal(0, manager.container.childCount);
+        }
+
+        // A toast forced on top lifts its canvas above everything while it shows, and puts the
+        // canvas's order back when it has closed.
+        [Fact]
+        public void ForcedToastRestoresItsCanvasOrderWhenClosed()
+        {
+            Player.Reset();
+            var manager = Manager();
+            var canvas = manager.GetComponent<Canvas>();
+            var toast = manager.ShowNotification(new NotificationOptions("Hub disconnected", 1f, forceOnTop: true));
+            Player.Tick(0.02f);
+            Assert.Equal(10000, canvas.sortingOrder);
+
+            for (int i = 0; i < 40; i++)
+                Player.Tick(0.1f);
+            Assert.True(toast == null);
+            Assert.Equal(3, canvas.sortingOrder);
         }
     }
 }
