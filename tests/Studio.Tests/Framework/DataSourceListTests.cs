@@ -12,10 +12,7 @@ namespace Studio.Tests.Framework
     [Collection("Player")]
     public class DataSourceListTests
     {
-        // The console's log list finds its provider in a parent and keeps one entry per log line
-        // in the container, in step with the data source; the placeholder shows when it is empty.
-        [Fact]
-        public void ListKeepsOneEntryPerItemOfItsSource()
+        static (StudioStringData, StringValuableList, Transform) LogList(bool orderIsImportant)
         {
             Player.Reset();
             var logs = ScriptableObject.CreateInstance<StudioStringData>();
@@ -31,15 +28,26 @@ namespace Studio.Tests.Framework
             Wire(list, "_container", container);
             Wire(list, "_prefab", template.AddComponent<CommandLogsEntry>());
             list.placeholder = new GameObject("No logs");
+            Wire(list, "orderIsImportant", orderIsImportant);
             console.SetActive(true);
+            return (logs, list, container);
+        }
 
+        static string[] Names(Transform container) =>
+            Enumerable.Range(0, container.childCount).Select(i => container.GetChild(i).name).ToArray();
+
+        // The console's log list finds its provider in a parent and keeps one entry per log line
+        // in the container, in step with the data source; the placeholder shows when it is empty.
+        [Fact]
+        public void ListKeepsOneEntryPerItemOfItsSource()
+        {
+            var (logs, list, container) = LogList(false);
             var first = new StringValuable { value = "recording started" };
             logs.Add(first);
             logs.Add(new StringValuable { value = "recording stopped" });
             Player.Tick(0.02f);
             Assert.Equal(2, list.Count);
-            Assert.Equal(new[] { "Entry:recording started", "Entry:recording stopped" },
-                Enumerable.Range(0, container.childCount).Select(i => container.GetChild(i).name));
+            Assert.Equal(new[] { "Entry:recording started", "Entry:recording stopped" }, Names(container));
             Assert.Same(first, container.GetChild(0).GetComponent<CommandLogsEntry>().Value);
             Assert.False(list.placeholder.activeSelf);
 
@@ -52,6 +60,21 @@ namespace Studio.Tests.Framework
             Player.Tick(0.02f);
             Assert.Equal(0, container.childCount);
             Assert.True(list.placeholder.activeSelf);
+        }
+
+        // With order important, an item inserted at the front of the source moves its entry to
+        // the front of the container too.
+        [Fact]
+        public void OrderedListFollowsTheSourceOrder()
+        {
+            var (logs, _, container) = LogList(true);
+            logs.Add(new StringValuable { value = "b" });
+            logs.Add(new StringValuable { value = "c" });
+            Player.Tick(0.02f);
+
+            logs.Insert(0, new StringValuable { value = "a" });
+            Player.Tick(0.02f);
+            Assert.Equal(new[] { "Entry:a", "Entry:b", "Entry:c" }, Names(container));
         }
     }
 }
