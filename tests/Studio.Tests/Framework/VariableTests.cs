@@ -58,6 +58,30 @@ namespace Studio.Tests.Framework
             Assert.Equal("none", KeptVariable("city").Value);
         }
 
+        // Values are validated before the change test: a clamped repeat raises nothing, unless
+        // the variable is set to raise on every set.
+        [Fact]
+        public void OnChangeIsRaisedForRealChangesOfTheValidatedValue()
+        {
+            Player.Reset();
+            var gain = ScriptableObject.CreateInstance<IntVariable>();
+            Wire(gain, "_max", 10);
+            var gains = new List<int>();
+            gain.OnChange.AddListener(gains.Add);
+            gain.Value = 50;
+            gain.Value = 60;
+            Assert.Equal(10, gain.Value);
+            Assert.Equal(new[] { 10 }, gains);
+
+            var command = ScriptableObject.CreateInstance<StringVariable>();
+            Wire(command, "RaiseIfSameValue", true);
+            var commands = new List<string>();
+            command.OnChange.AddListener(commands.Add);
+            command.Value = "record";
+            command.Value = "record";
+            Assert.Equal(new[] { "record", "record" }, commands);
+        }
+
         // A setter asset writes its preset into a bool variable; ObjectsVisibilityByBool shows its
         // objects while the variable is true (or false, with inverseLogic), applied in LateUpdate.
         [Fact]
