@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Studio.Scripts.Jalvorix.UI;
 using TMPro;
 using UnityEngine;
@@ -97,6 +98,28 @@ namespace Studio.Tests.Framework
                 Player.Tick(0.1f);
             Assert.True(toast == null);
             Assert.Equal(3, canvas.sortingOrder);
+        }
+
+        // A question keeps its Yes/No buttons; an answer fires OnClick and that answer's event
+        // only, and closes it.
+        [Fact]
+        public void AnsweredQuestionFiresItsAnswerAndCloses()
+        {
+            Player.Reset();
+            var manager = Manager();
+            var answers = new List<string>();
+            var question = manager.ShowNotification(new NotificationOptions("Delete take?", isQuestion: true));
+            question.OnClick += () => answers.Add("click");
+            question.OnYes += () => answers.Add("yes");
+            question.OnNo += () => answers.Add("no");
+            Player.Tick(0.02f);
+            Assert.True(question.buttonsContainer.activeSelf);
+
+            question.YesClicked();
+            for (int i = 0; i < 15; i++)
+                Player.Tick(0.1f);
+            Assert.Equal(new[] { "click", "yes" }, answers);
+            Assert.True(question == null);
         }
     }
 }
