@@ -119,10 +119,14 @@ namespace Studio.Tests.Cloud
             reset.VerifyEmail();
             Assert.Equal("The passwords do not match", f.passwordError.Value);
             f.retypePasswordInput.Value = "secret123";
+            reset.showErrorsSeconds = 0.1f;
             reset.VerifyEmail();
             WaitFor(() => f.generalError.Value != "");
             Assert.Equal("Unknown Error", f.generalError.Value);
             Assert.True(reset.gameObject.activeSelf);
+            // The error is cleared once its time is up.
+            WaitFor(() => f.generalError.Value == "");
+            Assert.Equal("", f.generalError.Value);
             reset.GoBack();
             Assert.True(forgot.gameObject.activeSelf);
         }
