@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
@@ -13,17 +17,12 @@ namespace Studio.Tests.Cloud
     [Collection("Player")]
     public class DeviceSeatTests
     {
-        [Fact]
-        public void WithoutASessionNoSeatIsGrantedAndOnlyAFailedRevokeOfAnotherDeviceIsShown()
+        static UserDevicesManager Manager(UserSessionVariable session)
         {
-            Player.Reset();
             var storesGo = new GameObject("Stores");
             storesGo.SetActive(false);
             Wire(storesGo.AddComponent<StoreWarehouse>(), "stores", new SourceStore[] { ScriptableObject.CreateInstance<StoreUserSession>() });
             storesGo.SetActive(true);
-
-            var session = ScriptableObject.CreateInstance<UserSessionVariable>();
-            session.Value = new UserSession();
             var go = new GameObject("Devices");
             go.SetActive(false);
             var devices = go.AddComponent<UserDevicesManager>();
@@ -32,11 +31,21 @@ namespace Studio.Tests.Cloud
             devices.appSync.session = session;
             devices.appSync.Init("localhost");
             devices.teamsData.Add(new RmpTeam { team_id = "team-1", name = "Motion", type = "TEAM" });
-            devices.showErrorsSeconds = 0.1f;
             Wire(devices, "_onNoDeviceAccess", new UnityEngine.Events.UnityEvent());
             Wire(devices, "_onRevokeRequest", new UnityEngine.Events.UnityEvent());
             go.SetActive(true);
             Player.Tick(0.02f);
+            return devices;
+        }
+
+        [Fact]
+        public void WithoutASessionNoSeatIsGrantedAndOnlyAFailedRevokeOfAnotherDeviceIsShown()
+        {
+            Player.Reset();
+            var session = ScriptableObject.CreateInstance<UserSessionVariable>();
+            session.Value = new UserSession();
+            var devices = Manager(session);
+            devices.showErrorsSeconds = 0.1f;
 
             devices.currentTeamId.Value = "team-1";
             devices.invokeDeviceVariable.Value = true;
@@ -55,6 +64,63 @@ namespace Studio.Tests.Cloud
                 Thread.Sleep(5);
             }
             Assert.Equal("", devices.deviceAccessError.Value);
+        }
+
+        [Fact]
+        public void ATeamWhoseDeviceListIsFullWithoutThisDeviceDeniesTheSeat()
+        {
+            Player.Reset();
+            // The team's device list on this machine: one seat, taken by another computer.
+            var listener = new HttpListener();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch { return; }
+                    var query = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    var body = Encoding.UTF8.GetBytes(query.Contains("listUserDevices")
+                        ? "{\"data\":{\"listUserDevices\":[{\"user_id\":\"user-1\",\"team_id\":\"team-1\",\"device_limit\":1,\"devices\":[{\"device_id\":\"other-computer\"}]}]}}"
+                        : "{\"errors\":[{\"message\":\"not here\"}]}");
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            var host = WebRedirect.Host;
+            WebRedirect.Host = url;
+            try
+            {
+                // A recorder that is not capturing: losing the seat stops capture.
+                var recorderGo = new GameObject("Recorder");
+                recorderGo.SetActive(false);
+                SuitDataRecorder.I = recorderGo.AddComponent<SuitDataRecorder>();
+                var session = ScriptableObject.CreateInstance<UserSessionVariable>();
+                session.Value = new UserSession();
+                var devices = Manager(session);
+                int denied = 0;
+                ((UnityEngine.Events.UnityEvent)Get(devices, "_onNoDeviceAccess")).AddListener(() => denied++);
+                devices.currentTeamId.Value = "team-1";
+                session.Value = new UserSession { userId = "user-1", accessToken = "token" };
+                for (int i = 0; i < 400 && denied == 0; i++)
+                {
+                    Player.Tick(0.02f);
+                    Thread.Sleep(5);
+                }
+                Assert.Equal(1, denied);
+                Assert.Equal(1, devices.userDevicesData.Count);
+                Assert.True(devices.showTeamSelectionPanel.Value);
+            }
+            finally
+            {
+                WebRedirect.Host = host;
+                listener.Close();
+            }
         }
     }
 }
