@@ -5,10 +5,12 @@ using Jalvorix.Smartsuit.Studio;
 using K4os.Compression.LZ4;
 using Newtonsoft.Json.Linq;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
+using Studio.Scripts.Definitions.Face;
 using Studio.Scripts.Live.Preset;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using Face = Studio.Scripts.Definitions.Face.Face;
 
 namespace Studio.Tests.Live
 {
@@ -44,16 +46,9 @@ namespace Studio.Tests.Live
             Assert.Equal(JTokenType.Array, frame["scene"]["props"].Type);
         }
 
-        [Fact]
-        public void PresetsThatAreOnSendEachLateUpdateInTheirSerializersFormat()
+        // The live panel's setup with its 12 bins, each bin's format and plan limit given by its field name.
+        static LivePresetSetup StartSetup(StudioInputData input, System.Func<string, LivePresetSettingsView> view, System.Func<string, int> allowedInPlan)
         {
-            Player.Reset();
-            using var jsonSocket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            using var lz4Socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            using var outOfPlanSocket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            jsonSocket.Client.ReceiveTimeout = lz4Socket.Client.ReceiveTimeout = outOfPlanSocket.Client.ReceiveTimeout = 2000;
-
-            var input = ScriptableObject.CreateInstance<StudioInputData>();
             Scene.FillAssets(input);
             input.LiveVisibilityGlobalOverride.Value = 2;
             new GameObject("TimeMachine").AddComponent<TimeMachine>();
@@ -70,15 +65,30 @@ namespace Studio.Tests.Live
                 var bin = (LivePresetBin) Scene.Get(setup, name);
                 PlayerPrefs.DeleteKey("test" + name);
                 Scene.Wire(bin, "_persistedName", "test" + name);
-                Scene.Wire(bin, "_settingsView", name == "_unreal" ? LivePresetSettingsView.JSONv3_LZ4 : LivePresetSettingsView.JSONv3);
+                Scene.Wire(bin, "_settingsView", view(name));
                 Scene.Wire(bin, "_input", input);
-                // The plan's limit per application, as the licence would set it: Maya is not in this plan.
                 var allowed = ScriptableObject.CreateInstance<IntVariable>();
-                allowed.Value = name == "_maya" ? 0 : 1;
+                allowed.Value = allowedInPlan(name);
                 Scene.Wire(bin, "_allowedInstances", allowed);
             }
             go.SetActive(true);
             Player.Tick(0.02f);
+            return setup;
+        }
+
+        [Fact]
+        public void PresetsThatAreOnSendEachLateUpdateInTheirSerializersFormat()
+        {
+            Player.Reset();
+            using var jsonSocket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            using var lz4Socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            using var outOfPlanSocket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            jsonSocket.Client.ReceiveTimeout = lz4Socket.Client.ReceiveTimeout = outOfPlanSocket.Client.ReceiveTimeout = 2000;
+
+            var input = ScriptableObject.CreateInstance<StudioInputData>();
+            // The plan's limit per application, as the licence would set it: Maya is not in this plan.
+            var setup = StartSetup(input, name => name == "_unreal" ? LivePresetSettingsView.JSONv3_LZ4 : LivePresetSettingsView.JSONv3,
+                name => name == "_maya" ? 0 : 1);
 
             TurnOn((LivePresetBin) Scene.Get(setup, "_unity"), jsonSocket);
             TurnOn((LivePresetBin) Scene.Get(setup, "_unreal"), lz4Socket);
@@ -97,6 +107,38 @@ namespace Studio.Tests.Live
 
             Assert.False(maya.On);
             Assert.Equal(0, outOfPlanSocket.Available);
+            foreach (var name in Bins)
+                PlayerPrefs.DeleteKey("test" + name);
+        }
+
+        [Fact]
+        public void AGenericPresetSendsTheLiveFacesInTheJsonFormatPickedForIt()
+        {
+            Player.Reset();
+            using var socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            socket.Client.ReceiveTimeout = 2000;
+            var input = ScriptableObject.CreateInstance<StudioInputData>();
+            var setup = StartSetup(input, name => name == "_defaultPreset" ? LivePresetSettingsView.GENERIC : LivePresetSettingsView.JSONv3, name => 1);
+            var face = new Face { faceId = "f1", IsLive = true, Parent = new Bin(), rawInput = new FaceInput { type = "Face", faceId = "f1", jawOpen = 0.5f } };
+            input.LiveFaces.Add(face);
+            var bin = (LivePresetBin) Scene.Get(setup, "_defaultPreset");
+            TurnOn(bin, socket);
+            var preset = (LivePresetGeneric) bin.PresetSource.DataList[0];
+
+            // JSON v1 has no actors, v2 adds them, v2.5 is the version 3 frame with gloves.
+            foreach (var (format, version, key) in new[] { ("JSON v1", 1, "faces"), ("JSON v2", 2, "actors"), ("JSON v2.5", 3, "gloves") })
+            {
+                preset.SelectedSerializer.Value = format;
+                while (socket.Available > 0)
+                    Receive(socket);
+                Player.Tick(0.02f);
+                var frame = JObject.Parse(Encoding.ASCII.GetString(Receive(socket)));
+                Assert.Equal(version, (int) frame["version"]);
+                Assert.Equal(JTokenType.Array, frame[key].Type);
+                Assert.Equal(version == 1, frame["actors"] == null);
+                Assert.Equal("f1", (string) frame["faces"][0]["faceId"]);
+                Assert.Equal(0.5f, (float) frame["faces"][0]["jawOpen"]);
+            }
             foreach (var name in Bins)
                 PlayerPrefs.DeleteKey("test" + name);
         }
