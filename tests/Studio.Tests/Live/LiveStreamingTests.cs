@@ -47,7 +47,7 @@ namespace Studio.Tests.Live
         }
 
         // The live panel's setup with its 12 bins, each bin's format and plan limit given by its field name.
-        static LivePresetSetup StartSetup(StudioInputData input, System.Func<string, LivePresetSettingsView> view, System.Func<string, int> allowedInPlan)
+        internal static LivePresetSetup StartSetup(StudioInputData input, System.Func<string, LivePresetSettingsView> view, System.Func<string, int> allowedInPlan)
         {
             Scene.FillAssets(input);
             input.LiveVisibilityGlobalOverride.Value = 2;
