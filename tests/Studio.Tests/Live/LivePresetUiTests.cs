@@ -15,7 +15,7 @@ namespace Studio.Tests.Live
     public class LivePresetUiTests
     {
         // The live panel: the okay-modal factory, and the entry of one preset under its bin's entry.
-        static LivePresetEntry ShowPreset(LivePresetBin bin, LivePreset preset, out Transform modals)
+        static Transform ModalFactory()
         {
             var factoryGo = new GameObject("Modals");
             var factory = factoryGo.AddComponent<ModalFactory>();
@@ -26,8 +26,12 @@ namespace Studio.Tests.Live
             Scene.Wire(panel, "_text", prefab.AddComponent<TextMeshProUGUI>());
             Scene.Wire(factory, "_okayPanel", panel);
             Scene.Wire(factory, "_container", factoryGo.transform);
-            modals = factoryGo.transform;
+            return factoryGo.transform;
+        }
 
+        static LivePresetEntry ShowPreset(LivePresetBin bin, LivePreset preset, out Transform modals)
+        {
+            modals = ModalFactory();
             var binGo = new GameObject("BinEntry");
             binGo.SetActive(false);
             binGo.AddComponent<LivePresetBinEntry>().Init(0, bin);
@@ -85,6 +89,53 @@ namespace Studio.Tests.Live
             // The modals' delayed show runs within this test.
             System.Threading.Thread.Sleep(150);
             Player.Tick(0.02f);
+            foreach (var name in LiveStreamingTests.Bins)
+                PlayerPrefs.DeleteKey("test" + name);
+        }
+
+        [Fact]
+        public void BinEntryKeepsOneApplicationOnAfterOkInAOneApplicationPlanAndLeavesBinsOutsideThePlanAlone()
+        {
+            Player.Reset();
+            var input = ScriptableObject.CreateInstance<StudioInputData>();
+            var setup = LiveStreamingTests.StartSetup(input, _ => LivePresetSettingsView.JSONv3, name => name == "_maya" ? 0 : 1);
+            var allowedApplications = (IntVariable) Scene.Get(setup, "_allowedApplications");
+            allowedApplications.Value = 1;
+            var modals = ModalFactory();
+            LivePresetBinEntry Show(string name)
+            {
+                var go = new GameObject(name);
+                go.SetActive(false);
+                var entry = go.AddComponent<LivePresetBinEntry>();
+                Scene.Wire(entry, "_hook", new GameObject("Hook").AddComponent<FloatingPanelHook>());
+                Scene.Wire(entry, "_allowedApplications", allowedApplications);
+                Scene.Wire(entry, "_standardBins", Scene.Get(setup, "_standardPresets"));
+                Scene.Wire(entry, "_enterpriseBins", Scene.Get(setup, "_enterprisePresets"));
+                entry.Init(0, (LivePresetBin) Scene.Get(setup, name));
+                go.SetActive(true);
+                return entry;
+            }
+            var unity = Show("_unity");
+            var unreal = Show("_unreal");
+            var maya = Show("_maya");
+            Player.Tick(0.02f);
+
+            unreal.On = true;
+            maya.On = true;
+            Assert.False(maya.On);
+            unity.On = true;
+            Assert.False(unity.On);
+            var modal = modals.GetComponentsInChildren<ModalPanelOkay>().Single();
+            Assert.StartsWith("Your plan allows for only one integration at a time", Text(modal));
+            modal.OK();
+            Assert.True(unity.On);
+            Assert.False(unreal.On);
+
+            // The modal's delayed show runs within this test.
+            System.Threading.Thread.Sleep(150);
+            Player.Tick(0.02f);
+            foreach (var name in LiveStreamingTests.Bins)
+                PlayerPrefs.DeleteKey("test" + name);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Studio.Tests.Live
     [Collection("Player")]
     public class LiveStreamingTests
     {
-        static readonly string[] Bins =
+        internal static readonly string[] Bins =
         {
             "_unity", "_unreal", "_mobuPreset", "_iClone", "_cartoonAnimator", "_iSadora", "_blender", "_maya",
             "_houdini", "_C4D", "_defaultPreset", "_jackPreset"
