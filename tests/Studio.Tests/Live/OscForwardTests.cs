@@ -72,6 +72,18 @@ namespace Studio.Tests.Live
             Assert.Equal(new[] { q.x, q.y, q.z, q.w }, new[] { ReadFloat(data, ref at), ReadFloat(data, ref at), ReadFloat(data, ref at), ReadFloat(data, ref at) });
             Assert.Equal(data.Length, at);
             Assert.Equal(0, receiver.Available);
+
+            // Not a Udoo: every sensor goes out under its own id.
+            osc.isUdoo = false;
+            forward.FrameReceived(ref frame);
+            foreach (var id in new[] { "23", "40" })
+            {
+                data = Receive(receiver);
+                at = 0;
+                ReadString(data, ref at);
+                ReadString(data, ref at);
+                Assert.Equal(id, ReadString(data, ref at));
+            }
         }
 
         [Fact]
