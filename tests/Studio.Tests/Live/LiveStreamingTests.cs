@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Networking.Studio;
 using Jalvorix.Smartsuit.Studio;
 using K4os.Compression.LZ4;
 using Newtonsoft.Json.Linq;
@@ -139,6 +141,54 @@ namespace Studio.Tests.Live
                 Assert.Equal("f1", (string) frame["faces"][0]["faceId"]);
                 Assert.Equal(0.5f, (float) frame["faces"][0]["jawOpen"]);
             }
+            foreach (var name in Bins)
+                PlayerPrefs.DeleteKey("test" + name);
+        }
+
+        [Fact]
+        public void AGenericPresetInBinaryV1SendsOnePackedSuitFramePerForwardedLiveActor()
+        {
+            Player.Reset();
+            using var socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            socket.Client.ReceiveTimeout = 2000;
+            var services = new GameObject("Services");
+            services.SetActive(false);
+            var receiver = services.AddComponent<SmartsuitStudioReceiver>();
+            receiver.autoStart = false;
+            var manager = services.AddComponent<ActorsManager>();
+            manager.livePoolSize = manager.playbackPoolSize = 0;
+            manager.liveActorsData = ScriptableObject.CreateInstance<DataSourcePlaybackActors>();
+            manager.livePlaybackData = ScriptableObject.CreateInstance<DataSourcePlaybackActors>();
+            services.SetActive(true);
+            var actorObject = Recording.RecordTakeTests.Rig("L_S01");
+            var actor = actorObject.AddComponent<SmartsuitStudioActor>();
+            actor.autoSelect = false;
+            actor.HubID = "S01";
+            actor.Parent = new Bin();
+            actorObject.SetActive(true);
+            manager.liveActors.Add(actor);
+
+            var input = ScriptableObject.CreateInstance<StudioInputData>();
+            var setup = StartSetup(input, name => name == "_defaultPreset" ? LivePresetSettingsView.GENERIC : LivePresetSettingsView.JSONv3, name => 1);
+            input.LiveActors.Add(new SmartsuitStudioActorValuable { hubID = "S01", live = true });
+            var bin = (LivePresetBin) Scene.Get(setup, "_defaultPreset");
+            TurnOn(bin, socket);
+            ((LivePresetGeneric) bin.PresetSource.DataList[0]).SelectedSerializer.Value = "Binary v1";
+            // The suit's first frame reaches its live actor.
+            var frame = new Frame("S01", IPAddress.Loopback, 1, false, false, false, true, false, 0, new SuitDataState());
+            frame.sensors[0].addr = 160;
+            frame.sensors[0].quaternion = Quaternion.identity;
+            receiver.OnDataReceived(Actor2HubFrame.PackFrame(frame), new IPEndPoint(IPAddress.Loopback, 0));
+            while (socket.Available > 0)
+                Receive(socket);
+            Player.Tick(0.02f);
+
+            // The suit's own packet: 4 header bytes, then 19 bone sensors of 60 bytes, the first the hips' (address 160).
+            var packet = Receive(socket);
+            Assert.Equal(4 + 19 * 60, packet.Length);
+            Assert.Equal("S01", Encoding.ASCII.GetString(packet, 0, 3));
+            Assert.Equal(160, packet[4]);
+            Assert.Equal(0, socket.Available);
             foreach (var name in Bins)
                 PlayerPrefs.DeleteKey("test" + name);
         }
