@@ -49,7 +49,7 @@ namespace Studio.Tests.Live
         }
 
         // The live panel's setup with its 12 bins, each bin's format and plan limit given by its field name.
-        internal static LivePresetSetup StartSetup(StudioInputData input, System.Func<string, LivePresetSettingsView> view, System.Func<string, int> allowedInPlan)
+        internal static LivePresetSetup StartSetup(StudioInputData input, System.Func<string, LivePresetSettingsView> view, System.Func<string, int> allowedInPlan, bool fresh = true)
         {
             Scene.FillAssets(input);
             input.LiveVisibilityGlobalOverride.Value = 2;
@@ -65,7 +65,8 @@ namespace Studio.Tests.Live
             foreach (var name in Bins)
             {
                 var bin = (LivePresetBin) Scene.Get(setup, name);
-                PlayerPrefs.DeleteKey("test" + name);
+                if (fresh)
+                    PlayerPrefs.DeleteKey("test" + name);
                 Scene.Wire(bin, "_persistedName", "test" + name);
                 Scene.Wire(bin, "_settingsView", view(name));
                 Scene.Wire(bin, "_input", input);
@@ -188,6 +189,35 @@ namespace Studio.Tests.Live
             Assert.Equal(4 + 19 * 60, packet.Length);
             Assert.Equal("S01", Encoding.ASCII.GetString(packet, 0, 3));
             Assert.Equal(160, packet[4]);
+            Assert.Equal(0, socket.Available);
+            foreach (var name in Bins)
+                PlayerPrefs.DeleteKey("test" + name);
+        }
+
+        [Fact]
+        public void PresetsAreKeptInPlayerPrefsAndSendAgainAfterARestart()
+        {
+            Player.Reset();
+            using var socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            socket.Client.ReceiveTimeout = 2000;
+            System.Func<string, LivePresetSettingsView> views = name => name == "_defaultPreset" ? LivePresetSettingsView.GENERIC : LivePresetSettingsView.JSONv3;
+            var bin = (LivePresetBin) Scene.Get(StartSetup(ScriptableObject.CreateInstance<StudioInputData>(), views, name => 1), "_defaultPreset");
+            TurnOn(bin, socket);
+            ((LivePresetGeneric) bin.PresetSource.DataList[0]).SelectedSerializer.Value = "JSON v1";
+            bin.CreateNewPreset();
+            bin.PresetSource.DataList[1].IpAddress = "10.0.0.2";
+            bin.PresetSource.DataList[1].PortNumber = 15000;
+
+            Player.Reset();
+            bin = (LivePresetBin) Scene.Get(StartSetup(ScriptableObject.CreateInstance<StudioInputData>(), views, name => 1, fresh: false), "_defaultPreset");
+            Assert.True(bin.On);
+            Assert.Equal(2, bin.PresetSource.Count);
+            var restored = bin.PresetSource.DataList[1];
+            Assert.Equal(("10.0.0.2", 15000, false), (restored.IpAddress, restored.PortNumber, restored.On));
+            while (socket.Available > 0)
+                Receive(socket);
+            Player.Tick(0.02f);
+            Assert.Equal(1, (int) JObject.Parse(Encoding.ASCII.GetString(Receive(socket)))["version"]);
             Assert.Equal(0, socket.Available);
             foreach (var name in Bins)
                 PlayerPrefs.DeleteKey("test" + name);
