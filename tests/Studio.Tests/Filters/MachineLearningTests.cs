@@ -24,7 +24,12 @@ namespace Studio.Tests.Filters
             Directory.CreateDirectory(Path.GetDirectoryName(model));
             File.WriteAllBytes(model, new byte[] { 1, 2, 3 });
             var logs = new List<(string text, LogType type)>();
-            Application.LogCallback log = (text, stack, type) => logs.Add((text, type));
+            int thread = Environment.CurrentManagedThreadId;
+            Application.LogCallback log = (text, stack, type) =>
+            {
+                if (Environment.CurrentManagedThreadId == thread)
+                    logs.Add((text, type));
+            };
             Application.logMessageReceived += log;
             try
             {

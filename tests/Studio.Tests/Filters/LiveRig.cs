@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Networking.Studio;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Filters;
+using Studio.Scripts.CommandRegistry.Shared;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Bin = Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Bin;
+using static Studio.Tests.Scene;
+
+namespace Studio.Tests.Filters
+{
+    // A live scene as the studio builds it: the services, one paired suit actor with hips and
+    // spine, and the given filters of the live catalogue always on.
+    class LiveRig
+    {
+        public SmartsuitStudioReceiver receiver;
+        public LiveFiltersManager live;
+        public SmartsuitStudioActor actor;
+        public FilteredActor filtered;
+        public Transform hips;
+
+        public static LiveRig Start(string hub, params Type[] filterTypes)
+        {
+            Player.Reset();
+            var rig = new LiveRig();
+            var catalogue = ScriptableObject.CreateInstance<FiltersStaticList>();
+            Wire(catalogue, "productionFilters", filterTypes.Select((t, i) => new FiltersStaticList.FilterSetupInfo
+            {
+                assemblyQualifiedName = t.AssemblyQualifiedName, name = t.Name,
+                supportsLive = true, alwaysOnLive = true, useFilter = true, order = i + 1
+            }).ToList());
+            var filterData = ScriptableObject.CreateInstance<FilterData>();
+            filterData.definedFilters = catalogue;
+            var defaults = ScriptableObject.CreateInstance<StoreDefaultLiveFilters>();
+            defaults.defaultLiveFilters = catalogue;
+
+            var services = new GameObject("Services");
+            services.SetActive(false);
+            Wire(services.AddComponent<StoreWarehouse>(), "stores", new SourceStore[] { defaults });
+            rig.receiver = services.AddComponent<SmartsuitStudioReceiver>();
+            rig.receiver.autoStart = false;
+            var manager = services.AddComponent<ActorsManager>();
+            manager.livePoolSize = 0;
+            manager.playbackPoolSize = 0;
+            manager.liveActorsData = ScriptableObject.CreateInstance<DataSourcePlaybackActors>();
+            manager.livePlaybackData = ScriptableObject.CreateInstance<DataSourcePlaybackActors>();
+            rig.live = services.AddComponent<LiveFiltersManager>();
+            rig.live.filterSource = filterData;
+            Wire(rig.live, "_filterEnabledEvent", ScriptableObject.CreateInstance<StudioEventInt>());
+            Wire(rig.live, "_filterDisabledEvent", ScriptableObject.CreateInstance<StudioEventInt>());
+            services.SetActive(true);
+
+            var actorGo = new GameObject("Actor");
+            actorGo.SetActive(false);
+            rig.actor = actorGo.AddComponent<SmartsuitStudioActor>();
+            rig.actor.HubID = hub;
+            rig.actor.autoSelect = false;
+            rig.actor.Parent = new Bin();
+            manager.liveActors.Add(rig.actor);
+            rig.hips = new GameObject("Hips").transform;
+            rig.hips.SetParent(actorGo.transform, false);
+            rig.hips.localPosition = new Vector3(0, 1, 0);
+            var spine = new GameObject("Spine").transform;
+            spine.SetParent(rig.hips, false);
+            spine.localPosition = new Vector3(0, 0.2f, 0);
+            var animator = actorGo.AddComponent<Animator>();
+            animator.avatar = AvatarBuilder.BuildHumanAvatar(actorGo, new HumanDescription
+            {
+                human = new[] { new HumanBone { humanName = "Hips", boneName = "Hips" }, new HumanBone { humanName = "Spine", boneName = "Spine" } }
+            });
+            rig.filtered = actorGo.AddComponent<FilteredActor>();
+            Wire(rig.filtered, "commandRegistry", ScriptableObject.CreateInstance<CommandRegistry>());
+            Wire(rig.filtered, "_commandLogs", ScriptableObject.CreateInstance<StudioStringData>());
+            actorGo.SetActive(true);
+            Player.Tick(0.02f);
+            Player.Tick(0.02f);
+            return rig;
+        }
+
+        // The manager's copy whose settings every actor's filter takes.
+        public T Settings<T>() where T : Filter => (T)live.GetDummy(typeof(T));
+
+        public T Filter<T>() where T : Filter => filtered.CurrentFilters.OfType<T>().Single();
+
+        // Frame k of the suit as it arrives on the network, 10 ms after frame k - 1 (100 fps).
+        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation)
+        {
+            var frame = new Frame(actor.HubID, IPAddress.Loopback, 1, false, false, false, true, false, 0, new SuitDataState());
+            frame.sensors[0].addr = 160;
+            frame.sensors[0].quaternion = hipsRotation;
+            frame.sensors[0].magnetometer = magnetometer;
+            frame.sensors[0].microseconds = (uint)(1000000 + k * 10000);
+            receiver.OnDataReceived(Actor2HubFrame.PackFrame(frame), new IPEndPoint(IPAddress.Loopback, 0));
+        }
+    }
+}
