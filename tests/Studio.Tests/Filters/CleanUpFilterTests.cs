@@ -1,0 +1,53 @@
+using Jalvorix.Smartsuit.Studio.Filters;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Filters
+{
+    [Collection("Player")]
+    public class CleanUpFilterTests
+    {
+        // The spring filter hangs the hips on a damped spring: when the suit's hips jump a metre
+        // the actor's hips do not follow in one frame, and they settle where the suit's are.
+        [Fact]
+        public void SpringFilterDampsAJumpOfTheHipsAndSettlesOnIt()
+        {
+            var rig = LiveRig.Start("Ann", typeof(SpringFilter));
+            for (int k = 0; k < 3; k++)
+            {
+                rig.Send(k, new Vector3(0, 0, -1), Quaternion.identity);
+            }
+
+            rig.Send(3, new Vector3(1, 0, -1), Quaternion.identity);
+            Assert.True(Vector3.Distance(rig.hips.position, new Vector3(-1, 1, 0)) > 0.1f);
+
+            for (int k = 4; k < 30; k++)
+            {
+                rig.Send(k, new Vector3(1, 0, -1), Quaternion.identity);
+            }
+            Assert.True(Vector3.Distance(rig.hips.position, new Vector3(-1, 1, 0)) < 0.01f);
+        }
+
+        // The body alignment filter hands its limit settings, as edited in the live panel, to the
+        // calibration filter of the same actor on every frame.
+        [Fact]
+        public void BodyAlignmentSettingsReachTheCalibrationFilter()
+        {
+            var rig = LiveRig.Start("Ann", typeof(CalibrationFilter), typeof(BodyAlignmentFilter));
+            var settings = rig.Settings<BodyAlignmentFilter>();
+            settings.settings.clearOffsets = true;
+            settings.settings.shin2hiplock = false;
+            settings.settings.HostileEnvironment = true;
+            Player.Tick(0.02f);
+
+            rig.Send(0, new Vector3(0, 0, -1), Quaternion.identity);
+
+            var limits = rig.Filter<CalibrationFilter>().GetSettings();
+            Assert.True(limits.clearOffsets);
+            Assert.False(limits.shin2hiplock);
+            Assert.True(limits.HostileEnvironment);
+            Assert.True(limits.foot2shinlock);
+        }
+    }
+}
