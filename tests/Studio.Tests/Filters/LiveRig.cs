@@ -24,9 +24,13 @@ namespace Studio.Tests.Filters
         public FilteredActor filtered;
         public Transform hips;
 
-        public static LiveRig Start(string hub, params Type[] filterTypes)
+        public static LiveRig Start(string hub, params Type[] filterTypes) => Start(null, hub, filterTypes);
+
+        // scene adds objects of the scene before the services and the actor start.
+        public static LiveRig Start(Action scene, string hub, params Type[] filterTypes)
         {
             Player.Reset();
+            scene?.Invoke();
             var rig = new LiveRig();
             var catalogue = ScriptableObject.CreateInstance<FiltersStaticList>();
             Wire(catalogue, "productionFilters", filterTypes.Select((t, i) => new FiltersStaticList.FilterSetupInfo
