@@ -120,6 +120,9 @@ namespace Studio.Tests.Filters
                 positions[k] = shin.position;
                 knee[k] = 10f * k;
                 var hub = new Frame { state = new SuitDataState { isPlayback = true, playbackTime = k == 0 ? 0 : 0.1f * k + 0.05f } };
+                // The hips sensor as the suit sent it: accelerating 1 m/s² more each frame.
+                hub.sensors = new[] { new MCU { addr = 160, quaternion = new Quaternion(0, 0, 0, 1), acceleration = new Vector3(k, 0, 0) } };
+                actor.CurrentState = hub;
                 actor.FiltersApplied(ref hub);
             }
             clone.FinishExport();
@@ -165,6 +168,23 @@ namespace Studio.Tests.Filters
             for (int k = 1; k < knee.Length; k++)
             {
                 Assert.Equal(knee[k], float.Parse(lines[k].Split(',')[flexion]), 2);
+            }
+        }
+
+        [Fact]
+        public void RawCsvExportWritesTheSuitsSensorsOfEveryFrame()
+        {
+            ExportTake(CloneActor.ExportType.ET_RAW_CSV);
+            string[] lines = File.ReadAllLines(Directory.GetFiles(CloneExportOptions.filename, "*.rawcsv").Single());
+            Directory.Delete(CloneExportOptions.filename, true);
+
+            Assert.Equal("Timestamp,160_qx,160_qy,160_qz,160_qw,160_ax,160_ay,160_az", lines[0]);
+            Assert.Equal(4, lines.Length - 1);
+            for (int k = 1; k < lines.Length; k++)
+            {
+                string[] row = lines[k].Split(',');
+                Assert.Equal("1", row[4]);
+                Assert.Equal(k, float.Parse(row[5]));
             }
         }
 
