@@ -51,6 +51,19 @@ namespace Studio.Tests.Filters
                 rig.Send(1, new Vector3(0, 0, -1), Quaternion.identity);
                 Assert.Equal(new Vector3(1f, 2f, 3f), rig.hips.position);
                 Assert.Equal("Ann", JsonUtility.FromJson<SuitDataSerializable>(Encoding.ASCII.GetString(solver.Receive(ref from))).clipInfo.HubID);
+
+                // A pose solved for another actor leaves this one's hips where its suit puts them.
+                sent.clipInfo.HubID = "Bob";
+                hips.position = new Vector3Serializable(new Vector3(5f, 5f, 5f));
+                reply = Encoding.ASCII.GetBytes(JsonUtility.ToJson(sent));
+                solver.Send(reply, reply.Length, from);
+                clock.Restart();
+                while (!((System.Threading.ManualResetEvent)Get(filter, "mainThreadSyncEvent")).WaitOne(0) && clock.ElapsedMilliseconds < 1000)
+                {
+                    System.Threading.Thread.Sleep(1);
+                }
+                rig.Send(2, new Vector3(-2f, 0, -1), Quaternion.identity);
+                Assert.Equal(new Vector3(2f, 1f, 0f), rig.hips.position);
             }
             finally
             {
