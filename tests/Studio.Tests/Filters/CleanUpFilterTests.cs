@@ -1,3 +1,4 @@
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -27,6 +28,27 @@ namespace Studio.Tests.Filters
                 rig.Send(k, new Vector3(1, 0, -1), Quaternion.identity);
             }
             Assert.True(Vector3.Distance(rig.hips.position, new Vector3(-1, 1, 0)) < 0.01f);
+        }
+
+        // The smooth filter keeps the hip path of the take when preprocessed, then puts the hips
+        // of each played frame at the mean of the frames around it: hips that zigzag 20 cm left
+        // and right every frame play back near the middle.
+        [Fact]
+        public void SmoothFilterPlaysTheHipsAtTheMeanOfTheFramesAround()
+        {
+            string take = PlaybackRig.RecordTake(60, (frame, k) => frame.sensors[0].magnetometer = new Vector3(k % 2 == 0 ? 0.2f : -0.2f, 0, -1));
+            var rig = PlaybackRig.Load(take, typeof(SmoothFilter));
+            var hips = rig.actor.Bone(HumanBodyBones.Hips);
+            RawPlayback.GoToS(0.3f);
+            Player.Tick(0.01f);
+            Assert.Equal(0.2f, Mathf.Abs(hips.position.x), 3);
+
+            rig.Preprocess(rig.Filter<SmoothFilter>());
+            RawPlayback.GoToS(0.3f);
+            Player.Tick(0.01f);
+            Assert.True(Mathf.Abs(hips.position.x) < 0.05f, hips.position.ToString());
+            Assert.Equal(1f, hips.position.y, 3);
+            Player.Quit();
         }
 
         // The body alignment filter hands its limit settings, as edited in the live panel, to the
