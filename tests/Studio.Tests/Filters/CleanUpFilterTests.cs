@@ -51,6 +51,30 @@ namespace Studio.Tests.Filters
             Player.Quit();
         }
 
+        // The drift filter learns the hip path of the take when it starts; moving the path's end
+        // point then bends the path towards it, from nothing at the start to all at the end.
+        [Fact]
+        public void DriftFilterBendsTheHipPathToTheEndPointSet()
+        {
+            string take = PlaybackRig.RecordTake(60, (frame, k) => frame.sensors[0].magnetometer = new Vector3(-0.02f * k, 0, -1));
+            var rig = PlaybackRig.Load(take, typeof(DriftFilter));
+            rig.WaitPreprocessing();
+            var drift = rig.Filter<DriftFilter>();
+            Assert.Equal(new Vector3(1.18f, 0, 0), drift.userEndPosition);
+
+            drift.userEndPosition += new Vector3(0, 0, 0.5f);
+            var hips = rig.actor.Bone(HumanBodyBones.Hips);
+            RawPlayback.GoToS(0f);
+            Player.Tick(0.01f);
+            Assert.Equal(0f, hips.position.x, 3);
+            Assert.True(hips.position.z < 0.05f, hips.position.ToString());
+            RawPlayback.GoToS(RawPlayback.currentRecording.Duration);
+            Player.Tick(0.01f);
+            Assert.Equal(1.18f, hips.position.x, 3);
+            Assert.True(hips.position.z > 0.4f, hips.position.ToString());
+            Player.Quit();
+        }
+
         // The body alignment filter hands its limit settings, as edited in the live panel, to the
         // calibration filter of the same actor on every frame.
         [Fact]

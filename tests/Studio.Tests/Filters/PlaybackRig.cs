@@ -139,6 +139,11 @@ namespace Studio.Tests.Filters
         public void Preprocess(Filter filter)
         {
             filter.RunPreprocess();
+            WaitPreprocessing();
+        }
+
+        public void WaitPreprocessing()
+        {
             for (int i = 0; i < 500 && filtered.Preprocessing; i++)
             {
                 Player.Tick(0.01f);
