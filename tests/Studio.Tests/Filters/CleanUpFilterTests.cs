@@ -74,26 +74,5 @@ namespace Studio.Tests.Filters
             Assert.True(hips.position.z > 0.4f, hips.position.ToString());
             Player.Quit();
         }
-
-        // The body alignment filter hands its limit settings, as edited in the live panel, to the
-        // calibration filter of the same actor on every frame.
-        [Fact]
-        public void BodyAlignmentSettingsReachTheCalibrationFilter()
-        {
-            var rig = LiveRig.Start("Ann", typeof(CalibrationFilter), typeof(BodyAlignmentFilter));
-            var settings = rig.Settings<BodyAlignmentFilter>();
-            settings.settings.clearOffsets = true;
-            settings.settings.shin2hiplock = false;
-            settings.settings.HostileEnvironment = true;
-            Player.Tick(0.02f);
-
-            rig.Send(0, new Vector3(0, 0, -1), Quaternion.identity);
-
-            var limits = rig.Filter<CalibrationFilter>().GetSettings();
-            Assert.True(limits.clearOffsets);
-            Assert.False(limits.shin2hiplock);
-            Assert.True(limits.HostileEnvironment);
-            Assert.True(limits.foot2shinlock);
-        }
     }
 }

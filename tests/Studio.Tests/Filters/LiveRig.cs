@@ -14,8 +14,8 @@ using static Studio.Tests.Scene;
 
 namespace Studio.Tests.Filters
 {
-    // A live scene as the studio builds it: the services, one paired suit actor with hips and
-    // spine, and the given filters of the live catalogue always on.
+    // A live scene as the studio builds it: the services, one paired suit actor with hips, spine
+    // and upper arms, and the given filters of the live catalogue always on.
     class LiveRig
     {
         public SmartsuitStudioReceiver receiver;
@@ -72,11 +72,16 @@ namespace Studio.Tests.Filters
             var spine = new GameObject("Spine").transform;
             spine.SetParent(rig.hips, false);
             spine.localPosition = new Vector3(0, 0.2f, 0);
-            var animator = actorGo.AddComponent<Animator>();
-            animator.avatar = AvatarBuilder.BuildHumanAvatar(actorGo, new HumanDescription
+            var human = new List<HumanBone> { new HumanBone { humanName = "Hips", boneName = "Hips" }, new HumanBone { humanName = "Spine", boneName = "Spine" } };
+            foreach (var (arm, x) in new[] { ("LeftUpperArm", -0.2f), ("RightUpperArm", 0.2f) })
             {
-                human = new[] { new HumanBone { humanName = "Hips", boneName = "Hips" }, new HumanBone { humanName = "Spine", boneName = "Spine" } }
-            });
+                var t = new GameObject(arm).transform;
+                t.SetParent(spine, false);
+                t.localPosition = new Vector3(x, 0.3f, 0);
+                human.Add(new HumanBone { humanName = arm, boneName = arm });
+            }
+            var animator = actorGo.AddComponent<Animator>();
+            animator.avatar = AvatarBuilder.BuildHumanAvatar(actorGo, new HumanDescription { human = human.ToArray() });
             rig.filtered = actorGo.AddComponent<FilteredActor>();
             Wire(rig.filtered, "commandRegistry", ScriptableObject.CreateInstance<CommandRegistry>());
             Wire(rig.filtered, "_commandLogs", ScriptableObject.CreateInstance<StudioStringData>());
@@ -91,11 +96,13 @@ namespace Studio.Tests.Filters
 
         public T Filter<T>() where T : Filter => filtered.CurrentFilters.OfType<T>().Single();
 
-        // Frame k of the suit as it arrives on the network, 10 ms after frame k - 1 (100 fps).
-        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation)
+        // Frame k of the suit as it arrives on the network, 10 ms after frame k - 1 (100 fps): its
+        // hips sensor, raw or from the body model.
+        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation, bool bodyModel = true)
         {
-            var frame = new Frame(actor.HubID, IPAddress.Loopback, 1, false, false, false, true, false, 0, new SuitDataState());
-            frame.sensors[0].addr = 160;
+            var frame = new Frame(actor.HubID, IPAddress.Loopback, 1, false, false, false, bodyModel, false, 0, new SuitDataState());
+            // A hips sensor at 160 or above tells the studio the suit runs its body model.
+            frame.sensors[0].addr = (byte)(bodyModel ? 160 : 0);
             frame.sensors[0].quaternion = hipsRotation;
             frame.sensors[0].magnetometer = magnetometer;
             frame.sensors[0].microseconds = (uint)(1000000 + k * 10000);
