@@ -64,6 +64,18 @@ namespace Studio.Tests.Filters
                 }
                 rig.Send(2, new Vector3(-2f, 0, -1), Quaternion.identity);
                 Assert.Equal(new Vector3(2f, 1f, 0f), rig.hips.position);
+
+                // A solver quiet for longer than the set wait is dropped: frames go on unposed.
+                settings.waitThreshold = 50;
+                Player.Tick(0.02f);
+                clock.Restart();
+                while ((bool)Get(filter, "syncWithClient") && clock.ElapsedMilliseconds < 2000)
+                {
+                    System.Threading.Thread.Sleep(1);
+                }
+                Assert.False((bool)Get(filter, "syncWithClient"));
+                rig.Send(3, new Vector3(-3f, 0, -1), Quaternion.identity);
+                Assert.Equal(new Vector3(3f, 1f, 0f), rig.hips.position);
             }
             finally
             {
