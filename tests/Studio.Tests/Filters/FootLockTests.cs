@@ -1,0 +1,30 @@
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio.Filters;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Filters
+{
+    [Collection("Player")]
+    public class FootLockTests
+    {
+        // The probability lock replays the take when it is preprocessed and keeps, per frame,
+        // which foot stands still: that foot reads as locked. In the take the left foot stands
+        // still for 50 frames while the right one moves, then the other way round.
+        [Fact]
+        public void ProbabilityLockMarksTheFootThatStandsStillInEveryFrame()
+        {
+            string take = PlaybackRig.RecordTake(100, (frame, k) => frame.sensors[k < 50 ? 2 : 1].acceleration = new Vector3(2, 2, -1));
+            var rig = PlaybackRig.Load(take, typeof(BinaryProbabilityLockingFilter));
+            var locks = rig.Filter<BinaryProbabilityLockingFilter>();
+            rig.Preprocess(locks);
+
+            Assert.Equal(1f, locks.LeftFootLocked(30));
+            Assert.Equal(0f, locks.RightFootLocked(30));
+            Assert.Equal(0f, locks.LeftFootLocked(90));
+            Assert.Equal(1f, locks.RightFootLocked(90));
+            Player.Quit();
+        }
+    }
+}
