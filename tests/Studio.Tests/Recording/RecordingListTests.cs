@@ -1,0 +1,80 @@
+using System.IO;
+using System.Linq;
+using Jalvorix.Smartsuit.Studio;
+using NorreNix;
+using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;
+using Studio.Scripts.Recordings;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Studio.Tests.Recording
+{
+    [Collection("Player")]
+    public class RecordingListTests
+    {
+        // The notice manager as the scene has it, kept inactive after Awake so that its layout
+        // (bound to the recorder panel) does not run; notices are made from its template.
+        internal static T Notices<T>() where T : NotificationManager
+        {
+            var go = new GameObject("Notifications");
+            var manager = go.AddComponent<T>();
+            go.SetActive(false);
+            var template = new GameObject("Notification");
+            template.SetActive(false);
+            manager.notificationTemplate = template.AddComponent<Notification>();
+            manager.notificationTemplate.notifText = template.AddComponent<TMPro.TextMeshProUGUI>();
+            manager.container = new GameObject("Container").AddComponent<RectTransform>();
+            manager.container.SetParent(go.transform);
+            return manager;
+        }
+
+        // When the project changes, the recording list is refilled with the header of every .srec
+        // take in the project's folders, read on the thread pool.
+        [Fact]
+        public void ProjectChangeListsTheHeadersOfItsTakes()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-list-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(Path.Combine(folder, "scene-1", "group-1"));
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Notices<NotificationManager>();
+            var live = RecordTakeTests.LiveScene(Path.Combine(folder, "scene-1"));
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            live.Send(20);
+            live.Recorder.StopCapture();
+            var take = Path.Combine(folder, "scene-1", "take-1" + RecInfo.extension);
+            var nested = Path.Combine(folder, "scene-1", "group-1", "take-2" + RecInfo.extension);
+            File.Copy(take, nested);
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a take");
+
+            var go = new GameObject("Recordings");
+            go.SetActive(false);
+            var list = ScriptableObject.CreateInstance<RecordingInfoDataSource>();
+            var solution = ScriptableObject.CreateInstance<SolutionVariable>();
+            var manager = go.AddComponent<ProjectRecordingsInfoManager>();
+            Scene.Wire(manager, "_recordingsInfo", list);
+            Scene.Wire(manager, "_currentSolution", solution);
+            go.SetActive(true);
+            Player.RunFrames(1);
+
+            solution.Value = new Solution { path = folder };
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (list.Data.Count < 2 && clock.ElapsedMilliseconds < 2000)
+            {
+                Player.Tick(0.01f);
+                System.Threading.Thread.Sleep(1);
+            }
+
+            Assert.Equal(new[] { take, nested }, list.Data.Select(r => r.filepath));
+            var header = list.Data[0].Info;
+            Assert.Equal(1, header.suits);
+            Assert.Equal(RecInfo.Load(take).Duration, header.recordingLength);
+            Assert.Equal(header, list.Data[1].Info);
+            Player.Quit();
+        }
+    }
+}
