@@ -14,7 +14,8 @@ namespace Studio.Tests.Recording
     public class RecordingListTests
     {
         // The notice manager as the scene has it, kept inactive after Awake so that its layout
-        // (bound to the recorder panel) does not run; notices are made from its template.
+        // (bound to the recorder panel) does not run; notices are made from its template into
+        // a container of their own.
         internal static T Notices<T>() where T : NotificationManager
         {
             var go = new GameObject("Notifications");
@@ -22,10 +23,22 @@ namespace Studio.Tests.Recording
             go.SetActive(false);
             var template = new GameObject("Notification");
             template.SetActive(false);
-            manager.notificationTemplate = template.AddComponent<Notification>();
-            manager.notificationTemplate.notifText = template.AddComponent<TMPro.TextMeshProUGUI>();
+            template.AddComponent<RectTransform>();
+            var notice = manager.notificationTemplate = template.AddComponent<Notification>();
+            GameObject Child(string name)
+            {
+                var child = new GameObject(name);
+                child.transform.SetParent(template.transform);
+                return child;
+            }
+            notice.notifText = Child("Text").AddComponent<TMPro.TextMeshProUGUI>();
+            notice.underline = Child("Underline").AddComponent<UnityEngine.UI.Image>();
+            notice.img = Child("Image").AddComponent<UnityEngine.UI.Image>();
+            notice.group = template.AddComponent<CanvasGroup>();
+            notice.loadingIndicatorContainer = Child("Loading");
+            notice.imgIndicatorContainer = Child("ImageIndicator");
+            notice.showTime = notice.minimizeTime = 0.05f;
             manager.container = new GameObject("Container").AddComponent<RectTransform>();
-            manager.container.SetParent(go.transform);
             return manager;
         }
 
