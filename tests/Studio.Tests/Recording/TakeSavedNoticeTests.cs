@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.IO;
 using Jalvorix.Smartsuit.Studio;
 using NorreNix;
-using Studio.Scripts.Jalvorix.UI;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -22,30 +20,11 @@ namespace Studio.Tests.Recording
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
             Input.ResetInputAxes();
-            Input.mousePosition = new Vector3(1000, 400, 0);
             var scene = RecordingScene.Build();
             scene.Solution.Value = new Solution { path = Path.Combine(root, "Dance") };
             var notices = RecordingListTests.Notices<NotificationManagerLeft>();
 
-            var scalerObject = new GameObject("UIScaler");
-            scalerObject.SetActive(false);
-            var scaler = scalerObject.AddComponent<UIScaler>();
-            Scene.FillAssets(scaler);
-            scaler.scaleFactor_user.Value = 1f;
-            scalerObject.SetActive(true);
-            scalerObject.SetActive(false);
-            RecordingScene.ProjectView(scene).gameObject.SetActive(false);
-
-            var explorerObject = new GameObject("Explorer");
-            explorerObject.SetActive(false);
-            explorerObject.AddComponent<RectTransform>();
-            var explorer = explorerObject.AddComponent<ExplorerPanel>();
-            Scene.FillAssets(explorer);
-            var lockButton = new GameObject("Lock");
-            lockButton.SetActive(false);
-            explorer.browserLockBtn = lockButton.AddComponent<ToggleButton>();
-            explorer.browserLockBtn._states = new List<ToggleButton.ToggleState>();
-            explorerObject.SetActive(true);
+            var explorer = ExplorerTests.Explorer(scene);
 
             var caller = new GameObject("Notices").AddComponent<RecordingNotifCaller>();
             caller.currentSolution = scene.Solution;

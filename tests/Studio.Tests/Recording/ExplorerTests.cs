@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Jalvorix.Smartsuit.Studio;
+using NorreNix;
+using Studio.Scripts.Jalvorix.UI;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Studio.Tests.Recording
+{
+    [Collection("Player")]
+    public class ExplorerTests
+    {
+        // The recordings explorer as the studio scene holds it: the UI scaler and the start
+        // screen (closed) it reads, the right-click menu its rows read, and the panel with its
+        // row prefab, whose parts are plain children.
+        internal static ExplorerPanel Explorer(RecordingScene scene)
+        {
+            Input.mousePosition = new Vector3(1000, 400, 0);
+            var scalerObject = new GameObject("UIScaler");
+            scalerObject.SetActive(false);
+            var scaler = scalerObject.AddComponent<UIScaler>();
+            Scene.FillAssets(scaler);
+            scaler.scaleFactor_user.Value = 1f;
+            scalerObject.SetActive(true);
+            scalerObject.SetActive(false);
+            RecordingScene.ProjectView(scene).gameObject.SetActive(false);
+            new GameObject("RightClick").AddComponent<RightClickExplorerOptions>().gameObject.SetActive(false);
+
+            var explorerObject = new GameObject("Explorer");
+            explorerObject.SetActive(false);
+            explorerObject.AddComponent<RectTransform>();
+            var explorer = explorerObject.AddComponent<ExplorerPanel>();
+            Scene.FillAssets(explorer);
+            explorer.currentSolution = scene.Solution;
+            explorer.currentProjectFile = scene.Project;
+            var lockButton = new GameObject("Lock");
+            lockButton.SetActive(false);
+            explorer.browserLockBtn = lockButton.AddComponent<ToggleButton>();
+            explorer.browserLockBtn._states = new List<ToggleButton.ToggleState>();
+            explorer.searchField = new GameObject("Search").AddComponent<InputField>();
+            explorer.scroller = new GameObject("Scroller").AddComponent<ScrollRect>();
+            explorer.scrollerRect = explorer.scroller.gameObject.AddComponent<RectTransform>();
+            explorer.content = new GameObject("Content").AddComponent<RectTransform>();
+
+            var prefab = new GameObject("Row");
+            prefab.SetActive(false);
+            prefab.AddComponent<RectTransform>();
+            var row = prefab.AddComponent<ExplorerRow>();
+            Scene.FillAssets(row);
+            row.currentSolution = scene.Solution;
+            row.currentProjectFile = scene.Project;
+            foreach (var field in typeof(ExplorerRow).GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (field.GetValue(row) != null && !(field.GetValue(row) is UnityEngine.Object o && !o))
+                    continue;
+                var part = new GameObject(field.Name);
+                part.transform.SetParent(prefab.transform);
+                if (field.FieldType == typeof(GameObject))
+                    field.SetValue(row, part);
+                else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType != typeof(ExplorerRow) && !field.FieldType.IsAbstract)
+                    field.SetValue(row, part.AddComponent(field.FieldType));
+            }
+            explorer.rowPrefab = prefab;
+            explorerObject.SetActive(true);
+            return explorer;
+        }
+
+        // Selecting a project fills the explorer with its folders and .srec/.fbx files, leaving
+        // out the export folder, .telridex folders and other files; folders open last time are
+        // open again, the others hide their rows, and a search shows the matching rows only.
+        [Fact]
+        public void ProjectFolderBecomesTheTreeOfFoldersAndTakes()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            foreach (var dir in new[] { "scene-1/group-1", "scene-2", "Export", ".telridex" })
+                Directory.CreateDirectory(Path.Combine(folder, dir));
+            foreach (var file in new[] { "scene-1/take-1.srec", "scene-1/group-1/take-2.srec", "scene-2/jump.fbx", "scene-2/notes.txt", "Export/out.fbx", ".telridex/x.srec" })
+                File.WriteAllText(Path.Combine(folder, file), "");
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Input.ResetInputAxes();
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            scene.Project.Value.openHierarchy.Add(Path.DirectorySeparatorChar + "scene-1");
+            var explorer = Explorer(scene);
+            Player.RunFrames(1);
+
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(3);
+
+            string Relative(ExplorerRow r) => Path.GetRelativePath(folder, r.fullpath).Replace('\\', '/');
+            Assert.Equal(new[] { ".", "scene-1", "scene-1/take-1.srec", "scene-1/group-1", "scene-1/group-1/take-2.srec", "scene-2", "scene-2/jump.fbx" },
+                ExplorerRow.rows.Select(Relative));
+            var groupRow = ExplorerRow.GetRow(Path.Combine(folder, "scene-1", "group-1"));
+            Assert.Equal(new[] { "take-2.srec" }, groupRow.children.Select(c => c.path));
+            Assert.True(groupRow.parent.IsOpen);
+            Assert.False(groupRow.IsOpen);
+            Assert.Equal(new[] { ".", "scene-1", "scene-1/take-1.srec", "scene-1/group-1", "scene-2" },
+                ExplorerRow.rows.Where(r => r.gameObject.activeSelf).Select(Relative));
+
+            explorer.searchField.text = "take";
+            explorer.DoSearch("take");
+            Assert.Equal(new[] { "scene-1/take-1.srec", "scene-1/group-1/take-2.srec" },
+                ExplorerRow.rows.Where(r => r.gameObject.activeSelf).Select(Relative));
+            Player.Quit();
+        }
+    }
+}
