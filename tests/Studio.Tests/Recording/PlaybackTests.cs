@@ -14,25 +14,10 @@ namespace Studio.Tests.Recording
     [Collection("Player")]
     public class PlaybackTests
     {
-        // A recorded take is loaded into RawPlayback and played by the playback time machine:
-        // every frame goes through the receiver to the playback actor, whose bones follow the
-        // recorded sensors until the take ends.
-        [Fact]
-        public void RawPlaybackPlaysTheTakeAndMovesThePlaybackActor()
+        // The playback part of the studio scene: the camera, the receiver, the playback time
+        // machine and one playback actor holding RawPlayback.
+        internal static (RawPlayback, SmartsuitStudioActor) PlaybackScene()
         {
-            var root = Path.Combine(Path.GetTempPath(), "studio-playback-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(root);
-            Application.DataFolder = Path.Combine(root, "data");
-            Player.Reset();
-            var live = RecordTakeTests.LiveScene(root);
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            var sent = live.Send(50);
-            live.Recorder.StopCapture();
-            Player.Reset();
-
-            RecordingScene.Build();
             new GameObject("Camera").AddComponent<CameraNavigation>();
             new GameObject("Receiver").AddComponent<SmartsuitStudioReceiver>();
             var timerObject = new GameObject("PlaybackTimeMachine");
@@ -61,6 +46,29 @@ namespace Studio.Tests.Recording
             playback.playbackSpeed = new FloatReference { constantValue = 1f };
             new GameObject("Filters").AddComponent<FilteredActor>().transform.SetParent(actorObject.transform);
             actorObject.SetActive(true);
+            return (playback, actor);
+        }
+
+        // A recorded take is loaded into RawPlayback and played by the playback time machine:
+        // every frame goes through the receiver to the playback actor, whose bones follow the
+        // recorded sensors until the take ends.
+        [Fact]
+        public void RawPlaybackPlaysTheTakeAndMovesThePlaybackActor()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-playback-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(root);
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            var live = RecordTakeTests.LiveScene(root);
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            var sent = live.Send(50);
+            live.Recorder.StopCapture();
+            Player.Reset();
+
+            RecordingScene.Build();
+            var (playback, actor) = PlaybackScene();
             Player.RunFrames(2);
 
             var take = StudioSerializer.ReadRecording(Path.Combine(root, "take-1" + RecInfo.extension));

@@ -74,12 +74,22 @@ namespace Studio.Tests.Recording
             go.SetActive(true);
             Player.RunFrames(1);
 
-            solution.Value = new Solution { path = folder };
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (list.Data.Count < 2 && clock.ElapsedMilliseconds < 2000)
+            // Await continuations come back to the frame loop, as in the player.
+            var runnerContext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Player.Context);
+            try
             {
-                Player.Tick(0.01f);
-                System.Threading.Thread.Sleep(1);
+                solution.Value = new Solution { path = folder };
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (list.Data.Count < 2 && clock.ElapsedMilliseconds < 2000)
+                {
+                    Player.Tick(0.01f);
+                    System.Threading.Thread.Sleep(1);
+                }
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(runnerContext);
             }
 
             Assert.Equal(new[] { take, nested }, list.Data.Select(r => r.filepath));
