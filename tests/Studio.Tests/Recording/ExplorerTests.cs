@@ -111,5 +111,38 @@ namespace Studio.Tests.Recording
                 ExplorerRow.rows.Where(r => r.gameObject.activeSelf).Select(Relative));
             Player.Quit();
         }
+        // Opening a folder row with its toggle shows its rows and keeps it open in the project
+        // file, so the folder is open again when the project is selected the next time.
+        [Fact]
+        public void OpenedFolderIsKeptInTheProjectFile()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-open-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(Path.Combine(folder, "scene-1"));
+            File.WriteAllText(Path.Combine(folder, "scene-1", "take-1.srec"), "");
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Input.ResetInputAxes();
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            var explorer = Explorer(scene);
+            Player.RunFrames(1);
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+            var take = ExplorerRow.GetRow(Path.Combine(folder, "scene-1", "take-1.srec"));
+            Assert.False(take.gameObject.activeSelf);
+
+            take.parent.ToggleOpenFolder();
+            Assert.True(take.gameObject.activeSelf);
+            var stored = StoreWarehouse.Get<StoreSolutionProject>().Load(scene.Solution.Value);
+            Assert.Equal(new[] { Path.DirectorySeparatorChar + "scene-1" }, stored.openHierarchy);
+
+            scene.Project.Value = stored;
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+            Assert.True(ExplorerRow.GetRow(Path.Combine(folder, "scene-1", "take-1.srec")).gameObject.activeSelf);
+            Player.Quit();
+        }
     }
 }
