@@ -99,5 +99,71 @@ namespace Studio.Tests.Recording
             Assert.Equal(header, list.Data[1].Info);
             Player.Quit();
         }
+        // A project switch during a scan stops the older scan, so the list holds only the new
+        // project's takes; takes created or deleted later are added or removed.
+        [Fact]
+        public void ListFollowsTheCurrentProjectAndItsNewAndDeletedTakes()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-list-switch-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(root, "A"));
+            Directory.CreateDirectory(Path.Combine(root, "B"));
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Notices<NotificationManager>();
+            var live = RecordTakeTests.LiveScene(Path.Combine(root, "A"));
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            live.Send(20);
+            live.Recorder.StopCapture();
+            var take = Path.Combine(root, "A", "take-1" + RecInfo.extension);
+            foreach (var name in new[] { "A/take-2", "A/take-3", "B/jump", "B/walk" })
+                File.Copy(take, Path.Combine(root, name + RecInfo.extension));
+
+            var go = new GameObject("Recordings");
+            go.SetActive(false);
+            var list = ScriptableObject.CreateInstance<RecordingInfoDataSource>();
+            var solution = ScriptableObject.CreateInstance<SolutionVariable>();
+            var manager = go.AddComponent<ProjectRecordingsInfoManager>();
+            Scene.Wire(manager, "_recordingsInfo", list);
+            Scene.Wire(manager, "_currentSolution", solution);
+            go.SetActive(true);
+            Player.RunFrames(1);
+
+            var runnerContext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Player.Context);
+            void Wait(int count)
+            {
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (list.Data.Count != count && clock.ElapsedMilliseconds < 2000)
+                {
+                    Player.Tick(0.01f);
+                    System.Threading.Thread.Sleep(1);
+                }
+                for (int i = 0; i < 20; i++)
+                    Player.Tick(0.01f);
+            }
+            try
+            {
+                solution.Value = new Solution { path = Path.Combine(root, "A") };
+                solution.Value = new Solution { path = Path.Combine(root, "B") };
+                Wait(2);
+                Assert.Equal(new[] { "jump", "walk" }, list.Data.Select(r => Path.GetFileNameWithoutExtension(r.filepath)));
+
+                var created = Path.Combine(root, "B", "run" + RecInfo.extension);
+                File.Copy(take, created);
+                manager.RecordingCreated(new RecInfo { fullpath = created });
+                Wait(3);
+                Assert.Equal(created, list.Data[2].filepath);
+                Assert.Equal(1, list.Data[2].Info.suits);
+                manager.RecordingDeleted(Path.Combine(root, "B", "jump" + RecInfo.extension));
+                Assert.Equal(new[] { "walk", "run" }, list.Data.Select(r => Path.GetFileNameWithoutExtension(r.filepath)));
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(runnerContext);
+            }
+            Player.Quit();
+        }
     }
 }
