@@ -1,6 +1,7 @@
 using System.IO;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Filters;
 using NorreNix;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -52,6 +53,33 @@ namespace Studio.Tests.Recording
 
             // A take without a meta file gets an empty one.
             Assert.Empty(store.Load(take + "-none.meta").regions);
+            Player.Quit();
+        }
+
+        // Filters kept in the meta file come back with the setup of their type from the default
+        // filter list (matched by type name even when the assembly part differs); filters whose
+        // setup is not persisted are left out.
+        [Fact]
+        public void MetaFileFiltersGetTheirSetupAndOnlyPersistedOnesAreKept()
+        {
+            var take = TakePath("studio-meta-filters");
+            Player.Reset();
+            RecordingScene.Build();
+            var store = StoreWarehouse.Get<StoreRecMetaFile>();
+            store.filterSetup = ScriptableObject.CreateInstance<FiltersStaticList>();
+            Scene.Wire(store.filterSetup, "productionFilters", new System.Collections.Generic.List<FiltersStaticList.FilterSetupInfo>
+            {
+                new FiltersStaticList.FilterSetupInfo { assemblyQualifiedName = typeof(TestGUIFilter).FullName + ", Studio.Old, Version=0.9.0.0", name = "GUI", persisted = true },
+                new FiltersStaticList.FilterSetupInfo { assemblyQualifiedName = typeof(TestGraphsFilter).AssemblyQualifiedName, name = "Graphs", persisted = false },
+            });
+            var meta = new RecMetaFile();
+            meta.filters.Add(new TestGraphsFilter());
+            meta.filters.Add(new TestGUIFilter { active = false });
+            Assert.True(store.Save(take, meta));
+
+            var filter = Assert.Single(store.Load(take + ".meta").filters);
+            Assert.IsType<TestGUIFilter>(filter);
+            Assert.Equal(("GUI", false), (filter.Title, filter.active));
             Player.Quit();
         }
 
