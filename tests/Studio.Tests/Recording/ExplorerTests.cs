@@ -144,5 +144,47 @@ namespace Studio.Tests.Recording
             Assert.True(ExplorerRow.GetRow(Path.Combine(folder, "scene-1", "take-1.srec")).gameObject.activeSelf);
             Player.Quit();
         }
+        // Renaming a take row moves the take with its meta file and reference video and selects
+        // it; a name another take already has is refused with the row's error message.
+        [Fact]
+        public void RenamedTakeMovesWithItsMetaAndVideoUnlessTheNameIsTaken()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-rename-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(folder);
+            foreach (var file in new[] { "take-1.srec", "take-1.srec.meta", "take-1.srec.MP4", "take-2.srec" })
+                File.WriteAllText(Path.Combine(folder, file), file);
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Input.ResetInputAxes();
+            new GameObject("IO").AddComponent<IOWarehouseSetup>();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            var explorer = Explorer(scene);
+            Player.RunFrames(1);
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+            var row = ExplorerRow.GetRow(Path.Combine(folder, "take-1.srec"));
+
+            row.Rename();
+            Assert.Equal("take-1", row.renameField.text);
+            row.renameField.text = " take-2 ";
+            row.FinishRename();
+            Assert.True(row.sameNameErrorPanel.activeSelf);
+            Assert.Equal("File already exists. Please give a different name.", row.sameNameErrorMessage.text);
+            Assert.True(File.Exists(Path.Combine(folder, "take-1.srec")));
+
+            row.renameField.text = "jump";
+            row.FinishRename();
+            Assert.False(row.sameNameErrorPanel.activeSelf);
+            Assert.Equal(Path.Combine(folder, "jump.srec"), row.fullpath);
+            Assert.Equal(new[] { "jump.srec", "jump.srec.MP4", "jump.srec.meta", "take-2.srec" },
+                Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+            Assert.Equal("take-1.srec.meta", File.ReadAllText(Path.Combine(folder, "jump.srec.meta")));
+            Assert.Equal(row.fullpath, row.selectedFile.Value);
+            Player.Quit();
+        }
     }
 }
