@@ -162,7 +162,7 @@ public class RecordingSerializer12
                                 reader.ReadSingle()));
 
                     //read quat data
-                    int blockSize = 4 + 5 * 4 * Count;
+                    int blockSize = 4 + 15 * 4 * Count;
 
                     for (int s = 0; s < tLength; s++)
                         ssr.AddRaw(reader.ReadBytes(blockSize));
@@ -174,9 +174,9 @@ public class RecordingSerializer12
                         int numOfSensors = reader.ReadInt32();
                         CalibrationPose.Pose pose = (CalibrationPose.Pose)reader.ReadInt32();
                         // A calibration pose carries its own sensor count, so its payload size is
-                        // computed per pose rather than from the suit's Count; 19 sensors give 384
+                        // computed per pose rather than from the suit's Count; 19 sensors give 1144
                         // bytes.
-                        byte[] rawData = reader.ReadBytes(4 + numOfSensors * 5 * 4);
+                        byte[] rawData = reader.ReadBytes(4 + numOfSensors * 15 * 4);
                         CalibrationPoseFrame frame = new CalibrationPoseFrame(time, rawData, pose);
                         ssr.AddTp(frame);
                     }
@@ -461,7 +461,7 @@ public class RecordingSerializer12
                     writer.Write(ssrInfo.tPoses[i].time);
                     writer.Write(ssrInfo.tPoses[i].numOfSensors);
                     writer.Write((int)ssrInfo.tPoses[i].pose);
-                    // The pose frame bytes must be 4 + numOfSensors * 20 long to match what the
+                    // The pose frame bytes must be 4 + numOfSensors * 60 long to match what the
                     // reader takes.
                     writer.Write(ssrInfo.tPoses[i].frame);
                 }
