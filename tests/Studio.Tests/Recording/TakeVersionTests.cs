@@ -10,9 +10,9 @@ namespace Studio.Tests.Recording
     [Collection("Player")]
     public class TakeVersionTests
     {
-        // A recorded take written again in the older formats the code still writes (version 19
-        // by RecordingSerializer13, version 2 by StudioSerializer_v1_1) is read back by
-        // StudioSerializer through the reader of that version, with the same suit frames.
+        // A recorded take written again in the older formats the code still writes (versions 17
+        // to 19 by RecordingSerializer11 to 13, version 2 by StudioSerializer_v1_1) is read back
+        // by StudioSerializer through the reader of that version, with the same suit frames.
         [Fact]
         public void TakesWrittenInOlderVersionsAreReadByTheirReaders()
         {
@@ -30,10 +30,18 @@ namespace Studio.Tests.Recording
 
             var v19 = Path.Combine(root, "v19" + RecInfo.extension);
             RecordingSerializer13.WriteRecording(take, v19);
+            var v18 = Path.Combine(root, "v18" + RecInfo.extension);
+            new RecordingSerializer12().WriteRecording(take, v18);
+            var v17 = Path.Combine(root, "v17" + RecInfo.extension);
+            new RecordingSerializer11().WriteRecording(take, v17);
             var v2 = Path.Combine(root, "v2" + RecInfo.extension);
             StudioSerializer_v1_1.WriteRecording(take, v2);
 
-            foreach (var (path, version) in new[] { (v19, RecordingSerializer13.file_version), (v2, (byte)StudioSerializer_v1_1.recordingVersion) })
+            foreach (var (path, version) in new[]
+            {
+                (v19, RecordingSerializer13.file_version), (v18, RecordingSerializer12.file_version),
+                (v17, RecordingSerializer11.file_version), (v2, (byte)StudioSerializer_v1_1.recordingVersion),
+            })
             {
                 Assert.Equal(version, HeaderSerializer.ReadRecordingFileVersion(path));
                 var read = StudioSerializer.ReadRecording(path);
