@@ -186,5 +186,45 @@ namespace Studio.Tests.Recording
             Assert.Equal(row.fullpath, row.selectedFile.Value);
             Player.Quit();
         }
+        // Duplicating a take row writes a new take beside it holding its first suit twice (as
+        // CP1 and CP2), which reads back with the same frames under those names, and adds the new take's row.
+        [Fact]
+        public void DuplicatedTakeHoldsTheFirstSuitTwiceAndGetsItsRow()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-duplicate-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(folder);
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            var live = RecordTakeTests.LiveScene(folder);
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            var sent = live.Send(20);
+            live.Recorder.StopCapture();
+            Player.Reset();
+            Input.ResetInputAxes();
+            new GameObject("IO").AddComponent<IOWarehouseSetup>();
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            var explorer = Explorer(scene);
+            Player.RunFrames(1);
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+
+            ExplorerRow.GetRow(Path.Combine(folder, "take-1.srec")).DuplicateFirstSuit();
+            Player.RunFrames(2);
+
+            var copy = Path.Combine(folder, "take-1_duplicate.srec");
+            Assert.NotNull(ExplorerRow.GetRow(copy));
+            var read = StudioSerializer.ReadRecording(copy);
+            Assert.NotNull(read);
+            Assert.Equal(new[] { "CP1", "CP2" }, read.ssrInfo.Select(s => s.suitname));
+            // Each copy's frames carry its own suit name in their first three bytes.
+            foreach (var suit in read.ssrInfo)
+                Assert.Equal(sent.Select(p => System.Text.Encoding.ASCII.GetBytes(suit.suitname).Concat(p.Skip(3)).ToArray()), suit.rawData);
+            Player.Quit();
+        }
     }
 }
