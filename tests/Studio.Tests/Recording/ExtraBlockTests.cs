@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
 using NorreNix;
+using Studio.Scripts.Gloves.Recorder;
 using Studio.Scripts.Face.Recorder;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.Sources;
@@ -59,6 +62,37 @@ namespace Studio.Tests.Recording
             var bin = Assert.Single(playbackBins.Data);
             Assert.Equal((anna.ElementUid, "anna", 1.62f, 1.58f), (bin.ElementUid, bin.Model.name, bin.Model.TotalHeight, bin.Model.ArmSpan));
             Assert.Equal(anna.ElementColor, bin.ElementColor);
+            Player.Quit();
+        }
+
+        // A glove recording appended to a take (as the gloves recorder does on flush) comes back
+        // with its sensor vectors and rotations, which MessagePack writes with Unity's formatters.
+        [Fact]
+        public void GloveFramesAreAppendedToTheTakeAndReadBack()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-gloves-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(root);
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            var live = RecordTakeTests.LiveScene(root);
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            live.Send(20);
+            live.Recorder.StopCapture();
+            var path = Path.Combine(root, "take-1" + RecInfo.extension);
+
+            var gloves = new SmartGlovesRecording { connectionId = "glove-7" };
+            var sensor = new SmartGloveSensor { id = 3, position = new Vector3(1, 2, 3), rotation = new Quaternion(0, 0.6f, 0, 0.8f) };
+            gloves.AddRawData(new SmartGlovesRaw { gloveID = "glove-7", right = true, timestamp = 4f, Sensors = new[] { sensor }, offsets = new[] { Quaternion.identity } });
+            SmartGlovesSerializer.WriteGlovesRecording(path, new List<SmartGlovesRecording> { gloves });
+
+            var take = RecInfo.Load(path);
+            var read = Assert.Single(SmartGlovesSerializer.ReadGlovesRecording(path, take.pointers.gloveData));
+            var frame = Assert.Single(read.rawData);
+            Assert.Equal(("glove-7", true, 0f), (read.gloveName, frame.right, frame.timestamp));
+            Assert.Equal(sensor.position, frame.Sensors[0].position);
+            Assert.Equal(sensor.rotation, frame.Sensors[0].rotation);
             Player.Quit();
         }
     }
