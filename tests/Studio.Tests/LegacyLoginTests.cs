@@ -18,41 +18,27 @@ namespace Studio.Tests
         // A password-grant token endpoint on this machine: it grants only "right-password".
         sealed class TokenServer : System.IDisposable
         {
-            readonly HttpListener listener = new HttpListener();
+            readonly LocalHttpServer server;
             public readonly ConcurrentQueue<string> Forms = new ConcurrentQueue<string>();
-            public readonly string Url;
+            public string Url => server.Url;
 
             public TokenServer()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = "http://127.0.0.1:" + port;
-                listener.Prefixes.Add(Url + "/");
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
+                server = new LocalHttpServer(Serve);
             }
 
-            void Serve()
+            void Serve(HttpListenerContext ctx)
             {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch { return; }
-                    string form = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                    Forms.Enqueue(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + form);
-                    bool granted = ctx.Request.Url.AbsolutePath == "/oauth/token" && form.Contains("password=right-password");
-                    ctx.Response.StatusCode = granted ? 200 : 401;
-                    var body = Encoding.UTF8.GetBytes(granted ? "{\"access_token\":\"t\"}" : "{\"error\":\"invalid_grant\"}");
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
-                }
+                string form = LocalHttpServer.Body(ctx);
+                Forms.Enqueue(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + form);
+                bool granted = ctx.Request.Url.AbsolutePath == "/oauth/token" && form.Contains("password=right-password");
+                ctx.Response.StatusCode = granted ? 200 : 401;
+                LocalHttpServer.Reply(ctx, granted ? "{\"access_token\":\"t\"}" : "{\"error\":\"invalid_grant\"}");
             }
 
             public void Dispose()
             {
-                listener.Close();
+                server.Dispose();
             }
         }
 

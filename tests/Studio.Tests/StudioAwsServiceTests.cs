@@ -17,54 +17,40 @@ namespace Studio.Tests
         // A bucket on this machine: keeps the objects put into it and lists them back.
         sealed class BucketServer : System.IDisposable
         {
-            readonly HttpListener listener = new HttpListener();
+            readonly LocalHttpServer server;
             public readonly ConcurrentDictionary<string, string> Objects = new ConcurrentDictionary<string, string>();
-            public readonly string Url;
+            public string Url => server.Url;
 
             public BucketServer()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = "http://127.0.0.1:" + port;
-                listener.Prefixes.Add(Url + "/");
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
+                server = new LocalHttpServer(Serve);
             }
 
-            void Serve()
+            void Serve(HttpListenerContext ctx)
             {
-                while (listener.IsListening)
+                var path = ctx.Request.Url.AbsolutePath;
+                string reply = "";
+                if (ctx.Request.HttpMethod == "PUT")
                 {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch { return; }
-                    var path = ctx.Request.Url.AbsolutePath;
-                    string reply = "";
-                    if (ctx.Request.HttpMethod == "PUT")
-                    {
-                        Objects[path] = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                        ctx.Response.AddHeader("ETag", "\"0\"");
-                    }
-                    else if (ctx.Request.HttpMethod == "GET")
-                    {
-                        var xml = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?><ListBucketResult xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><Name>ml</Name><IsTruncated>false</IsTruncated>");
-                        foreach (var key in Objects.Keys)
-                        {
-                            xml.Append("<Contents><Key>" + key.Substring("/ml/".Length) + "</Key><Size>1</Size></Contents>");
-                        }
-                        reply = xml.Append("</ListBucketResult>").ToString();
-                        ctx.Response.ContentType = "application/xml";
-                    }
-                    var body = Encoding.UTF8.GetBytes(reply);
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
+                    Objects[path] = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    ctx.Response.AddHeader("ETag", "\"0\"");
                 }
+                else if (ctx.Request.HttpMethod == "GET")
+                {
+                    var xml = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?><ListBucketResult xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><Name>ml</Name><IsTruncated>false</IsTruncated>");
+                    foreach (var key in Objects.Keys)
+                    {
+                        xml.Append("<Contents><Key>" + key.Substring("/ml/".Length) + "</Key><Size>1</Size></Contents>");
+                    }
+                    reply = xml.Append("</ListBucketResult>").ToString();
+                    ctx.Response.ContentType = "application/xml";
+                }
+                LocalHttpServer.Reply(ctx, reply);
             }
 
             public void Dispose()
             {
-                listener.Close();
+                server.Dispose();
             }
         }
 

@@ -71,29 +71,11 @@ namespace Studio.Tests.Cloud
         {
             Player.Reset();
             // The team's device list on this machine: one seat, taken by another computer.
-            var listener = new HttpListener();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add(url + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch { return; }
-                    var query = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                    var body = Encoding.UTF8.GetBytes(query.Contains("listUserDevices")
-                        ? "{\"data\":{\"listUserDevices\":[{\"user_id\":\"user-1\",\"team_id\":\"team-1\",\"device_limit\":1,\"devices\":[{\"device_id\":\"other-computer\"}]}]}}"
-                        : "{\"errors\":[{\"message\":\"not here\"}]}");
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
+            var server = new LocalHttpServer(ctx => LocalHttpServer.Reply(ctx, LocalHttpServer.Body(ctx).Contains("listUserDevices")
+                ? "{\"data\":{\"listUserDevices\":[{\"user_id\":\"user-1\",\"team_id\":\"team-1\",\"device_limit\":1,\"devices\":[{\"device_id\":\"other-computer\"}]}]}}"
+                : "{\"errors\":[{\"message\":\"not here\"}]}"));
             var host = WebRedirect.Host;
-            WebRedirect.Host = url;
+            WebRedirect.Host = server.Url;
             try
             {
                 // A recorder that is not capturing: losing the seat stops capture.
@@ -119,7 +101,7 @@ namespace Studio.Tests.Cloud
             finally
             {
                 WebRedirect.Host = host;
-                listener.Close();
+                server.Dispose();
             }
         }
     }

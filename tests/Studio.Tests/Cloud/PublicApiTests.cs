@@ -20,42 +20,27 @@ namespace Studio.Tests.Cloud
         // The public GraphQL endpoint on this machine: it publishes one Studio version and a password policy.
         sealed class PublicServer : IDisposable
         {
-            readonly HttpListener listener = new HttpListener();
-            public readonly string Host;
+            readonly LocalHttpServer server;
+            public string Host => server.Url;
             public volatile string Version;
             public volatile string LastPath;
 
             public PublicServer()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Host = "http://127.0.0.1:" + port;
-                listener.Prefixes.Add(Host + "/");
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
+                server = new LocalHttpServer(Serve);
             }
 
-            void Serve()
+            void Serve(HttpListenerContext ctx)
             {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch { return; }
-                    LastPath = ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath;
-                    var query = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                    var reply = query.Contains("getPasswordPolicy")
-                        ? "{\"data\":{\"getPasswordPolicy\":{\"MinimumLength\":12,\"RequireSymbols\":true}}}"
-                        : "{\"data\":{\"getCurrentStudioOSVersion\":" + Version + "}}";
-                    var body = Encoding.UTF8.GetBytes(reply);
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
-                }
+                LastPath = ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath;
+                var query = LocalHttpServer.Body(ctx);
+                ctx.Response.ContentType = "application/json";
+                LocalHttpServer.Reply(ctx, query.Contains("getPasswordPolicy")
+                    ? "{\"data\":{\"getPasswordPolicy\":{\"MinimumLength\":12,\"RequireSymbols\":true}}}"
+                    : "{\"data\":{\"getCurrentStudioOSVersion\":" + Version + "}}");
             }
 
-            public void Dispose() => listener.Close();
+            public void Dispose() => server.Dispose();
         }
 
         static bool Wait(Func<bool> done)

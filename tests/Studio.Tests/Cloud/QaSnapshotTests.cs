@@ -21,37 +21,25 @@ namespace Studio.Tests.Cloud
         // A bucket on this machine that keeps what is put into it, or refuses while Refuse is set.
         sealed class Bucket : IDisposable
         {
-            readonly HttpListener listener = new HttpListener();
+            readonly LocalHttpServer server;
             public readonly ConcurrentDictionary<string, string> Objects = new ConcurrentDictionary<string, string>();
-            public readonly string Url;
+            public string Url => server.Url;
             public volatile bool Refuse;
 
             public Bucket()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = "http://127.0.0.1:" + port;
-                listener.Prefixes.Add(Url + "/");
-                listener.Start();
-                new Thread(() =>
+                server = new LocalHttpServer(ctx =>
                 {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext ctx;
-                        try { ctx = listener.GetContext(); } catch { return; }
-                        var body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                        if (Refuse)
-                            ctx.Response.StatusCode = 403;
-                        else
-                            Objects[ctx.Request.Url.AbsolutePath] = body;
-                        ctx.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
+                    var body = LocalHttpServer.Body(ctx);
+                    if (Refuse)
+                        ctx.Response.StatusCode = 403;
+                    else
+                        Objects[ctx.Request.Url.AbsolutePath] = body;
+                    ctx.Response.Close();
+                });
             }
 
-            public void Dispose() => listener.Close();
+            public void Dispose() => server.Dispose();
         }
 
         // Sensor 1 overflows only on the first snapshot; its heading offset peaks at 2.5.
