@@ -12,7 +12,7 @@ namespace Studio.Tests.Suit
     [Collection("Player")]
     public class SuitNetworkTests
     {
-        static int FreeUdpPort()
+        internal static int FreeUdpPort()
         {
             using (var probe = new UdpClient(0))
                 return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
@@ -20,7 +20,7 @@ namespace Studio.Tests.Suit
 
         // A suit datagram: three name letters, a flags byte, then 60 bytes per sensor (address
         // word, acceleration, quaternion w x y z, gyro, magnetometer, microseconds).
-        static byte[] SuitFrame(string name, uint microseconds)
+        internal static byte[] SuitFrame(string name, uint microseconds)
         {
             var data = new byte[4 + 60];
             System.Text.Encoding.ASCII.GetBytes(name, 0, 3, data, 0);
@@ -31,7 +31,7 @@ namespace Studio.Tests.Suit
         }
 
         // The studio's network objects as a scene holds them; the ports point at free ports here.
-        static (SmartsuitReceiver, CommandSender, ActorsManager) StartStudio()
+        internal static (SmartsuitReceiver, CommandSender, ActorsManager) StartStudio()
         {
             Player.Reset();
             var network = new GameObject("network");
