@@ -75,5 +75,36 @@ namespace Studio.Tests.Suit
             Assert.Contains(sender.PendingSuitRequests.Concat(sender.OldSuitRequests), r => r.GetCommand() == 0x40);
             Player.Reset();
         }
+
+        // With no suit but a live glove the calibration still runs: each sensor's alignment is
+        // turned about the vertical so the hand points along -X for a right glove.
+        [Fact]
+        public void APoseTurnsALiveGloveToTheReferenceHeading()
+        {
+            SuitNetworkTests.StartStudio();
+            var poser = StartPoser(CalibrationPose.Pose.I_POSE);
+            var arm = new GameObject("arm");
+            new GameObject("hand").transform.SetParent(arm.transform);
+            var glove = new SmartGloves(new SmartGlovesRaw { gloveID = "GLV1", right = true, Sensors = new SmartGloveSensor[0] })
+            {
+                IsLive = true,
+                BoneBase = global::Studio.Scripts.SmartGloves.Shared.SmartgloveHelper.CopyTransform(arm.transform),
+                rotationalignments = new[] { Quaternion.identity },
+            };
+            ((DataSourceSmartGloves)Scene.Get(poser, "liveGloves")).Add(glove);
+
+            var runner = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Player.Context);
+            poser.StartAPose(0.1f);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(runner);
+            for (int i = 0; i < 20; i++)
+                Player.Tick(0.25f);
+
+            var forward = glove.rotationalignments[0] * Vector3.forward;
+            Assert.Equal(-1f, forward.x, 4);
+            Assert.Equal(0f, forward.z, 4);
+            Assert.False(poser.countingDown);
+            Player.Reset();
+        }
     }
 }
