@@ -23,12 +23,7 @@ namespace Studio.Tests.Recording
             Directory.CreateDirectory(folder);
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
-            var live = RecordTakeTests.LiveScene(folder);
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            live.Send(20);
-            live.Recorder.StopCapture();
+            RecordTakeTests.RecordTake(folder, 20);
             Player.Reset();
             var take = Path.Combine(folder, "take-1" + RecInfo.extension);
             SolutionSettingsManager.SetBool(Setting.studio_autoload_last_project, true);

@@ -196,12 +196,7 @@ namespace Studio.Tests.Recording
             Directory.CreateDirectory(folder);
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
-            var live = RecordTakeTests.LiveScene(folder);
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            var sent = live.Send(20);
-            live.Recorder.StopCapture();
+            var sent = RecordTakeTests.RecordTake(folder, 20);
             Player.Reset();
             Input.ResetInputAxes();
             new GameObject("IO").AddComponent<IOWarehouseSetup>();

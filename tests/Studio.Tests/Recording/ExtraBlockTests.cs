@@ -74,12 +74,7 @@ namespace Studio.Tests.Recording
             Directory.CreateDirectory(root);
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
-            var live = RecordTakeTests.LiveScene(root);
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            live.Send(20);
-            live.Recorder.StopCapture();
+            RecordTakeTests.RecordTake(root, 20);
             var path = Path.Combine(root, "take-1" + RecInfo.extension);
 
             var gloves = new SmartGlovesRecording { connectionId = "glove-7" };

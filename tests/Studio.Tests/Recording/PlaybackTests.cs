@@ -59,12 +59,7 @@ namespace Studio.Tests.Recording
             Directory.CreateDirectory(root);
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
-            var live = RecordTakeTests.LiveScene(root);
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            var sent = live.Send(50);
-            live.Recorder.StopCapture();
+            var sent = RecordTakeTests.RecordTake(root, 50);
             Player.Reset();
 
             RecordingScene.Build();

@@ -103,12 +103,7 @@ namespace Studio.Tests.Recording
             Directory.CreateDirectory(Path.Combine(folder, "scene-1"));
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
-            var live = RecordTakeTests.LiveScene(Path.Combine(folder, "scene-1"));
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            live.Send(20);
-            live.Recorder.StopCapture();
+            RecordTakeTests.RecordTake(Path.Combine(folder, "scene-1"), 20);
 
             var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
             helper.Init("projects.db");

@@ -123,6 +123,18 @@ namespace Studio.Tests.Recording
             return live;
         }
 
+        // A suit that streams, then a take of the given number of frames recorded into the folder.
+        internal static List<byte[]> RecordTake(string folder, int frames)
+        {
+            var live = LiveScene(folder);
+            Player.RunFrames(1);
+            live.Send(120);
+            live.Recorder.StartCapture();
+            var sent = live.Send(frames);
+            live.Recorder.StopCapture();
+            return sent;
+        }
+
         // Live frames recorded by SuitDataRecorder are written as a .srec take when recording
         // stops, and StudioSerializer reads the same frames back.
         [Fact]

@@ -53,12 +53,7 @@ namespace Studio.Tests.Recording
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
             Notices<NotificationManager>();
-            var live = RecordTakeTests.LiveScene(Path.Combine(folder, "scene-1"));
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            live.Send(20);
-            live.Recorder.StopCapture();
+            RecordTakeTests.RecordTake(Path.Combine(folder, "scene-1"), 20);
             var take = Path.Combine(folder, "scene-1", "take-1" + RecInfo.extension);
             var nested = Path.Combine(folder, "scene-1", "group-1", "take-2" + RecInfo.extension);
             File.Copy(take, nested);
@@ -110,12 +105,7 @@ namespace Studio.Tests.Recording
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
             Notices<NotificationManager>();
-            var live = RecordTakeTests.LiveScene(Path.Combine(root, "A"));
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            live.Send(20);
-            live.Recorder.StopCapture();
+            RecordTakeTests.RecordTake(Path.Combine(root, "A"), 20);
             var take = Path.Combine(root, "A", "take-1" + RecInfo.extension);
             foreach (var name in new[] { "A/take-2", "A/take-3", "B/jump", "B/walk" })
                 File.Copy(take, Path.Combine(root, name + RecInfo.extension));

@@ -20,12 +20,7 @@ namespace Studio.Tests.Recording
             Directory.CreateDirectory(root);
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
-            var live = RecordTakeTests.LiveScene(root);
-            Player.RunFrames(1);
-            live.Send(120);
-            live.Recorder.StartCapture();
-            var sent = live.Send(20);
-            live.Recorder.StopCapture();
+            var sent = RecordTakeTests.RecordTake(root, 20);
             var take = StudioSerializer.ReadRecording(Path.Combine(root, "take-1" + RecInfo.extension));
 
             var v19 = Path.Combine(root, "v19" + RecInfo.extension);
