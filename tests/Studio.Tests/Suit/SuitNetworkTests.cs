@@ -156,12 +156,10 @@ namespace Studio.Tests.Suit
             Player.Reset();
         }
 
-        // A position query sent by the CommandSender to a suit simulated on this machine comes back
-        // parsed: the simulator answers with the suit's actor's ground position.
-        [Fact]
-        public void SuitCommandComesBackFromTheSimulatedSuit()
+        // A suit simulated on this machine, on the sender's ports: it answers commands with the
+        // state of the first live actor.
+        internal static void StartSimulatedSuit(CommandSender sender)
         {
-            var (receiver, sender, actors) = StartStudio();
             var simulatorObject = new GameObject("simulator");
             simulatorObject.SetActive(false);
             var simulatorType = typeof(CommandSender).Assembly.GetType("Jalvorix.Smartsuit.Networking.SmartsuitCommandSimulator");
@@ -173,6 +171,15 @@ namespace Studio.Tests.Suit
             simulatorType.GetField("_forward", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(simulator, forward);
             simulatorObject.SetActive(true);
+        }
+
+        // A position query sent by the CommandSender to a suit simulated on this machine comes back
+        // parsed: the simulator answers with the suit's actor's ground position.
+        [Fact]
+        public void SuitCommandComesBackFromTheSimulatedSuit()
+        {
+            var (receiver, sender, actors) = StartStudio();
+            StartSimulatedSuit(sender);
 
             Jalvorix.Smartsuit.SmartsuitTransform answer = null;
             bool asked = false;
