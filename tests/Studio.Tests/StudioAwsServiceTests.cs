@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -14,7 +15,7 @@ namespace Studio.Tests
     [Collection("Player")]
     public class StudioAwsServiceTests
     {
-        // A bucket on this machine: keeps the objects put into it and lists them back.
+        // A bucket on this machine: keeps the objects put into it, hands them out and lists them back.
         sealed class BucketServer : System.IDisposable
         {
             readonly LocalHttpServer server;
@@ -34,6 +35,10 @@ namespace Studio.Tests
                 {
                     Objects[path] = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                     ctx.Response.AddHeader("ETag", "\"0\"");
+                }
+                else if (ctx.Request.HttpMethod == "GET" && Objects.TryGetValue(path, out var stored))
+                {
+                    reply = stored;
                 }
                 else if (ctx.Request.HttpMethod == "GET")
                 {
@@ -76,6 +81,49 @@ namespace Studio.Tests
                 Thread.Sleep(5);
             }
             Assert.Equal(new[] { "take.mlcsv" }, keys);
+        }
+
+        // The S3 panel's download saves the bucket's model into the program's
+        // StreamingAssets/Studio/Models, where the models are read, and the row leaves "downloading".
+        [Fact]
+        public void ADownloadedModelLandsInTheProgramsModelsFolder()
+        {
+            Player.Reset();
+            using var server = new BucketServer();
+            server.Objects["/ml/pose.model"] = "weights";
+            var service = new GameObject("Aws").AddComponent<StudioAwsService>();
+            service.S3BucketName = "ml";
+            service.S3ServiceURL = server.Url;
+            var rowObject = new GameObject("row");
+            rowObject.SetActive(false);
+            var row = rowObject.AddComponent<StudioAwsFileRow>();
+            row.pathTxt = rowObject.AddComponent<UnityEngine.UI.Text>();
+            row.uploadButton = new GameObject("upload");
+            row.deleteButton = new GameObject("delete");
+            row.loader = new GameObject("loader");
+            row.openButton = new GameObject("open");
+            row.downloadButton = new GameObject("download");
+            row.Init("", "pose.model", true, true, service, null);
+            rowObject.SetActive(true);
+            Player.Tick(0.02f);
+
+            row.DownloadFile();
+            for (int i = 0; i < 400 && row.uploading; i++)
+            {
+                Player.Tick(0.02f);
+                Thread.Sleep(5);
+            }
+            var saved = Path.Combine(Application.streamingAssetsPath, "Studio", "Models", "pose.model");
+            try
+            {
+                Assert.False(row.uploading);
+                Assert.False(row.loader.activeSelf);
+                Assert.Equal("weights", File.ReadAllText(saved));
+            }
+            finally
+            {
+                File.Delete(saved);
+            }
         }
     }
 }
