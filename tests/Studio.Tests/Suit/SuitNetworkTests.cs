@@ -111,7 +111,8 @@ namespace Studio.Tests.Suit
         }
 
         // A glove datagram (first byte below 30) on the suit port reaches the glove receiver and
-        // becomes a live glove with its hand and sensor rotations.
+        // becomes a live glove with its hand (bit 0 of the payload info set: the right) and
+        // sensor rotations.
         [Fact]
         public void GlovePacketsBecomeALiveGlove()
         {
@@ -149,7 +150,7 @@ namespace Studio.Tests.Suit
             var received = Assert.Single(gloves.Data);
             Assert.Equal("GLV1", received.gloveID);
             Assert.True(received.IsLive);
-            Assert.False(received.RawData.right);
+            Assert.True(received.Right);
             Assert.Equal(7, received.RawData.Sensors[0].id);
             Assert.Equal(new Quaternion(0.5f, 0.5f, 0.5f, 0.5f), received.RawData.Sensors[0].rotation);
             Assert.Empty(receiver.LiveSuits);

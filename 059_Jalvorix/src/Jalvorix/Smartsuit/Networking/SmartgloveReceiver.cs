@@ -129,7 +129,7 @@ namespace Jalvorix.Smartsuit.Networking
             BitConverter.ToUInt32(data, offset += 4); // sample_Counter;
             var payloadInfo = BitConverter.ToUInt32(data, offset += 4);
             // Bit 0 of payload info set means right hand, clear means left.
-            glove.right = !((payloadInfo & 0x01) == 0x01); // left if 0
+            glove.right = (payloadInfo & 0x01) == 0x01; // left if 0
 
             BitConverter.ToUInt32(data, offset += 4); // start_sync_ts;
             var payload_length = BitConverter.ToUInt32(data, offset += 4);
