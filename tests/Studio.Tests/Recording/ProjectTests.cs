@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 using NorreNix;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Studio.Tests.Recording
@@ -12,9 +13,9 @@ namespace Studio.Tests.Recording
     public class ProjectTests
     {
         // The start screen makes a project from the typed name: its folder under the default
-        // project path (Documents, here a temporary home), the scene folder, the project file,
-        // the project list projects.ssproj in persistent data, and, once the project is the
-        // current one, its row in projects.db.
+        // project path (Documents, here a temporary home), the scene folder, the project list
+        // projects.ssproj in persistent data, its row in projects.db, and the project file with
+        // its own export folder and the guid of that row.
         [Fact]
         public void NewProjectMakesItsFolderTheProjectListAndItsDatabaseRow()
         {
@@ -41,8 +42,6 @@ namespace Studio.Tests.Recording
 
                 view.newProjectNameField.text = " Dance ";
                 view.OpenNewProject();
-                // The project becomes the current one as when it is opened from its row.
-                scene.Project.Value = StoreWarehouse.Get<StoreSolutionProject>().Load(scene.Solution.Value);
                 Player.RunFrames(2);
 
                 var folder = Path.Combine(SolutionUtils.defaultProjectPath, "Dance");
@@ -55,13 +54,50 @@ namespace Studio.Tests.Recording
                 Assert.NotEqual(Guid.Empty, scene.Project.Value.Guid);
                 Assert.Equal(scene.Project.Value.Guid, helper.ReadProjectGuid(folder));
                 Assert.Empty(helper.ReadRecordings(scene.Project.Value.Guid));
-                Assert.Equal("Dance", StudioSerializer_v1_0.ReadProjectFile(Path.Combine(folder, "Dance.ss")).projectName);
+                var stored = StudioSerializer_v1_0.ReadProjectFile(Path.Combine(folder, "Dance.ss"));
+                Assert.Equal(("Dance", Path.DirectorySeparatorChar + "Export", scene.Project.Value.Guid), (stored.projectName, stored.exportFolder, stored.Guid));
                 Player.Quit();
             }
             finally
             {
                 Environment.SetEnvironmentVariable("HOME", home);
             }
+        }
+
+        // A project opened from its row becomes the current one with its own stored project file,
+        // so the export panel exports to that project's export folder.
+        [Fact]
+        public void OpenedProjectExportsToItsOwnExportFolder()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-project-open-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Ballet");
+            Directory.CreateDirectory(folder);
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            var scene = RecordingScene.Build();
+            var solution = new Solution { path = folder };
+            StoreWarehouse.Get<StoreSolutionProject>().Store(solution, new ProjectFile { projectName = "Ballet", exportFolder = Path.DirectorySeparatorChar + "Renders" });
+            var options = new GameObject("ExportOptions").AddComponent<CloneExportOptions>();
+            options.currentProjectFile = scene.Project;
+            // The scene hands each change of the current solution to the export options.
+            scene.Solution.variable.OnChange.AddListener(options.OnSelectSolution);
+
+            var rowObject = new GameObject("ProjectRow");
+            rowObject.SetActive(false);
+            var row = rowObject.AddComponent<ProjectRow>();
+            Scene.FillAssets(row);
+            row.Init(solution);
+            row.currentSolution = scene.Solution;
+            row.currentProjectFile = scene.Project;
+            row.pathTxt = new GameObject("Path").AddComponent<Text>();
+            row.dateTxt = new GameObject("Date").AddComponent<Text>();
+            row.descrTxt = new GameObject("Description").AddComponent<Text>();
+            rowObject.SetActive(true);
+            Player.RunFrames(1);
+
+            row.OpenSolution();
+            Assert.Equal(Path.Combine(folder, "Renders"), CloneExportOptions.filename);
+            Player.Quit();
         }
 
         // The project file keeps what the project screen stores; renaming the project leaves one

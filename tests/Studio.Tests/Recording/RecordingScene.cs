@@ -16,10 +16,12 @@ namespace Studio.Tests.Recording
 
         public static RecordingScene Build()
         {
+            var solution = ScriptableObject.CreateInstance<SolutionVariable>();
+            solution.projectFile = ScriptableObject.CreateInstance<ProjectFileVariable>();
             var scene = new RecordingScene
             {
-                Solution = Reference<SolutionReference>(ScriptableObject.CreateInstance<SolutionVariable>()),
-                Project = Reference<ProjectFileReference>(ScriptableObject.CreateInstance<ProjectFileVariable>()),
+                Solution = Reference<SolutionReference>(solution),
+                Project = Reference<ProjectFileReference>(solution.projectFile),
             };
             var metaFiles = ScriptableObject.CreateInstance<StoreRecMetaFile>();
             metaFiles.persistor = ScriptableObject.CreateInstance<SourcePersistorMetaFileBinary>();
