@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Tutorial;
 using NorreNix;
+using Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.Functions;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -53,6 +56,38 @@ namespace Studio.Tests
             Assert.True(SolutionSettingsManager.HasSetting(Setting.studio_city));
             Assert.Equal("Aarhus", SolutionSettingsManager.GetString(Setting.studio_city));
             Assert.Equal(14043, SolutionSettingsManager.GetInt(Setting.studio_forward_port));
+        }
+
+        // The studio's start: the onboarding panel, and the tutorial panel whose show event the
+        // scene hands to the panel functions to show the onboarding.
+        static OnboardingPanel StartOnboarding()
+        {
+            var panel = new GameObject("Onboarding", typeof(RectTransform)).AddComponent<OnboardingPanel>();
+            var functions = ScriptableObject.CreateInstance<FloatingPanelFunctions>();
+            var tutorialObject = new GameObject("Tutorial");
+            tutorialObject.SetActive(false);
+            var show = new UnityEngine.Events.UnityEvent();
+            show.AddListener(() => functions.ShowPanel(FloatingPanelIdentity.ONBOARDING_PANEL));
+            Scene.Wire(tutorialObject.AddComponent<TutorialPanel>(), "onShowTutorial", show);
+            tutorialObject.SetActive(true);
+            Player.Tick(0.02f);
+            return panel;
+        }
+
+        // Once the local settings are made the onboarding shows at start, until it is hidden once:
+        // then it stays hidden at the next start.
+        [Fact]
+        public void OnboardingHiddenOnceStaysHiddenAfterRestart()
+        {
+            var folder = FreshDataFolder();
+            SolutionSettingsManager.SetBool(Setting.studio_first_time_local_settings, true);
+            var onboarding = StartOnboarding();
+            Assert.True(onboarding.PanelVisibility);
+            onboarding.HidePanel();
+
+            RestartPlayer(folder);
+
+            Assert.False(StartOnboarding().PanelVisibility);
         }
 
         [Fact]

@@ -14,7 +14,6 @@ namespace NorreNix
         public enum Setting
         {
             no_setting,
-            Onboarding,
             browser_lock,
             studio_actors_start_invisible,
             studio_advanced_playback,
@@ -34,7 +33,9 @@ namespace NorreNix
             studio_last_camera_transform,
             studio_last_project,
             studio_last_recording,
-            studio_setting_floor
+            studio_setting_floor,
+            // The onboarding panel's name for the first-time walkthrough flag that TutorialPanel reads.
+            Onboarding = studio_bool_first_time_walkthrough
         }
 
         public static event Action<Setting, object> OnSettingChange;
