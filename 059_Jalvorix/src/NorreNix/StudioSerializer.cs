@@ -10,7 +10,7 @@ namespace NorreNix
     {
         /// <summary>
         /// Searches subfolders too. Files whose name reads as empty are skipped, which drops models
-        /// that failed to load if the default model has an empty name.
+        /// that failed to load: the default model has an empty name.
         /// </summary>
         public static List<BodyModel> ReadBodyModels(string folderPath, string extension)
         {

@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -36,5 +38,22 @@ namespace Studio.Tests.Suit
             Assert.Equal(profile.uuid, loaded.uuid);
             Assert.False(loaded.IsDifferentFrom(profile));
         }
+
+        // A file in the profiles folder that is no profile (a text note) is skipped when the
+        // studio loads the profiles: the two profiles load and the folder keeps its files.
+        [Fact]
+        public void FileThatIsNoProfileIsSkippedAndKept()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            var store = ProfileScene.Start();
+            store.Add(new BodyModel { name = "Anna" });
+            store.Add(new BodyModel { name = "Bo" });
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "profiles", "notes.ssprof"), "call Anna about Tuesday");
+
+            store = ProfileScene.Start();
+            Assert.Equal(new[] { "Anna", "Bo" }, store.profiles.Data.Select(p => p.name).OrderBy(n => n));
+            Assert.Equal(new[] { "Anna.ssprof", "Bo.ssprof", "notes.ssprof" }, ProfileScene.Files());
+        }
+
     }
 }

@@ -80,7 +80,7 @@ namespace Jalvorix.Smartsuit
 
         public static BodyModel Default()
         {
-            return new BodyModel { name = "Default" };
+            return new BodyModel();
         }
 
         public Color _Color
