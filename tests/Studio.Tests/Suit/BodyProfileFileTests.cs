@@ -55,5 +55,28 @@ namespace Studio.Tests.Suit
             Assert.Equal(new[] { "Anna.ssprof", "Bo.ssprof", "notes.ssprof" }, ProfileScene.Files());
         }
 
+        // Anna, opened from her head in the profile view, is saved as "Anna Tall": a new profile
+        // with its own file beside Anna's. Saving the new one under another name renames its file.
+        [Fact]
+        public void SaveAsKeepsTheOriginalAndSaveRenamesItsOwnFile()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            ProfileScene.Start().Add(new BodyModel { name = "Anna" });
+            var store = ProfileScene.Start();
+            var panel = ProfileScene.Panel(store);
+
+            panel.profileView.GetComponentsInChildren<ProfileHead>(true).Single(h => h.profile.name == "Anna").EditProfile();
+            panel.suitProfileTxt.text = "Anna Tall";
+            panel.setBufferedName(panel.suitProfileTxt);
+            panel.SaveBufferedProfileAsNew();
+            Assert.Equal(new[] { "Anna Tall.ssprof", "Anna.ssprof" }, ProfileScene.Files());
+
+            panel.suitProfileTxt.text = "Anna Long";
+            panel.setBufferedName(panel.suitProfileTxt);
+            panel.SaveBufferedProfile();
+            Assert.Equal(new[] { "Anna Long.ssprof", "Anna.ssprof" }, ProfileScene.Files());
+            Assert.Equal(2, store.profiles.Count);
+        }
+
     }
 }

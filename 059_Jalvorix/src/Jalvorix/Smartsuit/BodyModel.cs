@@ -279,7 +279,6 @@ namespace Jalvorix.Smartsuit
             uuid = other.uuid;
             name = other.name;
             color = other.color == null ? null : (byte[])other.color.Clone();
-            absolutePath = other.absolutePath;
             HasShoes = other.HasShoes;
             for (int i = 0; i < DimensionCount; i++)
             {
