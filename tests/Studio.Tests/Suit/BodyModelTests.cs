@@ -1,9 +1,12 @@
+using System.IO;
 using Jalvorix.Smartsuit;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Studio.Tests.Suit
 {
+    [Collection("Player")]
     public class BodyModelTests
     {
         // A profile's dimensions go to the suit as a Body packet (SetBodyDimensions) and come back
@@ -52,6 +55,27 @@ namespace Studio.Tests.Suit
             Assert.True(profile.body._upper_arm > 0);
             Assert.True(profile.IsDifferentFrom(BodyModel.Default()));
             Assert.False(profile.Clone().IsDifferentFrom(profile));
+        }
+
+        // With nothing selected there is nothing unsaved: the body dimensions panel hides at the
+        // scene's start. A new profile from the profile view's add button, once named, can be
+        // saved and asks before the panel closes.
+        [Fact]
+        public void PanelHidesAtStartAndAsksBeforeClosingAnEditedProfile()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            var panel = ProfileScene.Panel(ProfileScene.Start());
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.False(panel.confirmClosePop.gameObject.activeSelf);
+
+            panel.profileView.AddProfileMaintainScope();
+            Assert.True(panel.gameObject.activeSelf);
+            panel.suitProfileTxt.text = "Anna";
+            panel.setBufferedName(panel.suitProfileTxt);
+            Assert.True(panel.SaveSuccesButton.button.interactable);
+            panel.HidePanel();
+            Assert.True(panel.confirmClosePop.gameObject.activeSelf);
+            Assert.True(panel.gameObject.activeSelf);
         }
     }
 }

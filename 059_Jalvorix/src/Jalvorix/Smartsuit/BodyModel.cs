@@ -291,7 +291,11 @@ namespace Jalvorix.Smartsuit
 
         public bool IsDifferentFrom(BodyModel other)
         {
-            if (other == null || name != other.name || HasShoes != other.HasShoes || _Color != other._Color ||
+            if (other == null)
+            {
+                return false;
+            }
+            if (name != other.name || HasShoes != other.HasShoes || _Color != other._Color ||
                 Male != other.Male || Female != other.Female || Weight != other.Weight)
             {
                 return true;
