@@ -78,5 +78,25 @@ namespace Studio.Tests.Suit
             Assert.Equal(2, store.profiles.Count);
         }
 
+        // A profile created in the profile list opens its rename field; the new name is kept
+        // after a restart, and the folder holds one file under that name.
+        [Fact]
+        public void RenamedProfileReadsBackUnderItsNewName()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            ProfileScene.Start();
+            var list = ProfileScene.List();
+            list.CreateProfile();
+            list.ToggleProfileOptions();
+            Player.RunFrames(1);
+            var row = list.container.GetComponentInChildren<ProfileOption>();
+            Assert.True(row.renameField.gameObject.activeSelf);
+            row.renameField.text = "Anna";
+            row.FinishRename();
+
+            var store = ProfileScene.Start();
+            Assert.Equal("Anna", Assert.Single(store.profiles.Data).name);
+            Assert.Equal(new[] { "Anna.ssprof" }, ProfileScene.Files());
+        }
     }
 }

@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using Jalvorix.Smartsuit.Studio.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -11,7 +12,7 @@ namespace Studio.Tests.Suit
 {
     // What the studio scene wires for body profiles: the profile store with its binary persistor in
     // a StoreWarehouse, loaded at start; under a canvas the body dimensions panel with its profile
-    // view (one head per profile).
+    // view (one head per profile), or the profile list with its rows.
     static class ProfileScene
     {
         public static string[] Files() =>
@@ -76,6 +77,26 @@ namespace Studio.Tests.Suit
             canvas.gameObject.SetActive(true);
             Player.RunFrames(2);
             return panel;
+        }
+
+        // The profile list, with an event system for the rename field.
+        public static ProfileSelect List()
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var canvas = Canvas();
+            var select = Add<ProfileSelect>(canvas, "ProfileSelect");
+            select.options = new GameObject("Options");
+            select.container = select.transform;
+            select.scroller = Add<ScrollRect>(canvas, "Scroll");
+            var row = new GameObject("Row", typeof(RectTransform));
+            row.SetActive(false);
+            select.rowPrefab = row.AddComponent<ProfileOption>();
+            select.rowPrefab.nameTxt = Add<Text>(row.transform, "Name");
+            select.rowPrefab.renameField = Add<InputField>(row.transform, "Rename");
+            select.rowPrefab.renameField.gameObject.SetActive(false);
+            canvas.gameObject.SetActive(true);
+            Player.RunFrames(2);
+            return select;
         }
 
         static Transform Canvas()

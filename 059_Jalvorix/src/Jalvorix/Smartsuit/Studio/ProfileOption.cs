@@ -49,16 +49,17 @@ namespace Jalvorix.Smartsuit.Studio {
         }
 
         /// <summary>
-        /// An empty name cancels the rename and keeps the old one.
+        /// An empty or unchanged name cancels the rename and keeps the old one; a new name is stored.
         /// </summary>
         public void FinishRename() {
             var txt = renameField.text;
             renameField.gameObject.SetActive(false);
-            if (string.IsNullOrEmpty(txt)) {
+            if (string.IsNullOrEmpty(txt) || txt == profile.name) {
                 return;
             }
             profile.name = txt;
             nameTxt.text = txt;
+            StoreWarehouse.Get<StoreBodyModel>().Store(profile);
         }
 
         /// <summary>
