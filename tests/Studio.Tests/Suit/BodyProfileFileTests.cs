@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -35,6 +37,66 @@ namespace Studio.Tests.Suit
             Assert.Equal("Anna", loaded.name);
             Assert.Equal(profile.uuid, loaded.uuid);
             Assert.False(loaded.IsDifferentFrom(profile));
+        }
+
+        // A file in the profiles folder that is no profile (a text note) is skipped when the
+        // studio loads the profiles: the two profiles load and the folder keeps its files.
+        [Fact]
+        public void FileThatIsNoProfileIsSkippedAndKept()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            var store = ProfileScene.Start();
+            store.Add(new BodyModel { name = "Anna" });
+            store.Add(new BodyModel { name = "Bo" });
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "profiles", "notes.ssprof"), "call Anna about Tuesday");
+
+            store = ProfileScene.Start();
+            Assert.Equal(new[] { "Anna", "Bo" }, store.profiles.Data.Select(p => p.name).OrderBy(n => n));
+            Assert.Equal(new[] { "Anna.ssprof", "Bo.ssprof", "notes.ssprof" }, ProfileScene.Files());
+        }
+
+        // Anna, opened from her head in the profile view, is saved as "Anna Tall": a new profile
+        // with its own file beside Anna's. Saving the new one under another name renames its file.
+        [Fact]
+        public void SaveAsKeepsTheOriginalAndSaveRenamesItsOwnFile()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            ProfileScene.Start().Add(new BodyModel { name = "Anna" });
+            var store = ProfileScene.Start();
+            var panel = ProfileScene.Panel(store);
+
+            panel.profileView.GetComponentsInChildren<ProfileHead>(true).Single(h => h.profile.name == "Anna").EditProfile();
+            panel.suitProfileTxt.text = "Anna Tall";
+            panel.setBufferedName(panel.suitProfileTxt);
+            panel.SaveBufferedProfileAsNew();
+            Assert.Equal(new[] { "Anna Tall.ssprof", "Anna.ssprof" }, ProfileScene.Files());
+
+            panel.suitProfileTxt.text = "Anna Long";
+            panel.setBufferedName(panel.suitProfileTxt);
+            panel.SaveBufferedProfile();
+            Assert.Equal(new[] { "Anna Long.ssprof", "Anna.ssprof" }, ProfileScene.Files());
+            Assert.Equal(2, store.profiles.Count);
+        }
+
+        // A profile created in the profile list opens its rename field; the new name is kept
+        // after a restart, and the folder holds one file under that name.
+        [Fact]
+        public void RenamedProfileReadsBackUnderItsNewName()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            ProfileScene.Start();
+            var list = ProfileScene.List();
+            list.CreateProfile();
+            list.ToggleProfileOptions();
+            Player.RunFrames(1);
+            var row = list.container.GetComponentInChildren<ProfileOption>();
+            Assert.True(row.renameField.gameObject.activeSelf);
+            row.renameField.text = "Anna";
+            row.FinishRename();
+
+            var store = ProfileScene.Start();
+            Assert.Equal("Anna", Assert.Single(store.profiles.Data).name);
+            Assert.Equal(new[] { "Anna.ssprof" }, ProfileScene.Files());
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Jalvorix.Smartsuit
 
         public static BodyModel Default()
         {
-            return new BodyModel { name = "Default" };
+            return new BodyModel();
         }
 
         public Color _Color
@@ -279,7 +279,6 @@ namespace Jalvorix.Smartsuit
             uuid = other.uuid;
             name = other.name;
             color = other.color == null ? null : (byte[])other.color.Clone();
-            absolutePath = other.absolutePath;
             HasShoes = other.HasShoes;
             for (int i = 0; i < DimensionCount; i++)
             {
@@ -292,7 +291,11 @@ namespace Jalvorix.Smartsuit
 
         public bool IsDifferentFrom(BodyModel other)
         {
-            if (other == null || name != other.name || HasShoes != other.HasShoes || _Color != other._Color ||
+            if (other == null)
+            {
+                return false;
+            }
+            if (name != other.name || HasShoes != other.HasShoes || _Color != other._Color ||
                 Male != other.Male || Female != other.Female || Weight != other.Weight)
             {
                 return true;
