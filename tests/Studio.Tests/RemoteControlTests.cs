@@ -2,8 +2,11 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Networking;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.API;
+using Studio.Scripts.Jalvorix.Smartsuit.Studio.Data;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -23,10 +26,15 @@ namespace Studio.Tests
         readonly HttpClient http = new HttpClient();
         readonly List<GameObject> objects = new List<GameObject>();
         readonly SuitDataRecorder recorder;
+        readonly SmartsuitReceiver receiver;
+        readonly ActorsManager actors;
 
         public RemoteControlTests()
         {
-            Player.Reset();
+            // The suit network and the actors, which the host's container hands to the suit commands.
+            (receiver, _, actors) = Suit.SuitNetworkTests.StartStudio();
+            actors.inputData = ScriptableObject.CreateInstance<StudioInputData>();
+            Scene.FillAssets(actors.inputData);
             Add<MainThread>("MainThread", c => { });
             recorder = Add<SuitDataRecorder>("Recorder", c => { });
             Scene.Wire(recorder, "canRecord", new BoolReference { constantValue = true });
@@ -94,6 +102,29 @@ namespace Studio.Tests
 
             Assert.Equal(HttpStatusCode.NotAcceptable, status);
             Assert.Contains("UNEXPECTED_ERROR", body);
+        }
+
+        // One suit streams and is paired into a bin, so it is live; the restart names another suit.
+        [Fact]
+        public void RestartOfASuitThatIsNotOnlineNamesRestart()
+        {
+            using (var suit = new UdpClient())
+            {
+                for (int i = 0; i < 400 && actors.GetLiveCount() == 0; i++)
+                {
+                    var frame = Suit.SuitNetworkTests.SuitFrame("ABC", (uint)(i * 10000));
+                    suit.Send(frame, frame.Length, new IPEndPoint(IPAddress.Loopback, receiver.portRangeStart));
+                    if (actors.GetLiveByName("ABC") is SmartsuitStudioActor actor && actor.Parent == null)
+                        new Bin(BodyModel.Default()).AddChild(actors.liveActorsData.Find("ABC"));
+                    System.Threading.Thread.Sleep(2);
+                    Player.Tick(0.1f);
+                }
+            }
+
+            var (status, body, _) = Send(HttpMethod.Post, "/v1/" + Key + "/restart", "{\"smartsuit\":\"XYZ\"}");
+
+            Assert.Equal(HttpStatusCode.NotAcceptable, status);
+            Assert.Contains("cannot restart. the requested suit is not online", body);
         }
 
         (HttpStatusCode, string, HttpResponseMessage) Send(HttpMethod method, string path, string content = null)

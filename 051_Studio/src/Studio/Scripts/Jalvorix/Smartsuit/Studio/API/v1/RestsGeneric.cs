@@ -121,8 +121,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.API.v1
                     var actor = actorsManager.GetLiveByNameGeneric(input.smartsuit);
                     if (actor == null)
                     {
-                        // This message names calibrate for every command that uses this base.
-                        return Respond(HttpStatusCode.NotAcceptable, STATUS_NO_LIVE_SUIT, string.Format("cannot calibrate. the requested suit is not online"));
+                        return Respond(HttpStatusCode.NotAcceptable, STATUS_NO_LIVE_SUIT, string.Format("cannot {0}. the requested suit is not online", ErrorIdentity));
                     }
 
                     executor.Execute(() =>
