@@ -4,6 +4,7 @@ using Amazon.S3;
 using Amazon.S3.Model;
 using Amazon.S3.Transfer;
 using Amazon.SageMaker;
+using Amazon.SageMaker.Model;
 using Jalvorix;
 using Jalvorix.Smartsuit;
 using System;
@@ -190,8 +191,12 @@ public class StudioAwsService : MonoBehaviour
         }
     }
 
-    public void PostObject(string awsPath, string path, System.Action<bool> action)
+    /// <summary>
+    /// Uploads the file into the folder awsPath under its hash name, the key the panel lists it by.
+    /// </summary>
+    public async void PostObject(string awsPath, string path, System.Action<bool> action)
     {
+        action?.Invoke(await PostObject(awsPath + GetFileHash(path), path));
     }
 
     /// <summary>
@@ -340,8 +345,24 @@ public class StudioAwsService : MonoBehaviour
         Debug.Log("Delete object : " + responseBody);
     }
 
-    public void ListNotebooks()
+    public async void ListNotebooks()
     {
+        string responseBody = "Fetching the notebook instances";
+        try
+        {
+            var response = await ClientSagemaker.ListNotebookInstancesAsync(new ListNotebookInstancesRequest());
+            responseBody += "\nGot Response \n";
+            response.NotebookInstances.ForEach((n) =>
+            {
+                responseBody += string.Format("{0}\n", n.NotebookInstanceName);
+            });
+        }
+        catch (Exception exception)
+        {
+            responseBody += "\nGot Exception \n";
+            responseBody += exception.Message;
+        }
+        Debug.Log("Notebooks : " + responseBody);
     }
 
     /// <summary>

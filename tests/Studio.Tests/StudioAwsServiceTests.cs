@@ -5,8 +5,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Studio.Tests
@@ -76,6 +78,68 @@ namespace Studio.Tests
                 Thread.Sleep(5);
             }
             Assert.Equal(new[] { "take.mlcsv" }, keys);
+        }
+
+        // The S3 panel browsing a folder of the bucket, with a local export row: its upload button
+        // puts the file into that folder under its hash name, and the refresh that follows lists it.
+        [Fact]
+        public void TheUploadButtonPutsTheExportInTheBucketAndTheRowEndsListed()
+        {
+            Player.Reset();
+            using var server = new BucketServer();
+            var service = new GameObject("Aws").AddComponent<StudioAwsService>();
+            service.S3BucketName = "ml";
+            service.S3ServiceURL = server.Url;
+            var exports = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(exports);
+            File.WriteAllText(Path.Combine(exports, "Take_001.mlcsv"), "t,x\n0,1\n");
+            CloneExportOptions.filename = exports;
+
+            var prefab = new GameObject("Row");
+            prefab.SetActive(false);
+            var rowPrefab = prefab.AddComponent<StudioAwsFileRow>();
+            rowPrefab.pathTxt = prefab.AddComponent<Text>();
+            rowPrefab.uploadButton = new GameObject("Upload");
+            rowPrefab.deleteButton = new GameObject("Delete");
+            rowPrefab.loader = new GameObject("Loader");
+            rowPrefab.openButton = new GameObject("Open");
+            rowPrefab.downloadButton = new GameObject("Download");
+            var panelObject = new GameObject("AwsPanel");
+            panelObject.SetActive(false);
+            panelObject.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
+            var panel = panelObject.AddComponent<StudioAwsPanel>();
+            panel.rowPrefab = rowPrefab;
+            panel.localContainer = new GameObject("Local").AddComponent<RectTransform>();
+            panel.cloudContainer = new GameObject("Cloud").AddComponent<RectTransform>();
+            panel.pathField = new GameObject("Path").AddComponent<InputField>();
+            panelObject.SetActive(true);
+            Player.Tick(0.02f);
+            panel.SetPath("skeletons");
+            panel.RefreshLocal();
+            var row = panel.localContainer.GetComponentsInChildren<StudioAwsFileRow>().Single();
+            var key = "skeletons/" + service.GetFileHash(row.path);
+
+            // Await continuations come back to the frame loop, as in the player.
+            var runnerContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Player.Context);
+            try
+            {
+                row.UploadFile();
+                for (int i = 0; i < 400 && !panel.cloudContainer.GetComponentsInChildren<StudioAwsFileRow>().Any(r => r.path == key); i++)
+                {
+                    Player.Tick(0.02f);
+                    Thread.Sleep(5);
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(runnerContext);
+            }
+
+            Assert.Contains("0,1", server.Objects["/ml/" + key]);
+            Assert.False(row.uploading);
+            Assert.True(row.LivesInCloud);
+            Assert.Contains(panel.cloudContainer.GetComponentsInChildren<StudioAwsFileRow>(), r => r.path == key);
         }
     }
 }
