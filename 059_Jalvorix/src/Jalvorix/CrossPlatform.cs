@@ -36,7 +36,7 @@ namespace Jalvorix
         }
         public static void OpenInExplorer(string path)
         {
-            Process.Start(path);
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         }
 
         /// <summary>
