@@ -1,9 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime;
+using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources;
 using Studio.Scripts.MotionLibrary.Functions;
 using Studio.Scripts.Runtime.Common.Variables.Variables;
 using UnityEngine;
@@ -116,6 +119,51 @@ namespace Studio.Tests.MotionLibrary
             {
                 UnityEngine.StandIn.WebRedirect.Host = null;
                 Application.logMessageReceived -= collect;
+            }
+        }
+
+        // Signed in with a team, the cart's start asks the gateway for the team's balance: the
+        // request carries the team under the name its query declares, $team_id.
+        [Fact]
+        public void TeamBalanceRequestCarriesTheTeamUnderTheDeclaredVariable()
+        {
+            Player.Reset();
+            var bodies = new ConcurrentQueue<string>();
+            using var gateway = new LocalHttpServer(ctx =>
+            {
+                var body = LocalHttpServer.Body(ctx);
+                bodies.Enqueue(body);
+                LocalHttpServer.Reply(ctx, body.Contains("getActiveCart")
+                    ? "{\"data\":{\"getActiveCart\":{\"cart_id\":\"cart-1\",\"item_lines\":[]}}}"
+                    : "{\"data\":{\"getTeamAccountBalance\":-1250}}");
+            });
+            UnityEngine.StandIn.WebRedirect.Host = gateway.Url;
+            try
+            {
+                Asset<UserSessionVariable>().Value = new UserSession { idToken = "id-token" };
+                var team = Asset<StringAlwaysRaiseVariable>();
+                team.Value = "team-1";
+                var cart = Asset<CartFunctions>();
+                var items = Asset<MotionLibraryCartItemDataSource>();
+                Serialize(cart, "_selectedTeam", team);
+                Serialize(cart, "_cart", items);
+
+                var runtime = new GameObject("MotionLibrary").AddComponent<MotionLibraryRuntime>();
+                Serialize(runtime, "_teamId", team);
+                Serialize(runtime, "_initializers", new List<IInit> { cart });
+                for (int i = 0; i < 400 && items.CurrentBalance == 0; i++)
+                {
+                    Player.Tick(0.02f);
+                    Thread.Sleep(5);
+                }
+
+                var balance = Assert.Single(bodies, b => b.Contains("getTeamAccountBalance"));
+                Assert.Contains("\"variables\":{\"team_id\":\"team-1\"}", balance);
+                Assert.Equal(12.5f, items.CurrentBalance);
+            }
+            finally
+            {
+                UnityEngine.StandIn.WebRedirect.Host = null;
             }
         }
     }

@@ -137,7 +137,7 @@ namespace Jalvorix.MotionLibrary
 
             graphQl.Query(JalvorixSchema.Queries.GetTeamAccountBalance, new
             {
-                teamId
+                team_id = teamId
             }, res =>
             {
                 if (res.Errors != null)
@@ -221,7 +221,7 @@ namespace Jalvorix.MotionLibrary
 
             graphQl.Query(JalvorixSchema.Queries.ListTeamEntitlments, new
             {
-                teamId
+                team_id = teamId
             }, res =>
             {
                 if (res.Errors != null)
@@ -307,7 +307,7 @@ namespace Jalvorix.MotionLibrary
 
             graphQl.Query(JalvorixSchema.Queries.ListTeamOrders, new
             {
-                teamId
+                team_id = teamId
             }, res =>
             {
                 if (res.Errors != null)
@@ -393,8 +393,8 @@ namespace Jalvorix.MotionLibrary
             {
                 graphQl.Query(JalvorixSchema.Queries.DownloadMotionAssetTeam, new
                 {
-                    itemId,
-                    teamId
+                    id = itemId,
+                    team_id = teamId
                 }, res =>
                 {
                     if (res.Errors != null)
@@ -610,9 +610,9 @@ namespace Jalvorix.MotionLibrary
             {
                 graphQl.Mutation(JalvorixSchema.Mutations.AddTeamCartItem, new
                 {
-                    cartId,
-                    productId,
-                    teamId
+                    cart_id = cartId,
+                    product_id = productId,
+                    team_id = teamId
                 }, res =>
                 {
                     if (res.Errors is { Length: > 0 })
@@ -644,8 +644,8 @@ namespace Jalvorix.MotionLibrary
             {
                 graphQl.Mutation(JalvorixSchema.Mutations.RemoveCartItem, new
                 {
-                    cartId,
-                    productId
+                    cart_id = cartId,
+                    product_id = productId
                 }, res =>
                 {
                     if (res.Errors is { Length: > 0 })
@@ -700,7 +700,7 @@ namespace Jalvorix.MotionLibrary
             {
                 graphQl.Mutation(JalvorixSchema.Mutations.EmptyCart, new
                 {
-                    cartId
+                    cart_id = cartId
                 }, res =>
                 {
                     if (res.Errors is { Length: > 0 })
@@ -732,7 +732,7 @@ namespace Jalvorix.MotionLibrary
             {
                 graphQl.Mutation(JalvorixSchema.Mutations.CheckoutIndividual, new
                 {
-                    cartId
+                    cart_id = cartId
                 }, res =>
                 {
                     if (res.Errors is { Length: > 0 })
@@ -768,8 +768,8 @@ namespace Jalvorix.MotionLibrary
             {
                 graphQl.Mutation(JalvorixSchema.Mutations.CheckoutTeam, new
                 {
-                    teamId,
-                    cartId
+                    team_id = teamId,
+                    cart_id = cartId
                 }, res =>
                 {
                     if (res.Errors is { Length: > 0 })
