@@ -837,7 +837,7 @@ namespace Jalvorix.MotionLibrary
                     fields = new
                     {
                         type,
-                        orderId,
+                        order_id = orderId,
                         description,
                     };
                 }
