@@ -49,12 +49,12 @@ namespace Jalvorix.Smartsuit.Studio {
         }
 
         /// <summary>
-        /// An empty or unchanged name cancels the rename and keeps the old one; a new name is stored.
+        /// An empty name cancels the rename and keeps the old one; a new name is stored.
         /// </summary>
         public void FinishRename() {
             var txt = renameField.text;
             renameField.gameObject.SetActive(false);
-            if (string.IsNullOrEmpty(txt) || txt == profile.name) {
+            if (string.IsNullOrEmpty(txt)) {
                 return;
             }
             profile.name = txt;
