@@ -156,12 +156,10 @@ namespace Studio.Tests.Suit
             Player.Reset();
         }
 
-        // A position query sent by the CommandSender to a suit simulated on this machine comes back
-        // parsed: the simulator answers with the suit's actor's ground position.
-        [Fact]
-        public void SuitCommandComesBackFromTheSimulatedSuit()
+        // A suit simulated on this machine, on the sender's ports: it answers commands with the
+        // state of the first live actor.
+        internal static void StartSimulatedSuit(CommandSender sender)
         {
-            var (receiver, sender, actors) = StartStudio();
             var simulatorObject = new GameObject("simulator");
             simulatorObject.SetActive(false);
             var simulatorType = typeof(CommandSender).Assembly.GetType("Jalvorix.Smartsuit.Networking.SmartsuitCommandSimulator");
@@ -173,6 +171,15 @@ namespace Studio.Tests.Suit
             simulatorType.GetField("_forward", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(simulator, forward);
             simulatorObject.SetActive(true);
+        }
+
+        // A position query sent by the CommandSender to a suit simulated on this machine comes back
+        // parsed: the simulator answers with the suit's actor's ground position.
+        [Fact]
+        public void SuitCommandComesBackFromTheSimulatedSuit()
+        {
+            var (receiver, sender, actors) = StartStudio();
+            StartSimulatedSuit(sender);
 
             Jalvorix.Smartsuit.SmartsuitTransform answer = null;
             bool asked = false;
@@ -196,6 +203,41 @@ namespace Studio.Tests.Suit
             Assert.NotNull(answer);
             Assert.Equal(new Vector3(1.5f, 0f, -2f), answer.Position);
             Assert.Equal(Quaternion.identity, answer.Rotation);
+            Player.Reset();
+        }
+
+        // The suit ABC streams a frame to the receiver each tick until done, at most frames times.
+        static void StreamSuit(SmartsuitReceiver receiver, Func<bool> done, int frames, float tick)
+        {
+            using (var suit = new UdpClient())
+            {
+                for (int i = 0; i < frames && !done(); i++)
+                {
+                    var frame = SuitFrame("ABC", (uint)(Time.frameCount * 10000));
+                    suit.Send(frame, frame.Length, new IPEndPoint(IPAddress.Loopback, receiver.portRangeStart));
+                    System.Threading.Thread.Sleep(5);
+                    Player.Tick(tick);
+                }
+            }
+        }
+
+        // The diagnostics' fps buttons set a suit's frame rate with no callbacks: its reply retires
+        // the request, so the next command goes out at once, not after the frame rate's 20 tries of
+        // half a second each.
+        [Fact]
+        public void AfterAFrameRateReplyTheNextCommandGoesOut()
+        {
+            var (receiver, sender, actors) = StartStudio();
+            StartSimulatedSuit(sender);
+            // The live actor's own first queries (hub version, ids, sensors) settle first.
+            StreamSuit(receiver, () => sender.OldSuitRequests.Length > 0 && sender.PendingSuitRequests.Length == 0, 400, 0.25f);
+            var actor = actors.GetLiveByName("ABC");
+            actor.SetFPS(FrameRateValue.FPS_100);
+            Jalvorix.Smartsuit.SmartsuitTransform answer = null;
+            actor.GetSmartsuitTransform(t => answer = t, () => { });
+            StreamSuit(receiver, () => answer != null, 40, 0.05f);
+            Assert.NotNull(answer);
+            Assert.Contains(sender.OldSuitRequests, r => r is FrameRateSetRequest && r.Succeeded());
             Player.Reset();
         }
     }

@@ -898,7 +898,7 @@ namespace Jalvorix.Smartsuit.Networking
             {
                 UnityEngine.Debug.Log(b);
             }
-            onResponse.Invoke(CreateValue(data));
+            onResponse?.Invoke(CreateValue(data));
         }
 
         public override byte GetCommand()
