@@ -1,8 +1,15 @@
 using System.Diagnostics.CodeAnalysis;
 using MessagePack;
+using MessagePack.Resolvers;
+using MessagePack.Unity;
 
 public static class MessagePackWrapper
 {
+    // Unity's Vector3 and Quaternion keep their formatters, [MessagePackObject] types their layout,
+    // and the live frames, which carry no attributes, are written contractless.
+    private static readonly MessagePackSerializerOptions Options = MessagePackSerializerOptions.Standard.WithResolver(
+        CompositeResolver.Create(new IFormatterResolver[] { UnityResolver.Instance, StandardResolver.Instance, ContractlessStandardResolver.Instance }));
+
     [SuppressMessage("ReSharper", "RedundantExplicitParamsArrayCreation")]
     public static byte[] Serialize<T>(T obj) where T:class
     {
@@ -10,7 +17,7 @@ public static class MessagePackWrapper
         if (obj == null)
             return null;
         
-        return MessagePackSerializer.Serialize(obj);
+        return MessagePackSerializer.Serialize(obj, Options);
     }
     
     [SuppressMessage("ReSharper", "RedundantExplicitParamsArrayCreation")]
@@ -20,6 +27,6 @@ public static class MessagePackWrapper
         if (serializedObject == null || serializedObject.Length == 0)
             return null;
         
-        return MessagePackSerializer.Deserialize<T>(serializedObject);
+        return MessagePackSerializer.Deserialize<T>(serializedObject, Options);
     }
 }

@@ -146,12 +146,9 @@ namespace Studio.Tests.Live
                 PlayerPrefs.DeleteKey("test" + name);
         }
 
-        [Fact]
-        public void AGenericPresetInBinaryV1SendsOnePackedSuitFramePerForwardedLiveActor()
+        // The suit receiver and a live actor S01 on a rig, held by the actors manager.
+        static SmartsuitStudioReceiver StartLiveActor()
         {
-            Player.Reset();
-            using var socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            socket.Client.ReceiveTimeout = 2000;
             var services = new GameObject("Services");
             services.SetActive(false);
             var receiver = services.AddComponent<SmartsuitStudioReceiver>();
@@ -168,7 +165,16 @@ namespace Studio.Tests.Live
             actor.Parent = new Bin();
             actorObject.SetActive(true);
             manager.liveActors.Add(actor);
+            return receiver;
+        }
 
+        [Fact]
+        public void AGenericPresetInBinaryV1SendsOnePackedSuitFramePerForwardedLiveActor()
+        {
+            Player.Reset();
+            using var socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            socket.Client.ReceiveTimeout = 2000;
+            var receiver = StartLiveActor();
             var input = ScriptableObject.CreateInstance<StudioInputData>();
             var setup = StartSetup(input, name => name == "_defaultPreset" ? LivePresetSettingsView.GENERIC : LivePresetSettingsView.JSONv3, name => 1);
             input.LiveActors.Add(new SmartsuitStudioActorValuable { hubID = "S01", live = true });
@@ -190,6 +196,36 @@ namespace Studio.Tests.Live
             Assert.Equal("S01", Encoding.ASCII.GetString(packet, 0, 3));
             Assert.Equal(160, packet[4]);
             Assert.Equal(0, socket.Available);
+            foreach (var name in Bins)
+                PlayerPrefs.DeleteKey("test" + name);
+        }
+
+        [Fact]
+        public void AGenericPresetInMessagePackSendsAFrameThatDecodesBackToItsActors()
+        {
+            Player.Reset();
+            using var socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            socket.Client.ReceiveTimeout = 2000;
+            StartLiveActor();
+            var input = ScriptableObject.CreateInstance<StudioInputData>();
+            var setup = StartSetup(input, name => name == "_defaultPreset" ? LivePresetSettingsView.GENERIC : LivePresetSettingsView.JSONv3, name => 1);
+            input.LiveActors.Add(new SmartsuitStudioActorValuable { hubID = "S01", live = true });
+            var bin = (LivePresetBin) Scene.Get(setup, "_defaultPreset");
+            TurnOn(bin, socket);
+            ((LivePresetGeneric) bin.PresetSource.DataList[0]).SelectedSerializer.Value = "MessagePack";
+            var hips = GameObject.Find("Hips").transform;
+            hips.position = new Vector3(0.5f, 1f, -2f);
+            hips.rotation = Quaternion.Euler(0f, 90f, 0f);
+            while (socket.Available > 0)
+                Receive(socket);
+            Player.Tick(0.02f);
+
+            var frame = MessagePackWrapper.Deserialize<Studio.Scripts.Live.LiveFrame_v2>(Receive(socket));
+            Assert.Equal(3, frame.version);
+            var actor = Assert.Single(frame.actors);
+            Assert.Equal("S01", actor.id);
+            Assert.Equal((0.5f, 1f, -2f), (actor.hip.position.x, actor.hip.position.y, actor.hip.position.z));
+            Assert.Equal(hips.rotation, new Quaternion(actor.hip.rotation.x, actor.hip.rotation.y, actor.hip.rotation.z, actor.hip.rotation.w));
             foreach (var name in Bins)
                 PlayerPrefs.DeleteKey("test" + name);
         }
