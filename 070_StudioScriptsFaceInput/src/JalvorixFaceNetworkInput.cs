@@ -169,6 +169,7 @@ namespace Studio.Scripts.Face.Input
             {
                 Debug.Log($"<color=green>New Face detected! {provider} - {sender}</color>");
                 face = new NetworkedFace {IsLive = true};
+                face.functionProvider = new NetworkedFaceFunctionProvider(this, _remotes, face);
                 foreach (var shape in blendShapes)
                 {
                     face.actions.Add(new Definitions.Face.FaceAction()

@@ -12,6 +12,26 @@ namespace Studio.Tests.Filters
     [Collection("Player")]
     public class GraphWindowTests
     {
+        // The scene's graph factory with its window and hook prefabs; it puts their copies in the
+        // returned container.
+        internal static Transform StartGraphFactory()
+        {
+            var window = new GameObject("GraphWindow");
+            window.SetActive(false);
+            window.AddComponent<RectTransform>();
+            window.AddComponent<Image>();
+            window.AddComponent<HubUpgradeStepFloatingPanel>();
+            window.AddComponent<GraphDataSourceProvider>();
+            var hook = new GameObject("GraphHook");
+            hook.SetActive(false);
+            hook.AddComponent<RectTransform>();
+            hook.AddComponent<FloatingPanelHook>();
+            var factory = new GameObject("Graphs").AddComponent<GraphFactory>();
+            factory.windowPrefab = window;
+            factory.hookPrefab = hook;
+            return factory.container = new GameObject("Container").transform;
+        }
+
         // Each filter of an actor gets its own graph window from the scene's graph factory: the
         // window is titled after the filter, actor and mode, fed by the filter's graph source,
         // follows its hook, and is shown and hidden by the filter's graph functions.
@@ -19,23 +39,7 @@ namespace Studio.Tests.Filters
         public void EveryFilterGetsAGraphWindowThatFollowsItsHook()
         {
             Transform container = null;
-            var rig = LiveRig.Start(() =>
-            {
-                var window = new GameObject("GraphWindow");
-                window.SetActive(false);
-                window.AddComponent<RectTransform>();
-                window.AddComponent<Image>();
-                window.AddComponent<HubUpgradeStepFloatingPanel>();
-                window.AddComponent<GraphDataSourceProvider>();
-                var hook = new GameObject("GraphHook");
-                hook.SetActive(false);
-                hook.AddComponent<RectTransform>();
-                hook.AddComponent<FloatingPanelHook>();
-                var factory = new GameObject("Graphs").AddComponent<GraphFactory>();
-                factory.windowPrefab = window;
-                factory.hookPrefab = hook;
-                factory.container = container = new GameObject("Container").transform;
-            }, "Ann", typeof(TreadmillFilter));
+            var rig = LiveRig.Start(() => container = StartGraphFactory(), "Ann", typeof(TreadmillFilter));
             var filter = rig.Filter<TreadmillFilter>();
 
             var graph = Assert.Single(container.GetComponentsInChildren<GraphDataSourceProvider>(true));
