@@ -206,5 +206,40 @@ namespace Studio.Tests.Suit
             Assert.Equal(Quaternion.identity, answer.Rotation);
             Player.Reset();
         }
+
+        // The suit ABC streams a frame to the receiver each tick until done, at most frames times.
+        static void StreamSuit(SmartsuitReceiver receiver, Func<bool> done, int frames, float tick)
+        {
+            using (var suit = new UdpClient())
+            {
+                for (int i = 0; i < frames && !done(); i++)
+                {
+                    var frame = SuitFrame("ABC", (uint)(Time.frameCount * 10000));
+                    suit.Send(frame, frame.Length, new IPEndPoint(IPAddress.Loopback, receiver.portRangeStart));
+                    System.Threading.Thread.Sleep(5);
+                    Player.Tick(tick);
+                }
+            }
+        }
+
+        // The diagnostics' fps buttons set a suit's frame rate with no callbacks: its reply retires
+        // the request, so the next command goes out at once, not after the frame rate's 20 tries of
+        // half a second each.
+        [Fact]
+        public void AfterAFrameRateReplyTheNextCommandGoesOut()
+        {
+            var (receiver, sender, actors) = StartStudio();
+            StartSimulatedSuit(sender);
+            // The live actor's own first queries (hub version, ids, sensors) settle first.
+            StreamSuit(receiver, () => sender.OldSuitRequests.Length > 0 && sender.PendingSuitRequests.Length == 0, 400, 0.25f);
+            var actor = actors.GetLiveByName("ABC");
+            actor.SetFPS(FrameRateValue.FPS_100);
+            Jalvorix.Smartsuit.SmartsuitTransform answer = null;
+            actor.GetSmartsuitTransform(t => answer = t, () => { });
+            StreamSuit(receiver, () => answer != null, 40, 0.05f);
+            Assert.NotNull(answer);
+            Assert.Contains(sender.OldSuitRequests, r => r is FrameRateSetRequest && r.Succeeded());
+            Player.Reset();
+        }
     }
 }
