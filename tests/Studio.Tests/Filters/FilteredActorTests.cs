@@ -1,5 +1,7 @@
 using System.Linq;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
+using NorreNix;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -31,6 +33,31 @@ namespace Studio.Tests.Filters
                 Assert.Equal(new Vector3(1f, 0.9f, 2f), rig.hips.position);
                 Player.Tick(0.02f);
             }
+        }
+
+        // Destroys the actor's filters while the studio engine is there, so they leave the take's
+        // static load events (destroyed after the engine, they would stay on them).
+        static void Quit(PlaybackRig rig)
+        {
+            UnityEngine.Object.DestroyImmediate(rig.filtered.gameObject);
+            Player.Quit();
+        }
+
+        // A take starts the catalogue's filters that are always on for playback when it loads,
+        // and not the ones always on live (the studio engine hooks the actor to the take's load).
+        [Fact]
+        public void LoadingATakeStartsTheAlwaysOnPlaybackFilters()
+        {
+            string take = PlaybackRig.RecordTake(20, (frame, k) => { });
+            new GameObject("Engine").AddComponent<StudioEngine>();
+            var rig = PlaybackRig.Load(take, typeof(DriftFilter), typeof(TreadmillFilter));
+            ((FiltersStaticList.FilterSetupInfo)rig.manager.FilterStructs[0].Setup).alwaysOnPlayback = true;
+            ((FiltersStaticList.FilterSetupInfo)rig.manager.FilterStructs[1].Setup).alwaysOnLive = true;
+
+            Assert.True(RawPlayback.LoadPlayback(StudioSerializer.ReadRecording(take)));
+            Player.RunFrames(2);
+            Assert.IsType<DriftFilter>(rig.filtered.CurrentFilters.Single());
+            Quit(rig);
         }
     }
 }

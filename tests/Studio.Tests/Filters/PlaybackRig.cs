@@ -81,6 +81,7 @@ namespace Studio.Tests.Filters
             defaults.defaultLiveFilters = catalogue;
             var metaFiles = ScriptableObject.CreateInstance<StoreRecMetaFile>();
             metaFiles.persistor = ScriptableObject.CreateInstance<SourcePersistorMetaFileBinary>();
+            metaFiles.filterSetup = catalogue;
             var services = new GameObject("Services");
             services.SetActive(false);
             Wire(services.AddComponent<StoreWarehouse>(), "stores", new SourceStore[] { defaults, metaFiles });

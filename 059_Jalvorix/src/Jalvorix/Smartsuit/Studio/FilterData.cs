@@ -26,7 +26,7 @@ namespace Jalvorix.Smartsuit.Studio
         public bool Hidden => Setup.Hidden;
         public bool HiddenLive => Setup.HiddenLive;
         public bool AlwaysOnLive => Setup.AlwaysOnLive;
-        public bool AlwaysOnPlayback => Setup.AlwaysOnLive;
+        public bool AlwaysOnPlayback => Setup.AlwaysOnPlayback;
         public bool Persisted => Setup.Persisted;
         public bool Requires8G => Setup.Requires8G;
 
