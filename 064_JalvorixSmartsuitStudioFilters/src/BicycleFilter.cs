@@ -138,18 +138,18 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 if (normalizedTime == 0.0f) ClearKeys(0f, 0f);
                 // Keys are written only once every preproessStep of normalized time, so 0.025
                 // gives about 40 keys per pass.
-                if (!(normalizedTime >= nextStep)) return;
+                if (!(NormalizedTime >= nextStep)) return;
                 // Flips between 0 and 1 so that neighbouring keys alternate and form a square
                 // wave.
                 if (val == 1) val = 0;
                 else val = 1;
-                Weight(normalizedTime, val);
+                Weight(NormalizedTime, val);
                 nextStep += preproessStep;
                 NotifyChange();
             }
             else
             {
-                var weight = Weight(normalizedTime);
+                var weight = Weight(NormalizedTime);
 
                 // The offset of the target joint from pos is subtracted from the hips, so at
                 // weight 1 the target lands on pos.

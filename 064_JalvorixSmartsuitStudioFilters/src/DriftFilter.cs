@@ -206,7 +206,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			if (Preprocessing)
 			{
 				Vector3 vector3 = hips.transform.position;
-				float single = base.Weight(normalizedTime, 0);
+				float single = base.Weight(NormalizedTime, 0);
 				hipCache[currentFrame] = new Vector4(vector3.x, vector3.y, vector3.z, single);
 			}
 		}

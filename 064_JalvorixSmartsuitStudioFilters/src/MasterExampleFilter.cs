@@ -37,11 +37,11 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             Vector3 originalHipsPosition = FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.Hips).transform.position;
             // This filter's own curve sets how strongly the hips are pulled; the other two
             // filters' curves pick which foot is planted.
-            var rootPositioningWeight = Weight(normalizedTime, 0);
+            var rootPositioningWeight = Weight(NormalizedTime, 0);
             
             //Index of the parameter
-            var leftWeight = FilterAt(LeftIndex).Weight(normalizedTime, 0);
-            var rightWeight = FilterAt(RightIndex).Weight(normalizedTime, 0);
+            var leftWeight = FilterAt(LeftIndex).Weight(NormalizedTime, 0);
+            var rightWeight = FilterAt(RightIndex).Weight(NormalizedTime, 0);
             
             var leftOffset = FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.LeftFoot).position - leftPosition;
             var rightOffset = FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.RightFoot).position - rightPosition;

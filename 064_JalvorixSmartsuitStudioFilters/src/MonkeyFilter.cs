@@ -77,7 +77,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         private int lastframegot;
         protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame) 
         {
-            float weight = Weight(normalizedTime);
+            float weight = Weight(NormalizedTime);
             // Once baked, replay reads the cached hip position for the frame and skips the rig
             // simulation; currentFrame must stay below the cached frame count.
             if (!Preprocessing && baked)

@@ -95,8 +95,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				float num = ((!(boneTransform.position.y < boneTransform2.position.y)) ? 0f : 1f);
 				if (previousWeight != num)
 				{
-					base.Weight(normalizedTime - 0.01f, previousWeight, 0);
-					base.Weight(normalizedTime, num, 0);
+					base.Weight(NormalizedTime - 0.01f, previousWeight, 0);
+					base.Weight(NormalizedTime, num, 0);
 					base.NotifyChange();
 				}
 				previousWeight = num;
@@ -109,8 +109,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				float num2 = ((!(boneTransform3.position.y > boneTransform4.position.y)) ? 0f : 1f);
 				if (previousWeight != num2)
 				{
-					base.Weight(normalizedTime - 0.01f, previousWeight, 0);
-					base.Weight(normalizedTime, num2, 0);
+					base.Weight(NormalizedTime - 0.01f, previousWeight, 0);
+					base.Weight(NormalizedTime, num2, 0);
 					base.NotifyChange();
 				}
 				previousWeight = num2;

@@ -93,7 +93,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			else if (processed)
 			{
-				float num = base.Weight(normalizedTime, 0);
+				float num = base.Weight(NormalizedTime, 0);
 				Vector3 vector = sample(currentFrame, (int)((float)smoothFrames * num));
 				Debug.DrawLine(prevhip, hips.transform.position, Color.blue, 3f);
 				Debug.DrawLine(prevsmooth, vector, Color.cyan, 3f);

@@ -51,7 +51,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Jalvorix.Smartsuit.Frame frame)
 		{
-			float num = normalizedTime * base.Duration;
+			float num = NormalizedTime * base.Duration;
 			if (!hips)
 			{
 				hips = ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.Hips);
@@ -59,7 +59,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			CheckSpring();
 			Vector3 position = hips.position;
 			((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.CenterOfGravity();
-			float num2 = base.Weight(normalizedTime, 0);
+			float num2 = base.Weight(NormalizedTime, 0);
 			Vector3 vector = position;
 			if (normalizedTime == 0f)
 			{

@@ -51,6 +51,23 @@ namespace Studio.Tests.Filters
             Player.Quit();
         }
 
+        // The smooth filter's weight curve spans the take: on a 2 s take, a weight edited to 0
+        // at 0.8 s leaves the frame there as recorded.
+        [Fact]
+        public void SmoothWeightEditedToZeroLeavesThatFrameOfALongTakeUnsmoothed()
+        {
+            string take = PlaybackRig.RecordTake(200, (frame, k) => frame.sensors[0].magnetometer = new Vector3(k % 2 == 0 ? 0.2f : -0.2f, 0, -1));
+            var rig = PlaybackRig.Load(take, typeof(SmoothFilter));
+            var smooth = rig.Filter<SmoothFilter>();
+            rig.Preprocess(smooth);
+            smooth.Weight(0.8f / RawPlayback.currentRecording.Duration, 0f);
+
+            RawPlayback.GoToS(0.8f);
+            Player.Tick(0.01f);
+            Assert.Equal(0.2f, Mathf.Abs(rig.actor.Bone(HumanBodyBones.Hips).position.x), 3);
+            Player.Quit();
+        }
+
         // The drift filter learns the hip path of the take when it starts; moving the path's end
         // point then bends the path towards it, from nothing at the start to all at the end.
         [Fact]
