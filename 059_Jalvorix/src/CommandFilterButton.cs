@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Jalvorix.Smartsuit.Studio.Filters;
 
 /// <summary>
-/// Switches a filter's field values and curves between two given snapshots. Do changes nothing, so
-/// the change must already be applied when the command is executed.
+/// Switches a filter's field values and curves between two given snapshots. Do applies the after
+/// snapshot as Redo does.
 /// </summary>
 public class CommandFilterButton : CommandAbstract
 {
@@ -27,6 +27,7 @@ public class CommandFilterButton : CommandAbstract
 
     protected override void DoInternal()
     {
+        RedoInternal();
     }
 
     protected override void RedoInternal()

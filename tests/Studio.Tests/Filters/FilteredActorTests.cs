@@ -59,5 +59,35 @@ namespace Studio.Tests.Filters
             Assert.IsType<DriftFilter>(rig.filtered.CurrentFilters.Single());
             Quit(rig);
         }
+
+        // Copy Keys and Paste Keys, the buttons of two filters' panels, carry one weight curve
+        // onto the other filter: the paste is saved in the take's meta file and the filter is to
+        // be preprocessed again.
+        [Fact]
+        public void PastedKeysAreSavedInTheMetaFileAndMarkTheFilterDirty()
+        {
+            string take = PlaybackRig.RecordTake(20, (frame, k) => { });
+            new GameObject("Engine").AddComponent<StudioEngine>();
+            var rig = PlaybackRig.Load(take, typeof(SmoothFilter), typeof(SpringFilter));
+            var smooth = rig.Filter<SmoothFilter>();
+            var spring = rig.Filter<SpringFilter>();
+            rig.filtered.PreprocessAllFilters();
+            rig.WaitPreprocessing();
+            Assert.False(smooth.Dirty);
+            spring.Weight(0.5f, 0f);
+            void Press(Filter filter, string title)
+            {
+                var button = new GameObject(title).AddComponent<FilterFieldButton>();
+                button.Init(filter, filter.Methods.Single(m => m.Title == title));
+                button.Execute();
+            }
+
+            Press(spring, "Copy Keys");
+            Press(smooth, "Paste Keys");
+            Assert.True(smooth.Dirty);
+            var saved = StoreWarehouse.Get<StoreRecMetaFile>().persistor.Load(RawPlayback.currentRecording.MetafilePath);
+            Assert.Contains(new BezierFrame { time = 0.5f, value = 0f }, saved.filters.OfType<SmoothFilter>().Single().curves[0].keys);
+            Quit(rig);
+        }
     }
 }
