@@ -13,7 +13,8 @@ namespace Studio.Tests
     /// <summary>
     /// The REST remote control as the program joins it: RemoteControl starts the Nancy host with
     /// StudioRestBootstrapper, whose container hands the recorder, MainThread and the API key to
-    /// StudioRestAPIv1. The port variable points the host at a free port on this machine.
+    /// StudioRestAPIv1. The port variable points the host at a free port on this machine; requests
+    /// go to its address, 127.0.0.1, not to the name localhost the host is started with.
     /// </summary>
     [Collection("Player")]
     public class RemoteControlTests : IDisposable
@@ -98,7 +99,7 @@ namespace Studio.Tests
 
         (HttpStatusCode, string, HttpResponseMessage) Send(HttpMethod method, string path, string content = null)
         {
-            var request = new HttpRequestMessage(method, "http://localhost:" + port + path);
+            var request = new HttpRequestMessage(method, "http://127.0.0.1:" + port + path);
             if (content != null)
                 request.Content = new StringContent(content);
             var reply = http.Send(request);

@@ -49,7 +49,8 @@ namespace Nancy.Hosting.Self
             var newListener = new HttpListener();
             foreach (var uri in baseUris)
             {
-                var prefix = uri.ToString();
+                // As Nancy's self host, a localhost URI listens on every host name.
+                var prefix = uri.ToString().Replace("://localhost", "://+");
                 newListener.Prefixes.Add(prefix.EndsWith("/") ? prefix : prefix + "/");
             }
             newListener.Start();
