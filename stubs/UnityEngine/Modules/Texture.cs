@@ -1,7 +1,6 @@
 // Stand-in for Unity's textures, sprites and webcam capture: pixels live in a plain Color32 array; nothing is uploaded or captured (no webcams).
 using System;
 using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -20,7 +19,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color32[] _pixels;
-        byte[] _encoded;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
@@ -98,7 +96,7 @@ namespace UnityEngine
         {
         }
 
-        // Keeps the bytes and takes the size from a PNG or JPEG header; the pixels are not decoded.
+        // Takes the size from a PNG or JPEG header; the pixels are not decoded.
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24)
@@ -132,77 +130,24 @@ namespace UnityEngine
                 return false;
             }
             Reinitialize(w, h);
-            _encoded = data;
             return true;
         }
 
-        // The stand-in has no JPEG encoder: it gives the loaded bytes back, else a PNG, which LoadImage reads too.
+        // Encodes the pixels, top row first, as a JPEG at the given quality (StbImageWriteSharp).
         public byte[] EncodeToJPG(int quality = 75)
         {
-            return _encoded ?? Png();
-        }
-
-        byte[] Png()
-        {
-            var raw = new MemoryStream();
-            for (int y = height - 1; y >= 0; y--)
+            var rgba = new byte[_pixels.Length * 4];
+            for (int i = 0; i < _pixels.Length; i++)
             {
-                raw.WriteByte(0);
-                for (int x = 0; x < width; x++)
-                {
-                    var p = _pixels[y * width + x];
-                    raw.Write(new[] { p.r, p.g, p.b, p.a }, 0, 4);
-                }
+                var p = _pixels[(height - 1 - i / width) * width + i % width];
+                rgba[i * 4] = p.r;
+                rgba[i * 4 + 1] = p.g;
+                rgba[i * 4 + 2] = p.b;
+                rgba[i * 4 + 3] = p.a;
             }
-            var z = new MemoryStream();
-            using (var zs = new ZLibStream(z, CompressionLevel.Fastest, true))
-            {
-                raw.Position = 0;
-                raw.CopyTo(zs);
-            }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-            var ihdr = new byte[13];
-            BigEndian(ihdr, 0, width);
-            BigEndian(ihdr, 4, height);
-            ihdr[8] = 8;
-            ihdr[9] = 6;
-            Chunk(png, "IHDR", ihdr);
-            Chunk(png, "IDAT", z.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void BigEndian(byte[] b, int at, int v)
-        {
-            b[at] = (byte)(v >> 24);
-            b[at + 1] = (byte)(v >> 16);
-            b[at + 2] = (byte)(v >> 8);
-            b[at + 3] = (byte)v;
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            var head = new byte[8];
-            BigEndian(head, 0, data.Length);
-            for (int i = 0; i < 4; i++)
-            {
-                head[4 + i] = (byte)type[i];
-            }
-            s.Write(head, 0, 8);
-            s.Write(data, 0, data.Length);
-            uint crc = 0xFFFFFFFF;
-            for (int i = 4; i < 8 + data.Length; i++)
-            {
-                crc ^= i < 8 ? head[i] : data[i - 8];
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-                }
-            }
-            var tail = new byte[4];
-            BigEndian(tail, 0, (int)~crc);
-            s.Write(tail, 0, 4);
+            var jpg = new MemoryStream();
+            new StbImageWriteSharp.ImageWriter().WriteJpg(rgba, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, jpg, quality);
+            return jpg.ToArray();
         }
     }
 

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using Jalvorix.Smartsuit.Studio;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.Video;
+using Xunit;
+
+namespace Studio.Tests.Recording
+{
+    [Collection("Player")]
+    public class VideoReferenceTests
+    {
+        // The video reference as the studio scene wires it, beside a live suit and its recorder.
+        // The test is the webcam: a live camera joins the camera list, and the user picks it with
+        // no audio channel.
+        static (RecordTakeTests.Live, VideoReferenceManager) VideoScene(string root)
+        {
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            new GameObject("Engine").AddComponent<StudioEngine>();
+            var go = new GameObject("VideoReference");
+            go.SetActive(false);
+            var manager = go.AddComponent<VideoReferenceManager>();
+            Scene.FillAssets(manager);
+            manager.FPS.Value = 30;
+            Scene.Wire(manager._store, "VideoData", manager._video);
+            Scene.Wire(manager._store, "AudioData", manager._audio);
+            Scene.Wire(manager._store, "FPS", manager.FPS);
+            Scene.FillAssets(manager._store);
+            manager.audioSourcePlayback = go.AddComponent<AudioSource>();
+            manager.audioSourceRecording = go.AddComponent<AudioSource>();
+            manager.videoPlayer = go.AddComponent<VideoPlayer>();
+            go.SetActive(true);
+            var live = RecordTakeTests.LiveScene(root);
+            Player.RunFrames(1);
+
+            var camera = new LiveCamera { name = "Webcam", isLive = true };
+            manager._cameras.Add(camera);
+            MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_AUDIO_CHANNEL, manager._audioChannels.Data.First(c => c.isDummy));
+            MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_VIDEO_CAMERA, camera);
+            live.Send(120);
+            return (live, manager);
+        }
+
+        // While a take records, each webcam frame is written to the cache as a JPEG that ffmpeg
+        // and LoadImage read, at the camera's size.
+        [Fact]
+        public void TakeWritesWebcamFramesAsJpegs()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-video-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(root);
+            var (live, _) = VideoScene(root);
+
+            live.Recorder.StartCapture();
+            live.Send(20);
+            var frame = File.ReadAllBytes(Directory.GetFiles(Path.Combine(Application.temporaryCachePath, "RecordingCash"), "*_Frame.jpg").First());
+            live.Recorder.StopCapture();
+
+            Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF }, frame.Take(3));
+            var read = new Texture2D(1, 1);
+            Assert.True(read.LoadImage(frame));
+            Assert.Equal((16, 16), (read.width, read.height));
+            Player.Quit();
+        }
+
+    }
+}
