@@ -70,13 +70,14 @@ namespace FFmpeg
                     }
                     process.WaitForExit();
                     var text = log.ToString();
-                    if (process.ExitCode == 0)
+                    var code = process.ExitCode;
+                    if (code == 0)
                     {
                         FFmpegCallbacks.Post(() => handler.OnSuccess(text));
                     }
                     else
                     {
-                        FFmpegCallbacks.Post(() => handler.OnFailure("ffmpeg exited with code " + process.ExitCode + "\n" + text));
+                        FFmpegCallbacks.Post(() => handler.OnFailure("ffmpeg exited with code " + code + "\n" + text));
                     }
                 }
             }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -65,5 +67,47 @@ namespace Studio.Tests.Recording
             Player.Quit();
         }
 
+        // When ffmpeg fails to encode the take's video, its failure reaches the video reference
+        // store, which logs it, before the store finishes.
+        [Fact]
+        public void FailedVideoEncodingReachesTheStore()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-video-" + Path.GetRandomFileName());
+            // An ffmpeg on this machine that refuses every input.
+            var ffmpeg = Path.Combine(root, "bin", "ffmpeg");
+            Directory.CreateDirectory(Path.GetDirectoryName(ffmpeg));
+            File.WriteAllText(ffmpeg, "#!/bin/sh\necho 'No JPEG data found' >&2\nexit 1\n");
+            File.SetUnixFileMode(ffmpeg, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(ffmpeg) + Path.PathSeparator + path);
+            var failures = new List<string>();
+            Application.LogCallback log = (text, stack, type) =>
+            {
+                if (text.StartsWith("FFmpegHandler.Failure"))
+                    failures.Add(text);
+            };
+            Application.logMessageReceived += log;
+            try
+            {
+                var (live, manager) = VideoScene(root);
+                live.Recorder.StartCapture();
+                live.Send(20);
+                live.Recorder.StopCapture();
+                var storing = (BoolReference)Scene.Get(manager._store, "storingVideo");
+                for (int i = 0; i < 500 && storing.Value; i++)
+                {
+                    Thread.Sleep(10);
+                    Player.Tick(0.01f);
+                }
+                Assert.False(storing.Value);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+            Assert.StartsWith("FFmpegHandler.Failure: ffmpeg exited with code 1\nNo JPEG data found", Assert.Single(failures));
+            Player.Quit();
+        }
     }
 }
