@@ -210,7 +210,7 @@ namespace UnityEngine.StandIn
 
         static object CloneValue(object v, Dictionary<object, object> map, int depth)
         {
-            if (v == null || v is string || v.GetType().IsValueType)
+            if (v == null || v is string || v.GetType().IsValueType && (Serializer.IsSystemType(v.GetType()) || !v.GetType().IsDefined(typeof(SerializableAttribute), false)))
                 return v;
             if (v is Object o)
                 return map.TryGetValue(o, out var mapped) ? mapped : o;
@@ -231,12 +231,12 @@ namespace UnityEngine.StandIn
                     list.Add(CloneValue(item, map, depth + 1));
                 return list;
             }
-            if (Serializer.IsSerializableClass(t) || v is UnityEventBase)
+            if (Serializer.IsSerializableClass(t) || v is UnityEventBase || t.IsValueType)
             {
                 object copy;
                 try
                 {
-                    copy = Activator.CreateInstance(t, true);
+                    copy = t.IsValueType ? MemberwiseCloneOf(v) : Activator.CreateInstance(t, true);
                 }
                 catch (Exception)
                 {

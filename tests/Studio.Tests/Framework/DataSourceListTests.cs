@@ -1,8 +1,11 @@
 using System.Linq;
 using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.ActivityBar.ControlPanel;
+using Studio.Scripts.ActivityBar.ControlPanel.Selection;
 using Studio.Scripts.CommandRegistry.Shared;
 using Studio.Scripts.CommandRegistry.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.StandIn;
 using Xunit;
 using static Studio.Tests.Scene;
@@ -75,6 +78,43 @@ namespace Studio.Tests.Framework
             logs.Insert(0, new StringValuable { value = "a" });
             Player.Tick(0.02f);
             Assert.Equal(new[] { "Entry:a", "Entry:b", "Entry:c" }, Names(container));
+        }
+
+        // The control panel's suit tabs: each tab is a clone of the tab prefab, whose UI struct
+        // names the prefab's own background; selecting a tab colours that clone's background.
+        [Fact]
+        public void SelectedSuitTabColoursItsOwnBackground()
+        {
+            Player.Reset();
+            var panel = new GameObject("Control panel");
+            panel.SetActive(false);
+            panel.AddComponent<DiagnosticProfileSelection>();
+            var profiles = ScriptableObject.CreateInstance<DiagnosticsProfileDataSource>();
+            FillAssets(profiles);
+            Wire(panel.AddComponent<DiagnosticsProfileSourceProvider>(), "diagnosticsProfileDataSource", profiles);
+            var template = new GameObject("Suit tab");
+            template.SetActive(false);
+            var tab = template.AddComponent<SuitTabsEntry>();
+            Wire(tab, "_ui", new SuitTabsEntry.UI { background = template.AddComponent<Image>(), normalBaseColor = Color.gray, selectedBaseColor = Color.green });
+            var listObject = new GameObject("Suit tabs");
+            listObject.transform.SetParent(panel.transform);
+            var list = listObject.AddComponent<SuitTabsList>();
+            Wire(list, "_container", listObject.transform);
+            Wire(list, "_prefab", tab);
+            panel.SetActive(true);
+            Player.Tick(0.02f);
+            profiles.Add(new DiagnosticsProfile());
+            profiles.Add(new DiagnosticsProfile());
+            Player.Tick(0.02f); // the tabs are cloned
+            Player.Tick(0.02f); // and started
+
+            var tabs = listObject.GetComponentsInChildren<SuitTabsEntry>();
+            Assert.Equal(2, tabs.Length);
+            tabs[1].Select();
+            Player.Tick(0.02f);
+            Assert.Equal(Color.gray, tabs[0].GetComponent<Image>().color);
+            Assert.Equal(Color.green, tabs[1].GetComponent<Image>().color);
+            Assert.Equal(Color.white, template.GetComponent<Image>().color);
         }
     }
 }
