@@ -82,6 +82,7 @@ namespace UnityEngine.StandIn
             context.Run();
             Invokes.Run();
             CallAll("LateUpdate");
+            CallAll("OnGUI"); // once, as the repaint; GUI draws nothing
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             ProcessDestroys();
         }
