@@ -186,6 +186,49 @@ namespace Studio.Tests.Recording
             Assert.Equal(row.fullpath, row.selectedFile.Value);
             Player.Quit();
         }
+        // Deleting a take row and confirming in the prompt moves the take and its meta file from
+        // the project into the desktop's trash and removes the row; the other take stays.
+        [Fact]
+        public void DeletedTakeGoesWithItsMetaIntoTheTrash()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-delete-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(folder);
+            foreach (var file in new[] { "take-1.srec", "take-1.srec.meta", "take-2.srec" })
+                File.WriteAllText(Path.Combine(folder, file), file);
+            Application.DataFolder = Path.Combine(root, "data");
+            using var trash = new Trash();
+            Player.Reset();
+            Input.ResetInputAxes();
+            var prompt = new GameObject("Prompt", typeof(RectTransform));
+            prompt.SetActive(false);
+            var confirm = prompt.AddComponent<Prompt>();
+            confirm.txt = prompt.AddComponent<Text>();
+            confirm.acceptText = confirm.rejectText = new GameObject("Label").AddComponent<Text>();
+            confirm.acceptButton = confirm.rejectButton = confirm.okButton = new GameObject("Button");
+            prompt.SetActive(true);
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            var explorer = Explorer(scene);
+            // Rows sit in the scroll view's content, under its viewport, as in the scene.
+            var viewport = new GameObject("Viewport", typeof(RectTransform));
+            viewport.transform.SetParent(explorer.scroller.transform);
+            explorer.content.SetParent(viewport.transform);
+            Player.RunFrames(1);
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+
+            ExplorerRow.GetRow(Path.Combine(folder, "take-1.srec")).Delete();
+            Assert.Equal("Are you sure you want to delete this file?", confirm.txt.text);
+            confirm.OnAccept();
+            Player.RunFrames(1);
+
+            Assert.Equal(new[] { "take-2.srec" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+            Assert.Null(ExplorerRow.GetRow(Path.Combine(folder, "take-1.srec")));
+            Assert.Equal(new[] { Path.Combine(folder, "take-1.srec"), Path.Combine(folder, "take-1.srec.meta") }, trash.Paths());
+            Player.Quit();
+        }
         // Duplicating a take row writes a new take beside it holding its first suit twice (as
         // CP1 and CP2), which reads back with the same frames under those names, and adds the new take's row.
         [Fact]

@@ -98,5 +98,26 @@ namespace Studio.Tests.Suit
             Assert.Equal("Anna", Assert.Single(store.profiles.Data).name);
             Assert.Equal(new[] { "Anna.ssprof" }, ProfileScene.Files());
         }
+
+        // Deleting a profile from the profile list moves its .ssprof into the desktop's trash; the
+        // other profile and its file stay, and a restart no longer reads the deleted one.
+        [Fact]
+        public void DeletedProfileFileGoesIntoTheTrash()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            using var trash = new Trash();
+            var store = ProfileScene.Start();
+            store.Add(new BodyModel { name = "Anna" });
+            store.Add(new BodyModel { name = "Bo" });
+            var list = ProfileScene.List();
+            list.ToggleProfileOptions();
+            Player.RunFrames(1);
+
+            list.container.GetComponentsInChildren<ProfileOption>().Single(r => r.nameTxt.text == "Anna").Delete();
+
+            Assert.Equal(new[] { "Bo.ssprof" }, ProfileScene.Files());
+            Assert.Equal(new[] { Path.Combine(Application.persistentDataPath, "profiles", "Anna.ssprof") }, trash.Paths());
+            Assert.Equal("Bo", Assert.Single(ProfileScene.Start().profiles.Data).name);
+        }
     }
 }
