@@ -188,6 +188,41 @@ namespace Studio.Tests.Filters
             }
         }
 
+        [Fact]
+        public void FbxExportWritesTheActorsBonesAndTheirCurves()
+        {
+            CloneExportOptions.format = CloneExporter.FBXFileFormat.ASCII;
+            var (dir, _, _, _) = ExportTake(CloneActor.ExportType.ET_FBX);
+            CloneExportOptions.format = CloneExporter.FBXFileFormat.Binary;
+
+            string fbx = File.ReadAllText(Directory.GetFiles(dir, "*.fbx").Single());
+            Directory.Delete(dir, true);
+            foreach (var bone in new[] { "Hips", "LeftThigh", "LeftShin", "LeftFoot" })
+            {
+                Assert.Contains("\"Model::" + bone + "\"", fbx);
+            }
+            // The knee's curve: the T-pose key, then 10 degrees more each frame after the first.
+            Assert.Contains("AnimationCurve:", fbx);
+            Assert.Matches(@"KeyValueFloat: \*5 \{\s*a: -?0,10,20,30,40\s", fbx);
+        }
+
+        [Fact]
+        public void BvhExportWritesTheHipsHierarchyAndEveryFrame()
+        {
+            var (dir, _, positions, _) = ExportTake(CloneActor.ExportType.ET_BVH);
+
+            string[] lines = File.ReadAllLines(Directory.GetFiles(dir, "*.bvh").Single());
+            Directory.Delete(dir, true);
+            Assert.Equal(new[] { "HIERARCHY", "ROOT Hips" }, lines.Take(2));
+            int motion = System.Array.IndexOf(lines, "MOTION");
+            // The T-pose key, then one key a frame after the first.
+            Assert.Equal("Frames: " + positions.Length, lines[motion + 1]);
+            Assert.Equal(positions.Length, lines.Length - motion - 3);
+            // The hips' position, in centimetres, leads the last frame.
+            var hips = lines[^1].Split(' ').Take(3).Select(float.Parse).ToArray();
+            Assert.Equal(new[] { 0f, 100f, 80f }, hips.Select(v => (float)System.Math.Round(v, 3)));
+        }
+
         // Reads back what a C3D reader needs: the point labels and the float frames.
         static (string[] labels, Vector3[][] frames) ReadC3d(byte[] bytes)
         {
