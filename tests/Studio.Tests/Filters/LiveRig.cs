@@ -14,8 +14,9 @@ using static Studio.Tests.Scene;
 
 namespace Studio.Tests.Filters
 {
-    // A live scene as the studio builds it: the services, one paired suit actor with hips, spine
-    // and upper arms, and the given filters of the live catalogue always on.
+    // A live scene as the studio builds it: the services, one paired suit actor (hips, spine and
+    // upper arms placed, the other bones at its root), and the given filters of the live
+    // catalogue always on.
     class LiveRig
     {
         public SmartsuitStudioReceiver receiver;
@@ -80,6 +81,20 @@ namespace Studio.Tests.Filters
                 t.localPosition = new Vector3(x, 0.3f, 0);
                 human.Add(new HumanBone { humanName = arm, boneName = arm });
             }
+            // The rest of the humanoid (feet with their colliders), and the hands' poser, as the actor's
+            // model has them.
+            for (var bone = HumanBodyBones.Hips; bone < HumanBodyBones.LastBone; bone++)
+            {
+                if (human.Exists(h => h.humanName == bone.ToString())) continue;
+                var t = new GameObject(bone.ToString()).transform;
+                t.SetParent(actorGo.transform, false);
+                if (bone == HumanBodyBones.LeftFoot || bone == HumanBodyBones.RightFoot)
+                    t.gameObject.AddComponent<CapsuleCollider>();
+                human.Add(new HumanBone { humanName = bone.ToString(), boneName = bone.ToString() });
+            }
+            var hands = actorGo.AddComponent<Hands>();
+            hands.LeftHand = actorGo.transform.Find("LeftHand");
+            hands.RightHand = actorGo.transform.Find("RightHand");
             var animator = actorGo.AddComponent<Animator>();
             animator.avatar = AvatarBuilder.BuildHumanAvatar(actorGo, new HumanDescription { human = human.ToArray() });
             rig.filtered = actorGo.AddComponent<FilteredActor>();
@@ -97,10 +112,17 @@ namespace Studio.Tests.Filters
         public T Filter<T>() where T : Filter => filtered.CurrentFilters.OfType<T>().Single();
 
         // Frame k of the suit as it arrives on the network, 10 ms after frame k - 1 (100 fps): its
-        // hips sensor, raw or from the body model.
-        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation, bool bodyModel = true)
+        // hips sensor, raw or from the body model, then still sensors (1 g down) at the addresses given.
+        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation, bool bodyModel = true, params byte[] addresses)
         {
-            var frame = new Frame(actor.HubID, IPAddress.Loopback, 1, false, false, false, bodyModel, false, 0, new SuitDataState());
+            var frame = new Frame(actor.HubID, IPAddress.Loopback, 1 + addresses.Length, false, false, false, bodyModel, false, 0, new SuitDataState());
+            for (int s = 1; s < frame.Size; s++)
+            {
+                frame.sensors[s].addr = addresses[s - 1];
+                frame.sensors[s].quaternion = Quaternion.identity;
+                frame.sensors[s].acceleration = new Vector3(0, 0, -1);
+                frame.sensors[s].microseconds = (uint)(1000000 + k * 10000);
+            }
             // A hips sensor at 160 or above tells the studio the suit runs its body model.
             frame.sensors[0].addr = (byte)(bodyModel ? 160 : 0);
             frame.sensors[0].quaternion = hipsRotation;
