@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using Jalvorix;
+using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using UnityEngine;
@@ -38,24 +40,58 @@ namespace Studio.Tests.Filters
             return errors;
         }
 
-        // The gait filter of a live suit detects each foot's phase from its sensor on every frame
-        // (the detector keeps a still foot's phase): both feet stand, so both read as locked.
+        // The gait filter of a live suit follows each foot's phase from its sensor: the left foot
+        // stands, swings (4 rad/s) for 30 frames, lands (its acceleration jumps by 2 g in one frame)
+        // and stands again; it is locked except while it swings (its first moving frame is the
+        // pre-swing). The right foot stands throughout, locked.
         [Fact]
-        public void LiveGaitFilterDetectsThePhaseOfBothFeetOnEveryFrame()
+        public void LiveGaitFilterUnlocksTheSwingingFootUntilItLands()
         {
             var rig = LiveRig.Start("Ann", typeof(Locomotion2Filter), typeof(GaitFilter));
+            var gait = rig.Filter<GaitFilter>();
+            var down = new Vector3(0, 0, -1);
+            var left = "";
+            int k = 0;
+            void Frames(int count, Vector3 acc, Vector3 gyro)
+            {
+                for (int end = k + count; k < end; k++)
+                {
+                    SendLeftFoot(rig, k, acc, gyro);
+                    Player.Tick(0.01f);
+                    left += gait.GetFootLock(0) ? "L" : "-";
+                    Assert.True(gait.GetFootLock(1));
+                }
+            }
             var errors = Errors(() =>
             {
-                for (int k = 0; k < 10; k++)
-                {
-                    rig.Send(k, new Vector3(0, 0, -1), Quaternion.identity, true, Suit);
-                    Player.Tick(0.01f);
-                }
+                Frames(10, down, Vector3.zero);
+                Frames(30, down, new Vector3(4, 0, 0));
+                Frames(1, 3 * down, Vector3.zero);
+                Frames(10, down, Vector3.zero);
             });
             Assert.Empty(errors);
-            var gait = rig.Filter<GaitFilter>();
-            Assert.True(gait.GetFootLock(0));
-            Assert.Equal(1f, gait.RightFootLocked(9));
+            Assert.Equal(new string('L', 11) + new string('-', 29) + new string('L', 11), left);
+        }
+
+        // Frame k of a still whole suit (1 g down, no turn) in the order the gait filter reads it,
+        // the left foot at slot 3 and the right foot at slot 8, but for the left foot's acceleration
+        // (g) and gyro (rad/s).
+        static void SendLeftFoot(LiveRig rig, int k, Vector3 acc, Vector3 gyro)
+        {
+            byte[] suit = { 1, 2, 3, 34, 35, 129, 130, 131, 98, 99 };
+            var frame = new Frame(rig.actor.HubID, IPAddress.Loopback, 1 + suit.Length, false, false, false, true, false, 0, new SuitDataState());
+            for (int s = 0; s < frame.Size; s++)
+            {
+                frame.sensors[s].quaternion = Quaternion.identity;
+                frame.sensors[s].microseconds = (uint)(1000000 + k * 10000);
+                if (s == 0) continue;
+                frame.sensors[s].addr = suit[s - 1];
+                frame.sensors[s].acceleration = suit[s - 1] == 3 ? acc : new Vector3(0, 0, -1);
+                frame.sensors[s].gyro = suit[s - 1] == 3 ? gyro : Vector3.zero;
+            }
+            frame.sensors[0].addr = 160;
+            frame.sensors[0].magnetometer = new Vector3(0, 0, -1);
+            rig.receiver.OnDataReceived(Actor2HubFrame.PackFrame(frame), new IPEndPoint(IPAddress.Loopback, 0));
         }
 
         // Axis estimation on a live suit: a T-pose starts 150 frames of zero measurements, U starts
