@@ -58,21 +58,44 @@ namespace Studio.Tests.Filters
             Assert.Equal(1f, gait.RightFootLocked(9));
         }
 
-        // Axis estimation on a live suit: a T-pose starts 150 frames of zero measurements, U starts
-        // the left leg, whose axes are estimated from 500 frames of all data (the still suit has no
-        // moving samples to select), and T sends its rotation (the identity, from the estimator's
-        // start values) as the Kalman initialization.
+        // Axis estimation on a live suit with the default selective data. The left thigh and shin
+        // sensors are mounted with the knee axis a few degrees off the thigh sensor's +z and the shin
+        // sensor's +x: a T-pose gives 150 frames of rest readings, U starts the left leg while the
+        // thigh turns in varying directions and the knee flexes (each sensor's gyro in its own frame),
+        // and T sends the rotation from the thigh sensor's frame to the shin sensor's.
         [Fact]
         public void LiveAxisEstimationSendsTheLeftLegRotationAsKalmanInitialization()
         {
             var rig = LiveRig.Start("Ann", typeof(CalibrationFilter), typeof(AxisEstimationFilter));
             var axes = rig.Filter<AxisEstimationFilter>();
+            var knee = Vector3.up;
+            var thigh = Quaternion.FromToRotation(Vector3.forward, knee) * Quaternion.AngleAxis(4, Vector3.right) * Quaternion.AngleAxis(30, Vector3.forward);
+            var shin = Quaternion.FromToRotation(Vector3.right, knee) * Quaternion.AngleAxis(3, Vector3.up) * Quaternion.AngleAxis(-50, Vector3.right);
             int k = 0;
-            void Frames(int count)
+            // Sends count frames, 10 ms apart, of the suit at rest (1 g down), the left thigh (1) and
+            // shin (2) in motion when moving.
+            void Frames(int count, bool moving)
             {
                 for (int end = k + count; k < end; k++)
                 {
-                    rig.Send(k, new Vector3(0, 0, -1), Quaternion.identity, true, Suit);
+                    var frame = new Jalvorix.Smartsuit.Frame(rig.actor.HubID, System.Net.IPAddress.Loopback, 1 + Suit.Length, false, false, false, true, false, 0, new Jalvorix.Smartsuit.SuitDataState());
+                    for (int s = 0; s < frame.Size; s++)
+                    {
+                        frame.sensors[s].addr = s == 0 ? (byte)160 : Suit[s - 1];
+                        frame.sensors[s].quaternion = Quaternion.identity;
+                        frame.sensors[s].acceleration = new Vector3(0, 0, -1);
+                        frame.sensors[s].microseconds = (uint)(1000000 + k * 10000);
+                    }
+                    frame.sensors[1].acceleration = Quaternion.Inverse(thigh) * new Vector3(0, 0, -1);
+                    frame.sensors[2].acceleration = Quaternion.Inverse(shin) * new Vector3(0, 0, -1);
+                    if (moving)
+                    {
+                        var thighRate = 2 * new Vector3(Mathf.Sin(0.05f * k), Mathf.Cos(0.03f * k), Mathf.Sin(0.02f * k + 1));
+                        float kneeAngle = 0.7f * (1 - Mathf.Cos(0.1f * k)), kneeRate = 7 * Mathf.Sin(0.1f * k);
+                        frame.sensors[1].gyro = Quaternion.Inverse(thigh) * thighRate;
+                        frame.sensors[2].gyro = Quaternion.Inverse(shin) * (Quaternion.AngleAxis(-kneeAngle * Mathf.Rad2Deg, knee) * thighRate + kneeRate * knee);
+                    }
+                    rig.receiver.OnDataReceived(Jalvorix.Smartsuit.Actor2HubFrame.PackFrame(frame), new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
                 }
             }
             void Press(KeyCode key)
@@ -83,22 +106,18 @@ namespace Studio.Tests.Filters
                 Player.Tick(0.02f);
             }
 
-            Frames(5);
+            Frames(5, false);
             rig.actor.DoCalibrationPose(CalibrationPose.Pose.T_POSE);
-            Frames(152);
+            Frames(152, false);
             Press(KeyCode.U);
-            // Selective data keeps only samples where both sensors move: a still suit gives none.
-            Frames(100);
-            Assert.False(axes.axisEstimationDone);
-            axes.useSelectiveData = false;
-            Frames(500);
+            Frames(150, true);
             Assert.True(axes.axisEstimationDone);
             Press(KeyCode.T);
-            Frames(1);
+            Frames(1, false);
 
             var sent = Assert.Single(rig.actor.kalmanInit.sensors);
             Assert.Equal((1u, 2u), (sent.sourceAddress, sent.targetAddress));
-            Assert.Equal((1f, 0f, 0f, 0f), (sent.w, sent.x, sent.y, sent.z));
+            Assert.InRange(Quaternion.Angle(new Quaternion(sent.x, sent.y, sent.z, sent.w), Quaternion.Inverse(shin) * thigh), 0, 5);
         }
     }
 }
