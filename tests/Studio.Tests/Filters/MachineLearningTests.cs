@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Jalvorix.Smartsuit.Studio;
 using SmartsuitPosePredictor;
 using UnityEngine;
@@ -95,6 +97,44 @@ namespace Studio.Tests.Filters
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        // The research pose predictor: a model chosen with SetModelFile goes to
+        // StreamingAssets/Studio/Research, python runs test.py there on it and the inputs, and the
+        // model's prediction reaches the caller on the main thread through Dimon.
+        [Fact]
+        public void PosePredictorAnswersThePickledModelsPrediction()
+        {
+            Player.Reset();
+            string folder = Path.Combine(Path.GetTempPath(), "studio-pose-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string model = Path.Combine(folder, "model.sav");
+            File.WriteAllText(Path.Combine(folder, "pose_model.py"),
+                "import math\n" +
+                "class Nearest:\n" +
+                "    def __init__(self, poses): self.poses = poses\n" +
+                "    def predict(self, rows): return [min(self.poses, key=lambda p: math.dist(self.poses[p], r)) for r in rows]\n");
+            string pythonPath = Environment.GetEnvironmentVariable("PYTHONPATH");
+            Environment.SetEnvironmentVariable("PYTHONPATH", folder);
+            try
+            {
+                using (var pickle = Process.Start("python", new[] { "-c", "import pickle, sys, pose_model; pickle.dump(pose_model.Nearest({'wave': [1, 2], 'still': [0, 0]}), open(sys.argv[1], 'wb'))", model }))
+                    pickle.WaitForExit();
+                PosePredictor.SetModelFile(model);
+                new GameObject("Dimon").AddComponent<Dimon>();
+                string answer = null;
+                PosePredictor.Predict(new List<double> { 1.5, 2 }, result => answer = result);
+                for (var clock = Stopwatch.StartNew(); answer == null && clock.ElapsedMilliseconds < 10000; Thread.Sleep(5))
+                    Player.Tick(0.01f);
+
+                Assert.Equal("wave", answer?.Trim());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PYTHONPATH", pythonPath);
+                Directory.Delete(folder, true);
+                File.Delete(Path.Combine(Application.streamingAssetsPath, "Studio", "Research", "finalized_model.sav"));
             }
         }
     }
