@@ -113,7 +113,10 @@ namespace Studio.Tests.Filters
 
         // Frame k of the suit as it arrives on the network, 10 ms after frame k - 1 (100 fps): its
         // hips sensor, raw or from the body model, then still sensors (1 g down) at the addresses given.
-        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation, bool bodyModel = true, params byte[] addresses)
+        public void Send(int k, Vector3 magnetometer, Quaternion hipsRotation, bool bodyModel = true, params byte[] addresses) =>
+            Send(Still(k, magnetometer, hipsRotation, bodyModel, addresses));
+
+        public Frame Still(int k, Vector3 magnetometer, Quaternion hipsRotation, bool bodyModel, byte[] addresses)
         {
             var frame = new Frame(actor.HubID, IPAddress.Loopback, 1 + addresses.Length, false, false, false, bodyModel, false, 0, new SuitDataState());
             for (int s = 1; s < frame.Size; s++)
@@ -128,7 +131,9 @@ namespace Studio.Tests.Filters
             frame.sensors[0].quaternion = hipsRotation;
             frame.sensors[0].magnetometer = magnetometer;
             frame.sensors[0].microseconds = (uint)(1000000 + k * 10000);
-            receiver.OnDataReceived(Actor2HubFrame.PackFrame(frame), new IPEndPoint(IPAddress.Loopback, 0));
+            return frame;
         }
+
+        public void Send(Frame frame) => receiver.OnDataReceived(Actor2HubFrame.PackFrame(frame), new IPEndPoint(IPAddress.Loopback, 0));
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using Jalvorix;
-using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using UnityEngine;
@@ -78,20 +76,10 @@ namespace Studio.Tests.Filters
         // (g) and gyro (rad/s).
         static void SendLeftFoot(LiveRig rig, int k, Vector3 acc, Vector3 gyro)
         {
-            byte[] suit = { 1, 2, 3, 34, 35, 129, 130, 131, 98, 99 };
-            var frame = new Frame(rig.actor.HubID, IPAddress.Loopback, 1 + suit.Length, false, false, false, true, false, 0, new SuitDataState());
-            for (int s = 0; s < frame.Size; s++)
-            {
-                frame.sensors[s].quaternion = Quaternion.identity;
-                frame.sensors[s].microseconds = (uint)(1000000 + k * 10000);
-                if (s == 0) continue;
-                frame.sensors[s].addr = suit[s - 1];
-                frame.sensors[s].acceleration = suit[s - 1] == 3 ? acc : new Vector3(0, 0, -1);
-                frame.sensors[s].gyro = suit[s - 1] == 3 ? gyro : Vector3.zero;
-            }
-            frame.sensors[0].addr = 160;
-            frame.sensors[0].magnetometer = new Vector3(0, 0, -1);
-            rig.receiver.OnDataReceived(Actor2HubFrame.PackFrame(frame), new IPEndPoint(IPAddress.Loopback, 0));
+            var frame = rig.Still(k, new Vector3(0, 0, -1), Quaternion.identity, true, new byte[] { 1, 2, 3, 34, 35, 129, 130, 131, 98, 99 });
+            frame.sensors[3].acceleration = acc;
+            frame.sensors[3].gyro = gyro;
+            rig.Send(frame);
         }
 
         // Axis estimation on a live suit with the default selective data. The left thigh and shin
@@ -114,14 +102,7 @@ namespace Studio.Tests.Filters
             {
                 for (int end = k + count; k < end; k++)
                 {
-                    var frame = new Jalvorix.Smartsuit.Frame(rig.actor.HubID, System.Net.IPAddress.Loopback, 1 + Suit.Length, false, false, false, true, false, 0, new Jalvorix.Smartsuit.SuitDataState());
-                    for (int s = 0; s < frame.Size; s++)
-                    {
-                        frame.sensors[s].addr = s == 0 ? (byte)160 : Suit[s - 1];
-                        frame.sensors[s].quaternion = Quaternion.identity;
-                        frame.sensors[s].acceleration = new Vector3(0, 0, -1);
-                        frame.sensors[s].microseconds = (uint)(1000000 + k * 10000);
-                    }
+                    var frame = rig.Still(k, Vector3.zero, Quaternion.identity, true, Suit);
                     frame.sensors[1].acceleration = Quaternion.Inverse(thigh) * new Vector3(0, 0, -1);
                     frame.sensors[2].acceleration = Quaternion.Inverse(shin) * new Vector3(0, 0, -1);
                     if (moving)
@@ -131,7 +112,7 @@ namespace Studio.Tests.Filters
                         frame.sensors[1].gyro = Quaternion.Inverse(thigh) * thighRate;
                         frame.sensors[2].gyro = Quaternion.Inverse(shin) * (Quaternion.AngleAxis(-kneeAngle * Mathf.Rad2Deg, knee) * thighRate + kneeRate * knee);
                     }
-                    rig.receiver.OnDataReceived(Jalvorix.Smartsuit.Actor2HubFrame.PackFrame(frame), new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                    rig.Send(frame);
                 }
             }
             void Press(KeyCode key)
