@@ -22,11 +22,12 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
             _strong = int.Parse(commandLine.Split(' ')[2]) == 1;
             if (_strong)
             {
-                allProperties.AddRange(FindObjectsOfType<PropertyBehaviour>());
+                var found = new List<PropertyBehaviour>(FindObjectsOfType<PropertyBehaviour>());
                 // Only components that were enabled are kept, so re-enabling later leaves
                 // already-disabled widgets off.
-                allProperties.RemoveAll(p => !p.enabled);
-                allProperties.ForeachAct(p => p.enabled = false);
+                found.RemoveAll(p => !p.enabled);
+                allProperties.AddRange(found);
+                found.ForeachAct(p => p.enabled = false);
             }
             PropertyBehaviour.PropertiesEnabled = false;
             EnableAfterTime(time);
@@ -34,11 +35,12 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
 
         private async void EnableAfterTime(int time)
         {
+            bool strong = _strong;
             // Resumes on Unity's main thread through its synchronization context.
             await Task.Delay(time);
-            if (_strong)
+            if (strong)
             {
-                // If the command runs again before this delay ends, the shared list and flag may
+                // If the command runs again before this delay ends, the shared list may
                 // hold the newer run's state.
                 allProperties.ForeachAct(p => p.enabled = true);
                 allProperties.Clear();
