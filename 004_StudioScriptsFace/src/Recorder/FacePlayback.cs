@@ -57,6 +57,7 @@ namespace Studio.Scripts.Face.Recorder
                 return;
 
             _recordings.AddRange(FaceSerializer.ReadFaceRecording(recInfo.fullpath, recInfo.pointers.faceData));
+            _recordings.RemoveAll(r => r.rawData.Count == 0);
             foreach (var recording in _recordings)
             {
                 var face = new Definitions.Face.Face
@@ -64,8 +65,8 @@ namespace Studio.Scripts.Face.Recorder
                     IsPlayback = true,
                     connectionId = recording.connectionId
                 };
-                // Each playback face shows frame 0 at once; a recording with no frames throws
-                // here.
+                // Each playback face shows frame 0 at once; recordings with no frames were
+                // dropped above.
                 ApplyFace(face, recording.rawData[0], _blendShapes);
                 _playbackFaces.Add(face);
             }
