@@ -63,7 +63,7 @@ namespace Studio.Scripts.Graphs
         public float ZeroRelative{
             get{
                 // Relative height of zero inside the range; range -2..6 gives 0.25.
-                return Mathf.Abs(range[0]) / (range[1] - range[0]);
+                return -range[0] / (range[1] - range[0]);
             }
         }
 
