@@ -16,7 +16,8 @@ namespace Studio.Scripts.Graphs
 
             // Space-separated words match if any one appears in the lowercased ID; an empty text
             // matches everything.
-            var filters = searchField.text.ToLowerInvariant().Split(' ');
+            var filters = searchField.text.ToLowerInvariant().Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+            if (filters.Length == 0) return true;
 
             var valueId = value.ID.ToLowerInvariant();
             
