@@ -35,8 +35,12 @@ namespace Studio.Scripts.Graphs
                 return;
             }
 
-            // This fires every frame the cursor is outside as well as on entry, since the flag
-            // stays false.
+            // Position events are raised only while the cursor is over the rect.
+            if (!_hovering){
+                return;
+            }
+
+            // This fires once on entry.
             if (!lastHover){
                 onHoverStart.Invoke();
             }
