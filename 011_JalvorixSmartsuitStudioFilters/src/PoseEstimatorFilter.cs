@@ -2,6 +2,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Security.Cryptography;
     using System.Text;
@@ -162,7 +163,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 sb.Append("[");
                 foreach (var prob in actionProb.probabilities)
                 {
-                    sb.Append(prob.probability).Append(",");
+                    sb.Append(prob.probability.ToString(CultureInfo.InvariantCulture)).Append(",");
                 }
                 sb.Length--;
                 sb.Append("]\n");
@@ -197,6 +198,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                                 allProbabilities[currentFrame + f][(DynamicAction) i];
                         }
                     }
+                }
+
+                if (divisor == 0)
+                {
+                    smoothedProbs[currentFrame] = allProbabilities[currentFrame];
+                    continue;
                 }
 
                 for (int i = 0; i < 9; i++)
@@ -247,10 +254,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 newProbabilities = new ActionProbabilities();
                 for (int i = 0; i < 9; i++)
                 {
-                    newProbabilities[(DynamicAction) i] = allProbabilities[currentFrame - 1][(DynamicAction) i];
+                    newProbabilities[(DynamicAction) i] = FilteredActor.Actor.isLive
+                        ? allProbabilities[LiveProbabilitiesBufferSize - 1][(DynamicAction) i]
+                        : allProbabilities[currentFrame - 1][(DynamicAction) i];
                 }
                 
-                for (int i = 0; i < inputBuffer[inputBuffer.Count - 1].Length; i++)
+                for (int i = 0; i < allGraphs.Count && i < inputBuffer[inputBuffer.Count - 1].Length; i++)
                 {
                     allGraphs[i].SetValue(currentFrame, inputBuffer[inputBuffer.Count-1][i], time);
                 }
@@ -266,7 +275,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 }
 
                 var inputForFrame = _inputGenerator.GetFrameInput(FilteredActor.Actor);
-                for (int i = 0; i < inputForFrame.Length; i++)
+                for (int i = 0; i < inputForFrame.Length && i < allGraphs.Count; i++)
                 {
                     allGraphs[i].SetValue(currentFrame, inputForFrame[i], time);
                 }
