@@ -40,6 +40,11 @@ namespace Studio.Scripts.CommandRegistry.UI
 
         public void SelectFirst()
         {
+            if (Count == 0)
+            {
+                return;
+            }
+
             GetAtIndex(0).Select();
             lastSelected = 0;
         }
@@ -66,9 +71,18 @@ namespace Studio.Scripts.CommandRegistry.UI
 
         public void SelectNext()
         {
+            if (Count == 0)
+            {
+                return;
+            }
+
             if (lastSelected < Count - 1)
             {
                 lastSelected++;
+            }
+            else
+            {
+                lastSelected = Count - 1;
             }
 
             GetAtIndex(lastSelected).Select();
@@ -78,7 +92,7 @@ namespace Studio.Scripts.CommandRegistry.UI
         {
             if (lastSelected > -1)
             {
-                lastSelected--;
+                lastSelected = Mathf.Min(lastSelected, Count) - 1;
             }
 
             if (lastSelected == -1)
