@@ -65,7 +65,8 @@ public class MocapChallengePanel : StudioPanel
     {
         return ActorsManager.I.liveActors.Count > 0 && ActorsManager.I.liveActors[0].Recordable &&
             !string.IsNullOrEmpty(nameField.text) && !string.IsNullOrEmpty(emailField.text) &&
-            !string.IsNullOrEmpty(heightField.text) && !string.IsNullOrEmpty(footField.text);
+            !string.IsNullOrEmpty(heightField.text) && !string.IsNullOrEmpty(footField.text) &&
+            float.TryParse(heightField.text, out _) && float.TryParse(footField.text, out _);
     }
 
     private void SetUpProfile()
@@ -73,7 +74,7 @@ public class MocapChallengePanel : StudioPanel
         var email = emailField.text;
         var name = nameField.text;
         // float.Parse uses the current culture and throws on non-numeric text, which Validates
-        // does not reject.
+        // rejects beforehand with the same culture.
         float height = float.Parse(heightField.text);
         float footLength = float.Parse(footField.text);
 
