@@ -241,12 +241,12 @@ public class Transform
     public UnityEngine.Vector3 InverseTransformPoint(UnityEngine.Vector3 point)
     {
         // A zero lossyScale component gives infinity or NaN on that axis.
-        return UnityEngine.Quaternion.Inverse(rotation) * (point - position).Div(lossyScale);
+        return (UnityEngine.Quaternion.Inverse(rotation) * (point - position)).Div(lossyScale);
     }
 
     public UnityEngine.Vector3 InverseTransformVector(UnityEngine.Vector3 vector)
     {
-        return UnityEngine.Quaternion.Inverse(rotation) * vector.Div(lossyScale);
+        return (UnityEngine.Quaternion.Inverse(rotation) * vector).Div(lossyScale);
     }
 
     public void LookAt(Transform target)
