@@ -117,7 +117,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             List<Vector3C3D> values = new List<Vector3C3D>();
             // Only the last call's value survives, and Write divides the frame count by it for
             // POINT:RATE.
-            this.time = time - 100;
+            this.time = time;
 
             foreach (TransformRelative bone in skeletonRig.GetAllBonesTranformRelative(includeRoot: true))
             {
@@ -622,7 +622,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
                     
             // Moves the start forward past negative indices and past rows whose timestamp cell
             // equals that of the next row, so that no step has a zero time difference.
-            while (topLine < 0 || arrays[topLine][0].Equals(arrays[topLine+1][0]))
+            while (topLine < 0 || (topLine < arrays.Length - 1 && arrays[topLine][0].Equals(arrays[topLine+1][0])))
             {
                 //this makes sure where in the beginning to not go to the very beginning key
                 //as well as the duplicate key
