@@ -43,8 +43,8 @@ namespace Studio.Scripts.Live.Application.Implementations {
 		public override void SendData() {
 			// Registration goes out before frame data, so the receiver knows every actor a frame
 			// names.
-			RegisterUnregistered(Input.LiveActors);
-			RegisterUnregistered(Input.PlaybackActors);
+			RegisterUnregistered(Input?.LiveActors);
+			RegisterUnregistered(Input?.PlaybackActors);
 			RegisterTracker();
 			var data = Serialize();
 		
@@ -86,6 +86,7 @@ namespace Studio.Scripts.Live.Application.Implementations {
 		public override void Connect(string ipAddress, int port) {
 			// Clears the registration list, so every actor registers again with the new endpoint.
 			_registered.Clear();
+			_trackerRegistered = false;
 			_tcpClient.ConnectTo(ipAddress, port);
 		}
 
