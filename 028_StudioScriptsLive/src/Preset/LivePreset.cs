@@ -137,11 +137,12 @@ namespace Studio.Scripts.Live.Preset
             StudioInput = input;
             _uuid = Guid.NewGuid().ToString();
             _masterToggle = masterToggle;
-            // Any master change, on or off, goes through RestartPreset, which only acts when the
-            // master is now on.
+            // Turning the master on goes through RestartPreset; turning it off stops a preset
+            // that is on.
             _masterToggle.OnChange.AddListener(value =>
             {
-                RestartPreset();
+                if (value) RestartPreset();
+                else if (On) StopPreset();
             });
             // Init builds the streamers, so it must come before RestartPreset, which calls
             // StartPreset.
