@@ -158,14 +158,14 @@ namespace Studio.Scripts.Live.Preset
         {
             // An empty or unknown key yields no box, which Apply ignores, leaving the list empty.
             _presets.Apply(StudioSerializerUtility.FromJSon<PersistedPresetBox>(PlayerPrefs.GetString(_persistedName)));
+            // Loaded presets come back without runtime state, so each one needs PInit before use.
+            PresetSource.DataList.ForeachAct(p => p.PInit(_input, _on, this));
+
             // A bin always has at least one preset after loading.
             if (PresetSource.Count == 0)
             {
                 CreateNewPreset();
             }
-
-            // Loaded presets come back without runtime state, so each one needs PInit before use.
-            PresetSource.DataList.ForeachAct(p => p.PInit(_input, _on, this));
         }
 
 
@@ -224,10 +224,9 @@ namespace Studio.Scripts.Live.Preset
                 case LivePresetSettingsView.JSONv3_LZ4:
                     _presets.presets.Add(new LivePresetJsonv3_LZ4());
                     break;
-                // DEFAULT adds nothing, so the PInit below runs on the last existing preset again
-                // and adds a second master listener to it.
+                // DEFAULT adds nothing, so there is no new preset to initialize.
                 case LivePresetSettingsView.DEFAULT:
-                    break;
+                    return;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
