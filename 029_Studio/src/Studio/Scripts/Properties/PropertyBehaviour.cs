@@ -257,7 +257,7 @@ namespace Studio.Scripts.Properties
                     {
                         val = ReadAndAddToCache(val, part);
                     }
-                    _cacheInitialized = true;
+                    _cacheInitialized = _fieldCache.Count == _parts.Count;
                 }
             }
             else
