@@ -36,6 +36,17 @@ namespace Jalvorix.Smartsuit.Studio
             // Created in Start, so Brain stays null for any caller that runs before this frame's
             // Start.
             Brain = BrainFootManager.GetBrainFoot(models);
+            started = true;
+        }
+
+        private bool started;
+
+        private void OnEnable()
+        {
+            if (started && Brain == null)
+            {
+                Brain = BrainFootManager.GetBrainFoot(models);
+            }
         }
 
         [StudioGenericMethod]
@@ -43,7 +54,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             // The old sessions are closed before the replacement is built, so two sets never stay
             // open together.
-            Brain.Shutdown();
+            Brain?.Shutdown();
             Brain = BrainFootManager.GetBrainFoot(models);
         }
 
@@ -59,12 +70,15 @@ namespace Jalvorix.Smartsuit.Studio
 
         private void OnDestroy()
         {
-            Brain.Shutdown();
+            Brain?.Shutdown();
+            Brain = null;
         }
 
         private void OnDisable()
         {
-            Brain.Shutdown();
+            Brain?.Shutdown();
+            Brain = null;
+            machineLearningInitialized.Value = false;
         }
     }
 }
