@@ -575,6 +575,7 @@ public class CreateCollidersTool : MonoBehaviour
                     if (transformB.parent == transformA) continue;
                     if (transformA.parent == transformB) continue;
                     if (transformA.parent == transformB.parent) continue;
+                    if (transformA.parent == null || transformB.parent == null) continue;
 
                     if (!colliders[iA].bounds.Intersects(colliders[iB].bounds))
                     {
@@ -615,8 +616,7 @@ public class CreateCollidersTool : MonoBehaviour
                     var extraDir = (pointA - pointB).normalized * negativeDistance / 2;
 
 
-                    // Colliders at the root have no parent, so this line requires every colliding
-                    // transform to have one.
+                    // Colliders at the root have no parent and were skipped above.
                     var posB = colliders[iB].transform.parent.position;
                     var normalPresentedA = pointA - posB;
                     var qAA = Quaternion.FromToRotation(normalPresentedA, normalPresentedA - extraDir);
