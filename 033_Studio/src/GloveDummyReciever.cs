@@ -58,9 +58,9 @@ public class GloveDummyReciever : MonoBehaviour
                 Vector3 oldPosition = Transforms[i].position;
                 Quaternion oldTransformRotation = Transforms[i].rotation;
                 poses[i].position = Transforms[i].position;
-                // Writes the stored pose back onto the transform; the read order above must
-                // capture the live values before this.
-                Transforms[i].rotation = poses[i].rotation;
+                // Stores the live rotation for the next call; the reads above must capture the
+                // previous values before this.
+                poses[i].rotation = oldTransformRotation;
 
 
                 if (i > 0)
@@ -97,7 +97,8 @@ public class GloveDummyReciever : MonoBehaviour
             SmartGlovesRaw smartGloves = new SmartGlovesRaw();
             smartGloves.gloveID = gloveID;
             smartGloves.right = right;
-            smartGloves.Sensors = sensors;
+            // Each frame gets its own copy, since recorders keep the frames they are given.
+            smartGloves.Sensors = (SmartGloveSensor[]) sensors.Clone();
             smartGloves.timestamp = Time.time; // latest timestap
             return smartGloves;
         }
@@ -138,7 +139,8 @@ public class GloveDummyReciever : MonoBehaviour
     private void Update()
     {
         // Rebuilt each frame from the two struct fields, so Inspector edits to those fields take
-        // effect; the fields themselves don't keep the sensor arrays that fakedata creates.
+        // effect; the copies are written back after the loop so the fields keep the sensor arrays
+        // that fakedata creates.
         FakeGloves = new FakeGlove[] {
             LeftFakeGlove, 
             RightFakeGlove
@@ -181,6 +183,8 @@ public class GloveDummyReciever : MonoBehaviour
 
             onSmartGlovesReceived?.Invoke(glove);
         }
+        LeftFakeGlove = FakeGloves[0];
+        RightFakeGlove = FakeGloves[1];
     }
 
     [SerializeField]
