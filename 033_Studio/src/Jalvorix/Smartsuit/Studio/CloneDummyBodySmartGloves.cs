@@ -30,7 +30,7 @@ namespace Jalvorix.Smartsuit.Studio
         public void RecordFrame(float time)
         {
             // No frame is recorded while the dummy body is missing or not live.
-            if (dummyBodyProvider?.GetDummyBody()?.IsLive != true)
+            if (ResolveDummyBodyProvider()?.GetDummyBody()?.IsLive != true)
             {
                 return;
             }
@@ -68,7 +68,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             // The face is only picked up when the dummy body belongs to a Bin; otherwise it stays
             // null.
-            if (dummyBodyProvider?.GetDummyBody()?.Parent is Bin bin)
+            if (ResolveDummyBodyProvider()?.GetDummyBody()?.Parent is Bin bin)
             {
                 binFace = bin.BinFace;
             }
@@ -84,6 +84,16 @@ namespace Jalvorix.Smartsuit.Studio
         protected override Face GetBinFace()
         {
             return binFace;
+        }
+
+        private IHaveSmartGlovesDummyBody ResolveDummyBodyProvider()
+        {
+            if (dummyBodyProvider == null)
+            {
+                dummyBodyProvider = GetComponentInParent<IHaveSmartGlovesDummyBody>();
+            }
+
+            return dummyBodyProvider;
         }
     }
 }
