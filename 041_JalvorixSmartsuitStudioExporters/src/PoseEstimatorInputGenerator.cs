@@ -129,7 +129,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters.ML.Generators
             if (resetForwardFirsttime && firstTime)
             {
                 firstTime = false;
-                previousForwards.Add(hip,hip.forward);
+                previousForwards[hip] = hip.forward;
             }
                 
             var hipsForwardOffset = Vector3.zero;
