@@ -245,7 +245,7 @@ namespace NorreNix
 
         public static Quaternion LocalRotation(Quaternion from, Quaternion to)
         {
-            return to * Quaternion.Inverse(from);
+            return Quaternion.Inverse(from) * to;
         }
 
 
@@ -399,7 +399,7 @@ namespace NorreNix
             var magnitude = vec.magnitude / 180;
             // Stretches radially toward the square as the length nears 180: at 180 on a diagonal
             // the factor is about 1.414, and on the centre it is 1.
-            var mag = Mathf.Lerp(1, 1 / Mathf.Max(xya.x, xya.y), magnitude);
+            var mag = xya == Vector2.zero ? 1 : Mathf.Lerp(1, 1 / Mathf.Max(xya.x, xya.y), magnitude);
             return new Vector3(vec.x * mag, vec.y * mag, vec.z);
 
 
