@@ -25,9 +25,12 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void ApplySetting(string val)
         {
-            // Reads the field text rather than the argument; non-numeric or empty text makes
-            // int.Parse throw.
-            SetSetting(setting, int.Parse(field.text));
+            // Reads the field text rather than the argument; non-numeric or empty text is
+            // ignored.
+            int parsed;
+            if (!int.TryParse(field.text, out parsed))
+                return;
+            SetSetting(setting, parsed);
         }
     }
 }
