@@ -79,5 +79,35 @@ namespace Studio.Tests.Framework
             Assert.False(go.activeSelf);
             Assert.True(blocker == null);
         }
+
+        // A popup destroyed while shown takes its blocker with it, so the canvas takes clicks again.
+        [Fact]
+        public void DestroyedPopupLeavesNoBlocker()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-panels-" + Path.GetRandomFileName());
+            Player.Reset();
+            var scaler = new GameObject("Scaler");
+            scaler.SetActive(false);
+            FillAssets(scaler.AddComponent<UIScaler>());
+            scaler.SetActive(true);
+            var root = new GameObject("Canvas", typeof(RectTransform));
+            root.AddComponent<Canvas>();
+            root.AddComponent<StudioCanvasScaler>();
+            root.AddComponent<FloatingPanelCanvas>();
+            var go = new GameObject("Popup", typeof(RectTransform));
+            go.transform.SetParent(root.transform);
+            Wire(go.AddComponent<JustaFloatingPanel>(), "_isPopup", true);
+            Player.Tick(0.02f);
+
+            ScriptableObject.CreateInstance<FloatingPanelFunctions>().ShowPanel(FloatingPanelIdentity.NONE);
+            Player.Tick(0.02f);
+            var blocker = root.transform.Find("Blocker");
+            Assert.NotNull(blocker);
+
+            UnityEngine.Object.Destroy(go);
+            Player.Tick(0.02f);
+            Player.Tick(0.02f);
+            Assert.True(blocker == null);
+        }
     }
 }

@@ -312,6 +312,11 @@ namespace Jalvorix.Smartsuit.Studio
         protected void OnDestroy()
         {
             AllPanels.Remove(this);
+            if (_blocker)
+            {
+                Destroy(_blocker!);
+            }
+
             if (Canvas != null)
                 Canvas.UnregisterPanel(this);
         }
