@@ -41,6 +41,7 @@ namespace Jalvorix.Smartsuit.Studio
         public void OverridePanel(IPanel panel)
         {
             // The cast throws for an IPanel that is not a FloatingPanel.
+            if (this.panel) UnregisterEvents();
             this.panel = (FloatingPanel) panel;
             RegisterEvents();
         }
