@@ -119,6 +119,8 @@ namespace Jalvorix.Smartsuit.Studio
         protected override void OnPanelDrag(UnityEngine.EventSystems.PointerEventData eventData)
         {
             var panelRect = panel.PanelTransform.rect;
+            panelRect.width *= uIScaler.scaleFactor.Value;
+            panelRect.height *= uIScaler.scaleFactor.Value;
             var pivot = panel.PanelTransform.pivot;
             var snappingContainer = FindSnappingContainer();
 
@@ -159,7 +161,7 @@ namespace Jalvorix.Smartsuit.Studio
                 }
             }
 
-            // The same fraction formula as UpdateHookPosition, in unscaled screen pixels. Example:
+            // The same fraction formula as UpdateHookPosition, in screen pixels with the scaled panel size. Example:
             // x=600, width 320, screen 1920 gives 600/1600 = 0.375.
             _hookRelativePosition.x = panelPosition.x / (Screen.width - panelRect.width);
             _hookRelativePosition.y = (panelPosition.y - panelRect.height) / (Screen.height - panelRect.height);
