@@ -43,12 +43,12 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.Hooks
             // overflow, the top or right check below wins.
             if (bl.y < 0)
             {
-                position.y = bl.y;
+                position.y = -bl.y;
             }
 
             if (bl.x < 0)
             {
-                position.x = bl.x;
+                position.x = -bl.x;
             }
 
             var tr = TopRight(corners);
