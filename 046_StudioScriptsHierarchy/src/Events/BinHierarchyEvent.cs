@@ -49,8 +49,8 @@ namespace Studio.Scripts.Hierarchy.Events {
         private void LateUpdate() {
             var bin = GetBin(ElementProvider.HierarchyElement);
             var face = bin?.BinFace;
-            // BinSuit is dereferenced without a null check, so a bin needs a BinSuit here.
-            var actor = bin?.BinSuit.Actor;
+            // A bin with no BinSuit gives a null actor here.
+            var actor = bin?.BinSuit?.Actor;
 
             if (_debug) {
                 Debug.Log($"BinMaterialEvent evaluating : {bin != null}, {face != null}, {actor != null}");
