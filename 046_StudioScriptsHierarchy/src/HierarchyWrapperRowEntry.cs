@@ -125,14 +125,14 @@ namespace Studio.Scripts.Hierarchy {
             
             _ui.icon.sprite = GetSprite();
             // Expand arrow shows only for rows that cannot be children and actually have children.
-            _ui.expandIcon.SetActive(Value.Children.Count > 0 && !Value.CanBeChild);
+            _ui.expandIcon.SetActive(Value.Children != null && Value.Children.Count > 0 && !Value.CanBeChild);
             _ui.removeFromParentButton.SetActive(Value.Parent != null);
             _ui.removeButton.SetActive(Value.IsDraggable);
             
             // Child-capable rows follow their child count directly: expanded while they have any,
             // collapsed when they have none.
             if (Value.CanBeChild) {
-                if (Value.Children.Count > 0) {
+                if (Value.Children != null && Value.Children.Count > 0) {
                     ExpandedProvider.SetTrue();
                 }
                 else {
@@ -141,8 +141,11 @@ namespace Studio.Scripts.Hierarchy {
             }
             else {
                 // Toggle rather than set: collapses a root that emptied while expanded. A null
-                // Children list reaches Toggle every frame, flipping the state each time.
-                if (Value.Children == null || (Value.Children.Count == 0 && ExpandedProvider.Value.Value)) {
+                // Children list keeps the row collapsed.
+                if (Value.Children == null) {
+                    ExpandedProvider.SetFalse();
+                }
+                else if (Value.Children.Count == 0 && ExpandedProvider.Value.Value) {
                     ExpandedProvider.Toggle();
                 }
                 else if (Value.Children.Count > 0 && _previousChildrenCount == 0 && !ExpandedProvider.Value.Value) {
