@@ -13,10 +13,10 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
         private UnityEvent _middleClickDown;
 
         /// <summary>
-        /// OnMouseDown needs a collider on this object; each button is checked on its own, so
+        /// OnMouseOver needs a collider on this object; each button is checked on its own, so
         /// several can fire in one frame.
         /// </summary>
-        private void OnMouseDown()
+        private void OnMouseOver()
         {
             if (Input.GetMouseButtonDown(0))
                 _leftClickDown.Invoke();
