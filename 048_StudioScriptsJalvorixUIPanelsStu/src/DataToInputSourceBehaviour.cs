@@ -44,13 +44,13 @@ public class DataToInputSourceBehaviour : MonoBehaviour
         {
             // Cleared before invoking, so an add raised by a listener starts a new batch.
             _timeToRaise = -1;
-            foreach (var value in _valuablesAdded)
+            var batch = _valuablesAdded.ToArray();
+            _valuablesAdded.Clear();
+            foreach (var value in batch)
             {
 
                 _onValuableAdded.Invoke(_input, value);
             }
-
-            _valuablesAdded.Clear();
         }
     }
 
