@@ -13,8 +13,19 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
 
         private void Start()
         {
-            // Only _osx is invoked.
-            _osx.Invoke();
+            // Invoke the event matching the current operating system.
+            switch (SystemInfo.operatingSystemFamily)
+            {
+                case OperatingSystemFamily.MacOSX:
+                    _osx.Invoke();
+                    break;
+                case OperatingSystemFamily.Windows:
+                    _win.Invoke();
+                    break;
+                case OperatingSystemFamily.Linux:
+                    _linux.Invoke();
+                    break;
+            }
         }
     }
 }

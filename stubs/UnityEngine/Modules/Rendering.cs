@@ -592,7 +592,14 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static bool supportsImageEffects => true;
+
+        public static OperatingSystemFamily operatingSystemFamily =>
+            System.OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows
+            : System.OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX
+            : System.OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
     }
+
+    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
 
     public class ComputeShader : Object
     {
