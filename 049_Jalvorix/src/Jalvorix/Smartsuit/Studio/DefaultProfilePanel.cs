@@ -208,9 +208,13 @@ namespace Jalvorix.Smartsuit.Studio
         public void OpenBodyDimensionPanel()
         {
             var actor = ActorInNeed;
-            // Needs a live diagnostics panel for this actor. The actor is then skipped so the
-            // prompt does not come back for it.
-            DiagnosticsPanel.GetLivePanel(actor).ShowProfileSelector();
+            // Uses the actor's live diagnostics panel when there is one. The actor is then skipped
+            // so the prompt does not come back for it.
+            DiagnosticsPanel dp = DiagnosticsPanel.GetLivePanel(actor);
+            if (dp)
+            {
+                dp.ShowProfileSelector();
+            }
 
             this.skippedActors.Add(ActorInNeed);
         }
