@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using Jalvorix.Smartsuit.Studio;
+using Studio.Tests.Filters;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -30,6 +31,31 @@ namespace Studio.Tests.Live
 
             Assert.False(on.Value);
             Assert.Equal(0, receiver.Available);
+        }
+
+        // The panel's one forward toggle switches the live suits too, and reads back what it set.
+        [Fact]
+        public void ForwardAllToggleSwitchesLiveSuits()
+        {
+            var rig = LiveRig.Start("hub-1");
+            var actors = ScriptableObject.CreateInstance<DataSourceActors>();
+            actors.Add(new SmartsuitStudioActorValuable { hubID = "hub-1", live = true });
+            var panel = new GameObject("VpPanel");
+            panel.SetActive(false);
+            Scene.FillAssets(panel.AddComponent<DataSourceProviderPropsByBool>());
+            Scene.FillAssets(panel.AddComponent<DataSourceProviderVrByBool>());
+            Scene.Wire(panel.AddComponent<DataSourceProviderActorsByBool>(), "_sourceOnFalse", actors);
+            var toggle = panel.AddComponent<UniversalForwardToggle>();
+            panel.SetActive(true);
+            Player.Tick(0.02f);
+
+            toggle.State = 1;
+            Assert.False(rig.actor.forwardActor);
+            Assert.Equal(1, toggle.State);
+
+            toggle.State = 0;
+            Assert.True(rig.actor.forwardActor);
+            Assert.Equal(0, toggle.State);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Jalvorix.Smartsuit.Studio
 
 
         /// <summary>
-        /// The getter reads all three sources, but the setter writes props only.
+        /// The getter reads all three sources, and the setter writes all three.
         /// </summary>
         public int State
         {
@@ -65,6 +65,14 @@ namespace Jalvorix.Smartsuit.Studio
             );
             // Applied again to every prop, including those already matching.
             _props?.Data.ForeachAct(d => d.VisibilityState = value ? 2 : 0);
+            _liveActors?.Data.WhereAndAct(
+                a => a.Actor.forwardActor != value,
+                a => a.Actor.forwardActor = value
+            );
+            _vrData?.Data.WhereAndAct(
+                d => !d.IsAttached && d.forward != value,
+                d => d.forward = value
+            );
         }
     }
 }
