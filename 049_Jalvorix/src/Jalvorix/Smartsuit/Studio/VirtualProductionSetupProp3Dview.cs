@@ -33,7 +33,7 @@ namespace Jalvorix.Smartsuit.Studio
 		/// </summary>
 		private DataSourceVr currentVrData => Value.IsLive ? vrData : playbackVrData;
 		public ISelectable Selectable => Value;
-		bool ItsACamera => Value.profile.propType == VrPropType.CAMERA;
+		bool ItsACamera => Value.profile != null && Value.profile.propType == VrPropType.CAMERA;
 
 
 		protected override void OnEntryStart()
@@ -50,7 +50,7 @@ namespace Jalvorix.Smartsuit.Studio
 
 			// Adds tracker type and id to the object name only when a tracker is connected;
 			// IsAttached also sets tracker.
-			if (IsAttached)
+			if (Value.profile != null && IsAttached)
 				name = Value.profile.name + "(" + currentVrData.Data[tracker].trackerType + currentVrData.Data[tracker].id + ")";
 			Reshape();
 		}
@@ -144,7 +144,7 @@ namespace Jalvorix.Smartsuit.Studio
 		/// </summary>
 		public void UpdatePosition()
 		{
-			if (Body)
+			if (Body && Value.profile != null)
 			{
 				Quaternion rotation = Value.rotation * Quaternion.Euler(Value.profile.pivot.rotation);
 				Vector3 position = Value.position - rotation * Value.profile.pivot.position;
@@ -160,6 +160,8 @@ namespace Jalvorix.Smartsuit.Studio
 		/// </summary>
 		public void Reshape()
 		{
+			if (Value.profile == null)
+				return;
 			Body.localScale = Value.profile.dimensions;
 			if (ItsACamera)
 			{
