@@ -72,9 +72,9 @@ namespace Jalvorix.Smartsuit.Studio
 
 			Debug.Log("Will create helper render model");
 
-			// Runs after the branches above and overrides whatever they set.
+			// Runs after the branches above and applies the same order as RenderModelName.
 			if (steamVRRenderModel)
-				steamVRRenderModel.modelOverride = VrHelper.RenderModelByIndex((uint)Index);
+				steamVRRenderModel.modelOverride = RenderModelName;
 
 			Debug.Log("SteamVR tracker3d modelname: " + Value.RenderModelName);
 
