@@ -265,7 +265,7 @@ public class VirtualCameraProjectionOutLine : MonoBehaviour
     void OnDestroy()
     {
         if (projection != null)
-            Destroy(projection);
+            Destroy(projection.gameObject);
     }
 
     public float WideAngle = 150;
