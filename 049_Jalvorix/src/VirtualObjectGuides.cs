@@ -35,10 +35,23 @@ public class VirtualObjectGuides : MonoBehaviour
 	    
 	    SetLineRenderer();
 
-        // Follows the shared variable from now on; the listener captures this renderer.
+        // Follows the shared variable until this guide is destroyed.
         lineRenderer.enabled = displayGuidesVar.Value;
-        displayGuidesVar.OnChange.AddListener(v => lineRenderer.enabled = v);
+        displayGuidesVar.OnChange.AddListener(OnDisplayGuidesChanged);
 	}
+
+    void OnDisplayGuidesChanged(bool v)
+    {
+        lineRenderer.enabled = v;
+    }
+
+    void OnDestroy()
+    {
+        if (displayGuidesVar != null)
+        {
+            displayGuidesVar.OnChange.RemoveListener(OnDisplayGuidesChanged);
+        }
+    }
 
     void SetLineRenderer()
     {
