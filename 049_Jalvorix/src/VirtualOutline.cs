@@ -9,7 +9,7 @@ public class VirtualOutline : MonoBehaviour
     MeshRenderer mr;
 
 	// Use this for initialization
-	void Start () 
+	void Awake () 
     {
         lr = this.GetComponentPerformance<LineRenderer>();
         mf = this.GetComponentPerformance<MeshFilter>();
