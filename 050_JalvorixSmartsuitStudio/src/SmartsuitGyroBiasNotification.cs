@@ -22,7 +22,7 @@ namespace Jalvorix.Smartsuit.Studio
             }
             
             // Only one notification per suit is kept at a time.
-            if (_notification)
+            if (_notification && actor.NeedsGyroCalibration)
                 return;
             
             
