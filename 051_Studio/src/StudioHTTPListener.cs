@@ -33,6 +33,7 @@ public class StudioHTTPListener : MonoBehaviour
         {
             Debug.LogError("Handling stuff here...");
             HttpListenerContext context = listener.EndGetContext(ar);
+            context.Response.Close();
 
             // The next accept is queued only after this one completes, so at most one pending
             // accept exists at a time.
