@@ -539,9 +539,9 @@ namespace Jalvorix.Smartsuit
             Vector3 calPosition = Actor.transform.InverseTransformPoint(centerofmass);
             float heelheight = Heel ? Actor.transform.InverseTransformPoint(Heel.position).y : 0;
             calPosition.y = heelheight;
-            // The target point is converted back to world space and subtracted from the hip
-            // position. This treats that world point as the amount to shift by.
-            HipPosition -= Actor.transform.TransformPoint(calPosition);
+            // The target point is converted back to world space, and its offset from the actor's
+            // origin is subtracted from the hip position.
+            HipPosition -= Actor.transform.TransformPoint(calPosition) - Actor.transform.position;
         }
 
         /// <summary>
@@ -1099,10 +1099,9 @@ namespace Jalvorix.Smartsuit
                     titles[index + j + 9] = addr + "up" + coordinates[j];
                 }
             }
-            // Both swing titles are placed at Length-3 and Length-2, so the last entry (index 229)
-            // is never given a title and stays null.
-            titles[titles.Length - 3] = "LeftSwing.x";
-            titles[titles.Length - 2] = "RightSwing.x";
+            // Both swing titles are placed at Length-2 and Length-1, after the sensor slots.
+            titles[titles.Length - 2] = "LeftSwing.x";
+            titles[titles.Length - 1] = "RightSwing.x";
             return titles;
         }
 
@@ -1341,8 +1340,8 @@ namespace Jalvorix.Smartsuit
                 }
                 // The left and right swing angles are swapped in the mirrored output so each
                 // side's value follows its mirrored limb.
-                values[values.Length - 3] = values_tensor[1];
-                values[values.Length - 2] = values_tensor[0];
+                values[values.Length - 2] = values_tensor[1];
+                values[values.Length - 1] = values_tensor[0];
             }
             else
             {
@@ -1366,10 +1365,9 @@ namespace Jalvorix.Smartsuit
                         values[index + j + 9] = values_up[i][j];
                     }
                 }
-                // The swing angles go at Length-3 and Length-2, matching the titles; the last
-                // float (index 229) is never written and stays 0.
-                values[values.Length - 3] = values_tensor[0];
-                values[values.Length - 2] = values_tensor[1];
+                // The swing angles go at Length-2 and Length-1, matching the titles.
+                values[values.Length - 2] = values_tensor[0];
+                values[values.Length - 1] = values_tensor[1];
             }
             return values;
         }
