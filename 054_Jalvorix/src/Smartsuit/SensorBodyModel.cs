@@ -1723,7 +1723,7 @@ namespace Jalvorix.Smartsuit
 			_filteredActor.Kinematic.Pelvis.position =  hipposition;
 			Kinematics.IKTools.Pose(_filteredActor.Kinematic.LeftLeg, leftfoot, up);
 			Kinematics.IKTools.Pose(_filteredActor.Kinematic.RightLeg, rightfoot, up);
-			Kinematics.IKTools.Pose(_filteredActor.Kinematic.LeftLeg, leftfoot);
+			Kinematics.IKTools.Pose(_filteredActor.Kinematic.LeftLeg, leftfoot, up);
 		}
 		
 		/// <summary>
