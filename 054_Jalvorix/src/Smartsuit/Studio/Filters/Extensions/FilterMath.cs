@@ -42,6 +42,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters.Extensions
                             if (nextFrame.value == 0.0f)
                                 return nextFrame.time - time;
                         }
+                        return 1.0f;
                     }
                     else
                     {
