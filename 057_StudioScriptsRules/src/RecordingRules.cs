@@ -47,9 +47,9 @@ namespace Studio.Scripts.Rules
 
 		private void FileUnloaded()
 		{
-			// After unload both the live and playback visibility states are PlaybackOnly.
+			// After unload the playback visibility state is PlaybackOnly and the live state is All.
 			_playbackGlobalVisibilityState.Value = (int)GlobalVisibilityStates.PlaybackOnly;
-			_liveGlobalVisibilityState.Value = (int)GlobalVisibilityStates.PlaybackOnly;
+			_liveGlobalVisibilityState.Value = (int)GlobalVisibilityStates.All;
 		}
 
 		private void LateUpdate()
