@@ -394,7 +394,7 @@ public class ActorPuppet : MonoPuppet
                 cams++;
                 if(!monkeyMoved && jLow == (int)Puppet.Limp.LeftFoot)
                 {
-                    rootPosition = Vector3.Lerp(rootPosition, leftAnkle, Time.deltaTime*30f);
+                    rootPosition = Vector3.Lerp(rootPosition, this.transform.InverseTransformPoint(leftAnkle), Time.deltaTime*30f);
                 }
             }
             if (absCameraRight.age < cameravalidtime && Time.time - rotationtimes[(int)Puppet.Limp.RightFoot - 1] < cameravalidtime)
@@ -417,7 +417,7 @@ public class ActorPuppet : MonoPuppet
                 cams++;
                 if(!monkeyMoved && jLow == (int)Puppet.Limp.RightFoot)
                 {
-                    rootPosition = Vector3.Lerp(rootPosition, rightAnkle, Time.deltaTime*30f);
+                    rootPosition = Vector3.Lerp(rootPosition, this.transform.InverseTransformPoint(rightAnkle), Time.deltaTime*30f);
                 }
             }
             // The two foot estimates are summed and halved only when both cameras are valid; with
@@ -478,7 +478,7 @@ public class ActorPuppet : MonoPuppet
 
             if(Monkey)
             {
-                Vector3 rV = _bones[0].localPosition - cameraCopePosition;
+                Vector3 rV = _bones[0].position - this.transform.TransformVector(cameraCopePosition);
                 _bones [0].position = Vector3.SmoothDamp (_bones [0].position, rV, ref hipVelocity, 0.1f);
                 Debug.DrawLine(rV,_bones[0].position,Color.magenta);
             }
