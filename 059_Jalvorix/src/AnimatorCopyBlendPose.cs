@@ -31,7 +31,7 @@ public class AnimatorCopyBlendPose : Jalvorix.Smartsuit.Studio.AnimatorCopyPose
             f,f,f,f,f,f,f,f,f,f,
             f,f,f,f,f,f,f,f,f,f,
             f,f,f,f,f,f,f,f,f,f,
-            f
+            liveTorso
             };
         }
     }
