@@ -43,6 +43,8 @@ public class AnimatorCopyPoseOffset : MonoBehaviour
             return;
         for (int i = 0; i < sBones.Length; i++)
         {
+            if (sBones[i] == null || dBones[i] == null)
+                continue;
             dBones[i].rotation = sBones[i].rotation;
         }
         dBones[0].position = PositionOffset + sBones[0].position;
