@@ -92,7 +92,6 @@ public class Auth0 : MonoBehaviour
             catch (Exception e)
             {
                 Debug.Log("Failed to call action: " + e.Message);
-                action.Invoke(true);
             }
         }
         else
@@ -136,7 +135,6 @@ public class Auth0 : MonoBehaviour
             catch (Exception e)
             {
                 Debug.Log("Failed to call action: " + e.Message);
-                action.Invoke(true);
             }
         }
         else
