@@ -188,7 +188,7 @@ public abstract class AuthPanel : StudioPanel {
         if (active && enableNavNextFrame) {
             enableNavNextFrame = false;
             if (successView != null && inputForm != null) {
-                PanelNavigator nav = inputForm.GetComponentPerformance<PanelNavigator>();
+                PanelNavigator nav = (successView.activeSelf ? successView : inputForm).GetComponentPerformance<PanelNavigator>();
                 if (nav != null) {
                     nav.enabled = true;
                 }
