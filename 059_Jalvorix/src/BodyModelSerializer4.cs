@@ -17,7 +17,7 @@ public class BodyModelSerializer4
 		int tries = 10;
 		while(!success && tries>0){
 			tries--;
-			if(File.Exists(path)){
+			if(tries == 9 && File.Exists(path)){
 				if(File.Exists(path+".backup")){
 					File.Delete(path+".backup");
 				}
@@ -33,7 +33,7 @@ public class BodyModelSerializer4
 				writer.Write(uuid_bytes);
 				byte[] name_bytes = new byte[32];
 				byte[] nameUTF8 = Encoding.ASCII.GetBytes(profile.name);
-				Buffer.BlockCopy(nameUTF8, 0, name_bytes, 0, nameUTF8.Length);
+				Buffer.BlockCopy(nameUTF8, 0, name_bytes, 0, Math.Min(nameUTF8.Length, 32));
 
 				writer.Write(name_bytes, 0, 32);
 				writer.Write(profile.color);
