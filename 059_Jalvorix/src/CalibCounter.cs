@@ -39,10 +39,10 @@ public class CalibCounter : MonoBehaviour
             _calibrationTitle.enabled = true;
             fadedOut = false;
             txt.text = ((int)ActorTPoser.I.countDown) + "";
-        } else if (ActorTPoser.I.countingDown) {
+        } else if (ActorTPoser.I && ActorTPoser.I.countingDown) {
             txt.text = "Stand still";
         }
-        else if (!ActorTPoser.I.countingDown && !fadedOut) {
+        else if (ActorTPoser.I && !ActorTPoser.I.countingDown && !fadedOut) {
             txt.text = "Ready";
             // Set before the fade starts so that "Ready" triggers only one coroutine per
             // calibration.
@@ -57,7 +57,7 @@ public class CalibCounter : MonoBehaviour
             _calibrationTitle.enabled = false;
             txt.text = "0";
         }
-        _calibrationTitle.text = ActorTPoser.I.Step;
+        if (ActorTPoser.I) _calibrationTitle.text = ActorTPoser.I.Step;
     }
 
  
