@@ -30,6 +30,15 @@ public class CanvasPixelPerfect : MonoBehaviour
         references.Add(referenceName, this);
     }
 
+    void OnDestroy()
+    {
+        CanvasPixelPerfect current;
+        if (references.TryGetValue(referenceName, out current) && current == this)
+        {
+            references.Remove(referenceName);
+        }
+    }
+
     void Start()
     {
         canvas = this.GetComponentPerformance<Canvas>();
