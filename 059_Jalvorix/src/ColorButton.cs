@@ -31,6 +31,7 @@ public class ColorButton : Colorpalette
             // true on the next frame.
             _buttonPressed = !_buttondown;
             _buttondown = true;
+            _buttonReleased = false;
         }
         else
         {
