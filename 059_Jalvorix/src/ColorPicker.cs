@@ -91,14 +91,14 @@ public class ColorPicker : MonoBehaviour
     }
 
     /// <summary>
-    /// Hue difference in degrees with wrap-around folding only differences above one full turn;
-    /// hues 0.95 and 0.05 give 324, not 36.
+    /// Hue difference in degrees, taken the short way round the hue circle;
+    /// hues 0.95 and 0.05 give 36.
     /// </summary>
     public static bool CompareHues(Color color1, Color color2, float thresh)
     {
         float hue1 = colorTools.hue(color1);
         float hue2 = colorTools.hue(color2);
-        float val = Mathf.Repeat(Mathf.Abs(hue1 - hue2), 1) * 360;
+        float val = Mathf.Abs(Mathf.DeltaAngle(hue1 * 360, hue2 * 360));
         return val < thresh;
     }
 
@@ -152,7 +152,7 @@ public class ColorPicker : MonoBehaviour
                 for (int i = 0; i < pallettes.Length; i++)
                 {
                     //match colour and unattached and not banned
-                    if (!pallettes[i].isBanned(this) && CompareHues(pallettes[i].color , color, threshold) && !pallettes[i].attached && !pallettes[i].transform != transform)
+                    if (!pallettes[i].isBanned(this) && CompareHues(pallettes[i].color , color, threshold) && !pallettes[i].attached && pallettes[i].transform != transform)
                 {
                         matches[matchcounter] = i;
                         matchcounter++;
