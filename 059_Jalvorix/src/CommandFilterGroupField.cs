@@ -19,7 +19,7 @@ public class CommandFilterGroupField : CommandAbstract
     {
         this.filter = filter;
         this.field = field;
-        this.oldValue = field.info.GetValue(filter);
+        this.oldValue = member.GetValue(field.info.GetValue(filter));
         this.newValue = newValue;
         this.member = member;
     }

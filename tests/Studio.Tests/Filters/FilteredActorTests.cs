@@ -1,9 +1,11 @@
 using System.Linq;
+using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using NorreNix;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Studio.Tests.Filters
@@ -87,6 +89,32 @@ namespace Studio.Tests.Filters
             Assert.True(smooth.Dirty);
             var saved = StoreWarehouse.Get<StoreRecMetaFile>().persistor.Load(RawPlayback.currentRecording.MetafilePath);
             Assert.Contains(new BezierFrame { time = 0.5f, value = 0f }, saved.filters.OfType<SmoothFilter>().Single().curves[0].keys);
+            Quit(rig);
+        }
+
+        // A setting in a grouped parameter of a take's filter, unticked in the filter's panel,
+        // is ticked again by undo.
+        [Fact]
+        public void UndoTicksAgainAGroupedSettingUntickedInTheFilterPanel()
+        {
+            string take = PlaybackRig.RecordTake(20, (frame, k) => { });
+            new GameObject("Engine").AddComponent<StudioEngine>();
+            var rig = PlaybackRig.Load(take, typeof(BodyAlignmentFilter));
+            var alignment = rig.Filter<BodyAlignmentFilter>();
+            var field = alignment.Fields.Single(f => f.Title == "Settings");
+            var row = new GameObject("shin2hiplock").AddComponent<FilterFieldGroupBool>();
+            row.title = new GameObject("Title").AddComponent<Text>();
+            row.toggle = new GameObject("Toggle").AddComponent<Toggle>();
+            row.Init(alignment, field, typeof(BodyCalibration.LimitSettings).GetField("shin2hiplock"));
+            Player.RunFrames(1);
+            CommandManager.Clear();
+
+            row.toggle.isOn = false;
+            row.SetValue();
+            Assert.False(alignment.settings.shin2hiplock);
+            CommandManager.Undo();
+            Assert.True(alignment.settings.shin2hiplock);
+            Assert.True(row.toggle.isOn);
             Quit(rig);
         }
     }
