@@ -50,8 +50,8 @@ public class CurveEstimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Solves the x and y parameters separately from two 2D systems, one in the xy projection and
-    /// one mixing z; division by zero yields infinity and is reported as false.
+    /// Solves the parameter along the first line in 3D; parallel lines give infinity or NaN from
+    /// the division and are reported as false.
     /// </summary>
     public static bool TryIntersect(Vector3 p1, Vector3 p2, Vector3 p3, Vector3 p4, out Vector3 intersection)
     {
@@ -64,20 +64,19 @@ public class CurveEstimation : MonoBehaviour
         float a3 = p2.z - p1.z;
         float b3 = p4.z - p3.z;
 
-        float d = b1 * a2 - a1 * b2;
-        float znom = b1 * a3 - a1 * b3;
-        // A zero numerator over zero gives NaN, not infinity, which this check does not catch.
-        float x1 = ((p1.x - p3.x) * b2 + (p3.y - p1.y) * a2) / d;
-        float y1 = ((p3.z - p1.z) * b2 + (p1.y - p3.y) * a3) / -znom;
+        Vector3 u = new Vector3(a1, b1, a3);
+        Vector3 v = new Vector3(a2, b2, b3);
+        Vector3 uv = Vector3.Cross(u, v);
+        float x1 = Vector3.Dot(Vector3.Cross(p3 - p1, v), uv) / uv.sqrMagnitude;
 
         // the 2 points are co planar
-        if (float.IsInfinity(x1) || float.IsInfinity(y1))
+        if (float.IsInfinity(x1) || float.IsNaN(x1))
         {
             intersection = new Vector3(float.NaN, float.NaN, float.NaN);
             return false;
         }
 
-        intersection = new Vector3(p1.x + a1 * x1, p1.y + b1 * x1, p1.z + a3 * y1);
+        intersection = new Vector3(p1.x + a1 * x1, p1.y + b1 * x1, p1.z + a3 * x1);
 
         return true;
     }
