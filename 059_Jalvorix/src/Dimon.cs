@@ -20,7 +20,8 @@ public class Dimon : MonoBehaviour
             {
                 // Tasks run while the lock is held, so a task that queues another task on a
                 // different thread will block until the batch ends.
-                foreach (Action task in tasks)
+                Action[] batch = tasks.ToArray();
+                foreach (Action task in batch)
                 {
                     try
                     {
@@ -32,7 +33,7 @@ public class Dimon : MonoBehaviour
                     }
                 }
 
-                tasks.Clear();
+                tasks.RemoveRange(0, batch.Length);
             }
         }
     }
