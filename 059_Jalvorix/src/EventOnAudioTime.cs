@@ -68,9 +68,10 @@ public class EventOnAudioTime : MonoBehaviour
             {
                 if (_audio.time < atTime2)
                 {
-                    // Going back past atTime2 only resets the flag. The object state is restored
-                    // by the atTime check above.
+                    // Going back past atTime2 resets the flag and restores the object state
+                    // from the atTime flag above.
                     happen2 = false;
+                    go.SetActive(Invert ? !happen : happen);
                 }
             }
         }
