@@ -127,7 +127,7 @@ public class ExplorerPanel : StudioBehavior
         {
             Destroy(tempRecRow.gameObject);
         }
-        else
+        else if (tempRecRow)
         {
             tempRecRow.isTemp = false;
         }
@@ -400,7 +400,7 @@ public class ExplorerPanel : StudioBehavior
     void SortDirectories(ExplorerRow parent, DirectoryInfo info)
     {
         // Directories with no existing row are skipped along with their subtree; files on disk
-        // must already have rows.
+        // with no existing row are skipped.
         var row = ExplorerRow.GetRow(info.FullName);
         if (!row)
         {
@@ -416,6 +416,10 @@ public class ExplorerPanel : StudioBehavior
             if (eFile.Extension == ".srec" || eFile.Extension == ".fbx")
             {
                 var file = ExplorerRow.GetRow(eFile.FullName);
+                if (!file)
+                {
+                    continue;
+                }
                 file.isFolder = false;
                 file.Init(row, eFile.Name, row == null ? 0 : row.level + 1, eFile.FullName);
                 file.Reset();
