@@ -484,9 +484,10 @@ namespace FenroVik
 
             if (FocusWithRotation)
             {
-                // Stand-off distance is the largest pairwise spread, e.g. actors 6 units apart put
-                // the camera 6 units back times followManyModifier.
-                distance = places.Max((p1)  => places.Max((p2) => Vector3.Distance(p1, p2)) );
+                // With two or more places the stand-off distance is the largest pairwise spread, e.g.
+                // actors 6 units apart put the camera 6 units back times followManyModifier.
+                if (places.Count > 1)
+                    distance = places.Max((p1)  => places.Max((p2) => Vector3.Distance(p1, p2)) );
 
                 var targetDirection = (middle - _Transform.position).normalized;
                 targetPosition = middle - targetDirection * distance * followManyModifier;
@@ -773,8 +774,9 @@ namespace FenroVik
                 move = middle - previousMiddle;
             }
 
-            // With several actors the framing is re-solved each frame, replacing the offset logic.
-            if (currentTargetCount > 1)
+            // While following several actors with no focus in progress, the framing is re-solved
+            // each frame, replacing the offset logic.
+            if (currentTargetCount > 1 && autoFollow && !focusing)
             {
                 FrameTargets(currentTargets);
                 absolutePos = targetPosition;
@@ -885,13 +887,9 @@ namespace FenroVik
                 currentTargets = new List<Vector3>();
             }
 
-            // Only rebuilt when the list size changes, so a single focused actor position can stay
-            // stale across frames.
-            if(currentTargets.Count != 1)
-            {
-                currentTargets.Clear();
-                currentTargets.Add(focusedActor.CenterOfGravity());
-            }
+            // Rebuilt every frame so the focused actor position stays current.
+            currentTargets.Clear();
+            currentTargets.Add(focusedActor.CenterOfGravity());
             
             return currentTargets[0];
         }
