@@ -135,7 +135,7 @@ public class FiltersStaticList : ScriptableObject
             info.requirementData = filterInfo.RequirementData;
             info.hidden = filterInfo.Hidden;
             info.hiddenLive = filterInfo.HiddenLive;
-            info.alwaysOnLive = filterInfo.AlwaysOnLive;
+            info.alwaysOnPlayback = filterInfo.AlwaysOnPlayback;
             info.firstTimeOn = false;
 
             return info;
