@@ -61,7 +61,7 @@ public class ForceHingeContinuity
         Vector3 wh = worldhinge;
         // Makes the hinge perpendicular to the line from Upper to End, so later angles are
         // measured against a clean axis.
-        Vector3.OrthoNormalize(ref wh, ref ewv);
+        Vector3.OrthoNormalize(ref ewv, ref wh);
         worldhinge = wh;
         // Also stores the hinge in Lower's space, which the second step of ApplyUpdate uses.
         lowerhinge = Lower.InverseTransformVector(worldhinge);
