@@ -11,8 +11,7 @@ public class GizmoDrawer : MonoBehaviour
 {
     public int Layer;
     /// <summary>
-    /// Static copy of the layer that StudioGizmo.Draw reads; OnEnable never assigns it from Layer,
-    /// so drawing uses whatever value this holds.
+    /// Static copy of the layer that StudioGizmo.Draw reads; OnEnable assigns it from Layer.
     /// </summary>
     private static int _layer;
 
@@ -117,6 +116,7 @@ public class GizmoDrawer : MonoBehaviour
     private void OnEnable()
     {
         I = this;
+        _layer = Layer;
         // Only gizmos in the list at enable time are initialised here; the Add paths initialise
         // their own entries.
         foreach (var gizmo in I.gizmos)
