@@ -35,13 +35,17 @@ public class GridFit : MonoBehaviour
         var gridheight = gridSizeReference.rect.height;
 
         // Width left after the most whole columns; e.g. width 500, cell 200, spacing 22 gives 522
-        // % 222 - 22 = 56.
-        var restwidth = ((gridwidth + spacingx) % (minimumCell.x + spacingx)) - spacingx;
+        // % 222 = 78.
+        var restwidth = (gridwidth + spacingx) % (minimumCell.x + spacingx);
 
         // Column count counts one extra spacing, since n cells have n-1 gaps; 522 / 222 floors to
         // 2.
         var maxcolums = Mathf.Floor((gridwidth + spacingx) / (minimumCell.x + spacingx));
-        // The leftover is split over the columns; in the example 200 + 56/2 = 228.
+        if (maxcolums < 1)
+        {
+            return;
+        }
+        // The leftover is split over the columns; in the example 200 + 78/2 = 239.
         var calculatedX = minimumCell.x + (restwidth / maxcolums);
 
         var calculatedY = minimumCell.y;
