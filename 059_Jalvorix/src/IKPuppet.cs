@@ -280,12 +280,13 @@ public class IKPuppet : MonoPuppet
                     speed = 0;
                 }
             }
-            else
+            else if (newNumber > target)
             {
                 newNumber -= Time.deltaTime * speed;
                 if (newNumber < target)
                 {
                     speed = 0;
+                    number = Mathf.Clamp01(newNumber);
                     return true;
                 }
             }
