@@ -24,6 +24,9 @@ namespace Jalvorix {
         /// inactive ancestor drops the interruptor.
         /// </summary>
         private static bool ShouldRemoveInterrupt(GameObject value) {
+            if (!value) {
+                return true;
+            }
             var parent = value;
             while (parent) {
                 if (!parent.activeSelf) {
