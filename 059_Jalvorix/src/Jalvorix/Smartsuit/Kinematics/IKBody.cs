@@ -59,7 +59,7 @@ namespace Jalvorix.Smartsuit.Kinematics
 
 		public static void PoseKnee(this Limp limp, Vector3 kneeTarget)
 		{
-			RePose(limp, limp.end.position, kneeTarget);
+			RePose(limp, limp.end.position, kneeTarget, false);
 		}
 
 		/// <summary>
@@ -296,7 +296,7 @@ namespace Jalvorix.Smartsuit.Kinematics
 
 			// check rotation is possible given the lengths
 			Vector3 triangleValues = TrianglesFromLengths(parentEffectorDist, parentJoint.magnitude, limp.FullLength()*maxLength);
-			float angle = Vector3.Angle(parentJoint, parentEffector) - triangleValues.z;
+			float angle = Mathf.Max(0f, Vector3.Angle(parentJoint, parentEffector) - triangleValues.z);
 			parent.rotation = Quaternion.RotateTowards( parent.rotation, Quaternion.FromToRotation(parentJoint, parentEffector) * parent.rotation,angle);
 		}
 
