@@ -48,6 +48,12 @@ namespace Jalvorix.Smartsuit.Networking
                 ip.ForeachAct(p => ForwardSmartsuit(actor, p));
             }
         }
+
+        private void OnDestroy()
+        {
+            SmartsuitStudioActor.OnAfterFiltersStatic -= SmartsuitStudioActor_OnAfterFiltersStatic;
+            base.OnDestroy();
+        }
         
 
         /// <summary>
