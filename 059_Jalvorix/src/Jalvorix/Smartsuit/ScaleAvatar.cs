@@ -262,9 +262,9 @@ namespace Jalvorix.Smartsuit
                             Vector3 lhs2 = (localPosition + vector) / 2f;
                             hiporigin = Bones[0].bone.transform.InverseTransformPoint(base.transform.TransformPoint(lhs2));
                             Vector3 vector3 = base.transform.TransformPoint(lhs2);
-                            // The hip endpoint adds the Spine position to the midpoint between the
-                            // two upper legs, both in hip-local space.
-                            Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index].bone.position) + Bones[i].bone.InverseTransformPoint(vector3);
+                            // The hip endpoint is the offset from the midpoint between the two
+                            // upper legs to the Spine position, both in hip-local space.
+                            Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index].bone.position) - Bones[i].bone.InverseTransformPoint(vector3);
                         }
                         else
                         {
@@ -278,10 +278,13 @@ namespace Jalvorix.Smartsuit
                     {
                         int index2 = (int)childofBone((HumanBodyBones)i);
                         Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index2].bone.position);
-                        Vector3 vector4 = Bones[11].bone.position - Bones[12].bone.position;
-                        // The shoulder axis is kept in chest-local space so its world length can
-                        // be remeasured after the chest is scaled.
-                        shoulderwidthaxis = Bones[i].bone.InverseTransformVector(vector4);
+                        if (Bones[11].bone != null && Bones[12].bone != null)
+                        {
+                            Vector3 vector4 = Bones[11].bone.position - Bones[12].bone.position;
+                            // The shoulder axis is kept in chest-local space so its world length can
+                            // be remeasured after the chest is scaled.
+                            shoulderwidthaxis = Bones[i].bone.InverseTransformVector(vector4);
+                        }
                     }
                     else if (i == 11 || i == 12)
                     {
@@ -374,7 +377,7 @@ namespace Jalvorix.Smartsuit
                     }
                     // This runs right after the chest is scaled, so the shoulder offsets used by
                     // indices 11 and 12 reflect the new chest size.
-                    if (i == 8)
+                    if (i == 8 && Bones[11].bone != null && Bones[12].bone != null)
                     {
                         num = Vector3.Distance(Bones[11].bone.position, Bones[12].bone.position) * 0.5f;
                         num2 = Bones[i].bone.TransformVector(shoulderwidthaxis).magnitude * 0.5f;
