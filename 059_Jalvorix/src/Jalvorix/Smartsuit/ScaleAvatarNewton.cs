@@ -292,7 +292,7 @@ namespace Jalvorix.Smartsuit
 							Vector3 neworigin = transform.TransformPoint(avrglocalhips);
 							// Hip-to-spine offset measured from the midpoint of the legs rather
 							// than from the hip bone itself.
-							var hsvec = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position) + Bones[i].bone.InverseTransformPoint(neworigin);
+							var hsvec = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position) - Bones[i].bone.InverseTransformPoint(neworigin);
 							HipSpineOffset = hsvec;
 
 							Bones[i].endpoint = wordldlegdir * 2;
