@@ -303,7 +303,7 @@ namespace Jalvorix.Smartsuit {
                           });
 
             GetHubIds((SmartsuitHubInfo msg) => {
-                          SupportsWiFiAPI = true;
+                          SupportsWiFiAPI = msg.WiFiAPI.Major == SUPPORTED_WIFI_API_MAJOR;
                           initializationState.initializingHub = false;
                           initializationState.initializedHubSuccess = SupportsWiFiAPI;
                           initializationState.timestamp = Time.time;
