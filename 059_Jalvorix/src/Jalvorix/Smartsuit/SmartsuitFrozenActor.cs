@@ -27,6 +27,10 @@ namespace Jalvorix.Smartsuit
             {
                 Quaternion rootAdjust = transform.rotation; ;
                 Quaternion[] tmpValues = new Quaternion[poseOffsets.Length];
+                for (int k = 0; k < tmpValues.Length; k++)
+                {
+                    tmpValues[k] = Quaternion.identity;
+                }
                 for (int i = 0; i < CurrentState.sensors.Length; i++)
                 {
                     int boneindex = Smartsuit.boneIndexforAddr(CurrentState.sensors[i].addr);
@@ -34,7 +38,7 @@ namespace Jalvorix.Smartsuit
                     {
                         if (boneindex < tmpValues.Length)
                         {
-                            // Bones without a sensor keep a default (all-zero) quaternion in this
+                            // Bones without a sensor keep an identity quaternion in this
                             // array, which the next loop still applies.
                             tmpValues[boneindex] = rootAdjust * CurrentState.sensors[i].UnityQuaternion;
                         }
@@ -42,9 +46,11 @@ namespace Jalvorix.Smartsuit
                 }
                 for (int j = 0; j < poseOffsets.Length; j++)
                 {
-                    // Assumes every bone up to the pose offset count is mapped; a null bone throws
-                    // here.
-                    boneMapping.Bones[j].rotation =  tmpValues[j]*poseOffsets[j];
+                    // Bones that are not mapped are skipped.
+                    if (boneMapping.Bones[j] != null)
+                    {
+                        boneMapping.Bones[j].rotation =  tmpValues[j]*poseOffsets[j];
+                    }
                 }
                 if (CurrentState.sensors.Length > 0)
                 {
