@@ -112,6 +112,8 @@ namespace Jalvorix.Smartsuit.Studio
             foreach (SSRInfo ssrInfo in RawPlayback.currentRecording.ssrInfo)
             {
                 SmartsuitStudioActor actor = ReserectPlayback(ssrInfo.suitname);
+                if (actor == null)
+                    continue;
                 // Recordings of version v0.1 keep their default body and IDs.
                 if(RawPlayback.currentRecording.version != "v0.1")
                 {
