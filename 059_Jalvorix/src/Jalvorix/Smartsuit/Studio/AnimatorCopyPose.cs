@@ -36,7 +36,10 @@ namespace Jalvorix.Smartsuit.Studio
                 destination = GetComponent<Animator>();
 
             if (original == null)
+            {
                 enabled = false;
+                return;
+            }
 
             _orig = new aniset();
             _dest = new aniset();
@@ -153,8 +156,8 @@ namespace Jalvorix.Smartsuit.Studio
                     var spine = bones[(int)HumanBodyBones.Neck];
                     var hip = bones[(int)HumanBodyBones.Hips];
                     var s = spine;
-                    // If the Neck is not under Hips, spines and spineratios stay unset.
-                    if (spine.IsChildOf(hip))
+                    // If the Neck is unmapped or not under Hips, spines and spineratios stay unset.
+                    if (spine != null && spine.IsChildOf(hip))
                     {
                         for (; s != hip && s != null; s = s.parent)
                         {
