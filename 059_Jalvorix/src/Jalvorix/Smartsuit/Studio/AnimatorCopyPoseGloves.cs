@@ -218,7 +218,7 @@ namespace Jalvorix.Smartsuit.Studio
                 leftThumb.localRotation = bipconversion(Quaternion.Inverse(v2to1R) * leftThumb.localRotation, false) * Quaternion.Euler(10, -15, 10);
                 rightThumb.localRotation = bipconversion(Quaternion.Inverse(v1to2R) * rightThumb.localRotation, true) * flipit(Quaternion.Euler(-30, 15, -30));
 
-                BipConvertBone(_dest.getBone((int)HumanBodyBones.LeftThumbIntermediate), true);
+                BipConvertBone(_dest.getBone((int)HumanBodyBones.LeftThumbIntermediate), false);
                 BipConvertBone(_dest.getBone((int)HumanBodyBones.LeftThumbDistal), false);
                 BipConvertBone(_dest.getBone((int)HumanBodyBones.RightThumbIntermediate), true);
                 BipConvertBone(_dest.getBone((int)HumanBodyBones.RightThumbDistal), true);
