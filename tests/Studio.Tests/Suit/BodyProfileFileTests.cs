@@ -78,6 +78,26 @@ namespace Studio.Tests.Suit
             Assert.Equal(2, store.profiles.Count);
         }
 
+        // Bo, opened and renamed to Anna, is not saved over Anna: both profiles and their files stay
+        // as they were after a restart.
+        [Fact]
+        public void SaveUnderAnotherProfilesNameIsRefused()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            var start = ProfileScene.Start();
+            start.Add(new BodyModel { name = "Anna" });
+            start.Add(new BodyModel { name = "Bo" });
+            var panel = ProfileScene.Panel(ProfileScene.Start());
+
+            panel.profileView.GetComponentsInChildren<ProfileHead>(true).Single(h => h.profile.name == "Bo").EditProfile();
+            panel.suitProfileTxt.text = "Anna";
+            panel.setBufferedName(panel.suitProfileTxt);
+            panel.SaveBufferedProfile();
+
+            Assert.Equal(new[] { "Anna.ssprof", "Bo.ssprof" }, ProfileScene.Files());
+            Assert.Equal(new[] { "Anna", "Bo" }, ProfileScene.Start().profiles.Data.Select(p => p.name).OrderBy(n => n));
+        }
+
         // A profile created in the profile list opens its rename field; the new name is kept
         // after a restart, and the folder holds one file under that name.
         [Fact]

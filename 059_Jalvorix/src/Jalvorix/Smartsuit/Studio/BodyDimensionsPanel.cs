@@ -647,8 +647,7 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// The name checked here is nameField.name, the component's object name, while the empty
-        /// check uses the buffer name.
+        /// The name checked here is the buffer name, the same one the empty check uses.
         /// </summary>
         public void SaveBufferedProfile()
         {
@@ -656,7 +655,7 @@ namespace Jalvorix.Smartsuit.Studio
                 return;
 
             Debug.Log("Save Profile" + bufferProfile.name);
-            if (!ValidateNameExistance(nameField.name, true))
+            if (!ValidateNameExistance(bufferProfile.name, true))
             {
                 Debug.LogError("Failed to save... name issues");
                 return;
