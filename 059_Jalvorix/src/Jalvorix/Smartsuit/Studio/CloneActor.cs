@@ -81,6 +81,11 @@ namespace Jalvorix.Smartsuit.Studio
             frameCount = 0;
 
             var tPersonality = GetTargetPersonality();
+            if (tPersonality == null)
+            {
+                return null;
+            }
+
             targetSkeletonRig = tPersonality;
             if (tPersonality.Geometry != null)
             {
@@ -196,7 +201,7 @@ namespace Jalvorix.Smartsuit.Studio
                     .GetPersonalityByTarget(CloneExportOptions.skeletonTarget);
             }
 
-            // Returns null here, which CreateExporter dereferences next.
+            // Returns null here, and CreateExporter then returns no exporter.
             if (tPersonality == null)
             {
                 Debug.LogError("Failed to find personality for : " + CloneExportOptions.skeletonTarget);

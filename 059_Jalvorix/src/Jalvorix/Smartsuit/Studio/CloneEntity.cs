@@ -102,6 +102,10 @@ namespace Jalvorix.Smartsuit.Studio
             previousTime = 0;
 
             exporter = CreateExporter();
+            if (exporter == null)
+            {
+                return;
+            }
             InitializeExporter();
 
             // Set last, so frame handlers add no keys until the exporter is built and initialised.
