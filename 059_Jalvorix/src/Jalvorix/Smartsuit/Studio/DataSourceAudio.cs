@@ -108,7 +108,7 @@ namespace Jalvorix.Smartsuit.Studio
                 if(found)
                 {
                     Microphone.GetDeviceCaps(channel.name, out var min, out var max);
-                    input = Microphone.Start(channel.name, true, 10, max);
+                    input = Microphone.Start(channel.name, true, 10, max == 0 ? AudioSettings.outputSampleRate : max);
                     Debug.Log(channel.name + " Enabled");
                 }
                 else
