@@ -21,8 +21,8 @@ namespace Jalvorix.Smartsuit.Studio
         public string AsValue()
         {
             // Live names have their first 10 characters dropped and surrounding brackets and
-            // spaces trimmed; this throws if the name is shorter than 10.
-            if (this.isLive) return this.name.Remove(0, 10).Trim(new char[] { '(', ' ', ')' });
+            // spaces trimmed; a name shorter than 10 is kept as it is.
+            if (this.isLive && this.name.Length >= 10) return this.name.Remove(0, 10).Trim(new char[] { '(', ' ', ')' });
             return this.name;
         }
 
