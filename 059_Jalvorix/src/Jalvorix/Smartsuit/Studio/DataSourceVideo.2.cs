@@ -123,6 +123,7 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         private Texture recordedframe;
+        private Texture2D ownedRecordedFrame;
         public void SetRecordedFrame(Texture frame)
         {
             recordedframe = frame;
@@ -135,10 +136,14 @@ namespace Jalvorix.Smartsuit.Studio
             Texture2D tex = new Texture2D(height, width);
             if (tex.LoadImage(data))
             {
+                if (ownedRecordedFrame != null)
+                    Destroy(ownedRecordedFrame);
+                ownedRecordedFrame = tex;
                 recordedframe = tex;
             }
             else
             {
+                Destroy(tex);
                 Debug.Log("Failed to load Image " + height + " by " + width);
             }
         }
