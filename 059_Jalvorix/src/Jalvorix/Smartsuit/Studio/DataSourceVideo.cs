@@ -56,7 +56,6 @@ namespace Jalvorix.Smartsuit.Studio
         public uint frame; //Frame contant value
         public float time; //Frame timestamp
 
-        [HideInInspector]
         public VideoFrame(float time, uint frame)
         {
             this.time = time;
