@@ -186,6 +186,45 @@ namespace Studio.Tests.Recording
             Assert.Equal(row.fullpath, row.selectedFile.Value);
             Player.Quit();
         }
+        // Renaming an .fbx row keeps one .fbx extension; the name of another .fbx file is
+        // refused with the row's error message.
+        [Fact]
+        public void RenamedFbxKeepsOneExtensionUnlessTheNameIsTaken()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-fbx-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(folder);
+            foreach (var file in new[] { "jump.fbx", "run.fbx" })
+                File.WriteAllText(Path.Combine(folder, file), file);
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Input.ResetInputAxes();
+            new GameObject("IO").AddComponent<IOWarehouseSetup>();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            var explorer = Explorer(scene);
+            Player.RunFrames(1);
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+            var row = ExplorerRow.GetRow(Path.Combine(folder, "jump.fbx"));
+
+            row.Rename();
+            Assert.Equal("jump.fbx", row.renameField.text);
+            row.renameField.text = "run";
+            row.FinishRename();
+            Assert.True(row.sameNameErrorPanel.activeSelf);
+            Assert.Equal("File already exists. Please give a different name.", row.sameNameErrorMessage.text);
+
+            row.renameField.text = "hop.fbx";
+            row.FinishRename();
+            Assert.False(row.sameNameErrorPanel.activeSelf);
+            Assert.Equal(new[] { "hop.fbx", "run.fbx" },
+                Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+            Assert.Equal("jump.fbx", File.ReadAllText(Path.Combine(folder, "hop.fbx")));
+            Player.Quit();
+        }
         // Deleting a take row and confirming in the prompt moves the take and its meta file from
         // the project into the desktop's trash and removes the row; the other take stays.
         [Fact]

@@ -485,12 +485,14 @@ namespace Jalvorix.Smartsuit.Studio
             }
 
             string parentpath = CrossPlatform.ParentFolder(fullpath);
+            string fileExt = isFolder ? ".srec" : Extension;
+            string newName = fileExt == ".fbx" && renameField.text.EndsWith(".fbx") ? renameField.text.Substring(0, renameField.text.Length - fileExt.Length) : renameField.text;
 
             // Temp rows skip the clash check and rely on MakeUniqueName below instead.
             if (!isTemp)
             {
                 if ((isFolder && Directory.Exists(CrossPlatform.Path(parentpath, renameField.text))) ||
-                    (!isFolder && File.Exists(CrossPlatform.Path(parentpath, renameField.text + ".srec"))))
+                    (!isFolder && File.Exists(CrossPlatform.Path(parentpath, newName + fileExt))))
                 {
                     sameNameErrorPanel.SetActive(true);
                     sameNameErrorMessage.text = isFolder ? "Folder already exists. Please give a different name." : "File already exists. Please give a different name.";
@@ -506,7 +508,7 @@ namespace Jalvorix.Smartsuit.Studio
             // Even after the clash check, the name is made unique. For a temp row this is the only
             // protection against a duplicate name.
             string uniqueName = isFolder ? CrossPlatform.MakeUniqueName(renameField.text, parentpath) :
-                CrossPlatform.MakeUniqueFileName(renameField.text, ".srec", parentpath).Replace(".srec", "");
+                CrossPlatform.MakeUniqueFileName(newName, fileExt, parentpath).Replace(fileExt, "");
 
             Debug.Log("Finishing rename");
 
@@ -993,11 +995,11 @@ namespace Jalvorix.Smartsuit.Studio
                 if (!parent.isFolder)
                     parent = parent.parent;
 
-                // This returns out of the whole drop, not just this item. Items after it are not
-                // moved either.
+                // An item already in the target folder is skipped. Items after it are still
+                // moved.
                 if (parent == child.parent)
                 {
-                    return;
+                    continue;
                 }
 
                 if (parent.isFolder)
@@ -1134,7 +1136,8 @@ namespace Jalvorix.Smartsuit.Studio
 
             if (StudioInput.SpecialControl())
             {
-                if (selectedFile.Value == fullpath)
+                bool deselectedFile = selectedFile.Value == fullpath;
+                if (deselectedFile)
                 {
                     selectedFile.Value = "";
                     if (possessed.Contains(this))
@@ -1164,7 +1167,7 @@ namespace Jalvorix.Smartsuit.Studio
                             possessed.Add(row);
                         }
                     }
-                    else if (!String.IsNullOrEmpty(selectedDirectory.Value))
+                    else if (!deselectedFile && !String.IsNullOrEmpty(selectedDirectory.Value))
                     {
                         var row = GetRow(selectedDirectory.Value);
                         if (!possessed.Contains(row))
