@@ -35,7 +35,7 @@ namespace Studio.Tests.Filters
         // A take of one actor exported the way the export panel runs it: the options component,
         // the actor's CloneActor keying every frame after the filters, the exporter the factory
         // picks for the format, and the file written when the take ends.
-        static (string dir, Transform shin, Vector3[] positions, float[] knee) ExportTake(CloneActor.ExportType type)
+        static (string dir, Transform shin, Vector3[] positions, float[] knee) ExportTake(CloneActor.ExportType type, float fps = 10f, int frames = 5, float frameTime = 0)
         {
             Player.Reset();
             string dir = Path.Combine(Path.GetTempPath(), "studio-export-" + System.Guid.NewGuid().ToString("N"));
@@ -47,7 +47,7 @@ namespace Studio.Tests.Filters
             var optionsGo = new GameObject("ExportOptions");
             optionsGo.SetActive(false);
             var options = optionsGo.AddComponent<CloneExportOptions>();
-            Wire(options, "_fps", Asset<FloatVariable, float>(10f));
+            Wire(options, "_fps", Asset<FloatVariable, float>(fps));
             Wire(options, "_hierarchy", Asset<BoolVariable, bool>(false));
             Wire(options, "_skeletonTarget", Asset<IntVariable, int>(0));
             Wire(options, "_version", Asset<IntVariable, int>(0));
@@ -109,7 +109,6 @@ namespace Studio.Tests.Filters
             CloneExportOptions.exportType = type;
             CloneExportOptions._Cloning = true;
 
-            const int frames = 5;
             var positions = new Vector3[frames];
             var knee = new float[frames];
             for (int k = 0; k < frames; k++)
@@ -119,7 +118,7 @@ namespace Studio.Tests.Filters
                 shin.localRotation = Quaternion.Euler(10f * k, 0, 0);
                 positions[k] = shin.position;
                 knee[k] = 10f * k;
-                var hub = new Frame { state = new SuitDataState { isPlayback = true, playbackTime = k == 0 ? 0 : 0.1f * k + 0.05f } };
+                var hub = new Frame { state = new SuitDataState { isPlayback = true, playbackTime = frameTime > 0 ? frameTime * k : k == 0 ? 0 : 0.1f * k + 0.05f } };
                 // The hips sensor as the suit sent it: accelerating 1 m/s² more each frame.
                 hub.sensors = new[] { new MCU { addr = 160, quaternion = new Quaternion(0, 0, 0, 1), acceleration = new Vector3(k, 0, 0) } };
                 actor.CurrentState = hub;
@@ -169,6 +168,19 @@ namespace Studio.Tests.Filters
             {
                 Assert.Equal(knee[k], float.Parse(lines[k].Split(',')[flexion]), 2);
             }
+        }
+
+        // A take at 16 fps exported at 8 fps keys every other frame, each once.
+        [Fact]
+        public void CsvExportAtHalfTheTakesRateKeysEveryOtherFrame()
+        {
+            var (dir, _, _, knee) = ExportTake(CloneActor.ExportType.ET_CSV, 8f, 9, 1f / 16);
+
+            string[] lines = File.ReadAllLines(Directory.GetFiles(dir, "*.csv").Single());
+            Directory.Delete(dir, true);
+            int flexion = System.Array.IndexOf(lines[0].Split(','), "LeftKnee_flexion");
+            Assert.Equal(new[] { knee[2], knee[4], knee[6], knee[8] },
+                lines.Skip(1).Select(l => (float)System.Math.Round(float.Parse(l.Split(',')[flexion]), 2)));
         }
 
         [Fact]

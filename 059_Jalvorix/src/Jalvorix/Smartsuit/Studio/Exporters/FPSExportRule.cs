@@ -33,7 +33,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
             {
                 // At 30 fps, with previousTime 0 and newTime 0.05, this steps to 0.0667 and backs
                 // off to 0.0333.
-                while (previousTime < newTime)
+                while (previousTime <= newTime)
                 {
                     previousTime += SPF;
                 }
