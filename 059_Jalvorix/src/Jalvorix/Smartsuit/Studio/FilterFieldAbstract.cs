@@ -76,6 +76,9 @@ namespace Jalvorix.Smartsuit.Studio {
         }
 
         public virtual void Init(Filter filter, F2 f) {
+            if (this.filter != null) {
+                this.filter.OnChange -= Filter_OnChange;
+            }
             filter.OnChange += Filter_OnChange;
             this.field = f;
             this.filter = filter;
@@ -96,6 +99,13 @@ namespace Jalvorix.Smartsuit.Studio {
                 {
                     Filter_OnChange();
                 }
+            }
+        }
+
+        protected new void OnDestroy() {
+            base.OnDestroy();
+            if (filter != null) {
+                filter.OnChange -= Filter_OnChange;
             }
         }
 
