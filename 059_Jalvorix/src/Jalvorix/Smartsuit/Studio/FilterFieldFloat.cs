@@ -21,8 +21,9 @@ namespace Jalvorix.Smartsuit.Studio {
         {
             // Shows the committed value rounded to two decimals; the command still receives the
             // full parsed value.
-            input.text = GetParsableValue().ToString("0.00");
-            CommandManager.Execute(new CommandFilterField(filter, field, GetParsableValue()));
+            float parsedValue = GetParsableValue();
+            input.text = parsedValue.ToString("0.00");
+            CommandManager.Execute(new CommandFilterField(filter, field, parsedValue));
         }
 
         protected override float GetParsableValue()
