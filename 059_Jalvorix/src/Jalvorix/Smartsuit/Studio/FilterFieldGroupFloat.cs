@@ -21,8 +21,9 @@ namespace Jalvorix.Smartsuit.Studio {
         protected override void UpdateValue()
         {
             // Text shows two decimals while the command gets the full parsed value.
-            input.text = GetParsableValue().ToString("0.00");
-            CommandManager.Execute(new CommandFilterGroupField(filter, field, member, GetParsableValue()));
+            float parsedValue = GetParsableValue();
+            input.text = parsedValue.ToString("0.00");
+            CommandManager.Execute(new CommandFilterGroupField(filter, field, member, parsedValue));
         }
 
         protected override float GetParsableValue()
