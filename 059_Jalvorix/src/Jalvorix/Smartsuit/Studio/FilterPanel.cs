@@ -269,6 +269,11 @@ namespace Jalvorix.Smartsuit.Studio
 
         private void LateUpdate()
         {
+            if (rectTrans == null)
+            {
+                return;
+            }
+
             // Expanded height is the sum of the active children's heights.
             if (expanded)
             {
