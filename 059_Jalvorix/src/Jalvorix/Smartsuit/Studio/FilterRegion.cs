@@ -165,7 +165,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             this.useWholeKeys = curve.wholeKeys;
             this.lineColor = color;
-            if (started | forceRefresh)
+            if (started | (forceRefresh && texture != null))
                 RefreshBezier();
         }
 
@@ -173,6 +173,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             this.currentSize = currSize;
             // Uses absolute sizes because a rect can report negative width or height.
+            if (texture != null) Destroy(texture);
             texture = new RenderTexture((int) Mathf.Abs(currentSize.width), (int) Mathf.Abs(currentSize.height), 1);
             texture.format = RenderTextureFormat.ARGB32;
             texture.filterMode = FilterMode.Point;
@@ -266,7 +267,8 @@ namespace Jalvorix.Smartsuit.Studio
         /// </summary>
         public void RefreshBezier()
         {
-            Curve.Clear();
+            Curve = new StudioCurve(Curve.wholeKeys, Curve.color);
+            var sampledCurve = Curve;
 
             int texWidth = texture.width;
             StudioKeyFrame dragDuplicate = null;
@@ -321,8 +323,8 @@ namespace Jalvorix.Smartsuit.Studio
                         // Maps pixel x into the zoom window. With start 0.2, end 0.6 and width
                         // 100, pixel 50 samples time 0.4.
                         float timeBezier = zoomedStart + (pixelPercent * (zoomedEnd - zoomedStart));
-                        colors[x] = Curve.color;
-                        heights[x] = Curve.Evaluate(timeBezier);
+                        colors[x] = sampledCurve.color;
+                        heights[x] = sampledCurve.Evaluate(timeBezier);
                     }
                 };
                 task.callback = () =>
