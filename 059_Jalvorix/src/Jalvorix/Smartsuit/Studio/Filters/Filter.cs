@@ -1078,7 +1078,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         [FilterFunc(Title = "Paste Keys", EditorOnly = true, SupportsLive = false)]
         public void PasteKeys()
         {
-            if (ToCopy == null)
+            if (ToCopy == null || ToCopy == this)
             {
                 return;
             }
