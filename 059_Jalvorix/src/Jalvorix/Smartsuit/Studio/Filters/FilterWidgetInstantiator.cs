@@ -10,12 +10,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
     public class FilterWidgetInstantiator
     {
         private static Dictionary<Filter, List<PositionWidget>> filterToWidget = new Dictionary<Filter, List<PositionWidget>>();
+        private static Dictionary<Filter, List<Filter.OnFilterEvent>> filterToChangeHandler = new Dictionary<Filter, List<Filter.OnFilterEvent>>();
 
         public static void InstantiateWidgetsForFilter(Filter filter)
         {
             // Dictionary.Add throws if widgets already exist for this filter, so call
             // DestroyWidgetsForFilter first.
             filterToWidget.Add(filter, new List<PositionWidget>());
+            filterToChangeHandler[filter] = new List<Filter.OnFilterEvent>();
             foreach (FilterField field in filter.Fields)
             {
                 if (!SupportsPositionWidget(field))
@@ -44,11 +46,13 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     CommandManager.Execute(new CommandFilterField(filter, field, widget.Value, oldValue));
                 };
                 // Keeps the widget in step when the filter changes elsewhere. This handler is
-                // never unsubscribed here.
-                filter.OnChange += () =>
+                // unsubscribed in DestroyWidgetsForFilter.
+                Filter.OnFilterEvent onFilterChange = () =>
                 {
                     widget.Value = (Vector3)field.info.GetValue(filter);
                 };
+                filter.OnChange += onFilterChange;
+                filterToChangeHandler[filter].Add(onFilterChange);
 
                 filterToWidget[filter].Add(widget);
             }
@@ -68,6 +72,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     widget.DestroyWidget();
                 }
                 filterToWidget.Remove(filter);
+                if (filterToChangeHandler.ContainsKey(filter))
+                {
+                    foreach (Filter.OnFilterEvent handler in filterToChangeHandler[filter])
+                    {
+                        filter.OnChange -= handler;
+                    }
+                    filterToChangeHandler.Remove(filter);
+                }
             }
         }
     }
