@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
@@ -93,7 +94,7 @@ namespace Jalvorix.Smartsuit.Studio
 				var city = cities.allCities[i];
 				Debug.Log("Processing " + i + " / " + cities.allCities.Count + " = " + city);
 
-				WWW w = new WWW("http://www.magnetic-declination.com/srvact/?lat=" + city.latitude + "&lng=" + city.longitude + "&act=1");
+				WWW w = new WWW("http://www.magnetic-declination.com/srvact/?lat=" + city.latitude.ToString(CultureInfo.InvariantCulture) + "&lng=" + city.longitude.ToString(CultureInfo.InvariantCulture) + "&act=1");
 
 				yield return w;
 
@@ -124,10 +125,10 @@ namespace Jalvorix.Smartsuit.Studio
 	                }
 
 	                // Parse declination
-	                float deg = float.Parse(res[0].Split('&')[0]);
+	                float deg = float.Parse(res[0].Split('&')[0], CultureInfo.InvariantCulture);
 					// The minutes are the number between the first ';' and the following
 					// apostrophe.
-					float min = float.Parse(res[0].Split(';')[1].Split('\'')[0]);
+					float min = float.Parse(res[0].Split(';')[1].Split('\'')[0], CultureInfo.InvariantCulture);
 
 	                // Parse inclination
 	                res[2] = res[2].Substring("Inclination: ".Length);
@@ -137,21 +138,20 @@ namespace Jalvorix.Smartsuit.Studio
 	                    res[2] = res[2].Substring(1);
 	                }
 
-	                float ideg = float.Parse(res[2].Split('&')[0]);
-					float imin = float.Parse(res[2].Split(';')[1].Split('\'')[0]);
+	                float ideg = float.Parse(res[2].Split('&')[0], CultureInfo.InvariantCulture);
+					float imin = float.Parse(res[2].Split(';')[1].Split('\'')[0], CultureInfo.InvariantCulture);
 
 	                // Parse field strength
 	                res[3] = res[3].Substring("Magnetic field strength:  ".Length);
-					float fieldStrength = float.Parse(res[3].Split(new string[]{"nT"}, StringSplitOptions.RemoveEmptyEntries)[0]);
+					float fieldStrength = float.Parse(res[3].Split(new string[]{"nT"}, StringSplitOptions.RemoveEmptyEntries)[0], CultureInfo.InvariantCulture);
 
 					Debug.Log(deg + ", " + min + " : " + ideg + ", " + imin + " : " + fieldStrength);
 
 					// Degrees and minutes are combined as deg + min/60. For example, 2° 30' gives
-					// 2.5. A negative degree part with positive minutes moves the value toward
-					// zero.
-					result.declination = deg + min / 60F;
+					// 2.5. The minutes take the sign of the degree part.
+					result.declination = res[0].StartsWith("-") ? deg - min / 60F : deg + min / 60F;
 
-					result.inclination = ideg + imin / 60F;
+					result.inclination = res[2].StartsWith("-") ? ideg - imin / 60F : ideg + imin / 60F;
 
 					result.fieldStrength = fieldStrength;
 
