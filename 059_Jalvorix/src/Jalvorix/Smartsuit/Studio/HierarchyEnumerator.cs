@@ -44,13 +44,13 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// Depth-first, pre-order walk. A transform in ignore, or one whose GameObject is inactive
-        /// by activeSelf, is skipped together with its whole subtree.
+        /// Depth-first, pre-order walk. A transform in ignore, or (when onlyActive is set) one whose
+        /// GameObject is inactive by activeSelf, is skipped together with its whole subtree.
         /// </summary>
         private IEnumerable<T> ChildEnum(T parent, Transform trans, int level = 0)
         {
             if (ignore.Contains(trans)) yield break;
-            if (!trans.gameObject.activeSelf) yield break;
+            if (onlyActiveObjects && !trans.gameObject.activeSelf) yield break;
 
             var futureParent = default(T);
             if (UseEntry(trans, level))
