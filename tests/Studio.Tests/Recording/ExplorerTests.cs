@@ -186,6 +186,31 @@ namespace Studio.Tests.Recording
             Assert.Equal(row.fullpath, row.selectedFile.Value);
             Player.Quit();
         }
+        // Takes whose names hold long numbers, such as a date and time, list in numeric order.
+        [Fact]
+        public void TakesWithLongNumbersListInNumericOrder()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-explorer-sort-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(folder);
+            foreach (var file in new[] { "take-20240501130000.srec", "take-9.srec", "take-20240501093015.srec" })
+                File.WriteAllText(Path.Combine(folder, file), "");
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            Input.ResetInputAxes();
+            var scene = RecordingScene.Build();
+            scene.Solution.Value = new Solution { path = folder };
+            scene.Project.Value = new ProjectFile { projectName = "Dance", exportFolder = "/Export" };
+            var explorer = Explorer(scene);
+            Player.RunFrames(1);
+
+            explorer.OnSolutionSelected(scene.Solution.Value);
+            Player.RunFrames(2);
+
+            Assert.Equal(new[] { "take-9.srec", "take-20240501093015.srec", "take-20240501130000.srec" },
+                ExplorerRow.rows.Skip(1).Select(r => r.path));
+            Player.Quit();
+        }
         // Renaming an .fbx row keeps one .fbx extension; the name of another .fbx file is
         // refused with the row's error message.
         [Fact]

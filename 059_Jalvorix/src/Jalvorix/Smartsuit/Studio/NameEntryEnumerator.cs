@@ -98,7 +98,7 @@ namespace Jalvorix.Smartsuit.Studio
                     int compare = 0;
                     if (c1.elements[i].isNumber && c2.elements[i].isNumber)
                     {
-                        compare = c1.elements[i].NumericalValue.CompareTo(c2.elements[i].NumericalValue);
+                        compare = CompareDigits(c1.elements[i].value, c2.elements[i].value);
                     }
                     else
                     {
@@ -178,6 +178,14 @@ namespace Jalvorix.Smartsuit.Studio
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        private static int CompareDigits(string a, string b)
+        {
+            a = a.TrimStart('0');
+            b = b.TrimStart('0');
+            if (a.Length != b.Length) return a.Length.CompareTo(b.Length);
+            return string.CompareOrdinal(a, b);
         }
     }
 }
