@@ -130,7 +130,7 @@ namespace Jalvorix.Smartsuit.Studio
 			// Set position
 			pos.Add(trans.name, new Vector3(
 				tPoseLocationPosition[trans.name].x * accumulatedScale.x,
-				trans == GetBoneTransform(HumanBodyBones.Hips) ? Actor.GetComponentInChildrenPerformance<ScaleAvatar>().getLocalHipTposePosition().y : tPoseLocationPosition[trans.name].y * accumulatedScale.y,
+				trans == GetBoneTransform(HumanBodyBones.Hips) ? GetLocalHipTposePosition() : tPoseLocationPosition[trans.name].y * accumulatedScale.y,
 				tPoseLocationPosition[trans.name].z * accumulatedScale.z));
 
 			for (int i = 0; i < trans.childCount; i++)
