@@ -75,6 +75,7 @@ namespace Jalvorix.Smartsuit.Studio{
       private void OnDestroy()
       {
          base.OnDestroy();
+         profilesSet.OnDataChange -= ProfilesSet_OnDataChange;
          RemoveList();
 
       }
