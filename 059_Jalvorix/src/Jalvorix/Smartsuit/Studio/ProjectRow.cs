@@ -77,7 +77,10 @@ namespace Jalvorix.Smartsuit.Studio
 
 		public void OnDeleteSolution(NorreNix.Solution solution)
 		{
-			Destroy(this);
+			if (solution.path == this.solution.path)
+			{
+				Destroy(gameObject);
+			}
 		}
 
 		void Start()
