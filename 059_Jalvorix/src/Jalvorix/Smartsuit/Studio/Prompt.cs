@@ -62,6 +62,8 @@ namespace Jalvorix.Smartsuit.Studio
             }
             
             I.gameObject.SetActive(true);
+            I.onAcceptAct = null;
+            I.onRejectAct = null;
             I.txt.text = text;
             I.acceptText.text = option1;
             I.rejectText.text = option2;
@@ -97,8 +99,8 @@ namespace Jalvorix.Smartsuit.Studio
 
         public Prompt OnAcceptCallback(System.Action act)
         {
-            // Callbacks stay set after the prompt closes, so a later Show that does not set them
-            // runs the old ones.
+            // Show clears the callbacks, so a later Show that does not set them runs none of the
+            // old ones.
             onAcceptAct = act;
             return this;
         }
