@@ -72,7 +72,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             // && binds tighter than ||, so an active panel hides the panel even when it is locked
             // open.
-            if (ProjectView.I.ActivePanel || Input.mousePosition.y > HideDistance * UIScaler.I.scaleFactor.Value && !lockedOpen.Value)
+            if (ProjectView.I.ActivePanel || Input.mousePosition.y > HideDistance * UIScaler.I.scaleFactor.Value && !lockedOpen.Value && forcedOpen == 0)
             {
                 if (showingPanel) HidePanel();
             }
