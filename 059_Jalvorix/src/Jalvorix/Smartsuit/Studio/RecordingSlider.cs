@@ -166,7 +166,9 @@ namespace Jalvorix.Smartsuit.Studio
                 {
                     // When a region clamped the seek, the slider is pulled back to the real
                     // playhead.
-                    slider.value = RawPlayback.S_CurrentTimeProgress;
+                    float zoomStart = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_START, 0.0f);
+                    float zoomEnd = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_END, 1f);
+                    slider.value = (RawPlayback.S_CurrentTimeProgress - zoomStart) / (zoomEnd - zoomStart);
                 }
             }
         }
