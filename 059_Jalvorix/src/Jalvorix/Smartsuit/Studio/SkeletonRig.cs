@@ -206,20 +206,20 @@ public class SkeletonRig : MonoBehaviour, IHaveBones
     }
 
     /// <summary>
-    /// Records every descendant by name, bones or not. Two transforms with the same name make Add
-    /// throw.
+    /// Records every descendant by name, bones or not. Of two transforms with the same name, the
+    /// later one is kept.
     /// </summary>
     private void StoreTPose(Transform trans)
     {
         // Local rotation is the rotation of the transform relative to its parent transform's rotation
-        tPoseLocalRotation.Add(trans.name, trans.localRotation);
+        tPoseLocalRotation[trans.name] = trans.localRotation;
 
         // Local position is the position transform relative to the its parent transform's position
-        tPoseLocationPosition.Add(trans.name, trans.localPosition);
+        tPoseLocationPosition[trans.name] = trans.localPosition;
 
-        tPoseLocalScale.Add(trans.name, trans.localScale);
+        tPoseLocalScale[trans.name] = trans.localScale;
 
-        isBone.Add(trans.name, CheckIsBone(trans));
+        isBone[trans.name] = CheckIsBone(trans);
 
         for (int i = 0; i < trans.childCount; i++)
         {
