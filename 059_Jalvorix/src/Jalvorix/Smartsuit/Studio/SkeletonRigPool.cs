@@ -41,7 +41,7 @@ public class SkeletonRigPool : MonoBehaviour{
 		}
 
 		SkeletonRig skeleton = skeletonPool[skeletonTarget].Dequeue();
-		// Rigs come back active; FreeTarget does not deactivate them.
+		// FreeTarget deactivates rigs, so they are activated again here.
 		skeleton.gameObject.SetActive(true);
 		return skeleton;
 	}
@@ -56,6 +56,7 @@ public class SkeletonRigPool : MonoBehaviour{
 		// Rigs of types without a queue are not kept and are not destroyed here.
 		if (skeletonPool.ContainsKey(target))
 		{
+			skeletonRetarget.gameObject.SetActive(false);
 			skeletonPool[target].Enqueue(skeletonRetarget);
 		}
 	}
@@ -107,15 +108,20 @@ public class SkeletonRigPool : MonoBehaviour{
 			{
 				continue;
 			}
-			// Add throws on a duplicate key, so a second woken instance would fail here while the
-			// static pool keeps its first entries.
+			// A second woken instance keeps the static pool's first entries.
+			if (skeletonPool.ContainsKey(target))
+			{
+				continue;
+			}
 			skeletonPool.Add(target, new Queue<SkeletonRig>());
 			for (int i = 0; i < INITIAL_POOL_COUNT; i++)
 			{
 				var skeleton = CreateTarget(target);
-				// A missing prefab still queues a null, which GetTarget would later hand out and
-				// fail on.
-				skeletonPool[target].Enqueue(skeleton);
+				// A missing prefab yields null, which is not queued.
+				if (skeleton != null)
+				{
+					skeletonPool[target].Enqueue(skeleton);
+				}
 			}
 		}
 	}
