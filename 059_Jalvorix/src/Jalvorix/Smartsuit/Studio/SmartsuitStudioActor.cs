@@ -409,9 +409,8 @@ namespace Jalvorix.Smartsuit.Studio
 
         public float Heading
         {
-            // Reads the quaternion's y component, not a Euler angle, so it does not match the
-            // degrees accepted by the setter.
-            get { return transform.rotation.y; }
+            // Reads the Euler yaw in degrees, matching the degrees accepted by the setter.
+            get { return transform.rotation.eulerAngles.y; }
             set { transform.rotation = Quaternion.Euler(0, value, 0); }
         }
 
@@ -640,7 +639,8 @@ namespace Jalvorix.Smartsuit.Studio
         {
             Debug.Log($"Added poseFrames: { poseFrames.Count} - {pose}");
             // Captures the latest raw packet for this suit; a pose requested before any data
-            // arrives hands null to CalibrationPoseFrame, whose length read then fails.
+            // arrives is skipped.
+            if (CurrentRawData == null) return;
             poseFrames.Add(new CalibrationPoseFrame(Time.time, CurrentRawData, pose));
             calibrationPoseEvent?.Invoke(this, poseFrames[^1]);
         }
