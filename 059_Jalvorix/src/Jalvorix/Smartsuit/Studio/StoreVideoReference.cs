@@ -2,6 +2,7 @@ using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using System.IO;
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 using FFmpeg;
 
 namespace Jalvorix.Smartsuit.Studio
@@ -195,13 +196,13 @@ namespace Jalvorix.Smartsuit.Studio
 
             CreateTemp();
             // Frames are read at the configured FPS. "-y" overwrites any existing output file.
-            builder.Append("-y -framerate ").Append(actualFPS).Append(" -f image2 -i ")
+            builder.Append("-y -framerate ").Append(actualFPS.ToString(CultureInfo.InvariantCulture)).Append(" -f image2 -i ")
                 .Append(AddQuotation(firstImgFilePath));
             if (AudioData && AudioData.recorded)
             {
                 // The audio is trimmed to the video cache duration so the result does not run past
                 // the frames.
-                builder.Append(" -i ").Append(AddQuotation(soundPath)).Append($" -ss 0 -t {totalTime}");
+                builder.Append(" -i ").Append(AddQuotation(soundPath)).Append(" -ss 0 -t ").Append(totalTime.ToString(CultureInfo.InvariantCulture));
             }
 
             // yuv420p output keeps the H.264 file playable in common players. CRF 25 trades size
