@@ -79,6 +79,8 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 actor.OnDeath -= OnDeath;
             }
+
+            base.OnDestroy();
         }
 
 
