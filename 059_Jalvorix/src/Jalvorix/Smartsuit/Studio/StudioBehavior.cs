@@ -235,26 +235,22 @@ namespace Jalvorix.Smartsuit.Studio
         /// </summary>
         protected void OnDestroy()
         {
-            if (StudioEngine.I == null)
-            {
-                return;
-            }
-            if (this.StudioBehaviorAcceptMethod(nameof(LateUpdateAnyway)))
+            if (StudioEngine.I != null && this.StudioBehaviorAcceptMethod(nameof(LateUpdateAnyway)))
             {
                 StudioEngine.I.LateUpdateAnyway -= LateUpdateAnyway;
             }
             
-            if (this.StudioBehaviorAcceptMethod(nameof(UpdateAnyway)))
+            if (StudioEngine.I != null && this.StudioBehaviorAcceptMethod(nameof(UpdateAnyway)))
             {
                 StudioEngine.I.UpdateAnyway -= UpdateAnyway;
             }
             
-            if (this.StudioBehaviorAcceptMethod(nameof(OnSuitData)))
+            if (SmartsuitReceiver.I != null && this.StudioBehaviorAcceptMethod(nameof(OnSuitData)))
             {
                 SmartsuitReceiver.I.OnSuitData -= OnSuitData;
             }
             
-            if (this.StudioBehaviorAcceptMethod(nameof(OnSuitDataThreaded)))
+            if (SmartsuitReceiver.I != null && this.StudioBehaviorAcceptMethod(nameof(OnSuitDataThreaded)))
             {
                 SmartsuitReceiver.I.OnThreadedData -= OnSuitDataThreaded;
             }
@@ -289,12 +285,12 @@ namespace Jalvorix.Smartsuit.Studio
                 OnMemorySettingEvent -= OnMemorySettingChange;
             }
 
-            if (this.StudioBehaviorAcceptMethod(nameof(OnLiveFilterActivated)))
+            if (LiveFiltersManager.I != null && this.StudioBehaviorAcceptMethod(nameof(OnLiveFilterActivated)))
             {
                 LiveFiltersManager.I.OnLiveFilterActivate -= OnLiveFilterActivated;
             }
             
-            if (this.StudioBehaviorAcceptMethod(nameof(OnLiveFilterDeactivated)))
+            if (LiveFiltersManager.I != null && this.StudioBehaviorAcceptMethod(nameof(OnLiveFilterDeactivated)))
             {
                 LiveFiltersManager.I.OnLiveFilterDeactivate -= OnLiveFilterDeactivated;
             }
