@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -94,8 +95,8 @@ namespace Jalvorix.Smartsuit.Studio
                         country = pieces[5].Trim(),
                         iso2Country = pieces[6].ToLowerInvariant(),
                         name = pieces[0],
-                        latitude = float.Parse(pieces[2]),
-                        longitude = float.Parse(pieces[3])
+                        latitude = float.Parse(pieces[2], CultureInfo.InvariantCulture),
+                        longitude = float.Parse(pieces[3], CultureInfo.InvariantCulture)
                     });
 
                 }
