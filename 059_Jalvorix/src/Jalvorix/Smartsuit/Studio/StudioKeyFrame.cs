@@ -293,7 +293,7 @@ namespace Jalvorix.Smartsuit.Studio {
             SelectFilter(false);
         }
         public void OnPointerClick(PointerEventData eventData) {
-            SelectFilter(true);
+            selected = this;
         }
 
         /// <summary>
