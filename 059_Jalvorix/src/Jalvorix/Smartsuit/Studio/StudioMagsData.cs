@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio
@@ -27,11 +28,11 @@ namespace Jalvorix.Smartsuit.Studio
                 var pieces = lines[i].Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                 this._data.Add(new GeoMagInfo
                 {
-                    latitude = float.Parse(pieces[3]),
-                    longitude = float.Parse(pieces[4]),
-                    x = float.Parse(pieces[10]),
-                    y = float.Parse(pieces[11]),
-                    z = float.Parse(pieces[12]),
+                    latitude = float.Parse(pieces[3], CultureInfo.InvariantCulture),
+                    longitude = float.Parse(pieces[4], CultureInfo.InvariantCulture),
+                    x = float.Parse(pieces[10], CultureInfo.InvariantCulture),
+                    y = float.Parse(pieces[11], CultureInfo.InvariantCulture),
+                    z = float.Parse(pieces[12], CultureInfo.InvariantCulture),
 
                 });
 
