@@ -59,6 +59,9 @@ namespace Jalvorix.Smartsuit.Studio
                     OnResize(oldSize, myRectTransform.rect);
                 
                 OnLateResizeMyTransform(oldSize, currentSize);
+
+                if (OnLateResize != null)
+                    OnLateResize(oldSize, currentSize);
             }
         }
 
