@@ -67,6 +67,25 @@ namespace Studio.Tests.Recording
             Player.Quit();
         }
 
+        // A take stopped before the suit sent more than two frames is not kept: the webcam stops
+        // with it, and no video is stored for it.
+        [Fact]
+        public void TakeTooShortToKeepStopsTheWebcamAndStoresNoVideo()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-video-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(root);
+            var (live, manager) = VideoScene(root);
+
+            live.Recorder.StartCapture();
+            for (int i = 0; i < 20; i++)
+                Player.Tick(0.01f);
+            live.Recorder.StopCapture();
+
+            Assert.False(manager.IsVideoRecording.Value);
+            Assert.False(((BoolReference)Scene.Get(manager._store, "storingVideo")).Value);
+            Player.Quit();
+        }
+
         // When ffmpeg fails to encode the take's video, its failure reaches the video reference
         // store, which logs it, before the store finishes.
         [Fact]

@@ -225,6 +225,7 @@ namespace Jalvorix.Smartsuit.Studio
 			// raised.
 			if (activeRecording.Value.FramesCount <= 2)
 			{
+				VideoReferenceManager.I?.StopRecording();
 				return;
 			}
 			activeRecording.Value.FlashToFile();
