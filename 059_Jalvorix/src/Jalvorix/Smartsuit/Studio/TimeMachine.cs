@@ -190,7 +190,7 @@ namespace Jalvorix.Smartsuit.Studio
 				}
 			}
 			// A final evolution lands exactly on EndTime because the fixed steps can overshoot it.
-			OnTimeEvolved.Invoke(_time, EndTime);
+			OnTimeEvolved.Invoke(previousTime, EndTime);
 			yield return null;
 			playing.Value = false;
 			OnFinishLoop.Invoke();
