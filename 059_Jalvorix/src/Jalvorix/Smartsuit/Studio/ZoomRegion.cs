@@ -166,15 +166,13 @@ namespace Jalvorix.Smartsuit.Studio
             float diff = eventData.delta.x;
             if ((region.localPosition.x + region.rect.width + diff) / regionContainer.rect.width > 1)
             {
-                // This sets a fraction as a pixel delta; the start clamp below then works in
-                // fractions as well.
-                diff = 1 - this.zoomEnd;
+                diff = regionContainer.rect.width - region.localPosition.x - region.rect.width;
             }
 
             float start = (region.localPosition.x + diff) / regionContainer.rect.width;
             if (start < 0)
             {
-                diff = -start;
+                diff = -region.localPosition.x;
             }
 
             float zoomEnd = (region.localPosition.x + region.rect.width + diff) / regionContainer.rect.width;
