@@ -94,6 +94,9 @@ namespace Jalvorix.Smartsuit.Usb {
                 },
                 delegate (int error) {
                     Debug.LogError("Failed to write network configuration");
+                    onDone?.Invoke(error);
+                    writeWifiError = error;
+                    onCompleteWriteConfiguration?.Invoke(this, error);
                 }));
         }
 
@@ -117,9 +120,8 @@ namespace Jalvorix.Smartsuit.Usb {
                 delegate (int result) {
                     onDone?.Invoke(false, result);
                 }))) {
-                // Called without a null check, unlike the other paths, so this branch throws when
-                // onDone is null.
-                onDone(false, -100);
+                // Reports the rejection to the caller, if a callback was given.
+                onDone?.Invoke(false, -100);
             }
         }
 
@@ -361,8 +363,7 @@ namespace Jalvorix.Smartsuit.Usb {
 
         public Task<HubConfiguration.WiFi_scan_t_status> TryScanForWifiAsync(byte wifiBand) {
             var tcs = new TaskCompletionSource<HubConfiguration.WiFi_scan_t_status>();
-            // Scan failures are swallowed by TryScanForWifi, so after an exception this task never
-            // completes.
+            // A scan failure completes this task with the failure code as its status.
             TryScanForWifi(wifiBand, (success, result) => {
                 tcs.SetResult(result);
             });
@@ -375,7 +376,9 @@ namespace Jalvorix.Smartsuit.Usb {
                 delegate (bool success, HubConfiguration.WiFi_scan_t_status result) {
                     onDone?.Invoke(true, result);
                 },
-                delegate (int error) { }));
+                delegate (int error) {
+                    onDone?.Invoke(false, new HubConfiguration.WiFi_scan_t_status { status = error });
+                }));
         }
 
         [ContextMenu("Abort")]
