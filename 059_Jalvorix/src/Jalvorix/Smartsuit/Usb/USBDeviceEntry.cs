@@ -84,7 +84,10 @@ namespace Jalvorix.Smartsuit.Usb
         private void ToggleLoader(bool show)
         {
             // The loader is optional, so a missing reference is skipped.
-            loader?.SetActive(show);
+            if (loader != null)
+            {
+                loader.SetActive(show);
+            }
         }
 
         private void OnDestroy()
