@@ -56,5 +56,37 @@ namespace Studio.Tests.Suit
                 File.Delete(firmware);
             }
         }
+
+        // The same upgrade with the USB manager up but no port listed: there is no hub to flash,
+        // so it ends as failed with the code of a refused command, not as done.
+        [Fact]
+        public void HubUpgradeWithNoPortListedEndsFailed()
+        {
+            Player.Reset();
+            var runnerContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Player.Context);
+            try
+            {
+                var usb = new GameObject("USB");
+                usb.SetActive(false);
+                var manager = usb.AddComponent<USBHubManager>();
+                Scene.FillAssets(manager);
+                usb.SetActive(true);
+                USBHubManager.comToInterfaces.Clear();
+
+                var functions = ScriptableObject.CreateInstance<HubFunctions>();
+                Scene.FillAssets(functions);
+                Scene.Wire(functions, "coms", manager.coms);
+                var status = (StringReference)Scene.Get(functions, "_status");
+                functions.UpgradeHubFirmware();
+                Player.Tick(0.01f);
+
+                Assert.Equal($"Failed... {-100} {-100:X}", status.Value);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(runnerContext);
+            }
+        }
     }
 }

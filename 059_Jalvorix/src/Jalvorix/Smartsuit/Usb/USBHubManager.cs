@@ -322,7 +322,7 @@ namespace Jalvorix.Smartsuit.Usb
         /// </summary>
         public static Task<int> TryGet(Action<HubConfiguration.LPRData, HubConfiguration.UUIDData> onDone = null)
         {
-            if (instance == null)
+            if (instance == null || firstConnectedInterface == null)
             {
                 // With no manager, these calls finish at once with a default result, and no USB
                 // traffic happens.
@@ -338,7 +338,7 @@ namespace Jalvorix.Smartsuit.Usb
         /// <param name="filepath"></param>
         public static void TryHubUpgrade(string filepath, Action<bool, HubConfiguration.UpgradeStatus> onDone = null)
         {
-            if (instance == null)
+            if (instance == null || firstConnectedInterface == null)
             {
                 return;
             }
@@ -353,7 +353,7 @@ namespace Jalvorix.Smartsuit.Usb
         /// <returns></returns>
         public static Task<HubConfiguration.WiFi_scan_t_status> TryScanForWifiAsync(byte wifiBand)
         {
-            if (instance == null)
+            if (instance == null || firstConnectedInterface == null)
             {
                 return Task.FromResult(new HubConfiguration.WiFi_scan_t_status());
             }
@@ -374,7 +374,8 @@ namespace Jalvorix.Smartsuit.Usb
                 return Task.FromResult(0);
             }
 
-            return firstConnectedInterface.TryFirmwareUpgrade<T>(filepath);
+            // With no hub the upgrade fails with -100, the code of a refused command, not 0.
+            return firstConnectedInterface?.TryFirmwareUpgrade<T>(filepath) ?? Task.FromResult(-100);
         }
 
         /// <summary>
@@ -383,7 +384,7 @@ namespace Jalvorix.Smartsuit.Usb
         /// <returns></returns>
         public static Task<HubConfiguration.RedpineRegion> GetRedpineRegion()
         {
-            if (instance == null)
+            if (instance == null || firstConnectedInterface == null)
             {
                 return Task.FromResult(HubConfiguration.RedpineRegion.NONE);
             }
@@ -398,7 +399,7 @@ namespace Jalvorix.Smartsuit.Usb
         /// <returns></returns>
         public static Task<int> SetRedpineRegion(HubConfiguration.RedpineRegion region)
         {
-            if (instance == null)
+            if (instance == null || firstConnectedInterface == null)
             {
                 return Task.FromResult(0);
             }
