@@ -38,7 +38,7 @@ namespace Jalvorix.Smartsuit
         public void Set<T>(Type type, T store) where T : H
         {
             // Silently ignores types outside the H hierarchy, and throws on a duplicate key.
-            if (type.IsSubclassOf(typeof(H)) || type == typeof(H))
+            if (typeof(H).IsAssignableFrom(type))
             {
                 dict.Add(type, store);
             }
