@@ -19,8 +19,9 @@ namespace Jalvorix
         public static UnitType globalDefaultUnit = UnitType.Centimeter;
 
         /// <summary>
-        /// Converts typed text to meters. Inch input is scaled by 0.0254 and every other unit by
-        /// 0.01, so "12" becomes 0.3048 as inches or 0.12 otherwise. float.Parse follows the
+        /// Converts typed text to meters. Meter input is kept as is, inch input is scaled by 0.0254,
+        /// foot input by 0.3048 and every other unit by 0.01, so "12" becomes 0.3048 as inches or
+        /// 0.12 as centimeters. float.Parse follows the
         /// current culture and throws on empty or non-numeric text.
         /// </summary>
         public static float Parse(this string text, UnitType type = UnitType.Meter)
@@ -28,6 +29,14 @@ namespace Jalvorix
             if (type == UnitType.Inch)
             {
                 return float.Parse(text) * Inch;
+            }
+            else if (type == UnitType.Foot)
+            {
+                return float.Parse(text) * Foot;
+            }
+            else if (type == UnitType.Meter)
+            {
+                return float.Parse(text);
             }
             else
             {
