@@ -24,12 +24,18 @@ public class KeyBoardNavigation : MonoBehaviour {
 	{
 		if (Input.GetKeyDown(KeyCode.Tab))
 		{
+			if (system.currentSelectedGameObject == null)
+			{
+				system.SetSelectedGameObject(system.firstSelectedGameObject, new BaseEventData(system));
+				return;
+			}
+
 			Selectable selectableGameObject = null;
 
 			if (Input.GetButton("Shift"))
 			{
-				// Needs a current selection; Start only sets firstSelectedGameObject, so something
-				// must already be selected.
+				// Needs a current selection; when nothing is selected, firstSelectedGameObject
+				// is selected above instead.
 				selectableGameObject = system.currentSelectedGameObject.GetComponentPerformance<Selectable>().FindSelectableOnUp();
 				if (selectableGameObject == null)
 				{
