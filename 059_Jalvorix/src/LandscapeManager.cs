@@ -49,8 +49,11 @@ public class LandscapeManager : StudioBehavior
     public void AddLandscape(Landscape landscape) {
         Debug.Log("Adding " + landscape.name + " to list of Landscapes");
         landscapes.Add(landscape);
-        // An added default landscape is shown alongside the current one, and selectedLandscape is
-        // not updated.
-        landscape.landscape.SetActive(landscape.defaultscape);
+        // An added default landscape becomes the selected one; others start hidden.
+        if (landscape.defaultscape) {
+            SelectLandscape(landscape);
+        } else {
+            landscape.landscape.SetActive(false);
+        }
     }
 }
