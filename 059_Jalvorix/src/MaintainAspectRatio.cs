@@ -45,14 +45,14 @@ public class MaintainAspectRatio : MonoBehaviour
 		{
 			// The factor equals 1 when the rect already matches the texture ratio, so the size
 			// stays put once it converges.
-			scaleFactorX = HeightToWidth / CurrentHeightToWidth;
+			scaleFactorX = CurrentHeightToWidth / HeightToWidth;
 		}		
 		// otherwise only the Y scale is adjusted
 		else
 		{
-			// For example, a 200x100 rect with a 1920x1080 texture gives 1.78 / 2 = 0.89, so the
-			// height becomes 89.
-			scaleFactorY = WidthToHeight / CurrentWidthToHeight;
+			// For example, a 200x100 rect with a 1920x1080 texture gives 2 / 1.78 = 1.125, so the
+			// height becomes 112.5.
+			scaleFactorY = CurrentWidthToHeight / WidthToHeight;
 		}
 
 		var sizeDelta = rectTrans.sizeDelta;
