@@ -32,8 +32,11 @@ public class MaintainSize : MonoBehaviour
 			rect.localPosition = localPosition;
 		}
 
-		// The pivot is applied every frame whether or not maintainPivot is set.
-		rect.pivot = pivot;
+		// The pivot is applied every frame when maintainPivot is set.
+		if (maintainPivot)
+		{
+			rect.pivot = pivot;
+		}
 	}
 
 }
