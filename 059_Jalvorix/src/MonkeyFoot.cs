@@ -77,6 +77,8 @@ public class MonkeyFoot : MonoBehaviour
         // Hand-listed bones are appended after the humanoid bones, so a bone in both lists appears
         // twice; that only affects which index LowsetBone returns.
         allMonkeyPoints = points.ToArray();
+        monkeybone = LowsetBone();
+        monkeyPosition = allMonkeyPoints[monkeybone].position;
     }
 
     /// <summary>
@@ -162,13 +164,13 @@ public class MonkeyFoot : MonoBehaviour
             if (TransformMotion)
             {
                 Vector3 lp = hip.localPosition;
-                // The hips' horizontal offset is taken off the hips; only at full blend is the
-                // same offset handed to the root.
+                // The hips' horizontal offset is taken off the hips, and the same share of it is
+                // handed to the root.
                 hip.localPosition = Vector3.Lerp(hip.localPosition, new Vector3(0, lp.y, 0), blend);
                 lp.y = 0;
                 lp = new Vector3(canMoveX ? lp.x : 0f, canMoveY ? lp.y : 0f, canMoveZ ? lp.z : 0f);
 
-                if (blend == 1)
+                if (blend > 0)
                 {
                     transform.position = Vector3.Lerp(transform.position, transform.position + lp, blend);
                 }
