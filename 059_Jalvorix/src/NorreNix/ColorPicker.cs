@@ -91,6 +91,7 @@ namespace NorreNix
         {
             // Assumes ShowPanel has set OnColorChange; after HidePanel it is null.
             OnColorChange(colorOptions[index].color);
+            OnColorSelect?.Invoke(colorOptions[index].color);
             HidePanel();
         }
 
