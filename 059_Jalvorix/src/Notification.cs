@@ -376,6 +376,10 @@ public class Notification : MonoBehaviour, IPointerClickHandler
 
     public void ExecuteAction()
     {
+        if (closing)
+        {
+            return;
+        }
         Debug.Log("Executing...");
         if (closing || opening)
         {
