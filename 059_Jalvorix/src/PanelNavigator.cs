@@ -51,6 +51,7 @@ public class PanelNavigator : MonoBehaviour
 
 	public void Init()
 	{
+		if(top != this)previousPanel = top;
 		top = this;
 		// -1 marks that nothing has been chosen yet.
 		_index = -1;
