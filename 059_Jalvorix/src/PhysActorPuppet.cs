@@ -483,9 +483,9 @@ public class PhysActorPuppet : ActorPuppet
         Vector3 lookdir = Bone(Puppet.Limp.Head).forward;
         lookdir.y = 0;
 
-        // The sign comes from a dot product with up, and a flattened vector has y = 0. So the sign
-        // is never positive, and a zero sign makes the angle zero.
-        float angle = Vector3.Angle(Vector3.forward, lookdir) * Mathf.Sign(Vector3.Dot(lookdir, Vector3.up));
+        // The sign comes from a dot product with left, so a head turned toward +X gives a negative
+        // angle that turns it back toward +Z, and the reverse for a head turned toward -X.
+        float angle = Vector3.Angle(Vector3.forward, lookdir) * Mathf.Sign(Vector3.Dot(lookdir, Vector3.left));
         Heading += angle;
     }
 
