@@ -15,6 +15,11 @@ public class PlaybackRegion : MonoBehaviour
         // Subscribing to loading update
         RawPlayback.OnFileLoaded += RawPlayback_OnFileLoaded;
     }
+
+    void OnDestroy()
+    {
+        RawPlayback.OnFileLoaded -= RawPlayback_OnFileLoaded;
+    }
     /// <summary>
     /// Each newly loaded file starts with the full range, from 0 to its duration.
     /// </summary>
