@@ -59,7 +59,7 @@ public class PosePredictor
                     .Append('"').Append(modelPath).Append("\" ");
                 foreach (var i in input)
                 {
-                    str.Append(i).Append(" ");
+                    str.Append(i.ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(" ");
                 }
                 // Drops the trailing space left by the last append.
                 --str.Length;
