@@ -238,6 +238,7 @@ public class Puppet
             // retrieving the initial positions of the joints in _defaultPositions, local positions
             for (int i = 0; i < Bones.Length - 1; i++)
             {
+                if (Bones[i] == null) continue;
                 // Stored relative to root, so default positions do not depend on where the
                 // character stands in the world.
                 this._defaultPositions[i] = root.InverseTransformPoint(Bones[i].position);
@@ -770,7 +771,8 @@ public class Puppet
             
             dest.Controllers[2].localRotation = orig.Controllers[2].localRotation;
             // Neck is reset to the chest/head midpoint like ApplyControls, since it has no handle.
-            dest.Bones[3].rotation = Quaternion.Lerp(dest.getRotation(Handle.Chest),dest.getRotation(Handle.Head), 0.5f);
+            if (dest.Bones[3] != null)
+                dest.Bones[3].rotation = Quaternion.Lerp(dest.getRotation(Handle.Chest),dest.getRotation(Handle.Head), 0.5f);
             dest.Bone(Limp.Head).rotation = dest.Controllers[2].rotation;
             // mix heelbone to group pos, to get rid of wobbly feet 
             int[] foots = new int[]{(int)Handle.LeftFoot,(int)Handle.RightFoot};
