@@ -87,9 +87,9 @@ public class QualitySettingsPanel : StudioPanel
         anisotropicFilteringInput.index = (int)QualitySettings.anisotropicFiltering;
 
         Debug.Log("antialiasingInput " + QualitySettings.antiAliasing);
-        // The sample count is halved to get the index, for example 4 samples become index 2.
-        // SetAntiAliasing doubles it back.
-        antiAlizingInput.index = (int)QualitySettings.antiAliasing / 2;
+        // The sample count is halved to get the index, for example 4 samples become index 2,
+        // except that 8 samples become index 3. SetAntiAliasing maps it back.
+        antiAlizingInput.index = QualitySettings.antiAliasing == 8 ? 3 : (int)QualitySettings.antiAliasing / 2;
         Debug.Log("asyncuploadbufferInput " + QualitySettings.asyncUploadBufferSize);
         asyncUploadBufferSizeInput.text = QualitySettings.asyncUploadBufferSize.ToString();
 
@@ -101,7 +101,7 @@ public class QualitySettingsPanel : StudioPanel
 
 
         Debug.Log("blendweightsInput " + QualitySettings.skinWeights);
-        // Uses the same halving as SetBlendWeights, which multiplies the index by two.
+        // The halving inverts SetBlendWeights, which maps index n to 1 << n bones.
         this.blendWeightsInput.index = (int)QualitySettings.skinWeights/2;
 
 
@@ -200,7 +200,7 @@ public class QualitySettingsPanel : StudioPanel
 
     public void SetAntiAliasing()
     {
-        QualitySettings.antiAliasing = (int)antiAlizingInput.index * 2;
+        QualitySettings.antiAliasing = antiAlizingInput.index == 0 ? 0 : 1 << (int)antiAlizingInput.index;
         StartCoroutine(InitEnum());
     }
     public void SetAsyncUploadBufferSize()
@@ -224,8 +224,8 @@ public class QualitySettingsPanel : StudioPanel
 
     public void SetBlendWeights()
     {
-        // Parentheses make the doubling happen before the cast to SkinWeights.
-        QualitySettings.skinWeights= (SkinWeights) (this.blendWeightsInput.index*2);
+        // Parentheses make the shift happen before the cast to SkinWeights.
+        QualitySettings.skinWeights= (SkinWeights) (1 << this.blendWeightsInput.index);
         StartCoroutine(InitEnum());
     }
 
