@@ -36,7 +36,7 @@ public class RawImageRenderTexture : MonoBehaviour
 			renderTexture.Release();
 		}
 		renderTexture = new RenderTexture(Mathf.RoundToInt(size.x), Mathf.RoundToInt(size.y), 32);
-		renderTexture.antiAliasing = 3;
+		renderTexture.antiAliasing = 4;
 		rawImage.texture = renderTexture;
 		camera.targetTexture = renderTexture;
 	}
