@@ -17,7 +17,16 @@ public class RecMicAudio : MonoBehaviour, IRecAudio
 
     public void StopRecording (string savePath)
     {
+        int position = Microphone.GetPosition(null);
         Microphone.End(null);
+        if (position > 0 && position < buffer.samples)
+        {
+            float[] samples = new float[position * buffer.channels];
+            buffer.GetData(samples, 0);
+            AudioClip trimmed = AudioClip.Create(buffer.name, position, buffer.channels, buffer.frequency, false);
+            trimmed.SetData(samples, 0);
+            buffer = trimmed;
+        }
         SavWav.Save(savePath, buffer);
     }
 
