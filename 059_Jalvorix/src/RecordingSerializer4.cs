@@ -255,7 +255,7 @@ public class RecordingSerializer4
 						bm = BodyModel.Default();
 						bm.name = "Default";
 					}					
-					var name = Encoding.ASCII.GetBytes(bm.name);
+					var name = Encoding.ASCII.GetBytes(bm.name.Length > 32 ? bm.name.Substring(0, 32) : bm.name);
 					Buffer.BlockCopy(name, 0, nameBytes, 0, name.Length);										
 					writer.Write(nameBytes, 0  , 32);
 					
@@ -340,12 +340,12 @@ public class RecordingSerializer4
 											writer.Write(rawData);
 					}
 
-					// All VR data is written inside every suit block, while Read expects frame_num
-					// records of 144 bytes per suit, so VrData.Count and record size must match
-					// that.
-					foreach(var v in rec.VrData)
+					// One 144-byte VR record per frame inside every suit block, as Read expects,
+					// empty past the end of the list.
+					for(int n = 0; n < sr_info.FramesCount; n++)
 					{
-						writer.Write(v.ToBytes());
+						var v = n < rec.VrData.Count ? rec.VrData[n] : new SSRInfo.VRTransform();
+						writer.Write(v.ToBytes(144, false, false));
 					}
 				}
 				
