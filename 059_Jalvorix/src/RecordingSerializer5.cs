@@ -410,11 +410,12 @@ public class RecordingSerializer5
                     writer.Write(raw);
                 }
 
-                // Writes the recording's full head-set list inside every suit block, while Read
-                // keeps only the first block's copy.
-                foreach (var vr in rec.VrData)
+                // Writes one 144-byte head-set entry per frame inside every suit block, empty past
+                // the end of the list, while Read keeps only the first block's copy.
+                for (int i = 0; i < info.FramesCount; i++)
                 {
-                    writer.Write(vr.ToBytes());
+                    var vr = i < rec.VrData.Count ? rec.VrData[i] : new SSRInfo.VRTransform();
+                    writer.Write(vr.ToBytes(144, false, false));
                 }
             
                 // Each pose's numOfSensors must agree with its frame length, 4 + 60 × count bytes.

@@ -675,6 +675,34 @@ public class SSRInfo : ISearchable<float>
         }
 
         /// <summary>
+        /// The older layouts: what FromBytes reads with the same flags from a buffer of this size,
+        /// trackers written until the buffer is full.
+        /// </summary>
+        public byte[] ToBytes(int size, bool writeTrackingResults, bool writeTrackerTypes)
+        {
+            byte[] rt = new byte[size];
+            int currentByte = AppendFloat(ref rt, timestamp, 0);
+            for (int i = 0; i < trackers.Length && currentByte < size; i++)
+            {
+                currentByte = AppendFloat(ref rt, trackers[i].position.x, currentByte);
+                currentByte = AppendFloat(ref rt, trackers[i].position.y, currentByte);
+                currentByte = AppendFloat(ref rt, trackers[i].position.z, currentByte);
+
+                currentByte = AppendFloat(ref rt, trackers[i].rotation.x, currentByte);
+                currentByte = AppendFloat(ref rt, trackers[i].rotation.y, currentByte);
+                currentByte = AppendFloat(ref rt, trackers[i].rotation.z, currentByte);
+                currentByte = AppendFloat(ref rt, trackers[i].rotation.w, currentByte);
+
+                if (writeTrackingResults)
+                    currentByte = AppendInt32(ref rt, (int)trackers[i].trackingResult, currentByte);
+                if (writeTrackerTypes)
+                    currentByte = AppendInt32(ref rt, (int)trackers[i].trackerType, currentByte);
+            }
+
+            return rt;
+        }
+
+        /// <summary>
         /// Size-only twin of the writer. Pads with '.' up to minLength but never truncates, so
         /// longer strings give a larger count.
         /// </summary>
