@@ -393,10 +393,12 @@ public class RecordingSerializer6
                     writer.Write(raw);
                 }
 
-                // The recording's whole head-set list is written inside every suit block.
-                foreach (var vr in rec.VrData)
+                // One head-set entry per frame is written inside every suit block, in the layout Read
+                // expects, taken from the recording's head-set list and empty past its end.
+                for (int i = 0; i < info.FramesCount; i++)
                 {
-                    writer.Write(vr.ToBytes());
+                    var vr = i < rec.VrData.Count ? rec.VrData[i] : new SSRInfo.VRTransform();
+                    writer.Write(vr.ToBytes(SSRInfo.VRTransform.VRTransformSizeInBytes(true, false), true, false));
                 }
 
                 writer.Write(info.tPoses.Count);
