@@ -875,9 +875,9 @@ public class SSRInfo : ISearchable<float>
                 k += 4;
                 res.trackers[i].connectionId = System.Text.Encoding.ASCII.GetString(bytes, k, 40);
                 k += 40;
-                // Cuts at the first '.' pad character. IndexOf returns -1 when the full 40 bytes
-                // hold no '.', and Remove(-1) then throws.
-                res.trackers[i].connectionId = res.trackers[i].connectionId.Remove(res.trackers[i].connectionId.IndexOf('.'));
+                // Strips the trailing '.' pad characters. Dots inside the id are kept, and a full
+                // 40 bytes with no padding is kept as it is.
+                res.trackers[i].connectionId = res.trackers[i].connectionId.TrimEnd('.');
             }
 
             return res;
