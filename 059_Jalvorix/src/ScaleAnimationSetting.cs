@@ -47,7 +47,7 @@ public class ScaleAnimationSetting : StudioBehavior
         // the animation.
         if (minimizing || maximizing) return;
         Vector3 expectedValue = variable ? rotationTo : rotationFrom;
-        if (transform.rotation.eulerAngles != expectedValue)
+        if (Quaternion.Angle(transform.rotation, Quaternion.Euler(expectedValue)) > 0f)
         {
             OnStateChange(variable);
         }
