@@ -54,7 +54,7 @@ public class SoftBone : MonoBehaviour
         Vector3 orientaionCompanion = rotationSpring.MoveTowards(translateTarget + searchAxis, rotationAimingAxis.magnitude);
 
         //local space rotation that aligns the previous two positions
-        Quaternion rotOffset =  Quaternion.FromToRotation(orientaionCompanion - transform.position, searchAxis - transform.position);
+        Quaternion rotOffset =  Quaternion.FromToRotation(searchAxis, orientaionCompanion - transform.position);
 
         Debug.DrawLine(transform.position, orientaionCompanion, Color.cyan);
         // Pre-multiplying applies the offset in world space on top of the rest rotation.
