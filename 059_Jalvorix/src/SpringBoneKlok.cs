@@ -38,8 +38,8 @@ public class SpringBoneKlok : MonoBehaviour
 
         //get worldspace dir;
         Vector3 perpendicularupVector = transform.up;
-        // Axis is added as it stands in world space, without the bone's rotation.
-        Vector3 aimpos = transform.position + Axis * Length;
+        // Axis is taken in the bone's local space, matching the point placed in Awake.
+        Vector3 aimpos = transform.TransformPoint(Axis * Length);
 
         Vector3 targetpos = spring.MoveTowards(aimpos, Length);
 
