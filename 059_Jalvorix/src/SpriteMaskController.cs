@@ -15,6 +15,9 @@ public class SpriteMaskController : MonoBehaviour {
 		// Returns the solid area UVs of the given sprite.
 		m_uvs = DataUtility.GetInnerUV(m_spriteRenderer.sprite);
 		// Pass the UVs to the shader. 
-		m_spriteRenderer.sharedMaterial.SetVector("_CustomUVS", m_uvs);
+		MaterialPropertyBlock block = new MaterialPropertyBlock();
+		m_spriteRenderer.GetPropertyBlock(block);
+		block.SetVector("_CustomUVS", m_uvs);
+		m_spriteRenderer.SetPropertyBlock(block);
 	}
 }
