@@ -48,10 +48,11 @@ namespace Studio.Scripts.Gloves.Recorder
             List<SmartGlovesRecording> playbackGloves =
                 SmartGlovesSerializer.ReadGlovesRecording(recInfo.fullpath, recInfo.pointers.gloveData);
             _recordings.AddRange(playbackGloves);
+            _recordings.RemoveAll(r => r.rawData.Count == 0);
             foreach (SmartGlovesRecording recording in _recordings)
             {
-                // Each glove is seeded from its first frame, so a recording with no frames fails
-                // here.
+                // Each glove is seeded from its first frame; recordings with no frames were
+                // dropped above.
                 global::Jalvorix.Smartsuit.Studio.SmartGloves smartGloves = new global::Jalvorix.Smartsuit.Studio.SmartGloves(recording.rawData[0]) {IsPlayback = true, gloveID = recording.connectionId};
                 // The recorded handedness of the first frame decides which hand template the
                 // skeleton is built on.
