@@ -25,7 +25,7 @@ namespace Studio.Scripts.Hierarchy
 
         public override Sprite GetSprite()
         {
-            switch (Value.profile.propType)
+            switch (Value.profile?.propType)
             {
                 case VrPropType.STICK:
                     return _ui.stickIcon;
