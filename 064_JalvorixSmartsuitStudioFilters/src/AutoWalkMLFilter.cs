@@ -397,6 +397,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 					for (int next = i + 1; next < keys.Count; next++) {
 						if (keys[next].value == 0f) return keys[next].time - time;
 					}
+					return 1f;
 				}
 			}
 			return 1f;
