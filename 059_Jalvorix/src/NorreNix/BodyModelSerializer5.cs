@@ -39,9 +39,9 @@ namespace NorreNix
             while (!writing && trial > 0)
             {
                 trial--;
-                // After a failed attempt the freshly written file is moved over the backup. From
-                // the second attempt on, the original profile backup is therefore replaced.
-                if (File.Exists(path))
+                // Only the first attempt moves the original profile to the backup; later attempts
+                // overwrite the failed write and keep the backup.
+                if (trial == 9 && File.Exists(path))
                 {
                     if (File.Exists(path + ".backup"))
                     {
@@ -50,9 +50,7 @@ namespace NorreNix
                     File.Move(path, path + ".backup");
                 }
 
-                // FileMode.Append only writes into an empty file here, because any existing file
-                // was just moved to the backup.
-                using (var file = new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.None))
+                using (var file = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
                 using (var writer = new BinaryWriter(file))
                 {
                     writer.Write(profiles_magic_number);
@@ -62,11 +60,11 @@ namespace NorreNix
                     var uuidBytes = Encoding.ASCII.GetBytes(profile.uuid);
                     writer.Write(uuidBytes.Length);
                     writer.Write(uuidBytes);
-                    // The name is stored in a fixed 32-byte field padded with zeros. A name longer
-                    // than 32 ASCII bytes makes BlockCopy throw.
+                    // The name is stored in a fixed 32-byte field padded with zeros; a longer name
+                    // is cut to 32 bytes.
                     var nameBytes = new byte[32];
                     var profBytes = Encoding.ASCII.GetBytes(profile.name);
-                    Buffer.BlockCopy(profBytes, 0, nameBytes, 0, profBytes.Length);
+                    Buffer.BlockCopy(profBytes, 0, nameBytes, 0, Math.Min(profBytes.Length, 32));
                     writer.Write(nameBytes, 0, 32);
                     // Written as a raw byte array with no length prefix. The reader always takes
                     // exactly 3 bytes, so color must hold 3 bytes.
