@@ -427,10 +427,12 @@ public class RecordingSerializer8
                         binaryWriter.Write(data);
                     }
 
-                    // writing vr data
-                    foreach (var vr_data in rec.VrData)
+                    // writing vr data: one entry per frame in the layout the reader expects, empty
+                    // past the end of the list
+                    for (var j = 0; j < suit_info.FramesCount; j++)
                     {
-                        binaryWriter.Write(vr_data.ToBytes());
+                        var vr_data = j < rec.VrData.Count ? rec.VrData[j] : new SSRInfo.VRTransform();
+                        binaryWriter.Write(vr_data.ToBytes(SSRInfo.VRTransform.VRTransformSizeInBytes(true, true), true, true));
                     }
 
                     // Write calibration poses
