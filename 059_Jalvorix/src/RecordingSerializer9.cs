@@ -403,10 +403,11 @@ public class RecordingSerializer9
                     writer.Write(item);
                 }
 
-                // vr data is written as-is, not per-suit but as a whole
-                foreach (SSRInfo.VRTransform item in rec.VrData)
+                // vr data is not per-suit: the reader takes one entry per frame of each suit, so the
+                // list is written to that count, empty past its end
+                for (int j = 0; j < info.FramesCount; j++)
                 {
-                    writer.Write(item.ToBytes());
+                    writer.Write((j < rec.VrData.Count ? rec.VrData[j] : new SSRInfo.VRTransform()).ToBytes());
                 }
 
                 writer.Write(info.tPoses.Count);
