@@ -440,13 +440,12 @@ public class RecordingSerializer10
 						writer.Write(s_r);
 					}
 
-					// The VR transforms are stored on rec, not per suit, so the same full list is
-					// written inside every suit block. Read consumes nFrames transforms per suit
-					// but keeps only those from the first suit. If VrData.Count differs from
-					// FramesCount, every later field in the file shifts.
-					foreach (SSRInfo.VRTransform t in rec.VrData)
+					// The VR transforms are stored on rec, not per suit, so the same list is written
+					// inside every suit block. Read consumes nFrames transforms per suit but keeps
+					// only those from the first suit, so FramesCount are written, empty past the end.
+					for (int j = 0; j < s.FramesCount; j++)
 					{
-						writer.Write(t.ToBytes());
+						writer.Write((j < rec.VrData.Count ? rec.VrData[j] : new SSRInfo.VRTransform()).ToBytes());
 					}
 
 					writer.Write(s.tPoses.Count);
