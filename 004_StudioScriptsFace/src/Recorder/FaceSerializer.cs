@@ -135,7 +135,7 @@ namespace Studio.Scripts.Face.Recorder
                 }
                 
                 var headerString = Encoding.ASCII.GetString(reader.ReadBytes(20));
-                // Each padded string is cut at its first '.'; one with no '.' makes Remove throw.
+                // The padded tag is cut at its first '.'; one with no '.' makes Remove throw.
                 headerString = headerString.Remove(headerString.IndexOf('.'));
                 if (headerString != "fcrcdng")
                     throw new UnityException(headerString + " is a bad face header, aborting");
@@ -145,10 +145,10 @@ namespace Studio.Scripts.Face.Recorder
                 for (int i = 0; i < recordingCount; ++i)
                 {
                     var uid = Encoding.ASCII.GetString(reader.ReadBytes(20));
-                    uid = uid.Remove(uid.IndexOf('.'));
+                    uid = uid.TrimEnd('.');
                     
                     var connectionId = Encoding.ASCII.GetString(reader.ReadBytes(40));
-                    connectionId = connectionId.Remove(connectionId.IndexOf('.'));
+                    connectionId = connectionId.TrimEnd('.');
 
                     // Despite the name, this is the frame count written by WriteFaceRecording.
                     int frameRate = reader.ReadInt32();
