@@ -82,9 +82,7 @@ namespace Studio.Scripts.Gloves.Recorder
                 for (int i = 0; i < NumberOfGloves; i++)
                 {
                     var gloveName = Encoding.ASCII.GetString(reader.ReadBytes(20));
-                    gloveName.Remove(gloveName.IndexOf('.'));
                     var connetionId = Encoding.ASCII.GetString(reader.ReadBytes(40));
-                    connetionId.Remove(connetionId.IndexOf('.'));
                     var count = reader.ReadInt32();
 
                     int length = reader.ReadInt32();
