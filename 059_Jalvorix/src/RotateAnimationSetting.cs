@@ -49,9 +49,7 @@ public class RotateAnimationSetting : StudioBehavior
         // the animation.
         if (minimizing || maximizing) return;
         Vector3 expectedValue = variable ? rotationTo : rotationFrom;
-        // Euler angles read back from a quaternion may differ from the target vector, for example
-        // -90 comes back as 270, and then this restarts the tween every idle frame.
-        if (transform.rotation.eulerAngles != expectedValue)
+        if (Quaternion.Angle(transform.rotation, Quaternion.Euler(expectedValue)) > 0f)
         {
             OnStateChange(variable);
         }
