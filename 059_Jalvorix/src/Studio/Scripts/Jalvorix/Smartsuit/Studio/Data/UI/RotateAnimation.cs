@@ -55,10 +55,7 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data.UI
             }
 
             var currentRotation = IsExpanded ? RotationTo : RotationFrom;
-            // Compares the Euler angles exactly, so angles that wrap, such as -90 read back as
-            // 270, mismatch and keep restarting the tween; RotationTo and RotationFrom should be
-            // in the 0 to 360 form.
-            if (transform.rotation.eulerAngles != currentRotation)
+            if (Quaternion.Angle(transform.rotation, Quaternion.Euler(currentRotation)) > 0f)
             {
                 OnStateChange(IsExpanded);
             }
