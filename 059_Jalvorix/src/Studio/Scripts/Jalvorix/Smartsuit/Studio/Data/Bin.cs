@@ -262,7 +262,9 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Data
             // check if should be last
             if (Children.Data.Count > 0 && Children.Data.Last().Element as SmartGlovesDummyBody != SmartGlovesBody)
             {
-                this.RemoveChildDefault(SmartGlovesBody);
+                var dummyBody = SmartGlovesBody;
+                this.RemoveChildDefault(dummyBody);
+                this.AddChildDefault(dummyBody);
             }
         }
 
