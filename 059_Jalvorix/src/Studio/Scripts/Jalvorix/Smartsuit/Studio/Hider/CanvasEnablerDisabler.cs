@@ -39,6 +39,15 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.Hider
             GetComponentInParent<Canvas>().enabled = false;
         }
 
+        private void OnDestroy()
+        {
+            if (isListenerSetup && UIScaler.I != null)
+            {
+                UIScaler.I.canvasesSortedEvent.RemoveListener(UpdateThisSortOrder);
+                isListenerSetup = false;
+            }
+        }
+
         /// <summary>
         /// Runs whenever the UI scaler re-sorts canvases, so this canvas stays one above its
         /// scaler's canvas.
