@@ -66,11 +66,12 @@ public struct StudioCurve
     }
 
     /// <summary>
-    /// Syncs the cached AnimationCurve to keys in place, then trims any extra tail keys.
+    /// Rebuilds the cached AnimationCurve from keys, then trims any extra tail keys.
     /// </summary>
     private void RefreshBezierCurve()
     {
         if (bezierCurve == null) bezierCurve = new AnimationCurve();
+        bezierCurve.keys = new Keyframe[0];
         for (int i = 0; i < keys.Count; i++)
         {
             if (bezierCurve.length > i)
