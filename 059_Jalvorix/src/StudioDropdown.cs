@@ -85,9 +85,19 @@ public class StudioDropdown : Dropdown {
 
     public void Hide()
     {
-        base.Hide();
         isFocused = false;
+        base.Hide();
         _onHide.Invoke();
+    }
+
+    protected override void DestroyBlocker(GameObject blocker)
+    {
+        base.DestroyBlocker(blocker);
+        if (isFocused)
+        {
+            isFocused = false;
+            _onHide.Invoke();
+        }
     }
 
     public override void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData) {
