@@ -42,6 +42,7 @@ public class StudioPanel : StudioBehavior
 
 	public static bool AllowedToOpenPanel()
 	{
+		Panels.RemoveAll(p => p == null);
 		foreach (var panel in Panels)
 		{
 			if (!panel.settings.NoBlocking)
