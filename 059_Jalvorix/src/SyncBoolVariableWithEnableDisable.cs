@@ -13,7 +13,7 @@ public class SyncBoolVariableWithEnableDisable:MonoBehaviour
         // drives the variable.
         if (Reverse)
         {
-            variable.OnChange.AddListener(val => gameObject?.SetActive(val));
+            variable.OnChange.AddListener(rs);
             // Applies the current value once, because the listener fires only on later changes.
             gameObject.SetActive(variable.Value);
         }
@@ -31,6 +31,11 @@ public class SyncBoolVariableWithEnableDisable:MonoBehaviour
     {
         if (!Reverse)
             variable.Value = false;
+    }
+
+    private void OnDestroy()
+    {
+        variable.OnChange.RemoveListener(rs);
     }
 
     private void rs(bool val)
