@@ -93,9 +93,6 @@ public class ToggleElement:StudioBehavior
 
     void Awake()
     {
-        // Sets the initial state before extras mode or a command-line argument change startOn
-        // below. Those changes therefore affect later toggling, not the state shown at Start.
-        _togglestate = (startOn && SolutionSettingsManager.HasSpecialSetting(bindSetting));
         _startpos = transform.localPosition;
         if (debug)
             Debug.LogError("StartPosition "+transform.localPosition);
@@ -122,6 +119,7 @@ public class ToggleElement:StudioBehavior
             }
         }
 
+        _togglestate = (startOn && SolutionSettingsManager.HasSpecialSetting(bindSetting));
     }
 
     void Start()
