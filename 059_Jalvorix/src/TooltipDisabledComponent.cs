@@ -18,7 +18,14 @@ public class TooltipDisabledComponent : Tooltip
         base.Start();
         selectableItem = this.GetComponent<Selectable>();
         // GetComponent<Tooltip> may return this component itself, since it derives from Tooltip.
-        existingTooltip = this.GetComponent<Tooltip>();
+        foreach (Tooltip tooltip in this.GetComponents<Tooltip>())
+        {
+            if (tooltip != this)
+            {
+                existingTooltip = tooltip;
+                break;
+            }
+        }
     }
 
     public override void OnPointerEnter(PointerEventData eventData)
