@@ -8,4 +8,6 @@ using UnityEngine;
 public class SceneField
 {
     [SerializeField] private string sceneName = "";
+
+    public static implicit operator string(SceneField sceneField) { return sceneField.sceneName; }
 }

@@ -136,15 +136,14 @@ public class UI_Loader : MonoBehaviour
     Debug.Log("SceneManager scene count : " + SceneManager.sceneCount);
     Debug.Log("SceneManager scene count : " + SceneManager.sceneCountInBuildSettings);
     Debug.Log("Scenes in  ui loader : " + scenelist.Length);
-    // Build indices 0 and 1 are skipped, so the loop loads every other build scene; the passed
-    // scene list is only logged and never chosen from.
-    for (int i = 2; i < SceneManager.sceneCountInBuildSettings; i++)
+    // Only the scenes in the passed list are loaded, in list order.
+    for (int i = 0; i < scenelist.Length; i++)
     {
       Debug.Log("Loading scene: " + i);
-      asyncs.Add(SceneManager.LoadSceneAsync(i, LoadSceneMode.Additive));
+      asyncs.Add(SceneManager.LoadSceneAsync(scenelist[i], LoadSceneMode.Additive));
     }
 
-    // With fewer than three build scenes nothing is queued, so progress is set to 1 at once
+    // With an empty scene list nothing is queued, so progress is set to 1 at once
     // instead of averaging an empty list.
     if (asyncs.Count == 0)
     {
