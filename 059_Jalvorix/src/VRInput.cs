@@ -117,7 +117,7 @@ public class VRInput : MonoBehaviour
         vrPropPositions = new VRpropPositions(vrData, vrProps);
 
         // Starting or stopping VR is driven by this shared flag, not by calling EnableVR directly.
-        vrStarted.OnChange.AddListener((value) => { SetVrState(value); });
+        vrStarted.OnChange.AddListener(ApplyVrState);
     }
 
     private void SetVrState(bool value)
@@ -313,6 +313,7 @@ public class VRInput : MonoBehaviour
 
     void OnDestroy()
     {
+        vrStarted.OnChange.RemoveListener(ApplyVrState);
         if (newPosesAction != null)
         {
             newPosesAction.enabled = false;
