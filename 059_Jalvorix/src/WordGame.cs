@@ -20,7 +20,7 @@ public class WordGame : MonoBehaviour
     void Start()
     {
         //read word lists from file and store as array
-        words = textasset.text.Split('\n');
+        words = textasset.text.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
         // Entries keep any '\r' from the file's line endings.
         NewGame();
     }
