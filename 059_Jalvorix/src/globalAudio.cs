@@ -46,6 +46,7 @@ public class globalAudio : MonoBehaviour
             StopSound();
             return;
         }
+        stopme = false;
         Instance.GetComponent<AudioSource>().volume = 1;
         Instance.GetComponent<AudioSource>().clip = clip;
         Instance.GetComponent<AudioSource>().Play();
