@@ -57,11 +57,11 @@ public class graphTexture
 
         _texture.filterMode = FilterMode.Point;
 
-        // The clearline array is filled from background, which at this point may not be bg.
+        // The clearline array is filled from bg.
         clearline = new Color[_texture.height];
         for (int i = 0; i < clearline.Length; i++)
         {
-            clearline[i] = background;
+            clearline[i] = bg;
         }
 
         step = 0;
