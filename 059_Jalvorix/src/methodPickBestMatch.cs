@@ -65,7 +65,7 @@ public class methodPickBestMatch : MonoBehaviour
         {
             // A point with twice the smallest mean squared distance is already left out. The
             // lowest point always counts, so sum is never left at zero unless size is 0.
-            if (distavg[i] < minavg * 2)
+            if (distavg[i] < minavg * 2 || distavg[i] <= minavg)
             {
                 sum = Vector3.Lerp(sum, points[i], 1f / (count++));
             }
