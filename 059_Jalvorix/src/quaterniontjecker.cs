@@ -72,7 +72,7 @@ public class quaterniontjecker : MonoBehaviour
         float theta = Vector3.Angle(a, b);
 
         // Axis perpendicular to both vectors; Vector3.Angle supplies degrees between 0 and 180.
-        Vector3 axis = Vector3.Cross(a, b);
+        Vector3 axis = Vector3.Cross(a, b).normalized;
 
         return quat_from_axis_angle(axis, theta);
     }
