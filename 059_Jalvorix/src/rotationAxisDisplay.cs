@@ -14,6 +14,7 @@ public class rotationAxisDisplay : MonoBehaviour
     void Start()
     {
         preRotation = transform.rotation;
+        preVector = transform.InverseTransformVector(Vector3.down);
     }
 
     void FixedUpdate()
