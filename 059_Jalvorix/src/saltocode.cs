@@ -289,12 +289,12 @@ public class saltocode : MonoBehaviour
 			fin1.w = mn / Mathf.Sqrt(2 * q_buffer_norm);
 			fin1.x = 0;
 			fin1.y = 0;
-			fin1.z = q_m.y / Mathf.Sqrt(2 * mn);
+			fin1.z = q_m.y / (Mathf.Sqrt(2) * mn);
 		}
 		else
 		{
 			mn = Mathf.Sqrt(q_buffer_norm - q_m.x * Mathf.Sqrt(q_buffer_norm));
-			fin1.w = q_m.y / Mathf.Sqrt(2 * mn);
+			fin1.w = q_m.y / (Mathf.Sqrt(2) * mn);
 			fin1.x = 0;
 			fin1.y = 0;
 			fin1.z = mn / Mathf.Sqrt(2 * q_buffer_norm);
