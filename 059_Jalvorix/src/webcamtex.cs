@@ -69,7 +69,7 @@ public class webcamtex : MonoBehaviour {
 		float w = h * aspect;
 		float z = 1.0f;
 
-		if (!mf.mesh) {
+		if (!mf.sharedMesh) {
 			m.name = "webcam";
 			m.vertices = new Vector3[4] {new Vector3 (h, w, z), new Vector3 (h, -w, z), new Vector3 (-h, w, z), new Vector3 (-h, -w, z)};
 			m.triangles = new int[] {0, 1, 2, 1, 3, 2};
