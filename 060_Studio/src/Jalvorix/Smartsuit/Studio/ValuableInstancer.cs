@@ -254,20 +254,30 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// Walks the source order and moves each misplaced entry to the end, so after one pass the
-        /// siblings follow the source order. Comparison uses allEntries positions, not sibling
+        /// Walks the source order and, from the first misplaced entry on, moves each entry to the
+        /// end, so after one pass the siblings follow the source order. Comparison uses sibling
         /// indices.
         /// </summary>
         private void EnsureOrder()
         {
             var measurename = Performance.StartMeasurement("ValuableInstancer.EnsureOrder");
             int index = -1;
+            int lastSibling = -1;
+            bool moveRest = false;
             foreach (var item in DataSource.DataList)
             {
                 index += 1;
-                if (GetEntryIndexFromItem(item) == index) continue;
-                // Throws if an item has no entry, for example when it was rejected by AcceptEntry.
-                GetEntryFromItem(item).gameObject.transform.SetAsLastSibling();
+                var entry = GetEntryFromItem(item);
+                // Items without an entry, for example rejected by AcceptEntry, are skipped.
+                if (entry == null) continue;
+                var entryTransform = entry.gameObject.transform;
+                if (!moveRest && entryTransform.GetSiblingIndex() > lastSibling)
+                {
+                    lastSibling = entryTransform.GetSiblingIndex();
+                    continue;
+                }
+                moveRest = true;
+                entryTransform.SetAsLastSibling();
             }
             Performance.StopMeasurement(measurename);
         }
