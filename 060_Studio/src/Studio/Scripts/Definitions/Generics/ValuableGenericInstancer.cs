@@ -202,9 +202,8 @@ namespace Studio.Scripts.Definitions.Generics
 
         /// <summary>
         /// Reorders entries and siblings to match the source, and only when a mismatch is seen.
-        /// This assumes allEntries holds exactly one entry per source item; if an accept rule
-        /// dropped items, allEntries[j] can run past the end, and duplicate items make the map Add
-        /// throw.
+        /// allEntries may hold fewer entries than the source when an accept rule dropped items;
+        /// equal items share one entry, mapped to the first index of that item.
         /// </summary>
         private void EnsureOrder()
         {
@@ -217,7 +216,7 @@ namespace Studio.Scripts.Definitions.Generics
                 var data = DataSource.DataListGeneric[j];
                 // The map is filled for every item even after a mismatch, because the reorder
                 // below needs every index.
-                _itemToIndexMap.Add(data, j);
+                if (!_itemToIndexMap.ContainsKey(data)) _itemToIndexMap.Add(data, j);
 
                 if (hasOrderChanged)
                 {
@@ -226,7 +225,7 @@ namespace Studio.Scripts.Definitions.Generics
 
                 // This compares references, not Equals, so an equal but distinct instance counts
                 // as a change of order.
-                if (allEntries[j].ValueGeneric != data)
+                if (j >= allEntries.Count || allEntries[j].ValueGeneric != data)
                 {
                     hasOrderChanged = true;
                 }
@@ -246,7 +245,7 @@ namespace Studio.Scripts.Definitions.Generics
                 }
 
                 this.allEntries.Clear();
-                this.allEntries.AddRange(entries);
+                this.allEntries.AddRange(System.Array.FindAll(entries, e => e != null));
             }
 
             Performance.Performance.StopMeasurement(token);
