@@ -212,7 +212,7 @@ namespace Studio.Scripts.Definitions.Performance
 				});
 				// The first sample for a key registers its report commands on the Performance
 				// instance found in the scene.
-				FindObjectOfType<Performance>().AddCommand(key);
+				FindObjectOfType<Performance>()?.AddCommand(key);
 			}
 		}
 
