@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using Studio.Scripts.Definitions.Performance;
@@ -88,10 +89,12 @@ namespace Studio.Scripts.Definitions
                         builder.Append("list:").Append(field.Name).Append("\n");
                     }
 
-                    // Each element goes through ToJson, so primitive elements become "simplefield"
-                    // lines and objects become nested object blocks.
+                    // Each element goes through ToJsonInternal, so primitive elements become
+                    // "simplefield" lines and objects become nested object blocks; null elements
+                    // are left out.
                     foreach (var value in (IEnumerable) field.GetValue(obj))
-                        builder.Append(ToJson(value));
+                        if (value != null)
+                            builder.Append(ToJsonInternal(value));
 
                     if (field.FieldType.IsArray)
                         builder.Append("endarray\n");
@@ -119,9 +122,9 @@ namespace Studio.Scripts.Definitions
                 }
                 else if (field.FieldType.IsEnum)
                 {
-                    // Enums are written as their underlying int; the reader's Enum.Parse accepts
+                    // Enums are written as their underlying number; the reader's Enum.Parse accepts
                     // either a number or a name.
-                    builder.Append("enum:").Append(field.Name).Append(":").Append(((int) field.GetValue(obj))).Append("\n");
+                    builder.Append("enum:").Append(field.Name).Append(":").Append(((Enum) field.GetValue(obj)).ToString("D")).Append("\n");
                 }
             }
 
@@ -200,9 +203,8 @@ namespace Studio.Scripts.Definitions
                 // parse.
                 if (lines[i2].EndsWith("\r"))
                     lines[i2] = lines[i2].Substring(0, lines[i2].Length - 1);
-                // Splitting on ':' means a string value containing ':' keeps only its text before
-                // the first colon.
-                string[] split = lines[i2].Split(':');
+                // Splitting into at most three parts keeps any ':' inside the value.
+                string[] split = lines[i2].Split(new[] { ':' }, 3);
                 if (lines[i2].StartsWith("array:"))
                 {
                     index = 0;
@@ -446,14 +448,15 @@ namespace Studio.Scripts.Definitions
 
 
         /// <summary>
-        /// Swaps a decimal comma for a point on floats and doubles. Convert.ChangeType still uses
-        /// the current culture.
+        /// Swaps a decimal comma for a point on floats and doubles and reads them in the invariant
+        /// culture. Convert.ChangeType still uses the current culture for other types.
         /// </summary>
         private static object GetValueFlexible(string value, Type fieldType)
         {
             if (fieldType == typeof(float) || fieldType == typeof(double))
             {
                 value = value.Replace(',', '.');
+                return Convert.ChangeType(value, fieldType, CultureInfo.InvariantCulture);
             }
 
             return Convert.ChangeType(value, fieldType);
