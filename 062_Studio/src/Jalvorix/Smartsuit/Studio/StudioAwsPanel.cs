@@ -247,8 +247,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void ShowPanel()
         {
-            // Starts from zero scale, but ShowPanelEnum only yields one frame, so nothing here
-            // scales the panel back up.
+            // Starts from zero scale; ShowPanelEnum restores full scale after one frame.
             transform.localScale = Vector3.zero;
             transform.rotation = Quaternion.identity;
             base.ShowPanel();
@@ -258,6 +257,7 @@ namespace Jalvorix.Smartsuit.Studio
         IEnumerator ShowPanelEnum()
         {
             yield return null;
+            transform.localScale = Vector3.one;
         }
 
 
@@ -418,22 +418,28 @@ namespace Jalvorix.Smartsuit.Studio
                 return;
             }
             refreshingLocal = true;
-            // Recursively scans the export folder for .mlcsv files and hashes each one
-            // synchronously on the main thread.
-            string[] files = Directory.GetFiles(CloneExportOptions.filename, "*.mlcsv", SearchOption.AllDirectories);
-
-            ClearObjectsList(localObjects);
-            foreach (string path in files)
+            try
             {
-                StudioAwsFileRow go = Instantiate<StudioAwsFileRow>(rowPrefab);
-                string hash = Service.GetFileHash(path);
-                bool livesInCloud = cloudFiles.Any(x => x.EndsWith("/" + hash));
-                go.Init(CloneExportOptions.filename, path, false, livesInCloud, Service, this);
-                go.transform.SetParent(localContainer);
-                go.gameObject.SetActive(true);
-                localObjects.Add(go);
+                // Recursively scans the export folder for .mlcsv files and hashes each one
+                // synchronously on the main thread.
+                string[] files = Directory.GetFiles(CloneExportOptions.filename, "*.mlcsv", SearchOption.AllDirectories);
+
+                ClearObjectsList(localObjects);
+                foreach (string path in files)
+                {
+                    StudioAwsFileRow go = Instantiate<StudioAwsFileRow>(rowPrefab);
+                    string hash = Service.GetFileHash(path);
+                    bool livesInCloud = cloudFiles.Any(x => x.EndsWith("/" + hash));
+                    go.Init(CloneExportOptions.filename, path, false, livesInCloud, Service, this);
+                    go.transform.SetParent(localContainer);
+                    go.gameObject.SetActive(true);
+                    localObjects.Add(go);
+                }
             }
-            refreshingLocal = false;
+            finally
+            {
+                refreshingLocal = false;
+            }
         }
 
         void ClearObjectsList(List<StudioAwsFileRow> objs)
