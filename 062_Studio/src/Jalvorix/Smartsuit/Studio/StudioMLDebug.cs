@@ -119,6 +119,7 @@ namespace Jalvorix.Smartsuit.Studio
         public void Sample()
         {
             int counter = 0;
+            bool found = false;
             foreach (var filter in actor.CurrentFilters)
             {
                 if (forInput)
@@ -130,6 +131,7 @@ namespace Jalvorix.Smartsuit.Studio
                         {
                             mlData.Add(value);
                             title = filter.InputTitles()[t];
+                            found = true;
                             break;
                         }
                         counter++;
@@ -144,27 +146,30 @@ namespace Jalvorix.Smartsuit.Studio
                     {
                         if (filter.IsCurveBrainLabel(i))
                         {
+                            int v = 0;
                             foreach (float value in filter.PredictionValues())
                             {
-                                if (counter == this.index)
+                                if (counter == this.index && v == index)
                                 {
                                     BrainLabel label = filter.CurveBrainLabelForCurrentFrame(i);
                                     title = label.name;
                                     mlData.Add(value);
                                     break;
                                 }
-                                counter++;
-                                index++;
+                                v++;
 
                             }
                             if (counter == this.index)
                             {
+                                found = true;
                                 break;
                             }
+                            counter++;
+                            index++;
                         }
                     }
                 }
-                if (counter == this.index)
+                if (found)
                 {
                     break;
                 }
@@ -193,6 +198,10 @@ namespace Jalvorix.Smartsuit.Studio
             // Maps the column position 0..1 onto a sample, clamped to the last one.
             int res = (int)(mlData.Count * relativeColumn);
             res = Mathf.Clamp(res, 0, mlData.Count - 1);
+            if (AbsMaxValue == 0)
+            {
+                return forInput ? 0.5f : 0;
+            }
             if (forInput)
             {
                 // Inputs are centred at 0.5, so -absMax maps to 0 and +absMax maps to 1. Labels
