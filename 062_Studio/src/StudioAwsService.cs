@@ -99,19 +99,19 @@ public class StudioAwsService : MonoBehaviour
     }
 
     /// <summary>
-    /// Streams the object to savePath in 8 KB chunks, replacing any existing file. Failures from
-    /// GetObjectAsync happen before the try block, so onDone is not invoked for them.
+    /// Streams the object to savePath in 8 KB chunks, replacing any existing file. Failures are
+    /// logged and reported through onDone(false).
     /// </summary>
     public async void GetObject(string key, string savePath, Action<bool> onDone)
     {
         Debug.Log("Getting object " + key);
         // responseBody only gathers log text; it is written once at the end.
         string responseBody = string.Format("fetching {0} from bucket {1}", key, S3BucketName);
-        var response = await Client.GetObjectAsync(S3BucketName, key);
 
         // Process response.
         try
         {
+            var response = await Client.GetObjectAsync(S3BucketName, key);
 
             string filePath = null;
             if (response.ResponseStream != null)
@@ -136,6 +136,7 @@ public class StudioAwsService : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError(e.Message + "\n" + e.StackTrace);
+            onDone?.Invoke(false);
         }
     }
 
