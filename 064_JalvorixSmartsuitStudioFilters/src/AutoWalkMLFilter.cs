@@ -1007,6 +1007,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		public override float GetColumnHeight(uint index, float relativeColumn) {
 			if (useBrain) {
 				int cur = GetFrameByRelativeTime(relativeColumn);
+				if (cur < 0 || cur >= mlPredictions.Count) return 0;
 				if (index == 0) return mlPredictions[cur].x;
 				else return mlPredictions[cur].y;
 			}
@@ -1028,7 +1029,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		public override Color32 GetColumnColor(uint index, float relativeColumn) {
 			if (useBrain) {
 				int cur = GetFrameByRelativeTime(relativeColumn);
-				float val = index == 0 ? mlPredictions[cur].x :mlPredictions[cur].y;
+				float val = cur < 0 || cur >= mlPredictions.Count ? 0 : index == 0 ? mlPredictions[cur].x :mlPredictions[cur].y;
 				if (val > 0.5f) {
 					// locked
 					return (Color32)new Color(0.6f,0.6f,0.6f,0.7f);
