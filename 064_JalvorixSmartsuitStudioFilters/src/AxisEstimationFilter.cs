@@ -71,6 +71,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     Debug.Log($"Zero measurement collection started at frame: {startZeroCollectionFrameNr}");
                     TposeStarted = false;
                     getSensorIndices(ref frame); // get indices from local variable ULIndex etc. to _index array
+                    accZeroMeasurements.Clear();
+                    magZeroMeasurements.Clear();
+                    a0.Clear();
+                    m0.Clear();
                     for(int i = 0; i <= 19; i++)
                     {
                         accZeroMeasurements.Add(new List<Vector3>());
