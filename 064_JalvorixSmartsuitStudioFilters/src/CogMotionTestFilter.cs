@@ -72,9 +72,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             for (var f = 0; f < 2; ++f)
             {
                 var c = Color.Lerp(Colors.Filter.Walk_LeftFootTrack, Colors.Filter.Walk_RightFootTrack, f);
-                // Track bytes 0 to 255 are mapped to 0 to 1; this fails if preprocessing has not
-                // allocated Track.
-                var locked = Track[CurrentFrame, f]/255f;
+                // Track bytes 0 to 255 are mapped to 0 to 1; 0 is used if preprocessing has not
+                // allocated Track for this frame.
+                var locked = CanNotUseTrack(CurrentFrame) ? 0f : Track[CurrentFrame, f]/255f;
                 var pos = FilteredActor.Actor.Bone(_feet[f]).GetComponentPerformance<Collider>().CenterOfCollider();
                 pos.y = 0.01f; // sorting issue
                 GizmoDrawer.DrawGizmo($"{pre}{_feet[f]}C", pos, rot, s, c, GizmoDrawer.Shape.Spike);
@@ -252,7 +252,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         {
             var f = GetFrameByRelativeTime(relativeColumn);
             // A column is full when the timer is 0 and empty right after a release.
-            return 1-(Track[f, (int) index]/255f);
+            return CanNotUseTrack(f) ? 0f : 1-(Track[f, (int) index]/255f);
         }
 
         public override Color32 GetColumnColor(uint index, float relativeColumn)
