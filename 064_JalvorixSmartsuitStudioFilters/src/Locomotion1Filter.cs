@@ -786,14 +786,16 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
             if (UseVP && info != null)
             {
-                // Searches again for this actor's tracker only when the cached slot belongs to
-                // another hub.
-                if (info.trackers[Tracker].connectionId != FilteredActor.Actor.HubID)
+                // Searches again for this actor's tracker when none is attached or the cached slot
+                // belongs to another hub.
+                if (!IsVPTrackerAttached || info.trackers[Tracker].connectionId != FilteredActor.Actor.HubID)
                     UpdateTracker();
                 SSRInfo.VRTracker tracker = info.trackers[Tracker];
                 if (IsVPTrackerAttached)
                     AlignToWorld(tracker.position, tracker.rotation);
             }
+            else
+                IsVPTrackerAttached = false;
 
             // Cached playback: once preprocessing has filled hipCache and keys are in use, the
             // hips are placed directly with no simulation.
