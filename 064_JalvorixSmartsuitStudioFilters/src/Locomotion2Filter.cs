@@ -56,8 +56,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
         #endregion
         #region Locks
         /// <summary>
-        /// Without a lock provider every foot counts as free (weight 0). PostSmoothLocking calls
-        /// the provider directly and has no such fallback.
+        /// Without a lock provider every foot counts as free (weight 0). PostSmoothLocking uses
+        /// the same fallback.
         /// </summary>
         private float LockWeight(int frame, int index) => LocomotionLockProvider == null ? 0f : LocomotionLockProvider.FootLocked(frame, index);
         #endregion
@@ -195,7 +195,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
                 trackerBonePosition = VPbonePosition,
                 trackerBoneRotation = VPboneRotation,
                 UseKeys = true,
-                SnapSpacing = 100f,
+                SnapSpacing = this.SnapSpacing,
                 LeftFoot = LockWeight(CurrentFrame, 0),
                 RightFoot = LockWeight(CurrentFrame, 1)
             };
@@ -369,7 +369,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
                 int footplanted=TotalFrames-2;
                 int footup = TotalFrames-2;
                 for (int i = TotalFrames - 1; i > 0; i--) {
-                    var footplant = LocomotionLockProvider.FootLocked(i, foot);
+                    var footplant = LockWeight(i, foot);
                     bool footisplanted = footplant>0.1f;
                     if (!footisplanted && lastfoot) {
                         // Clamped so _Cache[footup + 1, 2] stays in range. For 100 frames, the
