@@ -174,7 +174,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			Vector3 f_c_a = cogCache[clamp(a_frame)];
 			Vector3 f_o_a = offsetCache[clamp(b_frame)];
 
-			SetFrame(b_frame);
+			SetFrame(clamp(b_frame));
 			Quaternion cameraOrientation_face =  Quaternion.LookRotation(Vector3.up);
 			// The hips are rebuilt from frame aframe's centre of mass minus the other frame's
 			// offset, so both ghost poses share one centre.
