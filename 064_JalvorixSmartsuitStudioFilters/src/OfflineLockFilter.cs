@@ -66,13 +66,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 curve.Clear();
             for (int i = 0; i < 2; i++)
             {
-                // Value at the final time, used as the baseline. Frames equal to it get no key, so
-                // the baked curve stores only the differing frames.
+                // Value at the final time, used as the baseline. Frames equal to it get a key only
+                // at the start or right after a differing frame, so the stepped curve returns to
+                // the baseline there.
                 var totalvalue = other.FootLocked(TotalFrames, i);
                 for (int j = 0; j < TotalFrames; j++)
                 {
                     float t = other.FootLocked(j, i);
-                    if (t != totalvalue)
+                    if (t != totalvalue || j == 0 || other.FootLocked(j - 1, i) != totalvalue)
                         curves[i].Add(new Keyframe(1f / TotalFrames * j, t));
                 }
             }
