@@ -288,9 +288,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             // The lower foot's height is used, so one raised foot does not lift the body.
             avglegs.y = Mathf.Min(lsumtracker.y, rsumtracker.y);
 
-            // Weighted blend of the two hip estimates. It divides by zero when both weights are 0
-            // in playback.
-            averagehips = (lwrist * footWeight + rwrist * handWeight) / weightsum;
+            // Weighted blend of the two hip estimates. When both weights are 0 in playback the
+            // current hips position is kept.
+            averagehips = weightsum > 0 ? (lwrist * footWeight + rwrist * handWeight) / weightsum : hipsposition;
 
             if (UseViveTrackers)
             {
