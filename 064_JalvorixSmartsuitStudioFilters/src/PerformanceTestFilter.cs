@@ -146,7 +146,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
                     for (int t = 0; t < targets.Length; t++) {
                         // A stored distance of 0 means no close approach was recorded for that
                         // target, so it is not listed.
-                        if (points[i].targets[t] > 0) {
+                        if (points[i].targets[t] != 0) {
                             GUILayout.Label(targets[t].name + " : " + (points[i].targets[t] * 100).ToString("0.0cm"));
                         }
                     }
@@ -254,6 +254,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 
             // Each hand keeps one stored distance per target, so these arrays must match the
             // length of targets.
+            if (targets == null) targets = new TargetPoint[0];
             points[left].Init(targets.Length);
             points[right].Init(targets.Length);
         }
@@ -361,7 +362,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
                     string targetheader = (i == left ? "Left" : "Right") + "Hand to ";
 
                     for (int t = 0; t < targets.Length; t++) {
-                        if (points[i].targets[t] > 0) {
+                        if (points[i].targets[t] != 0) {
                             stringBuilder.Append( targetheader + targets[t].name + "=" + (points[i].targets[t] * 100).ToString("0.00cm") + ";\n");
                         }
                     }
