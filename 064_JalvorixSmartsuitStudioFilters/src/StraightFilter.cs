@@ -100,6 +100,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 setPose = false;
             }
 
+            if (rotationOffsets != null && (prerotationOffsets == null || prerotationOffsets.Length != rotationOffsets.Length))
+                prerotationOffsets = (Quaternion[])rotationOffsets.Clone();
+
             // Offsets must match the sensor count; otherwise the arrays are rebuilt below and this
             // frame applies no rotations.
             if (Bones != null && rotationOffsets != null && rotationOffsets.Length == frame.Size)
@@ -291,7 +294,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 prerotationOffsets[i] = rotationOffsets[i];
 
                 int index = Smartsuit.boneIndexforAddr(frame.sensors[i].addr);
-                if (Bones[index] != null)
+                if (index < Bones.Length && Bones[index] != null)
                 {
                     // Chosen so that sensor rotation times offset equals r times the calibrated
                     // bone rotation for this pose.
@@ -312,6 +315,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             for (int i = 0; i < lastframe.Size; i++)
             {
                 int index = Smartsuit.boneIndexforAddr(lastframe.sensors[i].addr);
+                if (index >= Bones.Length)
+                    continue;
                 Vector3 p = Bones[index].position;
                 Vector3 t = lastframe.sensors[i].magnetometer * 0.1f;
             }
@@ -327,11 +332,13 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         void ResetOffsets()
         {
             Debug.Log("Resetting offsets for straight filter");
-            // Requires previousRotations to be at least as long as rotationOffsets, which holds
-            // when both were allocated from the same frame size.
-            for (int i = 0; i < rotationOffsets.Length; i++)
+            // Each array is reset over its own length, since they may differ in size.
+            for (int i = 0; rotationOffsets != null && i < rotationOffsets.Length; i++)
             {
                 rotationOffsets[i] = Quaternion.identity;
+            }
+            for (int i = 0; previousRotations != null && i < previousRotations.Length; i++)
+            {
                 previousRotations[i] = Quaternion.identity;
             }
         }
