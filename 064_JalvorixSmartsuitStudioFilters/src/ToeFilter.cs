@@ -28,7 +28,7 @@ public class ToeFilter : Filter
             foot = actor.Bone(right ? HumanBodyBones.RightFoot : HumanBodyBones.LeftFoot);
             toe = actor.Bone(right ? HumanBodyBones.RightToes : HumanBodyBones.LeftToes);
             tip = toe.GetChild(0);
-            initRotation = Quaternion.identity;
+            initRotation = toe.localRotation;
         }
     }
 
