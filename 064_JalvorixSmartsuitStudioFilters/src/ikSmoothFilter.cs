@@ -301,7 +301,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             StoreBeforeIK();
             if (this.Preprocessing || this.FilteredActor.Actor.isLive)
             {
-                if(LocomotionLockProvider != null)
+                if(useLocomotionKeys && LocomotionLockProvider != null)
                 {
                     if (currentFrame > 0)
                     {
