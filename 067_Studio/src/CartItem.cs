@@ -57,7 +57,7 @@ public class CartItem : IValuable, IEquatable<CartItem>
 
     public override bool Equals(object obj)
     {
-        return Equals((CartItem) obj);
+        return Equals(obj as CartItem);
     }
 
     public override int GetHashCode()
@@ -67,7 +67,7 @@ public class CartItem : IValuable, IEquatable<CartItem>
 
     public bool Equals(CartItem other)
     {
-        return string.Equals(_id, other._id);
+        return other != null && string.Equals(_id, other._id);
     }
 
 }
