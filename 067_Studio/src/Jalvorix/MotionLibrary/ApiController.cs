@@ -122,6 +122,7 @@ namespace Jalvorix.MotionLibrary
             catch (Exception e)
             {
                 tcs.SetException(e);
+                throw;
             }
         }
 
