@@ -66,7 +66,7 @@ namespace Jalvorix.MotionLibrary
                 if (scaleableBones.Contains(type))
                 {
                     var bone = animator.GetBoneTransform(type);
-                    if (boneToLocalPosition.ContainsKey(bone))
+                    if (bone && boneToLocalPosition.ContainsKey(bone))
                     {
                         // Only the arm and lower-leg bones get their local position restored.
                         // Every other recorded bone keeps its current position and only has its
@@ -151,7 +151,8 @@ namespace Jalvorix.MotionLibrary
         /// <summary>
         /// Multiplies the target's local scale by the ratio of the captured bone length to the
         /// avatar bone length. Example: an avatar bone 0.4 long against a captured 0.5 gives a
-        /// factor of 1.25. The method returns early when either bone is absent from the skeleton.
+        /// factor of 1.25. The method returns early when either bone is absent from the skeleton or
+        /// the avatar.
         /// </summary>
         private void Scale(HumanBodyBones targetBone, HumanBodyBones childBone, bool withPosition, bool record, Func<Vector3, Vector3> VFunc)
         {
@@ -164,6 +165,12 @@ namespace Jalvorix.MotionLibrary
 
             var target = animator.GetBoneTransform(targetBone);
             var child = animator.GetBoneTransform(childBone);
+
+            if (target == null || child == null)
+            {
+                return;
+            }
+
             var targetServer = skeleton.GetBone(targetBone);
             var childServer = skeleton.GetBone(childBone);
 
@@ -194,6 +201,11 @@ namespace Jalvorix.MotionLibrary
         {
             var target = animator.GetBoneTransform(targetBone);
             var child = animator.GetBoneTransform(childBone);
+
+            if (child == null)
+            {
+                return;
+            }
 
             var transforms = new List<Transform>();
 
