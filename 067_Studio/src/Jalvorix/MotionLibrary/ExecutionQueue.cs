@@ -26,10 +26,11 @@ namespace Jalvorix.MotionLibrary
                 lock (thisLock)
                 {
                     // The action runs while the lock is held, so other threads calling Execute
-                    // wait for it. If it throws, RemoveAt is skipped and the same action runs
+                    // wait for it. If it throws, it has already been removed and does not run
                     // again next Update.
-                    actions[0].Invoke();
+                    Action action = actions[0];
                     actions.RemoveAt(0);
+                    action.Invoke();
                 }
             }
         }
