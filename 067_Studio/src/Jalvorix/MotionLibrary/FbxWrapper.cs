@@ -92,18 +92,20 @@ namespace Jalvorix.MotionLibrary
         /// </summary>
         public static void GetAnimation(byte[] data, Action<HierarchyAnimation> onDone)
         {
+            IntPtr unmanagedPointer = IntPtr.Zero;
+            IntPtr animationStruct = IntPtr.Zero;
             try
             {
                 // The byte count is element size times length. An empty array throws here on
                 // data[0], and the catch only logs it.
-                IntPtr unmanagedPointer = Marshal.AllocHGlobal(Marshal.SizeOf(data[0]) * data.Length);
+                unmanagedPointer = Marshal.AllocHGlobal(Marshal.SizeOf(data[0]) * data.Length);
                 
                 Marshal.Copy(data, 0, unmanagedPointer, data.Length); ;
 
 
                 // The struct buffer is large because joints and keys are stored inline rather than
                 // behind pointers.
-                IntPtr animationStruct = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(HierarchyAnimation)));
+                animationStruct = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(HierarchyAnimation)));
                 
                 LoadFbxFromBytes(unmanagedPointer, data.Length, animationStruct);
                 
@@ -111,14 +113,16 @@ namespace Jalvorix.MotionLibrary
                 // not point into the freed memory.
                 HierarchyAnimation anim = (HierarchyAnimation) (Marshal.PtrToStructure(animationStruct, typeof(HierarchyAnimation)));
 
-                Marshal.FreeHGlobal(unmanagedPointer);
-                Marshal.FreeHGlobal(animationStruct);
-                
                 onDone?.Invoke(anim);
             }
             catch (Exception e)
             {
                 MLDebug.LogError(e.Message + "\n" + e.StackTrace);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(unmanagedPointer);
+                Marshal.FreeHGlobal(animationStruct);
             }
         }
     }
