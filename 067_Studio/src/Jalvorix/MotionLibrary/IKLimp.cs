@@ -371,7 +371,7 @@ namespace Jalvorix.MotionLibrary
 
                 Vector3 hingeWorldPosition = (Root.rotation * _inithinge);
 
-                upnodeDirection = (alignHingeDownProperly * Quaternion.AngleAxis(rollAngle, wrist)) * hingeWorldPosition;
+                upnodeDirection = (Quaternion.AngleAxis(rollAngle, wrist) * alignHingeDownProperly) * hingeWorldPosition;
 
             }
 
