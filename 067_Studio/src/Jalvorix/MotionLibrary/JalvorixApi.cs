@@ -50,9 +50,19 @@ namespace Jalvorix.MotionLibrary
             www.SetRequestHeader("Authorization", $"Bearer {accessToken}");
             www.SendWebRequest().completed += operation =>
             {
-                // The body is parsed before the error check, so a response that is not JSON throws
-                // inside this callback and the task is never completed.
-                var          result = JObject.Parse(www.downloadHandler.text);
+                // The body is parsed before the error check; a response that is not JSON faults
+                // the task.
+                JObject      result;
+                try
+                {
+                    result = JObject.Parse(www.downloadHandler.text);
+                }
+                catch (Exception error)
+                {
+                    MLDebug.LogError(www.error);
+                    tcs.SetException(error);
+                    return;
+                }
                 var errorCode = JalvorixApiException.ErrorCodeFromResponseCode(
                     result["responseCode"]?.ToObject<string>());
 
