@@ -35,10 +35,11 @@ namespace Jalvorix.MotionLibrary {
             if (tasks.Count == 0) return;
             
             // The lock is held while tasks run, so a task that posts another task re-enters the
-            // same lock on this thread and adds to the list being enumerated.
+            // same lock on this thread and queues it for the next update.
             lock (thisLock) {
 
-                foreach (var task in tasks)
+                var pending = tasks.ToArray();
+                foreach (var task in pending)
                     try {
                         // A throwing task is logged and skipped so the rest of the queue still
                         // runs and is cleared.
@@ -48,7 +49,7 @@ namespace Jalvorix.MotionLibrary {
                         Debug.LogError(e.Message + " :: " + e.StackTrace);
                     }
 
-                tasks.Clear();
+                tasks.RemoveRange(0, pending.Length);
             }
 
         }
