@@ -29,7 +29,7 @@ namespace Jalvorix.MotionLibrary.Models
         internal bool IsLooping { get; private set; }
         internal bool IsStopoped { get; private set; } = false;
 
-        private int SkipFirstFrames => Mathf.CeilToInt(SKIP_START_TIME / Fps);
+        private int SkipFirstFrames => Mathf.CeilToInt(SKIP_START_TIME * Fps);
         private float SkipStartTimeNormalized => SKIP_START_TIME / Duration;
 
         private float playbackTime;
