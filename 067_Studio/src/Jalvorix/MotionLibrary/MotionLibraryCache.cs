@@ -52,8 +52,8 @@ namespace Jalvorix.MotionLibrary
             if (cache.ContainsKey(item.GetKey()))
             {
                 cache[item.GetKey()].Dispose();
+                priority.Remove(cache[item.GetKey()]);
                 cache.Remove(item.GetKey());
-                priority.Remove(item);
             }
         }
 
