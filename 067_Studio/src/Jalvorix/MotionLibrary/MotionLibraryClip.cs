@@ -273,7 +273,7 @@ namespace Jalvorix.MotionLibrary
                 var cats = new List<SearchCategory>();
                 foreach (var category in dataSource)
                 {
-                    if (Categories.Contains(category.Name)) cats.Add(category);
+                    if (Categories != null && Categories.Contains(category.Name)) cats.Add(category);
                 }
                 return cats;
             }
@@ -318,6 +318,7 @@ namespace Jalvorix.MotionLibrary
             }
 
             lastPreviewFetchTime = Time.realtimeSinceStartup;
+            previewAttempt++;
             var fetchController = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
             // The progressor is cleared only after onDone returns, so Progress still reads from it
             // during the callback.
