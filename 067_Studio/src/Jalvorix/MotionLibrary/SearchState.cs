@@ -283,8 +283,8 @@ namespace Jalvorix.MotionLibrary
 
         private void DeSelectAllForFilterKey(string key)
         {
-            // First throws when no filter has this key; only a null Filters list is skipped.
-            SearchFilter searchFilter = Filters?.First(x => x.Name == key);
+            // A null Filters list and a missing filter are both skipped.
+            SearchFilter searchFilter = Filters?.FirstOrDefault(x => x.Name == key);
             if (searchFilter != null)
             {
                 foreach (var value in searchFilter.Values)
@@ -324,8 +324,7 @@ namespace Jalvorix.MotionLibrary
         {
             string key = FilterKey(type);
 
-            // Throws if Filters has no entry for this key.
-            SearchFilter searchFilter = Filters?.First(x => x.Name == key);
+            SearchFilter searchFilter = Filters?.FirstOrDefault(x => x.Name == key);
 
             // Unknown names are ignored except for subcategories, which are added on the fly.
             if(searchFilter?.Values.ContainsKey(name) == true)
@@ -446,9 +445,8 @@ namespace Jalvorix.MotionLibrary
         public void RefreshCategoryValues()
         {
             var key = FilterKey(Filter.SubCategory);
-            // First throws when the filter is missing, so the null check below only covers a null
-            // Filters list.
-            SearchFilter filter = Filters?.First(x => x.Name == key);
+            // The null check below covers both a null Filters list and a missing filter.
+            SearchFilter filter = Filters?.FirstOrDefault(x => x.Name == key);
             if (filter is null || filter.Values.Count() == 0)
             {
                 MLDebug.LogError("Filters not ready in RefreshCategoryValues()");
