@@ -156,12 +156,13 @@ namespace Jalvorix.MotionLibrary
                 return null;
             }
 
-            // On error the delegate is not called, so callers waiting on it get no result for a
-            // failed animation fetch.
+            // On error the delegate is called with nulls, so callers waiting on it still get a
+            // result for a failed animation fetch.
             operation.completed += (AsyncOperation asyncOperation) => {
                 if(!String.IsNullOrEmpty(operation.webRequest.error))
                 {
                     Debug.LogError("Failed to download file... using fallback animation file...");
+                    fetchDelegate(null, null);
                     return;
                 }
                 UnityWebRequestAsyncOperation request = asyncOperation as UnityWebRequestAsyncOperation;
