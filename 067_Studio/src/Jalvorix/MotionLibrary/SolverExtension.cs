@@ -32,17 +32,21 @@ namespace Jalvorix.MotionLibrary
         //it's worth it I guess? Cause it enables interactive posing. I guess
         private void UpdateCOG()
         {
-            // The offset is the average of all Spine positions minus the pelvis. E.g. four bones
+            // The offset is the average of all assigned Spine positions minus the pelvis. E.g. four bones
             // at heights 1.0, 1.2, 1.4 and 1.6 with the pelvis at 1.0 give an offset of 0.3 up.
             Vector3 sum = Vector3.zero;
+            int count = 0;
             for (int i = 0; i < Spine.Length; i++)
             {
+                if (Spine[i] == null)
+                    continue;
                 sum += Spine[i].position;
+                count++;
             }
 
-            // Spine must hold at least one transform. With zero entries this divides by zero and
+            // Spine must hold at least one assigned transform. With none this divides by zero and
             // the offset becomes NaN.
-            sum /= Spine.Length;
+            sum /= count;
             torsoCOGoffset = sum - Pelvis.position;
         }
 
@@ -123,7 +127,7 @@ namespace Jalvorix.MotionLibrary
             Pelvis = animator.GetBoneTransform(HumanBodyBones.Hips);
             Head = animator.GetBoneTransform(HumanBodyBones.Head);
             // Chest and Neck are optional humanoid bones, and GetBoneTransform returns null for
-            // unmapped ones. UpdateCOG needs all four entries present.
+            // unmapped ones. UpdateCOG skips the missing entries.
             Spine = new Transform[4];
             Spine[0] = animator.GetBoneTransform(HumanBodyBones.Hips);
             Spine[1] = animator.GetBoneTransform(HumanBodyBones.Spine);
