@@ -34,6 +34,7 @@ internal class JalvorixApiException : Exception
     private ErrorCode errorCode;
     public ErrorCode ErrorType => errorCode;
     private string message;
+    public override string Message => message;
 
     public JalvorixApiException(ErrorCode errorCode, string message=null)
     {
