@@ -114,6 +114,7 @@ internal class JalvorixPreviewAnimation
     public JalvorixPreviewAnimation Clone(float fps = 1000)
     {
         JalvorixPreviewAnimation clone = new JalvorixPreviewAnimation();
+        clone.supportsIK = supportsIK;
         clone.skeleton = skeleton.Clone();
         MLDebug.Log(skeleton.BoneCount);
         clone.startTime = startTime;
