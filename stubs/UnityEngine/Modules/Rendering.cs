@@ -674,6 +674,14 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) { return mask._mask; }
         public static implicit operator LayerMask(int mask) { return new LayerMask { _mask = mask }; }
+
+        // Unity's built-in layers; a name no layer has gives -1.
+        static readonly string[] Layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+
+        public static int NameToLayer(string layerName)
+        {
+            return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Layers, layerName);
+        }
     }
 
     public struct SortingLayer

@@ -44,9 +44,9 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime
 
         public static void ApplyLayerToSelfAndChildren(this GameObject go, string layer)
         {
-            // This resolves a sorting layer value, not a physics or render layer from LayerMask,
+            // This resolves a physics or render layer from LayerMask,
             // and then assigns it to GameObject.layer.
-            var layerID = SortingLayer.GetLayerValueFromName(layer);
+            var layerID = LayerMask.NameToLayer(layer);
             ApplyLayerToSelfAndChildren(go, layerID);
         }
  
