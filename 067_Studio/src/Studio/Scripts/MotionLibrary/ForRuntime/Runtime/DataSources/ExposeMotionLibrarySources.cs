@@ -49,9 +49,11 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources
 
         protected virtual void Start()
         {
-            // Registered in Start, not Awake, which gives the runtime more time to initialize. No
-            // initial sync happens here; the local copy fills on the first change.
+            // Registered in Start, not Awake, which gives the runtime more time to initialize. An
+            // initial sync fills the local copy with any data the online source already holds.
             OnlineSource?.RegisterOnChange(UpdateDataSource);
+            if (OnlineSource != null)
+                UpdateDataSource();
         }
 
         protected virtual void OnDestroy()
