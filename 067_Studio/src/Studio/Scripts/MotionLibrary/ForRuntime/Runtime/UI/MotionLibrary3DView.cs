@@ -204,11 +204,16 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
 
       // Builds a fresh texture and notifies listeners, because raw images still point at the old
       // one.
+      var previousTexture = renderTexture;
       renderTexture = new RenderTexture(renderToTexture);
       renderTexture.width = (int)size.x;
       renderTexture.height = (int)size.y;
       RenderCamera.targetTexture = renderTexture;
       onRenderTargetChanged?.Invoke(this, EventArgs.Empty);
+      if (previousTexture != null) {
+        previousTexture.Release();
+        Destroy(previousTexture);
+      }
     }
     
     public void UpdateCameraFrameOnce() {
