@@ -48,6 +48,10 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
         private bool                    isPreviewClipLoaded;
         private bool                    isPreviewClipLoading;
         /// <summary>
+        /// Incremented each time the entry starts, so preview results requested for an earlier clip are not applied.
+        /// </summary>
+        private int                     previewGeneration;
+        /// <summary>
         /// Belongs to the thumbnail request in flight; replaced on each new request and set to null
         /// once one completes.
         /// </summary>
@@ -74,6 +78,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
         private void ClipEntry_onEntryStart(object sender, EventArgs e)
         {
             isPreviewClipLoaded = false;
+            previewGeneration++;
             if (loadThumbnailOnLoad)
                 DownloadThumbnail();
             if (loadPreviewOnLoad)
@@ -124,11 +129,12 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
         public void DownloadPreview()
         {
             onPreviewLoadBegin?.Invoke();
+            var generation = previewGeneration;
             clipEntry?.Value?.GetPreviewClip((preview, placeholder) =>
                                              {
-                                                 // Only the first preview result is applied;
+                                                 // Only the first preview result for the current clip is applied;
                                                  // onPreviewLoadEnd still fires for every callback.
-                                                 if (playbackController != null && !isPreviewClipLoaded)
+                                                 if (playbackController != null && !isPreviewClipLoaded && generation == previewGeneration)
                                                  {
                                                      playbackController?.SetAnimationClip(preview, placeholder, true);
                                                      playbackController?.GoToNormalizedTime(startPreviewAtNormalized);
