@@ -74,6 +74,12 @@ namespace Studio.Scripts.MotionLibrary.Functions
                 {
                     throw new NullReferenceException("Importing clip does not exist");
                 }
+                if (_solution.Value == null)
+                {
+                    Debug.LogError("Not selected project to import");
+                    _unsuccessfulImport.Raise();
+                    return;
+                }
                 _currentlyImporting.Value = true;
                 
                 _analytics.TrackMotionLibraryImportSingle();
