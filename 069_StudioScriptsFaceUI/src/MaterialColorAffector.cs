@@ -75,9 +75,8 @@ namespace Studio.Scripts.Face.UI
                         }
                         else
                         {
-                            // Uncoloured slots keep their block colour, but this also overwrites
-                            // _color, so later coloured slots in the same pass get that colour.
-                            col = _color = block.GetColor(propertyID);
+                            // Uncoloured slots keep their block colour.
+                            col = block.GetColor(propertyID);
                             // A clear block colour means none was set, so the shared material's
                             // colour is used.
                             if (col == Color.clear)
