@@ -45,6 +45,7 @@ public class AnimationFloatBehaviour : MonoBehaviour, IHaveAnimation
         });
 
         // Pushes the initial value to listeners once so the UI matches before any animation runs.
+        _expectedValue = _startValue;
         _onAnimationStep.Invoke(_startValue);
     }
 
@@ -58,7 +59,8 @@ public class AnimationFloatBehaviour : MonoBehaviour, IHaveAnimation
             return;
         }
 
-        iTween.StopByName("EaseCanvasGroupAlpha_" + gameObject.GetInstanceID());
+        _expectedValue = value;
+        iTween.StopByName("ExpandToFitChildIfBool_" + gameObject.GetInstanceID());
         // iTween calls "UpdateSize" and "AnimationComplete" by name, so renaming those methods
         // silently stops steps and completion.
         iTween.ValueTo(gameObject, iTween.Hash("name", "ExpandToFitChildIfBool_" + gameObject.GetInstanceID(), "from", _startValue, "to", value, "time", _animationTime, "onupdatetarget", gameObject, "onupdate", "UpdateSize", "oncompletetarget", gameObject, "oncomplete", "AnimationComplete", "easetype", _easeType));
