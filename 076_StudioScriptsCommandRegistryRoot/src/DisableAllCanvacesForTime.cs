@@ -30,10 +30,11 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
 
         async void Restore(int time)
         {
+            var canvaces = new List<Canvas>(allCanvaces);
+            allCanvaces.Clear();
             // Awaits on Unity's main thread context, so SetActive runs on the main thread.
             await Task.Delay(time);
-            allCanvaces.ForeachAct(c => c.gameObject.SetActive(true));
-            allCanvaces.Clear();
+            canvaces.ForeachAct(c => c.gameObject.SetActive(true));
         }
 
     }
