@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Studio.Scripts.CommandRegistry.Shared;
@@ -16,11 +17,11 @@ namespace Studio.Scripts.CommandRegistry.RootCommands
             try
             {   
                 var commandWords = BreakDown(commandLine);
-                // float.Parse follows the current culture, so a comma-decimal locale misreads
-                // "51.5"; a missing word throws IndexOutOfRange and a bad number throws
+                // float.Parse uses the invariant culture, so "51.5" reads the same in any
+                // locale; a missing word throws IndexOutOfRange and a bad number throws
                 // FormatException, both landing in the catch below.
-                var latitude = float.Parse(commandWords[1]);
-                var longitude = float.Parse(commandWords[2]);
+                var latitude = float.Parse(commandWords[1], CultureInfo.InvariantCulture);
+                var longitude = float.Parse(commandWords[2], CultureInfo.InvariantCulture);
 
                 foreach (var actor in liveActors)
                 {
