@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
+using Jalvorix.Smartsuit.Usb;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 using static Studio.Tests.Scene;
 
@@ -113,6 +115,40 @@ namespace Studio.Tests.Framework
             Assert.True(setter.IsTrue());
             Assert.True(shown.activeSelf);
             Assert.False(hidden.activeSelf);
+        }
+
+        // A dropdown bound to an enum variable follows it while its list is closed. Picking an
+        // option sets the variable and closes the list, so later changes show again.
+        [Fact]
+        public void BoundDropdownFollowsTheVariableAgainAfterAnOptionIsPicked()
+        {
+            Player.Reset();
+            var go = new GameObject("Band", typeof(RectTransform));
+            go.SetActive(false);
+            go.transform.SetParent(new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform);
+            var template = new GameObject("Template", typeof(RectTransform));
+            template.transform.SetParent(go.transform);
+            new GameObject("Item", typeof(RectTransform), typeof(Toggle)).transform.SetParent(template.transform);
+            template.SetActive(false);
+            var dropdown = go.AddComponent<StudioDropdown>();
+            dropdown.template = (RectTransform)template.transform;
+            var binding = go.AddComponent<VariableDropdownBehaviour>();
+            var entries = ScriptableObject.CreateInstance<DropdownEntriesRsiBand>();
+            foreach (HubConfiguration.RsiBand band in Enum.GetValues(typeof(HubConfiguration.RsiBand)))
+                entries.entries.Add(new RsiBandEntry { display = band.ToString(), value = band });
+            var variable = ScriptableObject.CreateInstance<RsiBandEnumVariable>();
+            binding.entries = entries;
+            binding.variable = variable;
+            go.SetActive(true);
+            Player.Tick(0.02f);
+
+            dropdown.OnPointerClick(null);
+            go.transform.Find("Dropdown List").GetComponentsInChildren<Toggle>()[1].isOn = true;
+            Assert.Equal(HubConfiguration.RsiBand.RSI_BAND_5GHZ, variable.Value);
+
+            variable.Value = HubConfiguration.RsiBand.RSI_DUAL_BAND;
+            Player.Tick(0.02f);
+            Assert.Equal(2, dropdown.value);
         }
     }
 }
