@@ -60,6 +60,22 @@ namespace Studio.Tests.Filters
             }
         }
 
+        // The word game of the pose predictions reads its words one a line from a text file; the
+        // file's closing line break adds no blank word to guess.
+        [Fact]
+        public void WordGameTakesNoBlankWordFromTheFilesLastLineBreak()
+        {
+            Player.Reset();
+            var go = new GameObject("WordGame");
+            go.SetActive(false);
+            var game = go.AddComponent<WordGame>();
+            game.textasset = new TextAsset("wave\nclap\n");
+            go.SetActive(true);
+            Player.Tick(0.02f);
+
+            Assert.Equal(new[] { "wave", "clap" }, game.words);
+        }
+
         // The research panel readies the pose predictor from a folder: it shows why when the
         // model file is absent, and "Success" once finalized_model.sav is there.
         [Fact]
