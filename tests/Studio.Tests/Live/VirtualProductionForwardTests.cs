@@ -33,6 +33,26 @@ namespace Studio.Tests.Live
             Assert.Equal(0, receiver.Available);
         }
 
+        // The VR input follows the shared "VR started" flag only while it lives: turned on after
+        // the input's object is destroyed, the flag starts no SteamVR.
+        [Fact]
+        public void FlagTurnedOnAfterTheVrInputIsDestroyedStartsNoSteamVr()
+        {
+            Player.Reset();
+            var go = new GameObject("VR");
+            go.SetActive(false);
+            var vrInput = go.AddComponent<VRInput>();
+            Scene.FillAssets(vrInput);
+            go.SetActive(true);
+            Player.Tick(0.02f);
+            UnityEngine.Object.Destroy(go);
+            Player.Tick(0.02f);
+
+            vrInput.vrStarted.Value = true;
+
+            Assert.False(SteamVR.enabled);
+        }
+
         // The panel's one forward toggle switches the live suits too, and reads back what it set.
         [Fact]
         public void ForwardAllToggleSwitchesLiveSuits()
