@@ -78,6 +78,13 @@ namespace Studio.Tests.Framework
             logs.Insert(0, new StringValuable { value = "a" });
             Player.Tick(0.02f);
             Assert.Equal(new[] { "Entry:a", "Entry:b", "Entry:c" }, Names(container));
+
+            // An item moved within the source moves its entry to the same place.
+            var c = logs.DataList[2];
+            logs.Remove(c);
+            logs.Insert(1, c);
+            Player.Tick(0.02f);
+            Assert.Equal(new[] { "Entry:a", "Entry:c", "Entry:b" }, Names(container));
         }
 
         // The control panel's suit tabs: each tab is a clone of the tab prefab, whose UI struct
