@@ -56,6 +56,22 @@ namespace Studio.Tests.Recording
             Player.Quit();
         }
 
+        // A region name with a colon comes back whole from the meta file.
+        [Fact]
+        public void MetaFileKeepsARegionNameWithAColon()
+        {
+            var take = TakePath("studio-meta-colon");
+            Player.Reset();
+            RecordingScene.Build();
+            var store = StoreWarehouse.Get<StoreRecMetaFile>();
+            var meta = new RecMetaFile();
+            meta.regions.Add(new RecRegion { name = "take 2: jump" });
+            Assert.True(store.Save(take, meta));
+
+            Assert.Equal("take 2: jump", Assert.Single(store.Load(take + ".meta").regions).name);
+            Player.Quit();
+        }
+
         // Filters kept in the meta file come back with the setup of their type from the default
         // filter list (matched by type name even when the assembly part differs); filters whose
         // setup is not persisted are left out.
