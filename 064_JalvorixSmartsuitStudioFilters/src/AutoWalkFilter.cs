@@ -431,7 +431,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
             if (UseVP && vrControllers != null)
             {
-                if (vrControllers.trackers[Tracker].connectionId != FilteredActor.Actor.HubID)
+                if (!IsVPTrackerAttached || vrControllers.trackers[Tracker].connectionId != FilteredActor.Actor.HubID)
                 {
                     UpdateTracker();
                 }
@@ -440,6 +440,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 {
                     AlignToWorld(trk.position, trk.rotation, hips);
                 }
+            }
+            else
+            {
+                IsVPTrackerAttached = false;
             }
 
             // Playback with finished keys reads the precomputed hip path instead of simulating.
