@@ -195,7 +195,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
             // The stored sample can come from a slot whose connection id was just checked, even if
             // the rescan found nothing.
-            if(vr.trackers[Tracker ].connectionId != FilteredActor.Actor.HubID)
+            if(!_isAttached || vr.trackers[Tracker ].connectionId != FilteredActor.Actor.HubID)
             {
                 UpdateTracker();
             }
@@ -260,7 +260,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 // buffer.
                 SSRInfo.VRTransform vr = VRControllersAt(time - timeLag/1000f);
 
-                if(vr.trackers[Tracker].connectionId != FilteredActor.Actor.HubID)
+                if(!_isAttached || vr.trackers[Tracker].connectionId != FilteredActor.Actor.HubID)
                 {
                     UpdateTracker();
                 }
