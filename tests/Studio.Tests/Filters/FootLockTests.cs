@@ -1,4 +1,5 @@
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -24,6 +25,20 @@ namespace Studio.Tests.Filters
             Assert.Equal(0f, locks.RightFootLocked(30));
             Assert.Equal(0f, locks.LeftFootLocked(90));
             Assert.Equal(1f, locks.RightFootLocked(90));
+            Player.Quit();
+        }
+
+        // Locomotion 2 smooths its cached body path and plants the feet once a take is
+        // preprocessed; with no lock provider among the filters no foot counts as planted, and
+        // the preprocessing still ends and gives the take back to the user.
+        [Fact]
+        public void Locomotion2PreprocessingEndsWithoutALockProvider()
+        {
+            string take = PlaybackRig.RecordTake(50, (frame, k) => { });
+            var rig = PlaybackRig.Load(take, typeof(CalibrationFilter), typeof(Locomotion2Filter));
+            rig.Preprocess(rig.Filter<Locomotion2Filter>());
+
+            Assert.Equal(1f, RawPlayback.PlaybackSpeedS);
             Player.Quit();
         }
     }
