@@ -34,6 +34,26 @@ namespace Studio.Tests.Filters
             Assert.True(Quaternion.Angle(Quaternion.Euler(0, 120, 0), rig.hips.rotation) < 0.1f);
         }
 
+        // A raw suit with a sensor at an address that maps to no bone (4) still calibrates: the
+        // auto pose takes the hips as upright, and the hips then follow their sensor.
+        [Fact]
+        public void StraightFilterCalibratesASuitWithASensorOfNoBone()
+        {
+            var rig = LiveRig.Start("Ann", typeof(StraightFilter));
+            var settings = rig.Settings<StraightFilter>();
+            settings.autopose = true;
+            settings._straightTime = 1.005f;
+            Player.Tick(0.02f);
+
+            var heading = Quaternion.AngleAxis(90, new Vector3(0, 0, 1));
+            for (int k = 0; k <= 100; k++)
+            {
+                rig.Send(k, new Vector3(0, 0, -1), heading, false, 4);
+            }
+            rig.Send(101, new Vector3(0, 0, -1), Quaternion.AngleAxis(30, new Vector3(0, 0, 1)) * heading, false, 4);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(0, 120, 0), rig.hips.rotation) < 0.1f);
+        }
+
         // The body alignment filter hands its limit settings, as edited in the live panel, to the
         // calibration filter of the same actor on every frame.
         [Fact]
