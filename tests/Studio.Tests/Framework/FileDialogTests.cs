@@ -63,6 +63,30 @@ namespace Studio.Tests.Framework
             Assert.Contains("Distance=", File.ReadAllText(Path.Combine(folder, "performance_report.benchmark")));
         }
 
+        // An actor with no contact points, held still for a second: the report still counts the
+        // left foot's touchdowns (behaviour 8) after the start mark.
+        [Fact]
+        public void PerformanceTestOfAnActorWithNoContactPointsCountsItsSteps()
+        {
+            var rig = LiveRig.Start(() =>
+            {
+                new GameObject("IO").AddComponent<IOWarehouseSetup>();
+                new GameObject("Browser").AddComponent<NativeFileBrowser>();
+            }, "Ann", typeof(PerformanceTestFilter));
+            var filter = rig.Filter<PerformanceTestFilter>();
+            for (int k = 0; k < 104; k++)
+            {
+                if (k == 100) filter.SetStartPosition();
+                var frame = rig.Still(k, new Vector3(0, 0, -1), Quaternion.identity, true, new byte[] { 3 });
+                frame.sensors[1].behavior = (byte)(k > 100 && k % 2 == 1 ? 8 : 0);
+                rig.Send(frame);
+            }
+            string folder = Folder();
+            WithZenity("echo '" + folder + "'", filter.ChangeSaveDestination);
+            filter.SaveToDestination();
+            Assert.Contains("Left down=2,", File.ReadAllText(Path.Combine(folder, "performance_report.benchmark")));
+        }
+
         // A dialog that exits with 1, even having printed a path, changes neither the model nor
         // the report folder, which the folder dialog was started in.
         [Fact]
