@@ -21,7 +21,8 @@ namespace Jalvorix.Smartsuit3.dev.scripts.Shared
                 // picked up next frame.
                 lock (thisLock)
                 {
-                    foreach (Action task in tasks)
+                    Action[] pending = tasks.ToArray();
+                    foreach (Action task in pending)
                     {
                         try
                         {
@@ -34,7 +35,7 @@ namespace Jalvorix.Smartsuit3.dev.scripts.Shared
                         }
                     }
 
-                    tasks.Clear();
+                    tasks.RemoveRange(0, pending.Length);
                 }
             }
         }
