@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using Jalvorix.Smartsuit.Studio;
+using Newtonsoft.Json.Linq;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime;
 using Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources;
 using Studio.Scripts.MotionLibrary.Functions;
@@ -119,6 +120,60 @@ namespace Studio.Tests.MotionLibrary
             {
                 UnityEngine.StandIn.WebRedirect.Host = null;
                 Application.logMessageReceived -= collect;
+            }
+        }
+
+        // Starts the runtime signed in with a team and no initializers; the CDN and gateway the
+        // code names are pointed at a closed port on this machine.
+        static MotionLibraryRuntime StartRuntime()
+        {
+            Player.Reset();
+            UnityEngine.StandIn.WebRedirect.Host = "127.0.0.1:9";
+            Asset<UserSessionVariable>().Value = new UserSession { idToken = "id-token" };
+            var team = Asset<StringAlwaysRaiseVariable>();
+            team.Value = "team-1";
+            var runtime = new GameObject("MotionLibrary").AddComponent<MotionLibraryRuntime>();
+            Serialize(runtime, "_teamId", team);
+            Serialize(runtime, "_initializers", new List<IInit>());
+            Player.RunFrames(2);
+            return runtime;
+        }
+
+        static Action<A, B> Answer<A, B>(Action done)
+        {
+            return (a, b) => done();
+        }
+
+        // A clip's preview that fails to download still answers the caller, and the clip then
+        // reports its preview progress as done.
+        [Fact]
+        public void AFailedPreviewDownloadAnswersAndReportsDone()
+        {
+            var runtime = StartRuntime();
+            try
+            {
+                var clip = Activator.CreateInstance(Internal("MotionLibraryClip"), Members, null, new object[] { JObject.Parse(
+                    "{\"objectID\":\"clip-1\",\"title\":\"Walk\",\"organization\":\"org-1\",\"fps\":30,\"price_usd\":0,\"price_eur\":0,\"price_category\":\"FREE\"}"), true }, null);
+                var getPreview = clip.GetType().GetMethod("GetPreviewClip");
+                var types = getPreview.GetParameters()[0].ParameterType.GetGenericArguments();
+                int answers = 0;
+                var onDone = typeof(MotionLibraryStartTests).GetMethod(nameof(Answer), BindingFlags.Static | BindingFlags.NonPublic)
+                    .MakeGenericMethod(types).Invoke(null, new object[] { (Action)(() => answers++) });
+                getPreview.Invoke(clip, new[] { onDone });
+                for (int i = 0; i < 400 && answers == 0; i++)
+                {
+                    Player.Tick(0.02f);
+                    Thread.Sleep(5);
+                }
+
+                Assert.Equal(1, answers);
+                Assert.Equal(1f, (float)Read(clip, "PreviewProgress"));
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(runtime.gameObject);
+                Player.Tick();
+                UnityEngine.StandIn.WebRedirect.Host = null;
             }
         }
 
