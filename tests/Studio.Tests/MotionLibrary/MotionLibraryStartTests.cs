@@ -177,6 +177,34 @@ namespace Studio.Tests.MotionLibrary
             }
         }
 
+        // A task run on the library's main thread that posts another task: each runs once.
+        [Fact]
+        public void AMainThreadTaskThatPostsAnotherRunsEachOnce()
+        {
+            var runtime = StartRuntime();
+            try
+            {
+                var mainThread = Get(Internal("MainThread"));
+                var post = mainThread.GetType().GetMethod("AddTaskToMainThread");
+                int first = 0, second = 0;
+                post.Invoke(mainThread, new object[] { (Action)(() =>
+                {
+                    first++;
+                    post.Invoke(mainThread, new object[] { (Action)(() => second++) });
+                }) });
+                Player.RunFrames(3);
+
+                Assert.Equal(1, first);
+                Assert.Equal(1, second);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(runtime.gameObject);
+                Player.Tick();
+                UnityEngine.StandIn.WebRedirect.Host = null;
+            }
+        }
+
         // Signed in with a team, the cart's start asks the gateway for the team's balance: the
         // request carries the team under the name its query declares, $team_id.
         [Fact]
