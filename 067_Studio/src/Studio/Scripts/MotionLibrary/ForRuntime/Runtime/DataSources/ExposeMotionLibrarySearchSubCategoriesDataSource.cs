@@ -16,6 +16,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources
             base.Start();
             this._subcategories = ScriptableObject.CreateInstance<StudioStringData>();
             this._categoriesSource.OnlineSource.RegisterOnChange(this.UpdateDataSource);
+            this.UpdateDataSource();
         }
 
         protected override void OnDestroy() {
