@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Jalvorix.Smartsuit.Studio;
@@ -202,6 +203,41 @@ namespace Studio.Tests.MotionLibrary
                 UnityEngine.Object.Destroy(runtime.gameObject);
                 Player.Tick();
                 UnityEngine.StandIn.WebRedirect.Host = null;
+            }
+        }
+
+        // The search panel's category list opens after the library has read the categories: it
+        // shows them at once, not only once they change again.
+        [Fact]
+        public void CategoryListOpenedAfterTheCategoriesAreReadShowsThem()
+        {
+            Player.Reset();
+            UnityEngine.StandIn.WebRedirect.Host = "127.0.0.1:9";
+            try
+            {
+                Asset<UserSessionVariable>().Value = new UserSession { idToken = "id-token" };
+                var team = Asset<StringAlwaysRaiseVariable>();
+                team.Value = "team-1";
+                var runtime = new GameObject("MotionLibrary").AddComponent<MotionLibraryRuntime>();
+                Serialize(runtime, "_teamId", team);
+                Player.RunFrames(2);
+                var categories = (MotionLibrarySearchCategoryDataSource)Read(Read(Read(Get(Internal("MotionLibraryStateStore")), "Data"), "SearchState"), "Categories");
+                categories.Add(new Jalvorix.MotionLibrary.SearchCategory { Name = "Dance", SubCategories = new List<string>() });
+
+                var panel = new GameObject("Categories");
+                panel.SetActive(false);
+                var list = panel.AddComponent<ExposeMotionLibrarySearchCategoriesDataSource>();
+                var shown = Asset<MotionLibrarySearchCategoryDataSource>();
+                typeof(ExposeDataSourceBase<Jalvorix.MotionLibrary.SearchCategory>).GetField("localSource", Members).SetValue(list, shown);
+                panel.SetActive(true);
+                Player.RunFrames(2);
+
+                Assert.Equal(new[] { "Dance" }, shown.DataList.Select(c => c.Name));
+            }
+            finally
+            {
+                UnityEngine.StandIn.WebRedirect.Host = null;
+                Player.Reset();
             }
         }
 
