@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -72,7 +73,8 @@ namespace Studio.Tests.Suit
 
         // The console's "-setlocation <latitude> <longitude>" sends each live suit the field of the
         // shipped table's nearest grid point (60, 18: X 14929.2 nT, Z 49291.8 nT) and the gravity
-        // for that latitude; a word that is no number is refused before anything is sent.
+        // for that latitude, in a comma-decimal culture too; a word that is no number is refused
+        // before anything is sent.
         [Fact]
         public void SetLocationCommandSendsTheSuitTheShippedFieldAndGravity()
         {
@@ -109,7 +111,17 @@ namespace Studio.Tests.Suit
                     if (actor != null && !asked && actor.IpAddress() != "")
                     {
                         line.text = "-setlocation 59.3 18.1";
-                        entry.Execute();
+                        // Typed on a machine whose culture writes decimals with a comma.
+                        var culture = CultureInfo.CurrentCulture;
+                        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                        try
+                        {
+                            entry.Execute();
+                        }
+                        finally
+                        {
+                            CultureInfo.CurrentCulture = culture;
+                        }
                         asked = true;
                     }
                     System.Threading.Thread.Sleep(5);
