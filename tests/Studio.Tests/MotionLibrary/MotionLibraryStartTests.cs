@@ -211,16 +211,9 @@ namespace Studio.Tests.MotionLibrary
         [Fact]
         public void CategoryListOpenedAfterTheCategoriesAreReadShowsThem()
         {
-            Player.Reset();
-            UnityEngine.StandIn.WebRedirect.Host = "127.0.0.1:9";
+            StartRuntime();
             try
             {
-                Asset<UserSessionVariable>().Value = new UserSession { idToken = "id-token" };
-                var team = Asset<StringAlwaysRaiseVariable>();
-                team.Value = "team-1";
-                var runtime = new GameObject("MotionLibrary").AddComponent<MotionLibraryRuntime>();
-                Serialize(runtime, "_teamId", team);
-                Player.RunFrames(2);
                 var categories = (MotionLibrarySearchCategoryDataSource)Read(Read(Read(Get(Internal("MotionLibraryStateStore")), "Data"), "SearchState"), "Categories");
                 categories.Add(new Jalvorix.MotionLibrary.SearchCategory { Name = "Dance", SubCategories = new List<string>() });
 
