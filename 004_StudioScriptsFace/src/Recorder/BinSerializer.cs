@@ -49,30 +49,30 @@ namespace Studio.Scripts.Face.Recorder
 
                     // Float order here must match ReadBins field for field; AnkleHeight is written
                     // twice, first and eighth, and the reader reads both slots.
-                    writer.Write((float) bin.Model.AnkleHeight);
+                    writer.Write(bin.Model.AnkleHeight);
 
-                    writer.Write((float) bin.Model.TotalHeight);
+                    writer.Write(bin.Model.TotalHeight);
                     
-                    writer.Write((float) bin.Model.ShoulderHeight);
+                    writer.Write(bin.Model.ShoulderHeight);
 
-                    writer.Write((float) bin.Model.HipHeight);
+                    writer.Write(bin.Model.HipHeight);
 
-                    writer.Write((float) bin.Model.HipWidth);
+                    writer.Write(bin.Model.HipWidth);
 
-                    writer.Write((float) bin.Model.ShoulderWidth);
+                    writer.Write(bin.Model.ShoulderWidth);
                     
-                    writer.Write((float) bin.Model.ArmSpan);
+                    writer.Write(bin.Model.ArmSpan);
 
-                    writer.Write((float) bin.Model.AnkleHeight);
+                    writer.Write(bin.Model.AnkleHeight);
 
-                    writer.Write((float) bin.Model.FootLength);
-                    writer.Write((float) bin.Model.HeelOffset);
-                    writer.Write((float) bin.Model.KneeHeight);
-                    writer.Write((float) bin.Model.ManusLength);
+                    writer.Write(bin.Model.FootLength);
+                    writer.Write(bin.Model.HeelOffset);
+                    writer.Write(bin.Model.KneeHeight);
+                    writer.Write(bin.Model.ManusLength);
 
-                    writer.Write((float) bin.Model.HipHeight2);
+                    writer.Write(bin.Model.HipHeight2);
                     
-                    writer.Write((float) bin.Model.HipWidth2);
+                    writer.Write(bin.Model.HipWidth2);
                 }
             }
 
@@ -127,33 +127,33 @@ namespace Studio.Scripts.Face.Recorder
                     bin.Model._Color = (reader.ReadBytes(4).BytesToColor());
                     // Reads must follow the exact order of WriteBins, since fields have no
                     // markers.
-                    bin.Model.AnkleHeight = (float) reader.ReadSingle();
+                    bin.Model.AnkleHeight = reader.ReadSingle();
 
-                    bin.Model.TotalHeight = (float) reader.ReadSingle();
+                    bin.Model.TotalHeight = reader.ReadSingle();
 
-                    bin.Model.ShoulderHeight = (float) reader.ReadSingle();
+                    bin.Model.ShoulderHeight = reader.ReadSingle();
                     
-                    bin.Model.HipHeight = (float) reader.ReadSingle();
+                    bin.Model.HipHeight = reader.ReadSingle();
 
-                    bin.Model.HipWidth = (float) reader.ReadSingle();
+                    bin.Model.HipWidth = reader.ReadSingle();
                     
-                    bin.Model.ShoulderWidth = (float) reader.ReadSingle();
+                    bin.Model.ShoulderWidth = reader.ReadSingle();
 
-                    bin.Model.ArmSpan = (float) reader.ReadSingle();
+                    bin.Model.ArmSpan = reader.ReadSingle();
 
-                    bin.Model.AnkleHeight = (float) reader.ReadSingle();
+                    bin.Model.AnkleHeight = reader.ReadSingle();
                     
-                    bin.Model.FootLength = (float) reader.ReadSingle();
+                    bin.Model.FootLength = reader.ReadSingle();
 
-                    bin.Model.HeelOffset = (float) reader.ReadSingle();
+                    bin.Model.HeelOffset = reader.ReadSingle();
 
-                    bin.Model.KneeHeight = (float) reader.ReadSingle();
+                    bin.Model.KneeHeight = reader.ReadSingle();
 
-                    bin.Model.ManusLength = (float) reader.ReadSingle();
+                    bin.Model.ManusLength = reader.ReadSingle();
 
-                    bin.Model.HipHeight2 = (float) reader.ReadSingle();
+                    bin.Model.HipHeight2 = reader.ReadSingle();
 
-                    bin.Model.HipWidth2 = (float) reader.ReadSingle();
+                    bin.Model.HipWidth2 = reader.ReadSingle();
 
                     bins.Add(bin);
                 }

@@ -174,7 +174,7 @@ namespace Jalvorix.Smartsuit.Studio
 					if (glove.rotationalsteps[i] > 25 && num2 > 2f)
 					{
 						Quaternion b = Quaternion.FromToRotation(vector.normalized, Vector3.up) * glove.rotationalignments[i];
-						glove.rotationalignments[i] = Quaternion.Lerp(glove.rotationalignments[i], b, 0.001f * (float)glove.rotationalsteps[i]);
+						glove.rotationalignments[i] = Quaternion.Lerp(glove.rotationalignments[i], b, 0.001f * glove.rotationalsteps[i]);
 					}
 
 					// The clamp keeps the blend weight from growing past 0.1.

@@ -29,13 +29,13 @@ namespace Studio.Scripts.Gloves.Recorder
             {
                 startOffset = writer.BaseStream.Position;
                 writer.Write(identifier.ToByteArray(20));
-                writer.Write((int) 1);
+                writer.Write(1);
                 writer.Write(recordings.Count);
                 foreach (var recording in recordings)
                 {
                     writer.Write(recording.gloveName.ToByteArray(20));
                     writer.Write(recording.connectionId.ToByteArray(40));
-                    writer.Write((int) recording.rawData.Count);
+                    writer.Write(recording.rawData.Count);
                     var data = MessagePackWrapper.Serialize(recording);
                     writer.Write(data.Length);
                     writer.Write(data);
