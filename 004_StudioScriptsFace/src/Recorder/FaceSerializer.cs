@@ -150,18 +150,18 @@ namespace Studio.Scripts.Face.Recorder
                     var connectionId = Encoding.ASCII.GetString(reader.ReadBytes(40));
                     connectionId = connectionId.TrimEnd('.');
 
-                    // Despite the name, this is the frame count written by WriteFaceRecording.
-                    int frameRate = reader.ReadInt32();
-                    if (frameRate < 0)
-                        throw new UnityException(frameRate + " is a bad face frame count, aborting");
+                    // The frame count written by WriteFaceRecording.
+                    int frameCount = reader.ReadInt32();
+                    if (frameCount < 0)
+                        throw new UnityException(frameCount + " is a bad face frame count, aborting");
 
                     // A count larger than the remaining bytes is cut down so a truncated file
                     // still reads its whole frames.
                     long availableFrames = (reader.BaseStream.Length - reader.BaseStream.Position) / FaceInput.ByteArrayLength;
-                    if (frameRate > availableFrames)
-                        frameRate = (int) availableFrames;
+                    if (frameCount > availableFrames)
+                        frameCount = (int) availableFrames;
                     
-                    var recording = FaceRecording.FromBytes(reader.ReadBytes(FaceRecording.CalculateByteArrayLength(frameRate)));
+                    var recording = FaceRecording.FromBytes(reader.ReadBytes(FaceRecording.CalculateByteArrayLength(frameCount)));
                     // Names taken from a frame's faceId keep the exact id, so "P_" matching in
                     // playback lines up; the stored name is used only for empty recordings.
                     recording.faceName = recording.rawData.Count > 0 ? recording.rawData[0].faceId : uid; // NOT A PRETTY TRICK
