@@ -112,28 +112,27 @@ namespace Studio.Scripts.Smartgloves.UI
             FindPairedDummyBody();
             FindPairedActor();
 
-            // The hand root is placed on the lower arm of the source body, not the hand bone,
-            // despite the name.
+            // The hand root is placed on the lower arm of the source body, not the hand bone.
             var boneID = Value.Left ? HumanBodyBones.LeftLowerArm : HumanBodyBones.RightLowerArm;
-            var sourceHandBone = GetSourceBone(boneID);
+            var sourceLowerArmBone = GetSourceBone(boneID);
 
             // No paired dummy body or actor in the scene means nothing to follow this frame.
-            if (sourceHandBone == null) return;
+            if (sourceLowerArmBone == null) return;
 
             var targetRootBone = skeletonHierarchy.GetAllTransforms()[0];
             // lossyScale copies the world scale of the source so the hand matches the body size.
-            targetRootBone.localScale = sourceHandBone.lossyScale;
-            targetRootBone.position = sourceHandBone.position;
-            targetRootBone.localRotation = sourceHandBone.localRotation;
+            targetRootBone.localScale = sourceLowerArmBone.lossyScale;
+            targetRootBone.position = sourceLowerArmBone.position;
+            targetRootBone.localRotation = sourceLowerArmBone.localRotation;
 
             if (visible)
             {
                 // Zeroes the second transform so it sits on the root, then the upper arm chain is
                 // copied over by name.
                 skeletonHierarchy.GetAllTransforms()[1].localPosition = Vector3.zero;
-                var lowerarmID = Value.Left ? HumanBodyBones.LeftUpperArm : HumanBodyBones.RightUpperArm;
-                var sourceLowerArmBone = GetSourceBone(lowerarmID);
-                CopyHandTransforms(sourceLowerArmBone, targetRootBone);
+                var upperArmID = Value.Left ? HumanBodyBones.LeftUpperArm : HumanBodyBones.RightUpperArm;
+                var sourceUpperArmBone = GetSourceBone(upperArmID);
+                CopyHandTransforms(sourceUpperArmBone, targetRootBone);
             }
         }
 
