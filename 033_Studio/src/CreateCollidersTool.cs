@@ -172,10 +172,10 @@ public class CreateCollidersTool : MonoBehaviour
             // first.
             if (boneWeights[i].weight0 > 0.5f)
             {
-                // Despite the variable name, the bind pose maps mesh space into the bone's local
-                // space, which is why the result can be used as a collider center.
-                var worldSpaceVertex = bindPoses[boneWeights[i].boneIndex0].MultiplyPoint(vertices[i]);
-                bounds[boneWeights[i].boneIndex0].Encapsulate(worldSpaceVertex);
+                // The bind pose maps mesh space into the bone's local space, which is why the
+                // result can be used as a collider center.
+                var boneSpaceVertex = bindPoses[boneWeights[i].boneIndex0].MultiplyPoint(vertices[i]);
+                bounds[boneWeights[i].boneIndex0].Encapsulate(boneSpaceVertex);
             }
         }
 
