@@ -77,7 +77,7 @@ namespace Studio.Scripts.Gloves.Recorder
                 }
 
                 // The version int is read only to advance past it.
-                var trash = reader.ReadInt32();
+                var version = reader.ReadInt32();
                 int NumberOfGloves = reader.ReadInt32();
                 for (int i = 0; i < NumberOfGloves; i++)
                 {
