@@ -172,7 +172,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters.ML.Generators
 
                 var calibration = GetSensorCalibration(bone);
                 var rawSensor = GetSensor(bone);
-                var test = ReferenceSpace.NED2Unity(rawSensor.gyro);
+                var gyro = ReferenceSpace.NED2Unity(rawSensor.gyro);
 
                 var forwardOffset = previousForwards[child].OffsetFrom(child.forward);
                 // Only the size of the per-axis turn is kept; its direction is dropped.
