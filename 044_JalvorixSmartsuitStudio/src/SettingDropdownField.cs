@@ -8,8 +8,7 @@ namespace Jalvorix.Smartsuit.Studio
         protected override int GetSelectedValue()
         {
             // The setting is stored as a string and mapped back to its position in the data list.
-            var index = data.GetIndex(GetSetting<string>(setting));
-            return index;
+            return data.GetIndex(GetSetting<string>(setting));
         }
 
         public override void ApplySetting(int index)

@@ -372,8 +372,7 @@ namespace NorreNix
 			{
 				// Keeps the in-plane length and the axial part, so only the angle about the axis
 				// is clamped.
-				var origin = Quaternion.AngleAxis(Mathf.Clamp(angle, min, max), axis) * (reference*segment.magnitude + missvec );
-				return origin;
+				return Quaternion.AngleAxis(Mathf.Clamp(angle, min, max), axis) * (reference*segment.magnitude + missvec );
 			}
 			
 			return vector;
