@@ -48,10 +48,10 @@ public static class RectExtensions
 	{
 		Vector3[] corners = new Vector3[4];
 		rt.GetWorldCorners(corners);
-		Vector3 topLeft = corners[0];
+		Vector3 bottomLeft = corners[0];
 
-		Vector2 scaledSize = new Vector2(rt.rect.size.x, rt.rect.size.y);
+		Vector2 localSize = new Vector2(rt.rect.size.x, rt.rect.size.y);
 
-		return new Rect(topLeft, scaledSize);
+		return new Rect(bottomLeft, localSize);
 	}
 }
