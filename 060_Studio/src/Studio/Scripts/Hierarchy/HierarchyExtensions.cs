@@ -59,18 +59,18 @@ namespace Studio.Scripts.Hierarchy
             if (owner.Parent == null)
                 return null;
 
-            return owner.Parent.HierarchyGetParent();
+            return owner.Parent.HierarchyRootRecursive();
         }
 
         /// <summary>
-        /// Despite the name, this returns the topmost ancestor, the same as HierarchyRoot.
+        /// Returns the topmost ancestor, the same as HierarchyRoot, found by recursion.
         /// </summary>
-        public static IHierarchyElement HierarchyGetParent(this IHierarchyElement owner)
+        public static IHierarchyElement HierarchyRootRecursive(this IHierarchyElement owner)
         {
             if (owner.Parent == null)
                 return owner;
 
-            return owner.Parent.HierarchyGetParent();
+            return owner.Parent.HierarchyRootRecursive();
         }
     }
 }
