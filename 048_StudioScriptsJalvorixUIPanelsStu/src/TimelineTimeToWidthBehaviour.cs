@@ -18,13 +18,13 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
             var timestampNormalized = 0 / RawPlayback.currentRecording.Duration;
             // Fraction of the recording; for example 5 of a 20-second duration gives 0.25.
             var t = timestamp / RawPlayback.currentRecording.Duration;
-            var x0_NEW = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_START, 0f);
-            var x1_NEW = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_END, 1f);
-            var newxt0 = (timestampNormalized - x0_NEW) / (x1_NEW - x0_NEW);
+            var zoomStart = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_START, 0f);
+            var zoomEnd = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_END, 1f);
+            var zoomedStart = (timestampNormalized - zoomStart) / (zoomEnd - zoomStart);
             // Maps into the zoomed window; with zoom 0 to 0.5, 0.25 becomes 0.5.
-            var newxt = (t - x0_NEW) / (x1_NEW - x0_NEW);
+            var zoomedTime = (t - zoomStart) / (zoomEnd - zoomStart);
             // Distance from recording start scaled by container width; 0.5 of 800 is 400.
-            var result = (newxt - newxt0) * timelineContainer.rect.width;
+            var result = (zoomedTime - zoomedStart) * timelineContainer.rect.width;
 
             onConvert.Invoke(result);
         }
