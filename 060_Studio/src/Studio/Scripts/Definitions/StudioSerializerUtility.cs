@@ -210,10 +210,10 @@ namespace Studio.Scripts.Definitions
                     index = 0;
                     FieldInfo field2 = result.GetType()
                         .GetField(split[1], BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-                    int i3 = int.Parse(split[2]);
+                    int arrayLength = int.Parse(split[2]);
                     if (field2 != null)
                     {
-                        arrayRef = Array.CreateInstance(field2.FieldType.GetElementType(), i3);
+                        arrayRef = Array.CreateInstance(field2.FieldType.GetElementType(), arrayLength);
                         field2.SetValue(result, arrayRef);
                     }
                     else
