@@ -27,9 +27,9 @@ public struct APIVersion
 		this.Value = val;
 	}
 
-	public uint Major => (uint)((this.Value >> 24) & 0xff);
-	public uint Minor => (uint)((this.Value >> 16) & 0xff);
-	public uint Patch => (uint)(this.Value & 0xffff);
+	public uint Major => (this.Value >> 24) & 0xff;
+	public uint Minor => (this.Value >> 16) & 0xff;
+	public uint Patch => this.Value & 0xffff;
 
 	/// <summary>
 	/// Packs major into bits 24-31, minor into 16-23 and patch into 0-15, so 2.2.0 becomes

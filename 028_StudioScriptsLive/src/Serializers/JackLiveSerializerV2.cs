@@ -71,7 +71,7 @@ namespace Studio.Scripts.Live.Serializers
         {
             byte[] message = new byte[352];
             int offset = 0;
-            offset = message.AppendByte((byte) 1, offset);
+            offset = message.AppendByte(1, offset);
             offset = message.AppendByte(index, offset);
 
                              offset = message.AppendByte(0x01, offset);

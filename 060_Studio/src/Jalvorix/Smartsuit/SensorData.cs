@@ -104,7 +104,7 @@ namespace Jalvorix.Smartsuit {
 		/// </summary>
 		public static MCU Lerp(MCU mcu_a, MCU mcu_b, float t) {
 			return new MCU {
-				microseconds = (uint)(mcu_a.microseconds + (uint) (((float)(mcu_b.microseconds - mcu_a.microseconds) ) * t)),
+				microseconds = mcu_a.microseconds + (uint) (((float)(mcu_b.microseconds - mcu_a.microseconds) ) * t),
 				quaternion = Quaternion.Lerp(mcu_a.quaternion, mcu_b.quaternion, t), 
 				acceleration = Vector3.Lerp(mcu_a.acceleration, mcu_b.acceleration, t), 
 				magnetometer = Vector3.Lerp(mcu_a.magnetometer, mcu_b.magnetometer, t), 
