@@ -235,7 +235,7 @@ namespace Studio.Scripts.Live.Serializers
         /// </summary>
         private static BodyFrame CreateBodyFrame(IHaveBones actor)
         {
-            BodyFrame bodyFrame = new BodyFrame
+            return new BodyFrame
             {
                 hip = ToActorJointFrame(actor.Bone(HumanBodyBones.Hips)),
                 spine = ToActorJointFrame(actor.Bone(HumanBodyBones.Spine)),
@@ -307,7 +307,6 @@ namespace Studio.Scripts.Live.Serializers
                 rightLittleDistal = ToActorJointFrame(actor.Bone(HumanBodyBones.RightLittleDistal)),
                 rightLittleTip = ToActorJointFrame(actor.Bone(HumanBodyBones.RightLittleDistal).GetChild(0))
             };
-            return bodyFrame;
         }
         
         /// <summary>
@@ -316,7 +315,7 @@ namespace Studio.Scripts.Live.Serializers
         /// </summary>
         private static FaceFrame CreateFaceFrame(FaceInput faceInput)
         {
-            FaceFrame faceFrame = new FaceFrame
+            return new FaceFrame
             {
                 faceId = faceInput.faceId,
                 
@@ -373,8 +372,6 @@ namespace Studio.Scripts.Live.Serializers
                 noseSneerRight = faceInput.noseSneerRight,
                 tongueOut = faceInput.tongueOut
             };
-
-            return faceFrame;
         }
 
         private static PropFrame CreatePropFrame(Prop prop)
@@ -390,39 +387,36 @@ namespace Studio.Scripts.Live.Serializers
         }
 
         /// <summary>
-        /// The variable name says local, but world position and rotation are stored.
+        /// World position and rotation are stored, not the local ones.
         /// </summary>
         private static ActorJointFrame ToActorJointFrame(this Transform transform)
         {
-            ActorJointFrame localTransform = new ActorJointFrame
+            return new ActorJointFrame
             {
                 position = ToVector3Frame(transform.position),
                 rotation = ToVector4Frame(transform.rotation)
             };
-            return localTransform;
         }
 
         private static Vector3Frame ToVector3Frame(this Vector3 vector)
         {
-            Vector3Frame vector3Frame = new Vector3Frame
+            return new Vector3Frame
             {
                 x = vector.x,
                 y = vector.y,
                 z = vector.z
             };
-            return vector3Frame;
         }
 
         private static Vector4Frame ToVector4Frame(this Quaternion vector)
         {
-            Vector4Frame vectorFrame = new Vector4Frame
+            return new Vector4Frame
             {
                 x = vector.x,
                 y = vector.y,
                 z = vector.z,
                 w = vector.w
             };
-            return vectorFrame;
         }
 
         /// <summary>
