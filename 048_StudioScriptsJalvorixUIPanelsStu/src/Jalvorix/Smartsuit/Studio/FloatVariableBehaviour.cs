@@ -35,8 +35,7 @@ public class FloatVariableBehaviour : MonoBehaviour
 
 	private void TriggerOnChange(float value)
 	{
-		var fixedValue = value;
-		_onChangeEvent.Invoke(fixedValue);
+		_onChangeEvent.Invoke(value);
 	}
 
 	private void OnDisable()

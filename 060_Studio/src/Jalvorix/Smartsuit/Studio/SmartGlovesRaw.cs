@@ -25,14 +25,13 @@ namespace Jalvorix.Smartsuit.Studio
         {
             var sensors = new SmartGloveSensor[Sensors.Length];
             Sensors.CopyTo(sensors, 0);
-            var newObj = new SmartGlovesRaw
+            return new SmartGlovesRaw
             {
                 gloveID = gloveID,
                 right = right,
                 timestamp = timestamp,
                 Sensors=sensors
             };
-            return newObj;
         }
 
         public float GetValue()

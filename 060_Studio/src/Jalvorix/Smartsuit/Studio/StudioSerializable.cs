@@ -490,8 +490,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         protected static string readFile(string fileName, System.Text.Encoding desiredEncoding)
         {
-            string result = System.IO.File.ReadAllText(fileName);
-            return result;
+            return System.IO.File.ReadAllText(fileName);
         }
 
         public IReadOnlyList<IValuable> DataListGeneric {
