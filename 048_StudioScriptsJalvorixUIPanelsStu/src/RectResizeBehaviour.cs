@@ -46,14 +46,14 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
             if (!_once)
             {
                 _once = true;
-                var trans = _trans.rect;
+                var rect = _trans.rect;
                 // Sizes are truncated to int, so for example a change from 100.2 to 100.9 does not
                 // count.
-                if ((int) trans.width != (int) _previousSize.x && (int) trans.height != (int) _previousSize.y)
+                if ((int) rect.width != (int) _previousSize.x && (int) rect.height != (int) _previousSize.y)
                 {
-                    _onResize.Invoke(trans.size);
+                    _onResize.Invoke(rect.size);
                 }
-                _previousSize = trans.size;
+                _previousSize = rect.size;
                 return;
             }
         
@@ -61,37 +61,37 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
             // of one axis alone does not fire.
             if (_triggerOnWidthResize && _triggerOnHeightResize)
             {
-                var trans = _trans.rect;
+                var rect = _trans.rect;
             
-                if ((int) trans.width != (int) _previousSize.x && (int) trans.height != (int) _previousSize.y)
+                if ((int) rect.width != (int) _previousSize.x && (int) rect.height != (int) _previousSize.y)
                 {
-                    _onResize.Invoke(trans.size);
+                    _onResize.Invoke(rect.size);
                 }
             
                 // Stored on every check, so a gradual change is measured frame by frame.
-                _previousSize = trans.size;
+                _previousSize = rect.size;
             }
             else if (_triggerOnWidthResize)
             {
-                var trans = _trans.rect;
+                var rect = _trans.rect;
             
-                if ((int) trans.width != (int) _previousSize.x)
+                if ((int) rect.width != (int) _previousSize.x)
                 {
-                    _onResize.Invoke(trans.size);
+                    _onResize.Invoke(rect.size);
                 }
             
-                _previousSize = trans.size;
+                _previousSize = rect.size;
             }
             else if (_triggerOnHeightResize)
             {
-                var trans = _trans.rect;
+                var rect = _trans.rect;
 
-                if ((int) trans.height != (int) _previousSize.y)
+                if ((int) rect.height != (int) _previousSize.y)
                 {
-                    _onResize.Invoke(trans.size);
+                    _onResize.Invoke(rect.size);
                 }
 
-                _previousSize = trans.size;
+                _previousSize = rect.size;
             }
         }
     }
