@@ -12,11 +12,11 @@ namespace Jalvorix.Smartsuit.Studio
     {
         public int Height;
         public int Width;
-        float tw;
+        float fps;
         public float FPS
         {
-            get { return tw; }
-            private set => this.tw = value;
+            get { return fps; }
+            private set => this.fps = value;
         }
         public float Duration;
         public uint bytesSize;
