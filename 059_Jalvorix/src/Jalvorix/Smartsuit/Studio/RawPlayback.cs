@@ -242,25 +242,25 @@ namespace Jalvorix.Smartsuit.Studio
 			CameraNavigation.I.JumpFocus();
 		}
 
-		public static bool LoadPlayback(RecInfo sdf, bool updateActors = true)
+		public static bool LoadPlayback(RecInfo recording, bool updateActors = true)
 		{
-			if (sdf == null)
+			if (recording == null)
 			{
 				return false;
 			}
 			// Takes with zero duration are refused with a notification and the current recording
 			// stays loaded.
-			if (sdf.Duration > 0f)
+			if (recording.Duration > 0f)
 			{
-				currentRecording = sdf;
+				currentRecording = recording;
 				// Clearing the region before each playback loads keeps StartTime from using the
 				// previous take's region.
 				playbacks[0].timer.region = null;
 				foreach (RawPlayback playback in playbacks)
 				{
-					playback.LoadPlaybackInternal(sdf, updateActors);
+					playback.LoadPlaybackInternal(recording, updateActors);
 				}
-				currentMetaFile = StoreWarehouse.Get<StoreRecMetaFile>().Load(sdf.fullpath + ".meta");
+				currentMetaFile = StoreWarehouse.Get<StoreRecMetaFile>().Load(recording.fullpath + ".meta");
 				currentMetaFile.SanitizeFilterKeys();
 				RawPlayback.OnFileLoaded?.Invoke();
 				// GoTo(0) runs after OnFileLoaded so listeners are set up before the first frame
@@ -275,11 +275,11 @@ namespace Jalvorix.Smartsuit.Studio
 			return false;
 		}
 
-		private void LoadPlaybackInternal(RecInfo sdf, bool updateActors)
+		private void LoadPlaybackInternal(RecInfo recording, bool updateActors)
 		{
 			CameraNavigation.I.JumpFocus();
 			timer.Time = StartTime;
-			CurrentFrame = sdf.GetFrameByTime(CurrentTime);
+			CurrentFrame = recording.GetFrameByTime(CurrentTime);
 			// lastFrame sits one below CurrentFrame so the next evolution treats the current frame
 			// as not yet pushed.
 			lastFrame = CurrentFrame - 1;
