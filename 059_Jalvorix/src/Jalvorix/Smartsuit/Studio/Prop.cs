@@ -32,7 +32,7 @@ namespace Jalvorix.Smartsuit.Studio
         /// <summary>
         /// VisibilityState 2 means fully shown, and also marks the prop as forward.
         /// </summary>
-        public bool forward => VisibilityState == 2;
+        public bool forward => VisibilityState == Visibility.VISIBLE;
 
         /// <summary>
         /// New props get a fresh uuid and start fully visible.
@@ -41,7 +41,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             var newprop = new Prop();
             newprop.uuid = Guid.NewGuid().ToString();
-            newprop.VisibilityState = 2;
+            newprop.VisibilityState = Visibility.VISIBLE;
             return newprop;
         }
 
@@ -196,7 +196,7 @@ namespace Jalvorix.Smartsuit.Studio
         public bool IsLive { get; set; } = true;
 
         //Ghost
-        public int VisibilityState { get; set; } = 2;
+        public int VisibilityState { get; set; } = Visibility.VISIBLE;
 
         /// <summary>
         /// VisibilityState values the recordings store as one flag: shown (2) or hidden (0).
