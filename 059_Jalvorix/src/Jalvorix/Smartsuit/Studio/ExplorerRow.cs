@@ -414,11 +414,11 @@ namespace Jalvorix.Smartsuit.Studio
             // Priority order: right-click target, then the single selection, then membership in
             // the multi-selection, then drop target highlight. A directory only shows as selected
             // when there is no multi-selection.
-            if (RightClickExplorerOptions.I.row == this || (RightClickExplorerOptions.I.isOpen && possessed.Contains(this)))
+            if (RightClickExplorerOptions.I.row == this || (RightClickExplorerOptions.I.isOpen && multiSelection.Contains(this)))
                 highlighter.color = colorRightClick;
-            else if ((selectedDirectory.Value == fullpath && possessed.Count == 0) || selectedFile.Value == fullpath)
+            else if ((selectedDirectory.Value == fullpath && multiSelection.Count == 0) || selectedFile.Value == fullpath)
                 highlighter.color = colorSelected;
-            else if (possessed.Contains(this))
+            else if (multiSelection.Contains(this))
                 highlighter.color = colorSelected;
             else if (dragged && dragged != this && hovering && !ExplorerPanel.I.Searching)
                 highlighter.color = colorDroppable;
@@ -626,9 +626,9 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 // With a multi-selection, only the topmost selected rows are deleted. Their
                 // descendants are removed along with them. The project row is skipped.
-                if (possessed.Count > 0)
+                if (multiSelection.Count > 0)
                 {
-                    List<ExplorerRow> roots = GetRoots(possessed);
+                    List<ExplorerRow> roots = GetRoots(multiSelection);
 
                     foreach (var pos in roots)
                     {
@@ -651,7 +651,7 @@ namespace Jalvorix.Smartsuit.Studio
                 OnDelete?.Invoke(this);
             }
 
-            Prompt.Show(possessed.Count > 1 ? "Are you sure you want to delete these files?" : "Are you sure you want to delete this file?", "Delete", "Cancel", new Prompt.PromptPlacement
+            Prompt.Show(multiSelection.Count > 1 ? "Are you sure you want to delete these files?" : "Are you sure you want to delete this file?", "Delete", "Cancel", new Prompt.PromptPlacement
             {
                 fillRectWidth = true,
                 rect = transform.parent.parent.parent.GetComponentPerformance<RectTransform>().rect,
@@ -819,9 +819,9 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void Export()
         {
-            if (possessed.Count > 0)
+            if (multiSelection.Count > 0)
             {
-                var roots = GetRoots(possessed);
+                var roots = GetRoots(multiSelection);
                 List<ExplorerRow> all = new List<ExplorerRow>();
 
                 foreach (var row in roots)
@@ -893,7 +893,7 @@ namespace Jalvorix.Smartsuit.Studio
         #region Drag and drop
 
         private List<GameObject> clones = new List<GameObject>();
-        public static List<ExplorerRow> possessed = new List<ExplorerRow>();
+        public static List<ExplorerRow> multiSelection = new List<ExplorerRow>();
         public static ExplorerRow dragged = null;
         public void OnBeginDrag(PointerEventData eventData)
         {
@@ -903,9 +903,9 @@ namespace Jalvorix.Smartsuit.Studio
                 Destroy(c);
             });
             clones.Clear();
-            if (possessed.Count > 0)
+            if (multiSelection.Count > 0)
             {
-                possessed.ForEach(r =>
+                multiSelection.ForEach(r =>
                 {
                     // Each clone is created from the live row and then has its ExplorerRow
                     // removed. A CanvasGroup that blocks no raycasts lets drops reach the row
@@ -957,7 +957,7 @@ namespace Jalvorix.Smartsuit.Studio
             if (ExplorerPanel.I.Searching)
                 return;
 
-            List<ExplorerRow> pos = new List<ExplorerRow>(possessed);
+            List<ExplorerRow> pos = new List<ExplorerRow>(multiSelection);
             if (dragged && pos.Count == 0)
             {
                 pos.Add(dragged);
@@ -1140,39 +1140,39 @@ namespace Jalvorix.Smartsuit.Studio
                 if (deselectedFile)
                 {
                     selectedFile.Value = "";
-                    if (possessed.Contains(this))
+                    if (multiSelection.Contains(this))
                     {
-                        possessed.Remove(this);
+                        multiSelection.Remove(this);
                     }
                 }
-                else if (possessed.Contains(this))
+                else if (multiSelection.Contains(this))
                 {
-                    possessed.Remove(this);
+                    multiSelection.Remove(this);
                 }
                 else
                 {
-                    possessed.Add(this);
+                    multiSelection.Add(this);
                 }
 
                 // The first ctrl-click pulls the existing single selection into the
                 // multi-selection, so that it is not lost. GetRow may return null here, and null
                 // would then be added.
-                if (possessed.Count > 0)
+                if (multiSelection.Count > 0)
                 {
                     if (!String.IsNullOrEmpty(selectedFile.Value))
                     {
                         var row = GetRow(selectedFile.Value);
-                        if (!possessed.Contains(row))
+                        if (!multiSelection.Contains(row))
                         {
-                            possessed.Add(row);
+                            multiSelection.Add(row);
                         }
                     }
                     else if (!deselectedFile && !String.IsNullOrEmpty(selectedDirectory.Value))
                     {
                         var row = GetRow(selectedDirectory.Value);
-                        if (!possessed.Contains(row))
+                        if (!multiSelection.Contains(row))
                         {
-                            possessed.Add(row);
+                            multiSelection.Add(row);
                         }
                     }
                 }
@@ -1181,7 +1181,7 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 Debug.Log("Shifting...");
                 bool start = false;
-                possessed.Clear();
+                multiSelection.Clear();
                 bool startClear = true;
                 string selected = string.IsNullOrEmpty(selectedFile.Value) ? selectedDirectory.Value : selectedFile.Value;
 
@@ -1203,7 +1203,7 @@ namespace Jalvorix.Smartsuit.Studio
                     Debug.Log("adding row..." + row.path + ":" + start);
                     if (start)
                     {
-                        possessed.Add(row);
+                        multiSelection.Add(row);
                     }
 
                     if (start)
@@ -1224,7 +1224,7 @@ namespace Jalvorix.Smartsuit.Studio
             }
             else
             {
-                possessed.Clear();
+                multiSelection.Clear();
 
                 // The double-click time is measured with unscaled time, so pausing or time scaling
                 // does not affect it. A double click loads and plays a file, or toggles a folder,
@@ -1269,12 +1269,12 @@ namespace Jalvorix.Smartsuit.Studio
         {
             // Right-clicking outside the multi-selection drops it and opens the menu for this row
             // alone.
-            if (!possessed.Contains(this))
+            if (!multiSelection.Contains(this))
             {
-                possessed.Clear();
+                multiSelection.Clear();
             }
 
-            if (possessed.Count > 0)
+            if (multiSelection.Count > 0)
             {
                 RightClickExplorerOptions.I.Show(this, RightClickExplorerOptions.Mode.Multiselect);
             }
