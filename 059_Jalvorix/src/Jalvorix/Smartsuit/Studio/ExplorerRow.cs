@@ -694,7 +694,7 @@ namespace Jalvorix.Smartsuit.Studio
             if (RawPlayback.currentRecording != null)
             {
                 List<ExplorerRow> files = new List<ExplorerRow>();
-                FindImagineDown(this, files);
+                FindFilesDown(this, files);
 
                 ExplorerRow playBackRow = ExplorerRow.GetRow(RawPlayback.currentRecording.fullpath);
 
@@ -826,7 +826,7 @@ namespace Jalvorix.Smartsuit.Studio
 
                 foreach (var row in roots)
                 {
-                    FindImagineDown(row, all);
+                    FindFilesDown(row, all);
                 }
 
                 // Only file rows under the selected roots are exported. Folders contribute only
@@ -836,18 +836,18 @@ namespace Jalvorix.Smartsuit.Studio
             else
             {
                 List<ExplorerRow> files = new List<ExplorerRow>();
-                FindImagineDown(this, files);
+                FindFilesDown(this, files);
                 ExportPanel.I.ShowPanel(files, 3);
             }
         }
 
-        public void FindImagineDown(ExplorerRow parent, List<ExplorerRow> files)
+        public void FindFilesDown(ExplorerRow parent, List<ExplorerRow> files)
         {
             if (parent.IsFile)
                 files.Add(parent);
 
             foreach (var child in parent.children)
-                FindImagineDown(child, files);
+                FindFilesDown(child, files);
         }
 
 
