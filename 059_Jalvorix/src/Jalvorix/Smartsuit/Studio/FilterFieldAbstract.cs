@@ -9,7 +9,7 @@ namespace Jalvorix.Smartsuit.Studio {
     /// Base for a UI input bound to one reflected member of a Filter. F1 is the edited value type,
     /// F2 the member description.
     /// </summary>
-    public abstract class FilterFieldAbstract<F1, F2> : StudioBehavior where F2 : FilterMemger {
+    public abstract class FilterFieldAbstract<F1, F2> : StudioBehavior where F2 : FilterMember {
         public Text title;
         public delegate void FilterFieldDel();
         /// <summary>

@@ -2,7 +2,7 @@ using System.Reflection;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
-    public abstract class FilterFieldGroupAbstract<F1, F2> : FilterFieldAbstract<F1, F2> where F2 : FilterMemger
+    public abstract class FilterFieldGroupAbstract<F1, F2> : FilterFieldAbstract<F1, F2> where F2 : FilterMember
     {
         protected FieldInfo member;
 

@@ -2,7 +2,7 @@ using System.Reflection;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
-	public abstract class FilterMemger
+	public abstract class FilterMember
 	{
 		public abstract string Title { get; }
 
@@ -13,7 +13,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		public RequiresFilter[] requirements = new RequiresFilter[0];
 	}
 
-	public class FilterField : FilterMemger
+	public class FilterField : FilterMember
 	{
 		public FieldInfo info;
 		public FilterParam attr;
@@ -29,7 +29,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		}
 	}
 
-	public class FilterMethod : FilterMemger
+	public class FilterMethod : FilterMember
 	{
 		public MethodInfo info;
 		public FilterFunc attr;
