@@ -14,8 +14,7 @@ namespace Jalvorix.Smartsuit.Studio
             get
             {
                 var controlInv = this.GetComponentInParentPerformance<IControlVisibility>();
-                var state = controlInv.GetVisibility() ? 0 : 1;
-                return state;
+                return controlInv.GetVisibility() ? 0 : 1;
             }
             set
             {

@@ -16,8 +16,7 @@ namespace Jalvorix.Smartsuit.Studio
                 var controlInv = this.GetComponentInParentPerformance<IControlForward>();
                 // The parent is looked up on every access; with no IControlForward parent, this
                 // throws.
-                var state = controlInv.GetForward() ? 0 : 1;
-                return state;
+                return controlInv.GetForward() ? 0 : 1;
             }
             set
             {

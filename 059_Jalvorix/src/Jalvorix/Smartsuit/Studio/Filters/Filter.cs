@@ -445,9 +445,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 // bottom of the stack.
                 if (f.GetType().GetInterfaces().Contains(selectType) && !f.removed)
                 {
-                    T f0 = (T) (object) f;
-                    
-                    filters.Add(f0);
+                    filters.Add((T) (object) f);
                 }
             }
 
@@ -479,8 +477,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
                 if (f.GetType().GetInterfaces().Contains(type) && !f.removed)
                 {
-                    object f0 = f;
-                    filters.Add(f0);
+                    filters.Add(f);
                 }
             }
 
