@@ -98,7 +98,7 @@ namespace Jalvorix.Smartsuit.Studio
 		{
 			get
 			{
-				return (float)playbacks[0].playbackSpeed;
+				return playbacks[0].playbackSpeed;
 			}
 			set
 			{
@@ -112,7 +112,7 @@ namespace Jalvorix.Smartsuit.Studio
 		{
 			get
 			{
-				return (bool)timer.loop;
+				return timer.loop;
 			}
 			set
 			{

@@ -83,7 +83,7 @@ namespace Jalvorix.Smartsuit.Studio {
             // Column widths add up: 40 + 80 + 3*80 + 300 + 250 = 870, centred on the screen.
             int total = width + width2 + width3 * 3 + sn_width + t;
 
-            int x = (int)Screen.width / 2 - (int)total / 2;
+            int x = Screen.width / 2 - total / 2;
 
             GUI.Box(new Rect(0, 0, Screen.width, Screen.height), "");
 
