@@ -54,9 +54,9 @@ namespace Jalvorix.Smartsuit.Studio
 			{
 				// Progress is the first active playback's time divided by the take duration; with
 				// no active playback or no recording the null propagates and it returns 0.
-				float? num = playbacks.FirstOrDefault((RawPlayback p) => p.gameObject.activeSelf)?.CurrentTime;
-				float? num2 = currentRecording?.Duration;
-				return (num / num2) ?? 0f;
+				float? time = playbacks.FirstOrDefault((RawPlayback p) => p.gameObject.activeSelf)?.CurrentTime;
+				float? duration = currentRecording?.Duration;
+				return (time / duration) ?? 0f;
 			}
 		}
 
