@@ -64,9 +64,9 @@ namespace Jalvorix.Smartsuit.Studio {
             // gives about 0.5.
             var alpha = normalAlpha.Value / 255f;
             labelText.color = new Color(1, 1, 1, alpha);
-            var fixs = inputFieldImage.color;
-            fixs.a = alpha;
-            inputFieldImage.color = fixs;
+            var imageColor = inputFieldImage.color;
+            imageColor.a = alpha;
+            inputFieldImage.color = imageColor;
         }
 
         public void SetHighlight() {
@@ -74,9 +74,9 @@ namespace Jalvorix.Smartsuit.Studio {
             highlighted = this;
             var alpha = highlightedAlpha.Value / 255f;
             labelText.color = new Color(1, 1, 1, alpha);
-            var fixs = inputFieldImage.color;
-            fixs.a = alpha;
-            inputFieldImage.color = fixs;
+            var imageColor = inputFieldImage.color;
+            imageColor.a = alpha;
+            inputFieldImage.color = imageColor;
             bodypanel.helper.ShowIndicator(dimension, true);
         }
 
