@@ -48,40 +48,40 @@ public class RulerRules : MonoBehaviour
         {
             if (!_axis) _axis = transform;
             // With no _end, the span is one unit along _begin.up.
-            var vector = _end ? _end.position : _begin.position + _begin.up;
+            var endPosition = _end ? _end.position : _begin.position + _begin.up;
             var flipT = false;
-            var vector2 = vector - _begin.position;
+            var span = endPosition - _begin.position;
             // With _aligntoAxis set, only the part of the span along _axis.up is measured.
-            if (_aligntoAxis) vector2 = Vector3.Project(vector2, _axis.up);
-            var vector3 = _axis.right;
+            if (_aligntoAxis) span = Vector3.Project(span, _axis.up);
+            var sideways = _axis.right;
             // Near-parallel directions (within about 8 degrees) give a near-zero cross product, so
             // _axis.right is used for the sideways direction instead.
-            if (Mathf.Abs(Vector3.Dot(vector2.normalized, transform.forward)) > 0.99f)
-                vector3 = _axis.right;
+            if (Mathf.Abs(Vector3.Dot(span.normalized, transform.forward)) > 0.99f)
+                sideways = _axis.right;
             else
-                vector3 = Vector3.Cross(vector2, transform.forward);
-            var vector4 = vector3.normalized * _distance;
-            var vector5 = _begin.position + vector4;
-            var vector6 = _begin.position + vector4 + vector2;
-            Debug.DrawRay(vector5, vector2);
-            Debug.DrawRay(_begin.position, vector4);
-            Debug.DrawLine(vector, _begin.position + vector4 + vector2);
+                sideways = Vector3.Cross(span, transform.forward);
+            var offset = sideways.normalized * _distance;
+            var tapeStart = _begin.position + offset;
+            var tapeEnd = _begin.position + offset + span;
+            Debug.DrawRay(tapeStart, span);
+            Debug.DrawRay(_begin.position, offset);
+            Debug.DrawLine(endPosition, _begin.position + offset + span);
             if ((bool)CameraTransform)
             {
                 var forward = CameraTransform.forward;
-                var vector7 = Vector3.Cross(vector5 - vector, vector5 - vector6);
-                var vector8 = Vector3.Cross(vector6 - _begin.position, vector5 - vector6);
-                Debug.DrawRay(vector5, vector8, Color.magenta);
-                Debug.DrawRay(vector6, vector7, Color.cyan);
-                if (vector4.magnitude > (vector6 - vector).magnitude)
-                    flipT = Vector3.Dot(forward, vector8) < 0f;
+                var endPlaneNormal = Vector3.Cross(tapeStart - endPosition, tapeStart - tapeEnd);
+                var beginPlaneNormal = Vector3.Cross(tapeEnd - _begin.position, tapeStart - tapeEnd);
+                Debug.DrawRay(tapeStart, beginPlaneNormal, Color.magenta);
+                Debug.DrawRay(tapeEnd, endPlaneNormal, Color.cyan);
+                if (offset.magnitude > (tapeEnd - endPosition).magnitude)
+                    flipT = Vector3.Dot(forward, beginPlaneNormal) < 0f;
                 else
-                    flipT = Vector3.Dot(forward, vector7) < 0f;
+                    flipT = Vector3.Dot(forward, endPlaneNormal) < 0f;
                 if (_reverse) flipT = !flipT;
                 if (Vector3.Dot(forward, transform.forward) > 0f) flipT = !flipT;
             }
 
-            Debug.DrawLine(_begin.position, _begin.position + vector2, Color.green);
+            Debug.DrawLine(_begin.position, _begin.position + span, Color.green);
             if ((bool)tapeRenderer)
             {
                 var properties = new MaterialPropertyBlock();
@@ -92,24 +92,24 @@ public class RulerRules : MonoBehaviour
                     new Vector4(_tile, flipT ? 1f : -1f, 0.02f, flipT ? 0 : 1));
                 tapeRenderer.SetPropertyBlock(properties);
                 if (_reverse)
-                    tapeRenderer.SetPositions(new[] { vector5, vector6 });
+                    tapeRenderer.SetPositions(new[] { tapeStart, tapeEnd });
                 else
-                    tapeRenderer.SetPositions(new[] { vector6, vector5 });
+                    tapeRenderer.SetPositions(new[] { tapeEnd, tapeStart });
             }
 
             if ((bool)lineRenderer)
             {
                 if ((bool)lineRenderer2)
                 {
-                    lineRenderer.SetPositions(new[] { _begin.position, vector5 });
-                    lineRenderer2.SetPositions(new[] { vector6, vector });
+                    lineRenderer.SetPositions(new[] { _begin.position, tapeStart });
+                    lineRenderer2.SetPositions(new[] { tapeEnd, endPosition });
                     return;
                 }
 
                 // The renderer only draws positionCount points, so this is set before the four
                 // positions.
                 lineRenderer.positionCount = 4;
-                lineRenderer.SetPositions(new[] { _begin.position, vector5, vector6, vector });
+                lineRenderer.SetPositions(new[] { _begin.position, tapeStart, tapeEnd, endPosition });
             }
         }
     }
