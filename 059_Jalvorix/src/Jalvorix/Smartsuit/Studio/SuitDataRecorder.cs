@@ -171,7 +171,7 @@ namespace Jalvorix.Smartsuit.Studio
 					continue;
 				}
 				List<CalibrationPose.Pose> list = new List<CalibrationPose.Pose>();
-				List<CalibrationPoseFrame> list2 = new List<CalibrationPoseFrame>();
+				List<CalibrationPoseFrame> latestFrames = new List<CalibrationPoseFrame>();
 				// The frames are walked newest first and only the first of each pose is kept, so
 				// each pose contributes its latest frame; Insert(0) restores oldest-first order.
 				foreach (CalibrationPoseFrame item in liveActor.TPoseFrames.ReverseSlow())
@@ -179,22 +179,22 @@ namespace Jalvorix.Smartsuit.Studio
 					if (!list.Contains(item.pose))
 					{
 						list.Add(item.pose);
-						list2.Insert(0, item);
+						latestFrames.Insert(0, item);
 					}
 				}
-				foreach (CalibrationPoseFrame item2 in list2)
+				foreach (CalibrationPoseFrame latestFrame in latestFrames)
 				{
 					// Calibration frames are cloned against the recording start time.
-					CalibrationPoseFrame tp = item2.Clone(startTime);
+					CalibrationPoseFrame tp = latestFrame.Clone(startTime);
 					activeRecording.Value.GetInfo(liveActor.HubID, autoCreate: true).AddTp(tp);
 				}
 				liveActor.calibrationPoseEvent += Actor_tPoseEvent;
-				RecorderActor componentInChildrenPerformance = liveActor.GetComponentInChildrenPerformance<RecorderActor>();
+				RecorderActor recorderActor = liveActor.GetComponentInChildrenPerformance<RecorderActor>();
 				// When a T-pose was captured before recording, it is written as the first raw
 				// sample with a T marker and zero velocity.
-				if (componentInChildrenPerformance.lastTPose != null && componentInChildrenPerformance.lastTPose.Length != 0)
+				if (recorderActor.lastTPose != null && recorderActor.lastTPose.Length != 0)
 				{
-					OnSuitData(componentInChildrenPerformance.tPoseTimestamp, new SuitDataState(), liveActor.HubID, componentInChildrenPerformance.lastTPose);
+					OnSuitData(recorderActor.tPoseTimestamp, new SuitDataState(), liveActor.HubID, recorderActor.lastTPose);
 					activeRecording.Value.GetInfo(liveActor.HubID, autoCreate: true).AddT(0);
 					activeRecording.Value.GetInfo(liveActor.HubID, autoCreate: true).AddV(0f);
 				}
@@ -279,17 +279,17 @@ namespace Jalvorix.Smartsuit.Studio
 			SmartsuitStudioActor liveActorByName = GetLiveActorByName(hub.name);
 			if (recording && liveActorByName.Recordable)
 			{
-				float num = 0f;
+				float maxSpeed = 0f;
 				foreach (MCU sensor in hub.sensors)
 				{
 					// Velocities of 3 or more are left out, and the frame stores the largest
 					// remaining sensor speed, or 0 if none remain.
 					if (sensor.UnityVelocity.magnitude < 3f)
 					{
-						num = Mathf.Max(num, sensor.UnityVelocity.magnitude);
+						maxSpeed = Mathf.Max(maxSpeed, sensor.UnityVelocity.magnitude);
 					}
 				}
-				activeRecording.Value.GetInfo(hub.name, autoCreate: true).AddV(num);
+				activeRecording.Value.GetInfo(hub.name, autoCreate: true).AddV(maxSpeed);
 			}
 		}
 
