@@ -48,8 +48,8 @@ public class RecordingSerializer10
 					int timestamp = reader.ReadInt32();
 					// A length-prefixed ASCII string. It is a 32-bit length followed by that many
 					// bytes, with no terminator.
-					int currentFileVersionLength = (int)reader.ReadInt32();
-					string currentFileVersion = Encoding.ASCII.GetString(reader.ReadBytes((int)currentFileVersionLength));
+					int currentFileVersionLength = reader.ReadInt32();
+					string currentFileVersion = Encoding.ASCII.GetString(reader.ReadBytes(currentFileVersionLength));
 
 					for (int suitIndex = 0; suitIndex < nsuits; suitIndex++)
 					{

@@ -296,7 +296,7 @@ namespace NorreNix
                                 info.sensorInfo.details[ii] = sensor_info;
                             }
                             // This is the frame count that sizes the s, hip and raw loops.
-                            int l = (int)reader.ReadInt32();
+                            int l = reader.ReadInt32();
 
                             info.suitname = SUITNAME;
                             info.bodyModel = new BodyModel
@@ -655,7 +655,7 @@ namespace NorreNix
         /// before it.
         /// </summary>
         protected static byte RecordingsNumber (ref byte[] data) {
-            return (byte)data [12];
+            return data [12];
         }
 
         protected static bool FileSameMagic(string path, byte[] magic)
