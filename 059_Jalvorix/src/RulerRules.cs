@@ -44,7 +44,7 @@ public class RulerRules : MonoBehaviour
 
     private void LateUpdate()
     {
-        if ((bool)_begin)
+        if (_begin)
         {
             if (!_axis) _axis = transform;
             // With no _end, the span is one unit along _begin.up.
@@ -66,7 +66,7 @@ public class RulerRules : MonoBehaviour
             Debug.DrawRay(tapeStart, span);
             Debug.DrawRay(_begin.position, offset);
             Debug.DrawLine(endPosition, _begin.position + offset + span);
-            if ((bool)CameraTransform)
+            if (CameraTransform)
             {
                 var forward = CameraTransform.forward;
                 var endPlaneNormal = Vector3.Cross(tapeStart - endPosition, tapeStart - tapeEnd);
@@ -82,7 +82,7 @@ public class RulerRules : MonoBehaviour
             }
 
             Debug.DrawLine(_begin.position, _begin.position + span, Color.green);
-            if ((bool)tapeRenderer)
+            if (tapeRenderer)
             {
                 var properties = new MaterialPropertyBlock();
                 tapeRenderer.GetPropertyBlock(properties);
@@ -97,9 +97,9 @@ public class RulerRules : MonoBehaviour
                     tapeRenderer.SetPositions(new[] { tapeEnd, tapeStart });
             }
 
-            if ((bool)lineRenderer)
+            if (lineRenderer)
             {
-                if ((bool)lineRenderer2)
+                if (lineRenderer2)
                 {
                     lineRenderer.SetPositions(new[] { _begin.position, tapeStart });
                     lineRenderer2.SetPositions(new[] { tapeEnd, endPosition });
