@@ -244,10 +244,10 @@ public class PhysActorPuppet : ActorPuppet
     /// </summary>
     private void SetupCameraUnits()
     {
-        var tt = GetComponentsInChildren<Transform>();
+        var childTransforms = GetComponentsInChildren<Transform>();
         cameras = new Transform[2];
         int i = 0;
-        foreach (var t in tt)
+        foreach (var t in childTransforms)
         {
             if (i < 2 && t.gameObject.name.Contains("Camera"))
             {
@@ -884,15 +884,15 @@ public class PhysActorPuppet : ActorPuppet
 
         Heading = 0;
         PoseSkeleton();
-        Vector3 ati = defineForward();
-        Debug.DrawLine(Vector3.zero, ati * 3, Color.magenta, 3);
-        float angle = Vector3.Angle(ati, Vector3.forward) * Mathf.Sign(Vector3.Dot(ati, Vector3.left));
+        Vector3 measuredForward = defineForward();
+        Debug.DrawLine(Vector3.zero, measuredForward * 3, Color.magenta, 3);
+        float angle = Vector3.Angle(measuredForward, Vector3.forward) * Mathf.Sign(Vector3.Dot(measuredForward, Vector3.left));
 
         // Turns the hip so that the measured forward lines up with +Z before the T-pose
         // differences are taken.
         Bone(Puppet.Limp.Hip).Rotate(Vector3.up, angle);
 
-        Debug.DrawLine(groundposition, groundposition + ati, Color.red, 2f);
+        Debug.DrawLine(groundposition, groundposition + measuredForward, Color.red, 2f);
 
         for (int i = 0; i < _unrollRotations.Length - 1; i++)
         {
