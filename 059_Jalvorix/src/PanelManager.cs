@@ -24,8 +24,7 @@ public class PanelManager : MonoBehaviour
 		if (I.buzzOrNot)
 		{
 			Debug.LogWarning("Implement shared buzz behaviour here");
-			var cfg = I.mode;
-			switch (cfg)
+			switch (I.mode)
 			{
 				case BuzzMode.Flash:
 					I.StartCoroutine("flash", panel.settings.baseFrame);

@@ -400,8 +400,7 @@ namespace Jalvorix.Smartsuit.Studio
                 // Signed yaw from world forward: positive when the forward vector points along
                 // forward × up, e.g. 90 degrees one side and -90 the other.
                 float angle = Vector3.Angle(f1, f2) * Mathf.Sign(Vector3.Dot(f1, reference));
-                Quaternion q = Quaternion.AngleAxis(angle, Vector3.forward);
-                return q;
+                return Quaternion.AngleAxis(angle, Vector3.forward);
             }
             else
                 return Quaternion.identity;

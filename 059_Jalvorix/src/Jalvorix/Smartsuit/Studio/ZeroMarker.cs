@@ -129,9 +129,7 @@ public class ZeroMarker : MonoBehaviour {
 
         float signed = Vector3.Angle(cross, normal) * Mathf.Sign(Vector3.Dot(cross, cross2));
 
-        var rot = Quaternion.AngleAxis(signed, Vector3.up);
-
-        return rot;
+        return Quaternion.AngleAxis(signed, Vector3.up);
 
     }
 

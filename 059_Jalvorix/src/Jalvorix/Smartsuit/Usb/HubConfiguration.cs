@@ -525,8 +525,7 @@ namespace Jalvorix.Smartsuit.Usb
 
         static internal Int32 UpgradeRedpineModule(string comname, string filepath)
         {
-            var res = UpgradeRedpineModule(new StringBuilder(comname), new StringBuilder(filepath));
-            return res;
+            return UpgradeRedpineModule(new StringBuilder(comname), new StringBuilder(filepath));
         }
 
         /// <summary>
@@ -540,8 +539,7 @@ namespace Jalvorix.Smartsuit.Usb
 
         public static int SetRedpineRegion(string comname, RedpineRegion region)
         {
-            var ok = SetRedpineRegion(new StringBuilder(comname), (uint)region);
-            return ok;
+            return SetRedpineRegion(new StringBuilder(comname), (uint)region);
         }
 
         public static RedpineRegion GetRedpineRegion(string comname)
