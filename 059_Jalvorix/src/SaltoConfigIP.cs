@@ -38,8 +38,7 @@ public class SaltoConfigIP : MonoBehaviour
                         
                         str += a.Address.ToString() + " , ";
                         // An adapter with several IPv4 addresses gets one button for each address.
-                        var oo = new KeyValuePair<string, string>(n.Name, a.Address.ToString());
-                        networks.Add(oo);
+                        networks.Add(new KeyValuePair<string, string>(n.Name, a.Address.ToString()));
                         
                     }
                     

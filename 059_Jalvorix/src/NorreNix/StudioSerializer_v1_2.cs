@@ -176,8 +176,7 @@ namespace NorreNix
                     br.ReadByte();
                     int reservedFutureInt = br.ReadInt32();
                     int namesize = br.ReadInt32();
-                    String s = Encoding.ASCII.GetString(br.ReadBytes(namesize));
-                    String recordingName = s;
+                    String recordingName = Encoding.ASCII.GetString(br.ReadBytes(namesize));
 
                     for (int recordingId = 0; recordingId < numberOfRecordings; recordingId++)
                     {

@@ -162,8 +162,7 @@ namespace Jalvorix.Smartsuit.Studio
 		{
 			return new NotificationOptions(GetNotificationMessage(), () =>
 			{
-				var id = UsbInterfacePanel.I;
-				id.ShowPanel();
+				UsbInterfacePanel.I.ShowPanel();
 			}
 			, true, null, NotificationType.INFO);
 		}
