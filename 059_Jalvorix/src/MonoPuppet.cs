@@ -13,8 +13,8 @@ public class MonoPuppet : MonoBehaviour
     public void setMaster(MonoPuppet puppet)
     {
         this.master = puppet;
-        this.useMaster = this.master != (Object)null;
-        this._puppet.Master = (Object)this.master == (Object)null;
+        this.useMaster = this.master != null;
+        this._puppet.Master = this.master == null;
     }
 
     private void Awake()
@@ -31,7 +31,7 @@ public class MonoPuppet : MonoBehaviour
     {
         // Copies pose from the master before updating, so the master should update earlier in the
         // frame.
-        if (useMaster && this.master != (Object)null)
+        if (useMaster && this.master != null)
         {
             Puppet.Retarget(ref this._puppet, ref this.master._puppet);
         }

@@ -29,7 +29,7 @@ public class RecordingSerializer10
 		{
 			using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
 			{
-				using (BinaryReader reader = new BinaryReader((Stream)fs))
+				using (BinaryReader reader = new BinaryReader(fs))
 				{
 					// A magic mismatch returns null without logging, unlike the exception path.
 					// Callers cannot tell a foreign file from a corrupt one.
@@ -285,12 +285,12 @@ public class RecordingSerializer10
 		// because nothing here catches it.
 		using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
 		{
-			using (BinaryWriter writer = new BinaryWriter((Stream)fs))
+			using (BinaryWriter writer = new BinaryWriter(fs))
 			{
 				writer.Write(rec_magic_number);
 				writer.Write(block_version);
 				writer.Write(new byte[4]);
-				writer.Write((byte)file_version);
+				writer.Write(file_version);
 				// The suit count is a single byte, so more than 255 suits would wrap on write and
 				// be misread.
 				writer.Write((byte)rec.ssrInfo.Count);

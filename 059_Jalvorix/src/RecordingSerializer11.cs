@@ -14,7 +14,7 @@ public class RecordingSerializer11
     private static readonly byte block_version = 1;
     private static readonly byte os_version = 5;
 
-    public const byte file_version = (byte)17;
+    public const byte file_version = 17;
 
     /// <summary>
     /// Returns null both when the header magic does not match and when any read fails, including a
