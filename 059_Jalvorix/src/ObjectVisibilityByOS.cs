@@ -7,9 +7,9 @@ public class ObjectVisibilityByOS : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        foreach (var VARIABLE in rules)
+        foreach (var rule in rules)
         {
-            ApplyRule(VARIABLE);
+            ApplyRule(rule);
         }
     }
 
