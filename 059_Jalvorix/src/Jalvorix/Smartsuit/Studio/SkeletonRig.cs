@@ -69,14 +69,14 @@ public class SkeletonRig : MonoBehaviour, IHaveBones
         boneTransforms.Add(Root);
 
         var bone = (HumanBodyBones)0;
-        foreach (HumanBodyBones ia in System.Enum.GetValues(typeof(HumanBodyBones)))
+        foreach (HumanBodyBones humanBone in System.Enum.GetValues(typeof(HumanBodyBones)))
         {
 
             // LastBone is a count marker, not a real bone, so the loop stops there.
-            if (ia == HumanBodyBones.LastBone)
+            if (humanBone == HumanBodyBones.LastBone)
                 break;
 
-            bone = ia;
+            bone = humanBone;
 
             var t = GetBoneTransform(bone);
 

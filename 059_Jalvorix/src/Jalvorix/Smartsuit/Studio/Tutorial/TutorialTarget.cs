@@ -25,16 +25,16 @@ namespace Jalvorix.Smartsuit.Studio.Tutorial {
 
 		[ContextMenu("Execute pre actions")]
 		public void ExecutePreActions () {
-			foreach(var pA in preActions) {
-				pA.Execute();
+			foreach(var action in preActions) {
+				action.Execute();
 			}
 			preUnityActions.Invoke();
 		}
 
 		[ContextMenu("Execute post actions")]
 		public void ExecutePostActions () {
-			foreach (var pA in postActions) {
-				pA.Execute();
+			foreach (var action in postActions) {
+				action.Execute();
 			}
 			postUnityActions.Invoke();
 		}

@@ -42,16 +42,16 @@ namespace Jalvorix.Smartsuit.Studio.Widgets {
 
 			Debug.LogWarning("Trying to create widget of type : " + widgets.Length);
 
-			foreach (var wG in widgets) {
+			foreach (var widget in widgets) {
 
-				Debug.LogWarning("Widget check: " + wG.isMaster.ToString());
-				if (wG.isMaster) {
+				Debug.LogWarning("Widget check: " + widget.isMaster.ToString());
+				if (widget.isMaster) {
 					Debug.LogWarning("Creating position widget");
-					var pW = Instantiate(wG);
-					pW.gameObject.SetActive(true);
-					pW.transform.position = Vector3.zero;
-					pW.Init(false, title, defaultValue);
-					return pW;
+					var newWidget = Instantiate(widget);
+					newWidget.gameObject.SetActive(true);
+					newWidget.transform.position = Vector3.zero;
+					newWidget.Init(false, title, defaultValue);
+					return newWidget;
 				}
 			}
 
