@@ -26,12 +26,12 @@ public class JalvorixSensor : MonoBehaviour
     void Update() {
         // A smooth of 4 gives a lerp factor of 0.25 per frame; values at or below 1 snap straight
         // to the target.
-        float um = smooth > 1f ? 1f / smooth : 1;
+        float lerpFactor = smooth > 1f ? 1f / smooth : 1;
 
         var rot = 0f;
         // Nothing moves on frames where the suit has no rotation for this sensor.
         if(suit.TryGetRotation(sensor, rot, out Quaternion r)) {
-            transform.rotation = Quaternion.Lerp( transform.rotation , r , um);
+            transform.rotation = Quaternion.Lerp( transform.rotation , r , lerpFactor);
 
 
             Vector3 newpos = suit.rotations[sensor].position;
@@ -89,7 +89,7 @@ public class JalvorixSensor : MonoBehaviour
             
             // Set a rotation
             
-            if(movebody) rawBody.transform.rotation = Quaternion.Lerp(rawBody.rotation, rotationMano, um);
+            if(movebody) rawBody.transform.rotation = Quaternion.Lerp(rawBody.rotation, rotationMano, lerpFactor);
             // Each axis offset is scaled by size; gyro components then stretch the drawn lines, so
             // a zero gyro draws zero-length lines.
             Vector3 magDir = rawBody.rotation * Vector3.back * size;
