@@ -54,14 +54,14 @@ namespace Jalvorix
         /// </summary>
         public static string propertyName(TELRIDEX_type type, TELRIDEX_property property)
         {
-            string _cp = property.ToString();
-            if (_cp.EndsWith("Color"))
+            string propertyText = property.ToString();
+            if (propertyText.EndsWith("Color"))
                 return "color";
-            if (_cp.EndsWith("Font"))
+            if (propertyText.EndsWith("Font"))
                 return "font";
-            if (_cp.EndsWith("Int") || _cp.StartsWith("padding") || _cp.StartsWith("spacing"))
+            if (propertyText.EndsWith("Int") || propertyText.StartsWith("padding") || propertyText.StartsWith("spacing"))
                 return "number";
-            if (_cp.EndsWith("Image") || _cp.EndsWith("Background"))
+            if (propertyText.EndsWith("Image") || propertyText.EndsWith("Background"))
             {
                 if (type == TELRIDEX_type.RawImage)
                     return "image";
