@@ -44,9 +44,9 @@ namespace Jalvorix.Smartsuit.Studio {
                 if (bone.Ready && showbone) {
                     // The bone is shifted along the sensor's up axis by its length so it starts at
                     // the sensor, and is scaled to that length.
-                    Vector3 offset = (r * Vector3.up) * mahSize(s);
+                    Vector3 offset = (r * Vector3.up) * boneLength(s);
                     Matrix4x4 m = Matrix4x4.TRS(
-                        p + offset, r * Quaternion.Euler(90, 0, 0), new Vector3(1, 1, 1) * mahSize(s)
+                        p + offset, r * Quaternion.Euler(90, 0, 0), new Vector3(1, 1, 1) * boneLength(s)
                         );
 
                     Graphics.DrawMesh(bone.mesh, m, bone.material, 0);
@@ -167,7 +167,7 @@ namespace Jalvorix.Smartsuit.Studio {
         /// Bone length per sensor index: fixed sizes for 0, 1 and 16, distance to the previous
         /// index for listed indices, otherwise the size field.
         /// </summary>
-        float mahSize(int index) {
+        float boneLength(int index) {
             switch (index) {
                 case 0: return 0.1f;
                 case 1:
