@@ -15,28 +15,28 @@ public class LabelOverLapManager : MonoBehaviour
 
     }
 
-    List<KeyValuePair<int, float>> Zort = new List<KeyValuePair<int, float>>();
+    List<KeyValuePair<int, float>> childDepths = new List<KeyValuePair<int, float>>();
 
 
     // Update is called once per frame
     void Update()
     {
-        Zort.Clear();
+        childDepths.Clear();
 
         Transform[] children = new Transform[transform.childCount];
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform child = transform.GetChild(i);
             children[i] = child;
-            Zort.Add(new KeyValuePair<int, float>(i, child.position.z));
+            childDepths.Add(new KeyValuePair<int, float>(i, child.position.z));
         }
 
         // Sorts by ascending z; each is then moved to first sibling, so the largest z ends first
         // and draws behind.
-        Zort.Sort((KeyValuePair<int, float> pair1, KeyValuePair<int, float> pair2) => { return pair1.Value.CompareTo(pair2.Value); });
+        childDepths.Sort((KeyValuePair<int, float> pair1, KeyValuePair<int, float> pair2) => { return pair1.Value.CompareTo(pair2.Value); });
 
         // Indices refer to the order captured above, which stays valid while siblings are moved.
-        foreach (var e in Zort)
+        foreach (var e in childDepths)
         {
             children[e.Key].SetAsFirstSibling();
         }
