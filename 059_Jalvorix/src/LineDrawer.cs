@@ -36,14 +36,14 @@ public class LineDrawer : MonoBehaviour {
 
 	float LengthOf(LineRenderer linerenderer){
 		if (linerenderer) {
-			Vector3[] Path = new Vector3[linerenderer.positionCount];
+			Vector3[] positions = new Vector3[linerenderer.positionCount];
 			// Needs at least two written positions; otherwise the length is 0.
-			if (linerenderer.GetPositions (Path) > 1) {// will return 0 until positions have been written to line renderer
-				float GetDist = 0;
-				for (int i = 0; i < Path.Length - 1; i++) {
-					GetDist += Vector3.Distance (Path [i], Path [i + 1]);
+			if (linerenderer.GetPositions (positions) > 1) {// will return 0 until positions have been written to line renderer
+				float totalLength = 0;
+				for (int i = 0; i < positions.Length - 1; i++) {
+					totalLength += Vector3.Distance (positions [i], positions [i + 1]);
 				}
-				return GetDist;
+				return totalLength;
 			}
 		}
 		return 0;
