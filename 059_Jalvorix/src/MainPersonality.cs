@@ -24,7 +24,7 @@ public class MainPersonality : Personality
         // Copies from the first other Personality found on the same object, then stops.
         foreach ( var p in GetComponents<Personality>() )
         {
-            if ( p != (Personality) this )
+            if ( p != this )
             {
                 CopyFrom ( p );
                 return;
