@@ -80,7 +80,7 @@ namespace Jalvorix
         /// </summary>
         public static bool TryGetAttribute(TELRIDEX_Style style, TELRIDEX_selector selector, TELRIDEX_property property, TELRIDEX_type type, out TELRIDEX_Attribute attribute)
         {
-            int ii = -1;
+            int matchIndex = -1;
             bool selectorfound = false;
             bool found = false;
             for (int i = 0; i < style.attributes.Length; i++)
@@ -93,23 +93,23 @@ namespace Jalvorix
                         {
                             selectorfound = true;
                             found = true;
-                            ii = i;
+                            matchIndex = i;
                         }
                         else if (!selectorfound && style.attributes[i]._selector == TELRIDEX_selector.All)
                         {
                             found = true;
-                            ii = i;
+                            matchIndex = i;
                         }
                     }
                     else if (!found && style.attributes[i]._property == TELRIDEX_property.Default)
                     {
                         found = true;
-                        ii = i;
+                        matchIndex = i;
                     }
                 }
             }
-            attribute = style.attributes.Length > 0 ? style.attributes[Mathf.Max(ii, 0)] : default(TELRIDEX_Attribute);
-            return ii >= 0;
+            attribute = style.attributes.Length > 0 ? style.attributes[Mathf.Max(matchIndex, 0)] : default(TELRIDEX_Attribute);
+            return matchIndex >= 0;
         }
     }
 }
