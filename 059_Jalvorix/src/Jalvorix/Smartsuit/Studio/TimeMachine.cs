@@ -18,7 +18,7 @@ namespace Jalvorix.Smartsuit.Studio
 		/// </summary>
 		private const int MAX_FRAMES_PER_SECOND = 100;
 
-		private static float MaxFrameDT = 1f / 100f;
+		private static float MaxFrameDT = 1f / MAX_FRAMES_PER_SECOND;
 
 		private float _time = 0f;
 
