@@ -186,8 +186,8 @@ public class PhysActorPuppet : ActorPuppet
             bHip.position = hipPosHistory.atTime(rewind);
 
             //Save for after we align cameras.
-            Vector3 hold_up = unit.offsetBone.position;
-            Quaternion and_rotate = unit.offsetBone.rotation;
+            Vector3 offsetBonePositionBefore = unit.offsetBone.position;
+            Quaternion offsetBoneRotationBefore = unit.offsetBone.rotation;
 
             //rodriguez , a 3d hunch.
             Vector3 Position;
@@ -205,13 +205,13 @@ public class PhysActorPuppet : ActorPuppet
 
             //Calculate difference after update
             Vector3 Moved_offset = unit.offsetBone.position;
-            Quaternion Rotated_Offset = unit.offsetBone.rotation * Quaternion.Inverse(and_rotate);
+            Quaternion Rotated_Offset = unit.offsetBone.rotation * Quaternion.Inverse(offsetBoneRotationBefore);
             rotationOffset.Add(Rotated_Offset * Vector3.forward);
 
             //smooth it (I'm clamping forward direction with Quaternion.LookRotation on reconstruct)
             offset_Rotation = heading(rotationOffset.Sample(9));
 
-            Vector3 Offset_differential = Moved_offset - hold_up; //get offset difference
+            Vector3 Offset_differential = Moved_offset - offsetBonePositionBefore; //get offset difference
             positionOffset.Add(Offset_differential);
             offset_Position = positionOffset.Sample(3); //slight smoothing of surprise changes in correction
             // Height is never corrected from the cameras; the vertical position is left to foot
