@@ -805,7 +805,7 @@ public class Puppet
         if(dest.isReady && orig.isReady)
         {
             Transform root = dest.Controllers[0].parent;
-            Transform ootigin = orig.Controllers[0].parent;
+            Transform origin = orig.Controllers[0].parent;
 
             for(int i=0; i< orig.Bones.Length; i++)
             {
