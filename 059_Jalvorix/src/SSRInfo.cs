@@ -108,8 +108,8 @@ public class SSRInfo : ISearchable<float>
     public int OrderFrames()
     {
         float tempK = 0;
-        byte[] tempowyArray = null;
-        Vector3 tempos;
+        byte[] tempRaw = null;
+        Vector3 tempHip;
 
         int reordersThatHappened = 0;
 
@@ -147,13 +147,13 @@ public class SSRInfo : ISearchable<float>
                     sData[i + 1] = sData[i];
                     sData[i] = tempK;
 
-                    tempowyArray = rawData[i + 1];
+                    tempRaw = rawData[i + 1];
                     rawData[i + 1] = rawData[i];
-                    rawData[i] = tempowyArray;
+                    rawData[i] = tempRaw;
 
-                    tempos = hipPositions[i + 1];
+                    tempHip = hipPositions[i + 1];
                     hipPositions[i + 1] = hipPositions[i];
-                    hipPositions[i] = tempos;
+                    hipPositions[i] = tempHip;
                 }
             }
         }
