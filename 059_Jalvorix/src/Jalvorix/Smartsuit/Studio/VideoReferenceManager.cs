@@ -191,11 +191,11 @@ namespace Jalvorix.Smartsuit.Studio
                     }
                 }
 
-                foreach (SelectableAudioChannel cam in _audioChannels.Data)
+                foreach (SelectableAudioChannel channel in _audioChannels.Data)
                 {
-                    if (cam.isPlayback)
+                    if (channel.isPlayback)
                     {
-                        MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_AUDIO_CHANNEL, cam);
+                        MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_AUDIO_CHANNEL, channel);
                     }
                 }
                 this.syncVideoAudioPlayback = true;
@@ -215,11 +215,11 @@ namespace Jalvorix.Smartsuit.Studio
                 }
             }
 
-            foreach (SelectableAudioChannel cam in _audioChannels.Data)
+            foreach (SelectableAudioChannel channel in _audioChannels.Data)
             {
-                if (cam.isDummy)
+                if (channel.isDummy)
                 {
-                    MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_AUDIO_CHANNEL, cam);
+                    MemoryBehavior.SetMemorySetting(MemoryBehavior.StudioMemorySetting.SELECTED_AUDIO_CHANNEL, channel);
                 }
             }
             this.syncVideoAudioPlayback = true;
