@@ -463,7 +463,7 @@ namespace Jalvorix.Smartsuit.Studio
                             MemoryBehavior.StudioMemorySetting.SELECTED_VIDEO_CAMERA);
 
                     // Video source is always opened at 640x480, 30 fps, whatever FPS is set to.
-                    _video.StartVideo(newCamera, (int)640,(int) 480, 30);
+                    _video.StartVideo(newCamera, 640, 480, 30);
 
                     //lets sync the audio with this video change
                     if (syncVideoAudioPlayback)
