@@ -63,7 +63,7 @@ namespace Jalvorix.Smartsuit.Studio.Tutorial {
 			var offset = new Vector2((position.x - radius)/canvasSize.x, (position.y - radius) / canvasSize.y);
 
 
-			float screenRatio = (float) canvasSize.x / canvasSize.y;
+			float screenRatio = canvasSize.x / canvasSize.y;
 			
 
 			var scale = new Vector2(canvasSize.y / radius * screenRatio, canvasSize.y / radius)/2;
