@@ -128,11 +128,11 @@ namespace Jalvorix.Smartsuit.Usb
         {
             var removeKeys = new List<string>();
 
-            foreach (var pair in comToInterfaces.Values)
+            foreach (var hubInterface in comToInterfaces.Values)
             {
-                if (coms.GetIndex(pair.config.comName) < 0)
+                if (coms.GetIndex(hubInterface.config.comName) < 0)
                 {
-                    removeKeys.Add(pair.config.comName);
+                    removeKeys.Add(hubInterface.config.comName);
                 }
             }
 
