@@ -9,7 +9,7 @@ public class JalvorixSuit  {
 		rotations = new Dictionary<string, rotationBuffer>();
 		cameras = new Dictionary<string, cameraBuffer>();
 		colors = new Dictionary<string, colorBuffer>();
-		face = (JalvorixFace)default(JalvorixFace);
+		face = default(JalvorixFace);
 		ipAddress = "";
 	}
 
@@ -42,7 +42,7 @@ public class JalvorixSuit  {
 	// positional updates
 
 	public void setCamera(string id, Vector3 Tvec, Vector3 Rvec){
-		cameraBuffer camera = (cameraBuffer)default (cameraBuffer);
+		cameraBuffer camera = default (cameraBuffer);
 		camera.Tvec = Tvec;
 		camera.Rvec = Rvec;
 		camera.time = Time.time;
@@ -239,7 +239,7 @@ public class JalvorixSuit  {
 	// color
 
 	public void setColor(string id, Color color){
-		colorBuffer newcolor = (colorBuffer)default (colorBuffer);
+		colorBuffer newcolor = default (colorBuffer);
 		newcolor.color = color;
 		newcolor.time = Time.time;
 		if (colors.ContainsKey (id)) {
@@ -254,7 +254,7 @@ public class JalvorixSuit  {
 		if (colors.TryGetValue (id, out color)) {
 			return color;
 		} else {
-			color = (colorBuffer)default (colorBuffer);
+			color = default (colorBuffer);
 			// A transparent black colour with time -1 marks an id that was never set.
 			color.color = new Color (0, 0, 0, 0); // Null color
 			color.time = -1;
