@@ -361,11 +361,9 @@ public class RecInfo
     var a = VrData.FindIndexApproximateBinarySearch(time);
     var b = a + 1;
     // On the last frame there is nothing to blend with, so that frame is returned as is.
-    var trans = b < VrData.Count
+    return b < VrData.Count
       ? SSRInfo.VRTransform.Lerp(VrData[a], VrData[b], time)
       : VrData[a];
-
-    return trans;
   }
 
   /// <summary>
@@ -392,8 +390,7 @@ public class RecInfo
   /// <param name="source">Serialized transform.</param>
   public void AddVRs(byte[] source, bool readTrackingResults = true, bool readTrackerTypes = false)
   {
-    SSRInfo.VRTransform trans = SSRInfo.VRTransform.FromBytes(source, readTrackingResults, readTrackerTypes);
-    VrData.Add(trans);
+    VrData.Add(SSRInfo.VRTransform.FromBytes(source, readTrackingResults, readTrackerTypes));
   }
 
   /// <summary>
@@ -402,8 +399,7 @@ public class RecInfo
   /// <param name="source">Serialized transform.</param>
   public void AddVRsV9(byte[] source)
   {
-    SSRInfo.VRTransform trans = SSRInfo.VRTransform.FromBytesV9(source);
-    VrData.Add(trans);
+    VrData.Add(SSRInfo.VRTransform.FromBytesV9(source));
   }
 
   private SSRInfo AddInfo(string suitname)
