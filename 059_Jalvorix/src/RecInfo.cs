@@ -94,7 +94,7 @@ public class RecInfo
       byte[] fL = BitConverter.GetBytes(faceData);
 
       // The size depends on the version, so gloveData is dropped for versions below 20.
-      byte[] ret = new byte[GetPointerDataSize((byte)version)];
+      byte[] ret = new byte[GetPointerDataSize(version)];
       // Layout is suit, bin, face, then glove, each 8 bytes in host byte order.
       System.Buffer.BlockCopy(tL, 0, ret, 0, POINTER_LENGTH);
       System.Buffer.BlockCopy(bL, 0, ret, POINTER_LENGTH, POINTER_LENGTH);
