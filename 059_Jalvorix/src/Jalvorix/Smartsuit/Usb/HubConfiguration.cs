@@ -399,9 +399,7 @@ namespace Jalvorix.Smartsuit.Usb
             // Anything other than 12 chars returns -1 before the hub is contacted.
             if (serial_num.Length != 12) return -1;
 
-            var result = writeHUBSerialNumber(new StringBuilder(comname), new StringBuilder(key), new StringBuilder(serial_num));
-
-            return result;
+            return writeHUBSerialNumber(new StringBuilder(comname), new StringBuilder(key), new StringBuilder(serial_num));
         }
 
         public static int SetConfiguration(QueryWriteNetwork query)

@@ -157,9 +157,7 @@ namespace Jalvorix.Smartsuit.Usb {
             : base(query, onDoneThreaded, onFailThreaded) { }
 
         protected override HubConfiguration.WiFi_scan_t_status Query(QueryScan query) {
-            HubConfiguration.WiFi_scan_t_status result = HubConfiguration.ScanNetworks(query.comname, query.wifiBand);
-
-            return result;
+            return HubConfiguration.ScanNetworks(query.comname, query.wifiBand);
         }
     }
 
@@ -178,9 +176,7 @@ namespace Jalvorix.Smartsuit.Usb {
             : base(query, onDoneThreaded, onFailThreaded) { }
 
         protected override int Query(QueryRedpineRegion query) {
-            int result = HubConfiguration.SetRedpineRegion(query.comname, query.region);
-
-            return result;
+            return HubConfiguration.SetRedpineRegion(query.comname, query.region);
         }
     }
 
@@ -223,8 +219,7 @@ namespace Jalvorix.Smartsuit.Usb {
             : base(query, onDoneThreaded, onFailThreaded) { }
 
         protected override int Query(QueryFirmwareUpgrade query) {
-            int result = HubConfiguration.UpgradeRedpineModule(query.comname, query.filepath);
-            return result;
+            return HubConfiguration.UpgradeRedpineModule(query.comname, query.filepath);
         }
     }
 
@@ -235,8 +230,7 @@ namespace Jalvorix.Smartsuit.Usb {
             : base(query, onDoneThreaded, onFailThreaded) { }
 
         protected override HubConfiguration.UpgradeStatus Query(QueryFirmwareUpgrade query) {
-            HubConfiguration.UpgradeStatus result = HubConfiguration.PerformHubUpgrade(query.comname, query.filepath);
-            return result;
+            return HubConfiguration.PerformHubUpgrade(query.comname, query.filepath);
         }
     }
 }
