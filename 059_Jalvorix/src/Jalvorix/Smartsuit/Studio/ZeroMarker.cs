@@ -121,13 +121,13 @@ public class ZeroMarker : MonoBehaviour {
             return Quaternion.identity;
         }
 
-        Vector3 cross = actor.Forward();
+        Vector3 actorForward = actor.Forward();
 
         Vector3 normal = Vector3.forward;
 
-        Vector3 cross2 = Vector3.Cross(normal, Vector3.up);
+        Vector3 reference = Vector3.Cross(normal, Vector3.up);
 
-        float signed = Vector3.Angle(cross, normal) * Mathf.Sign(Vector3.Dot(cross, cross2));
+        float signed = Vector3.Angle(actorForward, normal) * Mathf.Sign(Vector3.Dot(actorForward, reference));
 
         return Quaternion.AngleAxis(signed, Vector3.up);
 
