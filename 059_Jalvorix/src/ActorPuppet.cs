@@ -337,20 +337,20 @@ public class ActorPuppet : MonoPuppet
         int jLow = rootMonkey;
         for (int j = 0; j < _bones.Length; j++) {
             if (_bones [j] != null) {
-                Vector3 ahem = this.transform.InverseTransformPoint(_bones [j].position);
-                float jQuery = ahem.y;
+                Vector3 localPos = this.transform.InverseTransformPoint(_bones [j].position);
+                float boneLowY = localPos.y;
                 // For feet the toe at index j+1 is also checked, so this relies on each toe
                 // sitting right after its foot in the bone array.
                 if(j == (int)Puppet.Limp.RightFoot || j == (int)Puppet.Limp.LeftFoot)
                 {
                     // Check toes too
-                    ahem = this.transform.InverseTransformPoint(_bones [j+1].position);
-                    if(ahem.y < jQuery)
-                        jQuery = ahem.y;
+                    localPos = this.transform.InverseTransformPoint(_bones [j+1].position);
+                    if(localPos.y < boneLowY)
+                        boneLowY = localPos.y;
                 }
 
-                if (jQuery < iLow) {
-                    iLow = jQuery;
+                if (boneLowY < iLow) {
+                    iLow = boneLowY;
                     jLow = j;
                 }
             }
