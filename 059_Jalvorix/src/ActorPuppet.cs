@@ -9,7 +9,7 @@ public class ActorPuppet : MonoPuppet
         {
             // Reports the fraction as a whole percent, rounded down; zero or negative gives 0.
             if (this._imuPct > 0f)
-                return (float)Mathf.FloorToInt(100f * this._imuPct);
+                return Mathf.FloorToInt(100f * this._imuPct);
             return 0.0f;
         }
     }
@@ -71,7 +71,7 @@ public class ActorPuppet : MonoPuppet
     {
         this._puppet = Mocap_ActorSticks.CreatePuppet(this.transform, this.Height);
         this._puppet.Master = true;
-        Debug.Log((object)"New puppet created");
+        Debug.Log("New puppet created");
     }
 
     private void Awake()
@@ -83,7 +83,7 @@ public class ActorPuppet : MonoPuppet
         _defaultRotations = new Quaternion[20];
         for (int index = 0; index < 20; ++index)
         {
-            if ((Object)this._bones[index] != (Object)null)
+            if (this._bones[index] != null)
                 this._defaultRotations[index] = this._bones[index].localRotation;
         }
 

@@ -26,14 +26,14 @@ namespace Jalvorix {
 
             // Radius scaled by the transform along local down, then applied straight down in world
             // space.
-            float distancetobottom = ((Component)capsule).transform.TransformVector(Vector3.down * capsule.radius).magnitude;
+            float distancetobottom = capsule.transform.TransformVector(Vector3.down * capsule.radius).magnitude;
             Vector3 toBottom = new Vector3(0, -distancetobottom);
 
             // Vertical extent of the whole segment. Lerp clamps it, so from 1 unit upward the
             // capsule counts as fully standing.
             float nearbyness = Mathf.Abs(Vector3.Dot(Vector3.up, up - down));
 
-            Vector3 middle = ((Component)capsule).transform.TransformPoint(capsule.center);
+            Vector3 middle = capsule.transform.TransformPoint(capsule.center);
             Vector3 lowest = middle + localLowPoint + toBottom;
             Vector3 midredux = new Vector3(middle.x, lowest.y, middle.z);
             float distanceboth = new Vector3(up.x, 0, up.z).magnitude;
@@ -55,33 +55,33 @@ namespace Jalvorix {
                 dirvector = Vector3.forward;
 
             float length = (capsule.height - capsule.radius * 2) / 2;
-            Vector3 up = ((Component)capsule).transform.TransformVector(dirvector * length);
-            Vector3 down = ((Component)capsule).transform.TransformVector(-dirvector * length);
+            Vector3 up = capsule.transform.TransformVector(dirvector * length);
+            Vector3 down = capsule.transform.TransformVector(-dirvector * length);
             Vector3 localLowPoint = up.y < down.y ? up : down;
 
             // Bottom of the lower hemisphere: centre, plus the lower segment end, plus the scaled
             // radius straight down. Any direction other than 1 or 2 is treated as x.
-            return ((Component)capsule).transform.TransformPoint(capsule.center) + localLowPoint +
-                Vector3.down * ((Component)capsule).transform.TransformVector(Vector3.down * capsule.radius).magnitude;
+            return capsule.transform.TransformPoint(capsule.center) + localLowPoint +
+                Vector3.down * capsule.transform.TransformVector(Vector3.down * capsule.radius).magnitude;
         }
 
         public static Vector3 SphereLowPoint(SphereCollider sphere) {
-            return ((Component)sphere).transform.TransformPoint(sphere.center) + Vector3.down * ((Component)sphere).transform.TransformVector(Vector3.down * sphere.radius).magnitude;
+            return sphere.transform.TransformPoint(sphere.center) + Vector3.down * sphere.transform.TransformVector(Vector3.down * sphere.radius).magnitude;
         }
 
         public static Vector3 CenterOfCollider(this Collider collider) {
             if (collider is CapsuleCollider) {
-                return ((Component)collider).transform.TransformPoint((collider as CapsuleCollider).center);
+                return collider.transform.TransformPoint((collider as CapsuleCollider).center);
             } else if (collider is SphereCollider) {
-                return ((Component)collider).transform.TransformPoint((collider as SphereCollider).center);
+                return collider.transform.TransformPoint((collider as SphereCollider).center);
             } else if (collider is BoxCollider) {
-                return ((Component)collider).transform.TransformPoint((collider as BoxCollider).center);
+                return collider.transform.TransformPoint((collider as BoxCollider).center);
             } else if (collider is MeshCollider) {
                 // Mesh colliders use the centre of their world-space bounds.
                 return (collider as MeshCollider).bounds.center;
             }
 
-            return ((Component)collider).transform.position;
+            return collider.transform.position;
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Jalvorix {
             for (int x = -1; x < 2; x += 2) {
                 for (int y = -1; y < 2; y += 2) {
                     for (int z = -1; z < 2; z += 2) {
-                        points[count] = ((Component)box).transform.TransformPoint(box.center + Vector3.Scale(new Vector3(x, y, z), box.size / 2f));
+                        points[count] = box.transform.TransformPoint(box.center + Vector3.Scale(new Vector3(x, y, z), box.size / 2f));
                         ++count;
                     }
                 }
@@ -142,12 +142,12 @@ namespace Jalvorix {
             if (mesh.sharedMesh != null) {
                 var vertices = mesh.sharedMesh.vertices;
                 for (int i = 0; i < vertices.Length; i++) {
-                    vertices[i] = ((Component)mesh).transform.TransformPoint(vertices[i]);
+                    vertices[i] = mesh.transform.TransformPoint(vertices[i]);
                 }
                 return vertices[lowestVectorIndex(vertices)];
             }
             // Without a mesh, the transform position stands in for the low point.
-            return ((Component)mesh).transform.position;
+            return mesh.transform.position;
         }
 
         public static Vector3 RayCastOnBox(Vector3 ray, Vector3 center, Vector3 dimension, Quaternion orientation) {
