@@ -364,40 +364,40 @@ namespace Jalvorix.Smartsuit {
         }
 
         public void Restart() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.RestartSystemUif));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte)SmartsuitCommandMSG.RestartSystemUif));
             // Raised as soon as the request is queued, not when the suit confirms it. HardRestart
             // raises nothing.
             if (OnResetCommandSent != null) { OnResetCommandSent(); }
         }
 
         public void HardRestart() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.RestartSystemHard));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte)SmartsuitCommandMSG.RestartSystemHard));
         }
 
         public void OptimisticHardRestart() {
-            CommandSender.I.SendRequest(new OptimisticHardResetRequest((ISmartsuit)this));
+            CommandSender.I.SendRequest(new OptimisticHardResetRequest(this));
         }
 
         public void Calibrate() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.RequestDefferedCalibrate));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte)SmartsuitCommandMSG.RequestDefferedCalibrate));
         }
 
         public void Synchronise(int offset) {
-            CommandSender.I.SendRequest(new SynchronisationRequest((ISmartsuit)this, null, null, offset));
+            CommandSender.I.SendRequest(new SynchronisationRequest(this, null, null, offset));
         }
 
         public void SetTimestamp(UInt32 timestamp) {
-            CommandSender.I.SendRequest(new SetTimestampRequest((ISmartsuit)this, null, null, timestamp));
+            CommandSender.I.SendRequest(new SetTimestampRequest(this, null, null, timestamp));
         }
 
         public String ReInitKalman(DefaultNamespace.InitKalmanStructs.KalmanInitSensorList info) {
-            string ret = CommandSender.I.SendRequest(new InitKalmanRequest((ISmartsuit)this, null, null, info));
+            string ret = CommandSender.I.SendRequest(new InitKalmanRequest(this, null, null, info));
             if (OnResetCommandSent != null) { OnResetCommandSent(); }
             return ret;
         }
 
         public void Broadcast() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.SetBroadcast));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte)SmartsuitCommandMSG.SetBroadcast));
         }
 
         public void Unicast() {
@@ -405,11 +405,11 @@ namespace Jalvorix.Smartsuit {
         }
 
         public void SendSimpleCommand(SmartsuitCommandMSG cmd) {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit) this, null, null, (byte) cmd));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte) cmd));
         }
 
         public void ClearAPose() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.ClearAlign));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte)SmartsuitCommandMSG.ClearAlign));
         }
 
         /// <summary>
@@ -426,23 +426,23 @@ namespace Jalvorix.Smartsuit {
         }
 
         public void RequestRawData() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.RequestSensorData));
+            CommandSender.I.SendRequest(new SuitSimpleRequest(this, null, null, (byte)SmartsuitCommandMSG.RequestSensorData));
         }
 
         public void RequestFusedData() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest ((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.RequestBodyData));
+            CommandSender.I.SendRequest(new SuitSimpleRequest (this, null, null, (byte)SmartsuitCommandMSG.RequestBodyData));
         }
 
         public void RequestBodyData() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest ((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.RequestKalman));
+            CommandSender.I.SendRequest(new SuitSimpleRequest (this, null, null, (byte)SmartsuitCommandMSG.RequestKalman));
         }
 
         public void RequestNoBodyData() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest ((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.StopKalman));
+            CommandSender.I.SendRequest(new SuitSimpleRequest (this, null, null, (byte)SmartsuitCommandMSG.StopKalman));
         }
 
         public void ToggleControl() {
-            CommandSender.I.SendRequest(new SuitSimpleRequest ((ISmartsuit)this, null, null, (byte)SmartsuitCommandMSG.IPOverride));
+            CommandSender.I.SendRequest(new SuitSimpleRequest (this, null, null, (byte)SmartsuitCommandMSG.IPOverride));
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Jalvorix.Smartsuit {
         }
 
         internal void GetHubVersion(Action<int> onResponse, Action onFail) {
-            CommandSender.I.SendRequest(new HubVersionRequest((ISmartsuit) this, onResponse, onFail));
+            CommandSender.I.SendRequest(new HubVersionRequest(this, onResponse, onFail));
         }
 
         public void SetBodyDimensions(Body body) {
@@ -535,23 +535,23 @@ namespace Jalvorix.Smartsuit {
         }
 
         public void SetFPS(Networking.FrameRateValue frameRate) {
-            CommandSender.I.SendRequest(new FrameRateSetRequest((ISmartsuit)this, frameRate, null, null));
+            CommandSender.I.SendRequest(new FrameRateSetRequest(this, frameRate, null, null));
         }
 
         public void CalibrateGyroBias(Action<Frame> onDone, Action onFail) {
-            CommandSender.I.SendRequest(new Networking.GyroBiasCalibrationRequest((ISmartsuit) this, onDone, onFail));
+            CommandSender.I.SendRequest(new Networking.GyroBiasCalibrationRequest(this, onDone, onFail));
         }
 
         public void SetAcceleration2G() {
-            CommandSender.I.SendRequest(new Acceleration2GRequest((ISmartsuit)this, null, null));
+            CommandSender.I.SendRequest(new Acceleration2GRequest(this, null, null));
         }
 
         public void SetAcceleration8G() {
-            CommandSender.I.SendRequest(new Acceleration8GRequest((ISmartsuit)this, null, null));
+            CommandSender.I.SendRequest(new Acceleration8GRequest(this, null, null));
         }
 
         public void SetAcceleration16G() {
-            CommandSender.I.SendRequest(new Acceleration16GRequest((ISmartsuit)this, null, null));
+            CommandSender.I.SendRequest(new Acceleration16GRequest(this, null, null));
         }
 
         internal sealed override void OnFrameReceived(ref Frame hub) {

@@ -19,7 +19,7 @@ namespace Jalvorix.Smartsuit.Networking
     /// </summary>
     internal class SuitBodyRequest : VersionedSuitRequest<Body>
     {
-        public SuitBodyRequest(Smartsuit actor, Action<Body> onResponse, Action onFail) : base((ISmartsuit)actor, SmartsuitCommandMSG.BODY_MODEL, onResponse, onFail)
+        public SuitBodyRequest(Smartsuit actor, Action<Body> onResponse, Action onFail) : base(actor, SmartsuitCommandMSG.BODY_MODEL, onResponse, onFail)
         {
         }
 
@@ -38,7 +38,7 @@ namespace Jalvorix.Smartsuit.Networking
             // logged and dropped, so onResponse never fires for them.
             if (data[2] != GetCommand())
             {
-                UnityEngine.Debug.LogError((object)("Expected message " + (int)GetCommand() + " for body model but received " + data[2] + " command"));
+                UnityEngine.Debug.LogError("Expected message " + (int)GetCommand() + " for body model but received " + data[2] + " command");
                 return;
             }
             Body body;
@@ -50,7 +50,7 @@ namespace Jalvorix.Smartsuit.Networking
             }
             catch (Exception ex)
             {
-                Debug.LogError((object)(ToString() + " Failed to process data from suit.\n" + ex.Message + "\n" + ex.StackTrace));
+                Debug.LogError(ToString() + " Failed to process data from suit.\n" + ex.Message + "\n" + ex.StackTrace);
                 body = BodyModel.Default().body;
             }
             onResponse.Invoke(body);
@@ -81,7 +81,7 @@ namespace Jalvorix.Smartsuit.Networking
     {
         private Body body;
 
-        public SuitBodySetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, Body body) : base((ISmartsuit)actor,
+        public SuitBodySetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, Body body) : base(actor,
             onResponse, onFail, (byte)88)
         {
             this.body = body;
@@ -145,8 +145,8 @@ namespace Jalvorix.Smartsuit.Networking
             {
                 localIP[3],
                 localIP[2],
-                (byte)GetCommand(),
-                (byte)GetCommand()
+                GetCommand(),
+                GetCommand()
             };
         }
 
@@ -163,7 +163,7 @@ namespace Jalvorix.Smartsuit.Networking
 
     internal class SuitGeoInfoRequest : VersionedSuitRequest<SmartsuitGeoInfo>
     {
-        public SuitGeoInfoRequest(Smartsuit actor, Action<SmartsuitGeoInfo> onResponse, Action onFail) : base((ISmartsuit)actor,
+        public SuitGeoInfoRequest(Smartsuit actor, Action<SmartsuitGeoInfo> onResponse, Action onFail) : base(actor,
             SmartsuitCommandMSG.GEO_INFO, onResponse, onFail)
         {
         }
@@ -181,7 +181,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             if (data[2] != GetCommand())
             {
-                UnityEngine.Debug.LogError((object)("Expected " + (int)GetCommand() + " command for rotation and position but received " + data[2] + " command."));
+                UnityEngine.Debug.LogError("Expected " + (int)GetCommand() + " command for rotation and position but received " + data[2] + " command.");
                 return;
             }
 
@@ -213,7 +213,7 @@ namespace Jalvorix.Smartsuit.Networking
     {
         private SmartsuitGeoInfo geoInfo;
 
-        public SuitGeoInfoSetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, SmartsuitGeoInfo geoInfo) : base((ISmartsuit)actor,
+        public SuitGeoInfoSetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, SmartsuitGeoInfo geoInfo) : base(actor,
             onResponse, onFail, (byte)115)
         {
             this.geoInfo = geoInfo;
@@ -244,7 +244,7 @@ namespace Jalvorix.Smartsuit.Networking
 
     internal class SuitIdRequest : VersionedSuitRequest<SmartsuitHubInfo>
     {
-        public SuitIdRequest(Smartsuit actor, Action<SmartsuitHubInfo> onResponse, Action onFail) : base((ISmartsuit)actor,
+        public SuitIdRequest(Smartsuit actor, Action<SmartsuitHubInfo> onResponse, Action onFail) : base(actor,
             SmartsuitCommandMSG.HIDS, onResponse, onFail)
         {
         }
@@ -262,7 +262,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             if (data[2] != GetCommand())
             {
-                UnityEngine.Debug.LogError((object)("Expected " + (int)GetCommand() + " command for suit ids but received " + data[2] + " command."));
+                UnityEngine.Debug.LogError("Expected " + (int)GetCommand() + " command for suit ids but received " + data[2] + " command.");
                 return;
             }
 
@@ -292,7 +292,7 @@ namespace Jalvorix.Smartsuit.Networking
 
     internal class SuitInfoRequest : VersionedSuitRequest<SmartsuitSensorsInfo>
     {
-        public SuitInfoRequest(Smartsuit actor, Action<SmartsuitSensorsInfo> onResponse, Action onFail) : base((ISmartsuit)actor,
+        public SuitInfoRequest(Smartsuit actor, Action<SmartsuitSensorsInfo> onResponse, Action onFail) : base(actor,
             SmartsuitCommandMSG.SENSOR_IDS, onResponse, onFail)
         {
         }
@@ -310,7 +310,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             if (data[2] != GetCommand())
             {
-                Debug.LogError((object)("Expected command " + (int)GetCommand() + " for sensor ids, but received " + data[2] + " command"));
+                Debug.LogError("Expected command " + (int)GetCommand() + " for sensor ids, but received " + data[2] + " command");
                 return;
             }
             onResponse(CreateValue(data));
@@ -339,7 +339,7 @@ namespace Jalvorix.Smartsuit.Networking
 
     internal class SuitPositionRequest : VersionedSuitRequest<SmartsuitTransform>
     {
-        public SuitPositionRequest(Smartsuit actor, Action<SmartsuitTransform> onResponse, Action onFail) : base((ISmartsuit)actor,
+        public SuitPositionRequest(Smartsuit actor, Action<SmartsuitTransform> onResponse, Action onFail) : base(actor,
             SmartsuitCommandMSG.POSE_CHANGE, onResponse, onFail)
         {
         }
@@ -357,7 +357,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             if (data[2] != GetCommand())
             {
-                UnityEngine.Debug.LogError((object)("Expected " + (int)GetCommand() + " command for rotation and position but received " + data[2] + " command."));
+                UnityEngine.Debug.LogError("Expected " + (int)GetCommand() + " command for rotation and position but received " + data[2] + " command.");
                 return;
             }
 
@@ -400,7 +400,7 @@ namespace Jalvorix.Smartsuit.Networking
         private Vector3 pos;
 
         public SuitPositionSetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, Quaternion quat, Vector3 pos) : base(
-            (ISmartsuit)actor, onResponse, onFail, (byte)100)
+            actor, onResponse, onFail, (byte)100)
         {
             this.quat = quat;
             this.pos = pos;
@@ -655,8 +655,8 @@ namespace Jalvorix.Smartsuit.Networking
             {
                 localIP[3],
                 localIP[2],
-                (byte)GetCommand(),
-                (byte)GetCommand(),
+                GetCommand(),
+                GetCommand(),
                 localIP[0],
                 localIP[1],
                 localIP[2],
@@ -711,7 +711,7 @@ namespace Jalvorix.Smartsuit.Networking
             if (data[2] != GetCommand())
             {
                 Debug.LogError(
-                    (object)$"Expected {GetCommand()} command for simple request but received {(int)data[2]} command.");
+                    $"Expected {GetCommand()} command for simple request but received {(int)data[2]} command.");
                 return;
             }
 
@@ -728,8 +728,8 @@ namespace Jalvorix.Smartsuit.Networking
             {
                 localIP[3],
                 localIP[2],
-                (byte)GetCommand(),
-                (byte)GetCommand()
+                GetCommand(),
+                GetCommand()
             };
         }
 
@@ -756,7 +756,7 @@ namespace Jalvorix.Smartsuit.Networking
 
     internal class SuitUnicastRequest : SuitSimpleRequest
     {
-        public SuitUnicastRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail) : base((ISmartsuit)actor,
+        public SuitUnicastRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail) : base(actor,
             onResponse, onFail, (byte)86)
         {
         }
@@ -776,8 +776,8 @@ namespace Jalvorix.Smartsuit.Networking
             {
                 localIP[3],
                 localIP[2],
-                (byte)GetCommand(),
-                (byte)GetCommand(),
+                GetCommand(),
+                GetCommand(),
                 localIP[0],
                 localIP[1],
                 localIP[2],
@@ -885,7 +885,7 @@ namespace Jalvorix.Smartsuit.Networking
                 {
                     localIP[3],
                     localIP[2],
-                    (byte)GetCommand(),
+                    GetCommand(),
                     (byte)((int)frameRate)
                 };
             }
