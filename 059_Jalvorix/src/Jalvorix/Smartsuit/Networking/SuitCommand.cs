@@ -29,7 +29,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         public override byte GetCommand()
         {
-            return (byte)89;
+            return (byte)SmartsuitCommandMSG.BODY_MODEL;
         }
 
         protected override void Process(byte[] data)
@@ -82,7 +82,7 @@ namespace Jalvorix.Smartsuit.Networking
         private Body body;
 
         public SuitBodySetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, Body body) : base(actor,
-            onResponse, onFail, (byte)88)
+            onResponse, onFail, (byte)SmartsuitCommandMSG.SET_BODY_DIMENSIONS)
         {
             this.body = body;
         }
@@ -174,7 +174,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         public override byte GetCommand()
         {
-            return (byte)117;
+            return (byte)SmartsuitCommandMSG.GEO_INFO;
         }
 
         protected override void Process(byte[] data)
@@ -214,7 +214,7 @@ namespace Jalvorix.Smartsuit.Networking
         private SmartsuitGeoInfo geoInfo;
 
         public SuitGeoInfoSetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, SmartsuitGeoInfo geoInfo) : base(actor,
-            onResponse, onFail, (byte)115)
+            onResponse, onFail, (byte)SmartsuitCommandMSG.GEO_INFO_SET)
         {
             this.geoInfo = geoInfo;
         }
@@ -255,7 +255,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         public override byte GetCommand()
         {
-            return (byte)99;
+            return (byte)SmartsuitCommandMSG.HIDS;
         }
 
         protected override void Process(byte[] data)
@@ -303,7 +303,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         public override byte GetCommand()
         {
-            return (byte)67;
+            return (byte)SmartsuitCommandMSG.SENSOR_IDS;
         }
 
         protected override void Process(byte[] data)
@@ -350,7 +350,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         public override byte GetCommand()
         {
-            return (byte)103;
+            return (byte)SmartsuitCommandMSG.POSE_CHANGE;
         }
 
         protected override void Process(byte[] data)
@@ -400,7 +400,7 @@ namespace Jalvorix.Smartsuit.Networking
         private Vector3 pos;
 
         public SuitPositionSetRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail, Quaternion quat, Vector3 pos) : base(
-            actor, onResponse, onFail, (byte)100)
+            actor, onResponse, onFail, (byte)SmartsuitCommandMSG.POSE_CHANGE_SET)
         {
             this.quat = quat;
             this.pos = pos;
@@ -757,7 +757,7 @@ namespace Jalvorix.Smartsuit.Networking
     internal class SuitUnicastRequest : SuitSimpleRequest
     {
         public SuitUnicastRequest(Smartsuit actor, Action<CommandAck> onResponse, Action onFail) : base(actor,
-            onResponse, onFail, (byte)86)
+            onResponse, onFail, (byte)SmartsuitCommandMSG.USE_SPECIFIC_ADDR)
         {
         }
 
@@ -794,7 +794,7 @@ namespace Jalvorix.Smartsuit.Networking
     internal class Acceleration16GRequest : SuitSimpleRequest
     {
         public Acceleration16GRequest(ISmartsuit actor, Action<CommandAck> onResponse, Action onFail) : base(actor, onResponse,
-            onFail, (byte)146)
+            onFail, (byte)SmartsuitCommandMSG.SET_ACC_RANGE_16G)
         {
         }
 
@@ -815,7 +815,7 @@ namespace Jalvorix.Smartsuit.Networking
     internal class Acceleration2GRequest : SuitSimpleRequest
     {
         public Acceleration2GRequest(ISmartsuit actor, Action<CommandAck> onResponse, Action onFail) : base(actor, onResponse, onFail,
-            (byte)144)
+            (byte)SmartsuitCommandMSG.SET_ACC_RANGE_2G)
         {
         }
 
@@ -832,7 +832,7 @@ namespace Jalvorix.Smartsuit.Networking
     internal class Acceleration8GRequest : SuitSimpleRequest
     {
         public Acceleration8GRequest(ISmartsuit actor, Action<CommandAck> onResponse, Action onFail) : base(actor, onResponse, onFail,
-            (byte)145)
+            (byte)SmartsuitCommandMSG.SET_ACC_RANGE_8G)
         {
         }
 
