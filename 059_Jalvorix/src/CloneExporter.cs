@@ -232,7 +232,7 @@ public class CloneExporter
             // The root flag overrides the transform's own bone type.
             var bType = t.isRoot ? (int) BoneType.ROOT : (int) t.boneType;
             // write data to clone
-            CloneAnimator_SetNode(instance, parentName, name, translation, rotation, scale, (int) bType);
+            CloneAnimator_SetNode(instance, parentName, name, translation, rotation, scale, bType);
         }
     }
 

@@ -72,7 +72,7 @@ namespace Jalvorix {
 
             // Dashes travel speed line-lengths per second, each half a slot long.
             float t = Time.time * speed;
-            float dis = 1.0f / (float)amount;
+            float dis = 1.0f / amount;
 
             for (int i = 0; i < amount; i++) {
                 float mod =  Mathf.Repeat(t + dis * i,1);

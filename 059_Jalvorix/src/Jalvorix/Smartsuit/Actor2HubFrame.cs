@@ -83,13 +83,13 @@ namespace Jalvorix.Smartsuit
 			{
 				offset = 4 + i * 60;
 				MCU sensor = frame.sensors[i];
-				output[offset] =(byte)sensor.addr;
+				output[offset] =sensor.addr;
 				offset++;
-				output[offset] = (byte)sensor.isAnotherSensorConnected;
+				output[offset] = sensor.isAnotherSensorConnected;
 				offset++;
-				output[offset] = (byte)sensor.behavior;
+				output[offset] = sensor.behavior;
 				offset++;
-				output[offset] = (byte)sensor.command;
+				output[offset] = sensor.command;
 				offset++;
 
 				offset += BlockCopyFloat(ref output, sensor.acceleration.x, offset);

@@ -95,7 +95,7 @@ namespace Jalvorix.Smartsuit
             // last completed second and reads 0 before the first.
             if ((int)Time.time > this.previousSecond)
             {
-                _fps = (float)this.frameCount;
+                _fps = this.frameCount;
                 this.frameCount = 0;
                 this.previousSecond = (int)Time.time;
             }

@@ -179,7 +179,7 @@ namespace Jalvorix.Smartsuit
                         leftHandTracked++;
 
                         if (leftHandTracked > 1) {
-                            sensorQuat = Quaternion.Lerp(globalRotation[boneIndex], sensorQuat, 1.0f/ (float)leftHandTracked);
+                            sensorQuat = Quaternion.Lerp(globalRotation[boneIndex], sensorQuat, 1.0f/ leftHandTracked);
                         }
                     }
 
@@ -187,7 +187,7 @@ namespace Jalvorix.Smartsuit
                         rightHandTracked++;
 
                         if (rightHandTracked > 1) {
-                            sensorQuat = Quaternion.Lerp(globalRotation[boneIndex], sensorQuat, 1.0f / (float)rightHandTracked);
+                            sensorQuat = Quaternion.Lerp(globalRotation[boneIndex], sensorQuat, 1.0f / rightHandTracked);
                         }
                     }
 

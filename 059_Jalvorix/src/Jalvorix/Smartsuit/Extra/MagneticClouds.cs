@@ -179,7 +179,7 @@ namespace Jalvorix.Smartsuit.Extra
                 center += sensor;
             }
             // Dividing by sensors.Length gives NaN when the array is empty.
-            center /= (float)sensors.Length;
+            center /= sensors.Length;
             centerposition = center;
             Jalvorix.Draw.Circle(center, Vector3.forward, 2, Colors.Red);
         }

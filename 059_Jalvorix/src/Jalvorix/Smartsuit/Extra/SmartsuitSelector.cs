@@ -21,7 +21,7 @@ namespace Jalvorix.Smartsuit.Extra
             // rows in place.
             for (int i = allOptions.Count; i < SmartsuitReceiver.I.LiveSuits.Length; i++)
             {
-                GameObject go = (GameObject)Instantiate(template);
+                GameObject go = Instantiate(template);
                 go.GetComponentInChildren<UnityEngine.UI.Text>().text = SmartsuitReceiver.I.LiveSuits[i].Suitname;
                 go.transform.SetParent(container);
                 go.SetActive(true);

@@ -43,7 +43,7 @@ namespace Jalvorix.Smartsuit.Extra
 						// ones, 15 per hand and 3 per digit; e.g. hand 1, digit 2, joint 1 is
 						// LeftThumbProximal + 22.
 						var bone = HumanBodyBones.LeftThumbProximal + ((hand * 15) + (digit * 3) + i);
-						phalanx[i] = animator.GetBoneTransform((HumanBodyBones)bone);
+						phalanx[i] = animator.GetBoneTransform(bone);
 					}
 					// Stored in hand space at the rest pose so it turns with the hand later.
 					digits[digit].localUp = hands[hand].hand.InverseTransformVector(digits[digit].phalanx[0].rotation * new Vector3(0, 0, -1));

@@ -133,7 +133,7 @@ namespace Jalvorix.Smartsuit.Networking
 
             BitConverter.ToUInt32(data, offset += 4); // start_sync_ts;
             var payload_length = BitConverter.ToUInt32(data, offset += 4);
-            glove.timestamp = (float) BitConverter.ToUInt32(data, offset += 4) / 1000f; // timestamp
+            glove.timestamp = BitConverter.ToUInt32(data, offset += 4) / 1000f; // timestamp
             // Each sensor record is 60 bytes; the count is capped by both the declared payload and
             // the bytes actually present, e.g. 156 bytes with a 36-byte header gives 2 sensors.
             var number_of_sensors = (int) Math.Min(payload_length / 60, ((uint) data.Length - header_Length) / 60);

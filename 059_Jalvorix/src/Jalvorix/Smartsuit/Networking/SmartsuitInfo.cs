@@ -26,7 +26,7 @@ namespace Jalvorix.Smartsuit.Networking
 		public void AddFrame(Frame frame) {
 			framesCount++;
 			lastFrame = frame;
-			lastTimestamp = frame.sensors.Length > 0 ? ((float)frame.sensors[0].microseconds / 1000000.0f) : 0;
+			lastTimestamp = frame.sensors.Length > 0 ? (frame.sensors[0].microseconds / 1000000.0f) : 0;
 		}
 
 		/// <summary>

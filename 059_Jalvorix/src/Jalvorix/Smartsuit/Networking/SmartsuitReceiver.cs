@@ -288,7 +288,7 @@ namespace Jalvorix.Smartsuit.Networking
 
 					// The frame timestamp comes from the first sensor's counter, in seconds.
 					if (i == 0)
-						tmpHub.timestamp = (float)tmpHub.sensors[0].microseconds / (1000f * 1000f);
+						tmpHub.timestamp = tmpHub.sensors[0].microseconds / (1000f * 1000f);
 				}
 			}
 			catch (Exception exce)
@@ -309,7 +309,7 @@ namespace Jalvorix.Smartsuit.Networking
         internal void Notify(Frame frame, byte[] data) {
 			// The timestamp is recomputed so interpolated frames carry their own interpolated
 			// time.
-			var timestamp = frame.sensors.Length > 0 ? ((float)frame.sensors[0].microseconds / 1000000.0f) : 0;
+			var timestamp = frame.sensors.Length > 0 ? (frame.sensors[0].microseconds / 1000000.0f) : 0;
 			frame.timestamp = timestamp;
             OnSuitData?.Invoke(timestamp, frame.state, frame.name, data);
             OnSuitFrame?.Invoke(ref frame);
@@ -320,7 +320,7 @@ namespace Jalvorix.Smartsuit.Networking
 			if (OnSuitFrame != null)
 			{
 				// Throws when the frame has no sensors.
-				hub.timestamp = (float)hub.sensors[0].microseconds / (1000f * 1000f);
+				hub.timestamp = hub.sensors[0].microseconds / (1000f * 1000f);
 				OnSuitFrame(ref hub);
 			}
 		}

@@ -451,7 +451,7 @@ namespace Jalvorix.Smartsuit.Studio
                 // then we put it all back the way we found it - no changes to the skeleton from the bones mux - source rig - though these skins may have changes locally
                 // so we need to return to the unity ordering.
 
-                var count = (int)bones.Length;
+                var count = bones.Length;
                 for (int i = 0; i < count; ++i)
                 {
                     // Every index from 0 to 54 is visited exactly once, in hierarchical order.

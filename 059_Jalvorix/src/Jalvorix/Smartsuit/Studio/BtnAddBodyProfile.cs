@@ -10,7 +10,7 @@ namespace Jalvorix.Smartsuit.Studio {
         public override void OnClick(Button clicker) {
             Debug.Log("Body profile button clicked! but guy did not finish this");
 
-            BodyDimensionsPanel.I.ShowPanel((BodyModel)null, false);
+            BodyDimensionsPanel.I.ShowPanel(null, false);
         }
     }
 }
