@@ -227,8 +227,7 @@ public class ActorPuppet : MonoPuppet
     }
 
     private Quaternion XboneToZbone(Quaternion rot){
-        Quaternion test = Quaternion.LookRotation(rot * Vector3.right, rot * Vector3.back);
-        return test;
+        return Quaternion.LookRotation(rot * Vector3.right, rot * Vector3.back);
     }
 
     void FixedUpdate()

@@ -890,8 +890,7 @@ public class CloneExporter
     private static double[] LclRotation(Quaternion rot)
     {
         var euler = rot.eulerAngles;
-        var value = new double[] { euler.x, euler.y, euler.z};
-        return value;
+        return new double[] { euler.x, euler.y, euler.z};
     }
 
     private static double[] LclScale(Transform obj)

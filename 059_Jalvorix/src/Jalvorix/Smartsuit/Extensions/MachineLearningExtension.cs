@@ -125,8 +125,7 @@ namespace Jalvorix.Smartsuit.Extensions
             // negative y axis, so the forward direction stays defined.
             Fore = Vector3.Lerp(forward, sensorspace * bias, via * bias);
             Vector3.OrthoNormalize(ref UpInSystem, ref Fore);
-            Quaternion tmprotate = Quaternion.FromToRotation(Fore, ForwardInSystem);
-            return tmprotate;
+            return Quaternion.FromToRotation(Fore, ForwardInSystem);
         }
 
         /// <summary>

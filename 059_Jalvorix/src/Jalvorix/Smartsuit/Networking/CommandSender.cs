@@ -48,8 +48,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             get
             {
-                var val = _suitRequests.ToArray();
-                return val;
+                return _suitRequests.ToArray();
             }
         }
 

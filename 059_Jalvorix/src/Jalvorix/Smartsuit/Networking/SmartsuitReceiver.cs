@@ -31,8 +31,7 @@ namespace Jalvorix.Smartsuit.Networking
 		{
 			get
 			{
-                SmartsuitInfo[] val = _liveSuits.ToArray();
-                return val;
+                return _liveSuits.ToArray();
 			}
 		}
 
