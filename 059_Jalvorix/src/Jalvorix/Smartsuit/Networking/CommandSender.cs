@@ -223,12 +223,12 @@ namespace Jalvorix.Smartsuit.Networking
 
 
         /// <summary>
-        /// Queues command 87 to the broadcast address with no callbacks.
+        /// Queues the SetBroadcast command (87) to the broadcast address with no callbacks.
         /// </summary>
         internal void CommandSuitsBroadcast()
         {
             BroadcastSmartsuit broadcastSmartsuits = new BroadcastSmartsuit(IPAddress.Broadcast.ToString());
-            I.SendRequest(new SuitSimpleRequest(broadcastSmartsuits, null, null, 87));
+            I.SendRequest(new SuitSimpleRequest(broadcastSmartsuits, null, null, (byte)Commands.SmartsuitCommandMSG.SetBroadcast));
         }
 
         IPAddress ConvertToBroadcast(IPAddress ip)
