@@ -1126,7 +1126,7 @@ namespace Jalvorix.Smartsuit.Extra
             // this threshold means the hip moved more than about 45 degrees off the predicted
             // direction.
             float druthreshold = 0.705f;//45 degrees in each direction
-            bool fritzboundary = !Input.GetKey(KeyCode.L);
+            bool keepInBoundLocks = !Input.GetKey(KeyCode.L);
 
             bool hipOverride = false;
             float prevpct = deltaVelocity.magnitude;
@@ -1148,11 +1148,11 @@ namespace Jalvorix.Smartsuit.Extra
                         Debug.DrawLine( predictCog, carryPosition, Color.red, 3f / playbackSpeed );
                         // The hip jumps to the predicted centre of gravity. The locks are then
                         // kept as overrides rather than cancelled, because hipOverride is set and
-                        // fritzboundary is cleared.
+                        // keepInBoundLocks is cleared.
                         carryPosition = predictCog;
                         HipPosition = predictCog - cogoffset;
 
-                        fritzboundary = false;
+                        keepInBoundLocks = false;
                         hipOverride = true;
                         lockoverridecooldown = lockOverrideCooldown;
                     }
@@ -1224,9 +1224,9 @@ namespace Jalvorix.Smartsuit.Extra
                 {
                     if( sensors[i].locked )
                     {
-                        // When fritzboundary is false, every locked sensor is treated as out of
+                        // When keepInBoundLocks is false, every locked sensor is treated as out of
                         // bounds. Holding L or a hip override on this frame causes this.
-                        if( lowestCheck < sensors[i].position.y || !fritzboundary )
+                        if( lowestCheck < sensors[i].position.y || !keepInBoundLocks )
                         {
                             if( hipOverride )
                             {
