@@ -206,10 +206,10 @@ namespace Jalvorix.Smartsuit
 					}
 				}
 
-				float tw2 = 0.4449175f; //This has been eyeballed.
+				float handWidthRatio = 0.4449175f; //This has been eyeballed.
 				// Both hands take their width from the left hand's length.
-				float tw3 = getBoneLength(HumanBodyBones.LeftHand); //Default world-space length of the hand.
-				Hands[h].defaultWidth = tw3 * tw2;
+				float handLength = getBoneLength(HumanBodyBones.LeftHand); //Default world-space length of the hand.
+				Hands[h].defaultWidth = handLength * handWidthRatio;
 			}
 		}
 
@@ -343,8 +343,8 @@ namespace Jalvorix.Smartsuit
 						Bones[i].neverScale = true;
 						int child = (int)childofBone((HumanBodyBones)i);
 						Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position);
-						Vector3 wordlshosularia = Bones[(int)HumanBodyBones.LeftShoulder].bone.position - Bones[(int)HumanBodyBones.RightShoulder].bone.position;
-						shoulderwidthaxis = Bones[i].bone.InverseTransformVector(wordlshosularia);
+						Vector3 worldShoulderAxis = Bones[(int)HumanBodyBones.LeftShoulder].bone.position - Bones[(int)HumanBodyBones.RightShoulder].bone.position;
+						shoulderwidthaxis = Bones[i].bone.InverseTransformVector(worldShoulderAxis);
 					}
 					else if (i == (int)HumanBodyBones.LeftShoulder || i == (int)HumanBodyBones.RightShoulder)
 					{ //Locked to spine and neck
