@@ -302,21 +302,21 @@ public class ActorPuppet : MonoPuppet
 
                     if (SmoothFactor > 0 && Time.time > 1f)
                     {
-                        Vector3 Ler = rRot.eulerAngles;
-                        Vector3 Boner = _bones[i].rotation.eulerAngles;
-                        float newEular = Ler.y;
-                        float ydistance = Mathf.Abs(Ler.y - Boner.y);
+                        Vector3 targetEuler = rRot.eulerAngles;
+                        Vector3 boneEuler = _bones[i].rotation.eulerAngles;
+                        float newEular = targetEuler.y;
+                        float ydistance = Mathf.Abs(targetEuler.y - boneEuler.y);
                         // Yaw gaps under 5 degrees are eased, with no easing at 1 degree or less,
                         // to damp jitter; larger gaps pass straight to the final Lerp.
                         if (ydistance < 5f)
                         {
                             float interpolator = Mathf.InverseLerp(1f,5f,ydistance);
-                            newEular = Mathf.LerpAngle(Boner.y, Ler.y, Time.deltaTime * interpolator * SmoothFactor);
+                            newEular = Mathf.LerpAngle(boneEuler.y, targetEuler.y, Time.deltaTime * interpolator * SmoothFactor);
                         }
 
-                        Quaternion rLer = Quaternion.Euler(new Vector3(Ler.x,newEular,Ler.z));
+                        Quaternion easedRotation = Quaternion.Euler(new Vector3(targetEuler.x,newEular,targetEuler.z));
 
-                        _bones[i].rotation = Quaternion.Lerp(_bones[i].rotation, rLer, SmoothFactor * Time.deltaTime);
+                        _bones[i].rotation = Quaternion.Lerp(_bones[i].rotation, easedRotation, SmoothFactor * Time.deltaTime);
                     }
                     else
                     {
