@@ -45,7 +45,7 @@ public class AnimatorCopyBlendPose : Jalvorix.Smartsuit.Studio.AnimatorCopyPose
     {
         int ltrig = 0;
         // 55 must not exceed the length of blendFloat, or blnd[i] goes out of range.
-        int boneCount = 55;
+        int boneCount = (int)HumanBodyBones.LastBone;
         var heading_rot = Quaternion.Euler(0, heading, 0);
         var blnd = blendFloat;
         for (int i = 0; i < boneCount; i++)

@@ -142,7 +142,7 @@ namespace Jalvorix.Smartsuit.Studio
                 {
                     // 55 entries, one per HumanBodyBones index 0 to 54. Bones the avatar does not
                     // map are left null.
-                    bones = new Transform[55];
+                    bones = new Transform[(int)HumanBodyBones.LastBone];
                     for (int k = 0; k < bones.Length; k++)
                     {
                         bones[k] = animator.GetBoneTransform((HumanBodyBones)k);
@@ -439,7 +439,7 @@ namespace Jalvorix.Smartsuit.Studio
                 if (i <= 8) return i;
 
                 if (i > 9) return i - 1;
-                return 54; // UnityEngine.HumanBodyBones.UpperChest
+                return (int)HumanBodyBones.UpperChest;
             }
 
             public void CopySize(ref aniset source, bool slideaxis = false)

@@ -179,8 +179,8 @@ namespace Jalvorix.Smartsuit.Studio
                         // 24 and 39 are LeftThumbProximal and RightThumbProximal. The offsets
                         // select the intermediate and distal bones of the thumb, index, middle and
                         // ring fingers on both hands.
-                        int startl = 24;
-                        int startr = 39;
+                        int startl = (int)HumanBodyBones.LeftThumbProximal;
+                        int startr = (int)HumanBodyBones.RightThumbProximal;
 
                         int[] offsets = { startl + 1, startl + 2, startl + 4,startl + 5, startl + 7, startl + 8, startl + 10,startl + 11, startr + 1, startr + 2, startr + 4,startr + 5, startr + 7, startr + 8, startr + 10,startr + 11 };
                         for (int i = 0; i < offsets.Length; i++)
