@@ -214,7 +214,7 @@ namespace Jalvorix.Smartsuit
             Renderer.GetPropertyBlock(materialblock);
             // Foot height is the left foot's height above the root, measured in root space, taken
             // before any scaling.
-            footheight = transform.InverseTransformPoint(Bones[5].bone.position).y;
+            footheight = transform.InverseTransformPoint(Bones[(int)HumanBodyBones.LeftFoot].bone.position).y;
             // Lengths must be measured before LengthToBody copies them into bodydim, which then
             // becomes the default user input.
             GetLengths();
@@ -242,10 +242,10 @@ namespace Jalvorix.Smartsuit
             {
                 if (Bones[i].bone != null)
                 {
-                    if (i == 0)
+                    if (i == (int)HumanBodyBones.Hips)
                     {
-                        Transform transform = Bones[2].bone;
-                        Transform transform2 = Bones[1].bone;
+                        Transform transform = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
+                        Transform transform2 = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
                         if (transform != null && transform2 != null)
                         {
                             int index = (int)childofBone((HumanBodyBones)i);
@@ -258,9 +258,9 @@ namespace Jalvorix.Smartsuit
                             hipwidth = vector2.magnitude * 2f;
                             // Hip width axis and origin are stored in hip-local space so
                             // SetLengths can rebuild the leg sockets after the hips move or scale.
-                            hipwidthaxis = Bones[0].bone.transform.InverseTransformVector(vector2);
+                            hipwidthaxis = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformVector(vector2);
                             Vector3 lhs2 = (localPosition + vector) / 2f;
-                            hiporigin = Bones[0].bone.transform.InverseTransformPoint(base.transform.TransformPoint(lhs2));
+                            hiporigin = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformPoint(base.transform.TransformPoint(lhs2));
                             Vector3 vector3 = base.transform.TransformPoint(lhs2);
                             // The hip endpoint is the offset from the midpoint between the two
                             // upper legs to the Spine position, both in hip-local space.
@@ -274,19 +274,19 @@ namespace Jalvorix.Smartsuit
                             return;
                         }
                     }
-                    else if (i == 8)
+                    else if (i == (int)HumanBodyBones.Chest)
                     {
                         int index2 = (int)childofBone((HumanBodyBones)i);
                         Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index2].bone.position);
-                        if (Bones[11].bone != null && Bones[12].bone != null)
+                        if (Bones[(int)HumanBodyBones.LeftShoulder].bone != null && Bones[(int)HumanBodyBones.RightShoulder].bone != null)
                         {
-                            Vector3 vector4 = Bones[11].bone.position - Bones[12].bone.position;
+                            Vector3 vector4 = Bones[(int)HumanBodyBones.LeftShoulder].bone.position - Bones[(int)HumanBodyBones.RightShoulder].bone.position;
                             // The shoulder axis is kept in chest-local space so its world length can
                             // be remeasured after the chest is scaled.
                             shoulderwidthaxis = Bones[i].bone.InverseTransformVector(vector4);
                         }
                     }
-                    else if (i == 11 || i == 12)
+                    else if (i == (int)HumanBodyBones.LeftShoulder || i == (int)HumanBodyBones.RightShoulder)
                     {
                         int index3 = (int)childofBone((HumanBodyBones)i);
                         Vector3 vector5 = base.transform.InverseTransformPoint(Bones[i].bone.position);
@@ -332,8 +332,8 @@ namespace Jalvorix.Smartsuit
             // Feet use the toe slots 19 and 20, which InitializeBones already fetched.
             feet = new scalableHeel[2]
             {
-                new ScaleAvatar.scalableHeel(transform, Bones[5].bone, ModelSetup.LeftHeel, Bones[19].bone, ModelSetup.Foot.Length),
-                new ScaleAvatar.scalableHeel(transform, Bones[6].bone, ModelSetup.RightHeel, Bones[20].bone, ModelSetup.Foot.Length)
+                new ScaleAvatar.scalableHeel(transform, Bones[(int)HumanBodyBones.LeftFoot].bone, ModelSetup.LeftHeel, Bones[(int)HumanBodyBones.LeftToes].bone, ModelSetup.Foot.Length),
+                new ScaleAvatar.scalableHeel(transform, Bones[(int)HumanBodyBones.RightFoot].bone, ModelSetup.RightHeel, Bones[(int)HumanBodyBones.RightToes].bone, ModelSetup.Foot.Length)
             };
             this.heeloffset = ModelSetup.Foot.HeelOffset;
         }
@@ -361,7 +361,7 @@ namespace Jalvorix.Smartsuit
                     // instead of dividing by them.
                     if (num3 > 0f && num3 < 10000f)
                     {
-                        if (i == 11 || i == 12)
+                        if (i == (int)HumanBodyBones.LeftShoulder || i == (int)HumanBodyBones.RightShoulder)
                         {
                             // For shoulders, half the span between the two shoulders is subtracted
                             // from both sides. For example, a measured 0.2 less 0.15 and a target
@@ -377,22 +377,22 @@ namespace Jalvorix.Smartsuit
                     }
                     // This runs right after the chest is scaled, so the shoulder offsets used by
                     // indices 11 and 12 reflect the new chest size.
-                    if (i == 8 && Bones[11].bone != null && Bones[12].bone != null)
+                    if (i == (int)HumanBodyBones.Chest && Bones[(int)HumanBodyBones.LeftShoulder].bone != null && Bones[(int)HumanBodyBones.RightShoulder].bone != null)
                     {
-                        num = Vector3.Distance(Bones[11].bone.position, Bones[12].bone.position) * 0.5f;
+                        num = Vector3.Distance(Bones[(int)HumanBodyBones.LeftShoulder].bone.position, Bones[(int)HumanBodyBones.RightShoulder].bone.position) * 0.5f;
                         num2 = Bones[i].bone.TransformVector(shoulderwidthaxis).magnitude * 0.5f;
                     }
                 }
             }
-            Transform transform = Bones[2].bone;
-            Transform transform2 = Bones[1].bone;
+            Transform transform = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
+            Transform transform2 = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
             float num4 = 1f;
-            if (Bones[0].bone != null && transform != null && transform2 != null)
+            if (Bones[(int)HumanBodyBones.Hips].bone != null && transform != null && transform2 != null)
             {
                 // The leg sockets are placed at the target half hip width along the stored axis,
                 // around the stored origin.
-                Vector3 vector = Bones[0].bone.TransformVector(hipwidthaxis).normalized * hipwidth * 0.5f;
-                Vector3 vector2 = Bones[0].bone.InverseTransformVector(vector);
+                Vector3 vector = Bones[(int)HumanBodyBones.Hips].bone.TransformVector(hipwidthaxis).normalized * hipwidth * 0.5f;
+                Vector3 vector2 = Bones[(int)HumanBodyBones.Hips].bone.InverseTransformVector(vector);
                 transform2.localPosition = hiporigin + vector2;
                 transform.localPosition = hiporigin - vector2;
                 // Ratio of the new half-width to the original one, in hip-local units. It feeds
@@ -400,7 +400,7 @@ namespace Jalvorix.Smartsuit
                 num4 = vector2.magnitude / hipwidthaxis.magnitude;
                 // The hips are lifted to the leg length above the root. This depends on the leg
                 // bones having been scaled earlier in this call.
-                Bones[0].bone.position = base.transform.position + base.transform.up * _legLength;
+                Bones[(int)HumanBodyBones.Hips].bone.position = base.transform.position + base.transform.up * _legLength;
             }
             if (feet != null)
             {
@@ -413,8 +413,8 @@ namespace Jalvorix.Smartsuit
             {
                 Debug.Log("<color=red> FEET </color> " + this._initializedbones);
             }
-            this.ModelSetup.NeckScaler.Scale = this.Bones[10].bone.localScale.z;
-            float b = this.Bones[1].bone.localScale.z;
+            this.ModelSetup.NeckScaler.Scale = this.Bones[(int)HumanBodyBones.Head].bone.localScale.z;
+            float b = this.Bones[(int)HumanBodyBones.LeftUpperLeg].bone.localScale.z;
             // Torso scalers use the average of the hip ratio and the left upper leg scale. For
             // example, 1.2 and 1.0 give 1.1.
             float num5 = Mathf.Lerp(num4, b, 0.5f);
@@ -579,9 +579,9 @@ namespace Jalvorix.Smartsuit
                     Debug.DrawLine(Bones[i].bone.position, Bones[i].bone.TransformPoint(Bones[i].endpoint), Color.green);
                 }
             }
-            Vector3 position = Bones[0].bone.TransformPoint(hiporigin);
-            Debug.DrawLine(position, position + Bones[0].bone.TransformVector(hipwidthaxis), Color.yellow);
-            Debug.DrawLine(position, position + Bones[0].bone.TransformVector(-hipwidthaxis), Color.red);
+            Vector3 position = Bones[(int)HumanBodyBones.Hips].bone.TransformPoint(hiporigin);
+            Debug.DrawLine(position, position + Bones[(int)HumanBodyBones.Hips].bone.TransformVector(hipwidthaxis), Color.yellow);
+            Debug.DrawLine(position, position + Bones[(int)HumanBodyBones.Hips].bone.TransformVector(-hipwidthaxis), Color.red);
         }
 
         protected virtual void BodyToLength()
@@ -756,8 +756,8 @@ namespace Jalvorix.Smartsuit
                 {
                     return;
                 }
-                DrawGizmoFoot(Bones[5].bone);
-                DrawGizmoFoot(Bones[6].bone);
+                DrawGizmoFoot(Bones[(int)HumanBodyBones.LeftFoot].bone);
+                DrawGizmoFoot(Bones[(int)HumanBodyBones.RightFoot].bone);
             }
         }
 
