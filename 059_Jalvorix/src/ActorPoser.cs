@@ -41,8 +41,8 @@ public class ActorPoser : MonoBehaviour {
         }
         // Starting arm rotations, which ResetArms puts back.
         arms = new Quaternion[2];
-        arms[0] = Bones[13].localRotation;
-        arms[1] = Bones[14].localRotation;
+        arms[0] = Bones[(int)HumanBodyBones.LeftUpperArm].localRotation;
+        arms[1] = Bones[(int)HumanBodyBones.RightUpperArm].localRotation;
 
         bavatar.animator = anim;
         bavatar.Start();
@@ -59,8 +59,8 @@ public class ActorPoser : MonoBehaviour {
 
     void ResetArms()
     {
-        Bones[13].localRotation = arms[0];
-        Bones[14].localRotation = arms[1];
+        Bones[(int)HumanBodyBones.LeftUpperArm].localRotation = arms[0];
+        Bones[(int)HumanBodyBones.RightUpperArm].localRotation = arms[1];
         bavatar.Update();
     }
 

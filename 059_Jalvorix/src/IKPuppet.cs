@@ -179,17 +179,17 @@ public class IKPuppet : MonoPuppet
 
         if (hipSphere == null)
         {
-            TryGetSphere(_puppet.Bones[0], out hipSphere);
+            TryGetSphere(_puppet.Bones[(int)Limp.Hip], out hipSphere);
         }
 
         if (leftSphere == null)
         {
-            TryGetSphere(_puppet.Bones[8], out leftSphere);
+            TryGetSphere(_puppet.Bones[(int)Limp.LeftHand], out leftSphere);
         }
 
         if (rightSphere == null)
         {
-            TryGetSphere(_puppet.Bones[12], out rightSphere);
+            TryGetSphere(_puppet.Bones[(int)Limp.RightHand], out rightSphere);
         }
 
 
