@@ -143,9 +143,7 @@ namespace Jalvorix.Smartsuit
 					// position, so a scale of 1 leaves x unchanged.
 					v.x = ((v.x - Metacarpal.localPosition.x) * widthscale) + Metacarpal.localPosition.x;
 
-					Quaternion pr = Quaternion.LookRotation(defaultRotation * Vector3.forward, v);
-
-					Metacarpal.localRotation = pr;
+					Metacarpal.localRotation = Quaternion.LookRotation(defaultRotation * Vector3.forward, v);
 
 					v.z = 0;
 					float angle = Vector3.Angle(Vector3.up, v) * Mathf.Deg2Rad;
@@ -292,8 +290,7 @@ namespace Jalvorix.Smartsuit
 							Vector3 neworigin = transform.TransformPoint(avrglocalhips);
 							// Hip-to-spine offset measured from the midpoint of the legs rather
 							// than from the hip bone itself.
-							var hsvec = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position) - Bones[i].bone.InverseTransformPoint(neworigin);
-							HipSpineOffset = hsvec;
+							HipSpineOffset = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position) - Bones[i].bone.InverseTransformPoint(neworigin);
 
 							Bones[i].endpoint = wordldlegdir * 2;
 						}
