@@ -254,8 +254,8 @@ namespace Jalvorix.MotionLibrary
 
 		private void FetchBanner()
 		{
-			var logger = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
-			this.bannerProgressor = logger.FetchOrganizationBanner(ID, texture =>
+			var fetchController = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
+			this.bannerProgressor = fetchController.FetchOrganizationBanner(ID, texture =>
 			{
 				this.bannerTexture = texture;
 				// Clearing the progressor re-enables the getter's retry check. It is cleared even
@@ -266,8 +266,8 @@ namespace Jalvorix.MotionLibrary
 
 		private void FetchSquareBanner()
 		{
-			var logger = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
-			this.bannerSquareProgressor = logger.FetchOrganizationSquareBanner(ID, texture =>
+			var fetchController = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
+			this.bannerSquareProgressor = fetchController.FetchOrganizationSquareBanner(ID, texture =>
 			{
 				this.bannerSquareTexture = texture;
 				bannerSquareProgressor = null;
@@ -282,8 +282,8 @@ namespace Jalvorix.MotionLibrary
 
 		private void FetchLogo()
 		{
-			var logger = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
-			this.logoProgressor = logger.FetchOrganizationLogo(ID, texture =>
+			var fetchController = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
+			this.logoProgressor = fetchController.FetchOrganizationLogo(ID, texture =>
 			{
 				this.logoTexture = texture;
 				logoProgressor = null;
@@ -292,8 +292,8 @@ namespace Jalvorix.MotionLibrary
 
 		private void FetchColorLogo()
 		{
-			var logger = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
-			this.logoColorProgressor = logger.FetchOrganizationColorLogo(ID, texture =>
+			var fetchController = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
+			this.logoColorProgressor = fetchController.FetchOrganizationColorLogo(ID, texture =>
 			{
 				this.logoColorTexture = texture;
 				logoColorProgressor = null;
@@ -302,8 +302,8 @@ namespace Jalvorix.MotionLibrary
 
 		private void FetchGreyLogo()
 		{
-			var logger = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
-			this.logoGreyProgressor = logger.FetchOrganizationGreyLogo(ID, texture =>
+			var fetchController = (IFetchController)DependencyInitializer.Get(typeof(IFetchController));
+			this.logoGreyProgressor = fetchController.FetchOrganizationGreyLogo(ID, texture =>
 			{
 				this.logoGreyTexture = texture;
 				logoGreyProgressor = null;
