@@ -286,8 +286,7 @@ namespace Jalvorix.MotionLibrary
                     Debug.Log("Orders returned: " + res.Data);
                     JObject obj               = JObject.FromObject(res.Data);
 
-                    var test = obj["listOrders"];
-                    var jsonArray = JArray.FromObject(test["items"]); 
+                    var jsonArray = JArray.FromObject(obj["listOrders"]["items"]); 
                     List<ClipOrder> orders = new();
                     
                     foreach (var entitlement in jsonArray)
@@ -332,8 +331,7 @@ namespace Jalvorix.MotionLibrary
                     Debug.Log("TeamOrders returned: " + res.Data);
                     JObject obj               = JObject.FromObject(res.Data);
 
-                    var test = obj["listTeamOrders"];
-                    var jsonArray = JArray.FromObject(test["items"]); 
+                    var jsonArray = JArray.FromObject(obj["listTeamOrders"]["items"]); 
                     List<ClipOrder> orders = new();
                     
                     foreach (var entitlement in jsonArray)
