@@ -289,13 +289,13 @@ namespace Jalvorix.MotionLibrary
                     var jsonArray = JArray.FromObject(obj["listOrders"]["items"]); 
                     List<ClipOrder> orders = new();
                     
-                    foreach (var entitlement in jsonArray)
+                    foreach (var order in jsonArray)
                     {
                         // Empty order objects are skipped; the false flag is passed through to
                         // ClipOrder unchanged for every order.
-                        if (entitlement.HasValues)
+                        if (order.HasValues)
                         {
-                            orders.Add(new ClipOrder((JObject)entitlement, false));
+                            orders.Add(new ClipOrder((JObject)order, false));
                         }
                     }
                     
@@ -334,11 +334,11 @@ namespace Jalvorix.MotionLibrary
                     var jsonArray = JArray.FromObject(obj["listTeamOrders"]["items"]); 
                     List<ClipOrder> orders = new();
                     
-                    foreach (var entitlement in jsonArray)
+                    foreach (var order in jsonArray)
                     {
-                        if (entitlement.HasValues)
+                        if (order.HasValues)
                         {
-                            orders.Add(new ClipOrder((JObject)entitlement, false));
+                            orders.Add(new ClipOrder((JObject)order, false));
                         }
                     }
                     
