@@ -7,9 +7,9 @@ using UnityEngine.Networking;
 /// </summary>
 abstract class ArbitaryResource<T>
 {
-    private Func<System.Threading.Tasks.Task<T>> promise;
+    private Func<System.Threading.Tasks.Task<T>> fetcher;
     protected T _value;
-    private bool promiseRunning;
+    private bool fetchRunning;
 
     public abstract bool Ready { get; }
 
@@ -18,9 +18,9 @@ abstract class ArbitaryResource<T>
         get
         {
             // The running flag keeps repeated reads during a fetch from starting a second one.
-            if (!Ready && !promiseRunning)
+            if (!Ready && !fetchRunning)
             {
-                promiseRunning = true;
+                fetchRunning = true;
                 GetValue();
             }
 
@@ -33,16 +33,16 @@ abstract class ArbitaryResource<T>
     /// </summary>
     private async void GetValue()
     {
-        promiseRunning = true;
+        fetchRunning = true;
         try
         {
-            _value = await promise();
+            _value = await fetcher();
         }
         catch (Exception e)
         {
             MLDebug.LogError(e.Message);
         }
-        promiseRunning = false;
+        fetchRunning = false;
     }
 
     public static implicit operator T(ArbitaryResource<T> obj)
@@ -58,6 +58,6 @@ abstract class ArbitaryResource<T>
 
     public void SetFetcher(Func<System.Threading.Tasks.Task<T>> fetcher)
     {
-        promise = fetcher;
+        this.fetcher = fetcher;
     }
 }
