@@ -27,7 +27,7 @@ namespace Jalvorix.MotionLibrary.UnityAPI.Models {
                 dataAsList = res.data["results"].ToObject<List<T>>();
                 if (res.data["total"] != null) totalCount = res.data["total"].ToObject<long>();
             }
-            else data = ((JToken) res.data).ToObject<T>();
+            else data = res.data.ToObject<T>();
         }
         
         public override string ToString() {

@@ -157,7 +157,7 @@ namespace Studio.Scripts.MotionLibrary.Functions
 
         private void UpdatePaginationBar(int currentPage, int totalPages)
         {
-            int firstPageToUse = Mathf.FloorToInt((float) currentPage / (float) _pagesDiameter) * _pagesDiameter;
+            int firstPageToUse = Mathf.FloorToInt((float) currentPage / _pagesDiameter) * _pagesDiameter;
 
             if (totalPages < firstPageToUse + _pagesDiameter)
             {

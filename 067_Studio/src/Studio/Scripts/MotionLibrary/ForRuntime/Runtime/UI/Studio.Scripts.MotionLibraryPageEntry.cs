@@ -29,7 +29,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
                 var number = Mathf.Abs(Value.Value);
                 // For 250, Log10 gives about 2.4, plus 1 floors to 3 digits; the sign is dropped,
                 // so -7 counts as 1 digit.
-                return Mathf.FloorToInt(Mathf.Log10((float)number) + 1);
+                return Mathf.FloorToInt(Mathf.Log10(number) + 1);
             }
         }
 
