@@ -254,8 +254,8 @@ namespace Jalvorix.MotionLibrary
             {
                 // Measured afresh after the parent links have been scaled, because each scale
                 // change moves the child positions below it.
-                var goal = (transforms[i].position - transforms[i - 1].position).magnitude;
-                var scale = newDistances[counter] / goal;
+                var currentLength = (transforms[i].position - transforms[i - 1].position).magnitude;
+                var scale = newDistances[counter] / currentLength;
 
                 transforms[i].localScale = transforms[i].localScale * scale;
                 Record(transforms[i]);
