@@ -31,9 +31,9 @@ namespace Jalvorix.MotionLibrary
             int curveCount = muscleStart + muscleCount;
 
             curveArray = new AnimationCurve[curveCount];
-            for (int name = 0; name < curveCount; name++)
+            for (int i = 0; i < curveCount; i++)
             {
-                curveArray[name] = new AnimationCurve();
+                curveArray[i] = new AnimationCurve();
             }
 
             // Loads every AnimationClip under a Resources folder named Animations; an empty folder
