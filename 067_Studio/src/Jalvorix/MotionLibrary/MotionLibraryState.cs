@@ -119,8 +119,8 @@ namespace Jalvorix.MotionLibrary
                     if (!displayOrganizationView)
                     {
                         //deselect all org filters if not in org view
-                        foreach (var varValue in filter.Values)
-                              varValue.Value.Selected = false;
+                        foreach (var entry in filter.Values)
+                              entry.Value.Selected = false;
                     }
                     // select current filter only (if exists)
                     else if (SelectedOrganization != null && filter.Values.ContainsKey(SelectedOrganization.ID))
@@ -139,8 +139,8 @@ namespace Jalvorix.MotionLibrary
                     if (!displayCategoryView)
                     {
                         // reset all sorting categories, no need to reset the main categories, since they only get selected when changing filter
-                        foreach (var varValue in filter.Values)
-                            SearchState.DeSelectFilter(SearchState.Filter.Category, varValue.Value.Name, blockSelectionChangedEvent: false, blockRefreshTagsEvent: false);
+                        foreach (var entry in filter.Values)
+                            SearchState.DeSelectFilter(SearchState.Filter.Category, entry.Value.Name, blockSelectionChangedEvent: false, blockRefreshTagsEvent: false);
                     }
                     // select current filter only (if exists)
                     else if (SelectedCategory != null && filter.Values.ContainsKey(SelectedCategory.Name))
