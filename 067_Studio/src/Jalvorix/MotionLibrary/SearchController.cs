@@ -162,8 +162,8 @@ namespace Jalvorix.MotionLibrary
                             MLDebug.Log("Search hits: " + hits.Count);
                             for (int i = 0; i < hits.Count; i++)
                             {
-                                JObject rO = hits[i].ToObject<JObject>();
-                                string ID = rO["objectID"].ToObject<string>();
+                                JObject hit = hits[i].ToObject<JObject>();
+                                string ID = hit["objectID"].ToObject<string>();
 
                                 MotionLibraryClip clip;
                                 // Cached clips are reused by objectID so the same instance is
@@ -174,7 +174,7 @@ namespace Jalvorix.MotionLibrary
                                 }
                                 else
                                 {
-                                    clip = new MotionLibraryClip(rO, true);
+                                    clip = new MotionLibraryClip(hit, true);
                                     Cache.AddToCache(clip);
                                 }
 
@@ -216,8 +216,8 @@ namespace Jalvorix.MotionLibrary
                     MLDebug.Log("Search hits: " + hits.Count);
                     for (int i = 0; i < hits.Count; i++)
                     {
-                        JObject rO = hits[i].ToObject<JObject>();
-                        StateStore.Data.SearchState.Categories.Add(new SearchCategory(rO));
+                        JObject hit = hits[i].ToObject<JObject>();
+                        StateStore.Data.SearchState.Categories.Add(new SearchCategory(hit));
                     }
 
                     StateStore.Data.SearchState.RefreshCategoryColors();
