@@ -140,13 +140,13 @@ internal class JalvorixPreviewAnimation
     /// </summary>
     public float FrameTime(int frame)
     {
-        BoneCurveKey[] headAnimation = rawAnimation.Get(HumanBodyBones.Hips);
+        BoneCurveKey[] hipsAnimation = rawAnimation.Get(HumanBodyBones.Hips);
 
-        if(headAnimation.Length>0)
+        if(hipsAnimation.Length>0)
         {
-            frame = Mathf.Clamp(frame, 0, headAnimation.Length - 1);
+            frame = Mathf.Clamp(frame, 0, hipsAnimation.Length - 1);
 
-            return headAnimation[frame].time;
+            return hipsAnimation[frame].time;
         }
 
         // A Hips track with no keys gives time 0.
