@@ -29,8 +29,8 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.DataSources
         /// disappear stay in the list.
         /// </summary>
         protected override void UpdateDataSource() {
-            foreach (var dataList in this._categoriesSource.OnlineSource.DataListGeneric) {
-                if (dataList is SearchCategory category) {
+            foreach (var item in this._categoriesSource.OnlineSource.DataListGeneric) {
+                if (item is SearchCategory category) {
                     foreach (var subCategory in category.SubCategories) {
                         this._subcategories.AddIfNotExist(new StringValuable {value = subCategory});
                     }
