@@ -32,7 +32,7 @@ internal class Skeleton
     public Skeleton(UnityEngine.Animator animator)
     {
         // The loop covers HumanBodyBones values 0 to 54, the range before LastBone.
-        for (int i = 0; i < 55; i++)
+        for (int i = 0; i < (int)UnityEngine.HumanBodyBones.LastBone; i++)
         {
             if (HasBone(animator, i))
             {
