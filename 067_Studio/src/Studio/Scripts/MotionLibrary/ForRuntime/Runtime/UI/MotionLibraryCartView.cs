@@ -121,9 +121,9 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
             Invoke("PurchaseCompleted", 2f);
         }
 
-        private void ConfirmToggle_OnValueChanged(bool arg0) {
+        private void ConfirmToggle_OnValueChanged(bool isOn) {
             // Checkout is enabled only while the confirmation toggle is on.
-            CheckoutButton.interactable = arg0;
+            CheckoutButton.interactable = isOn;
         }
 
         void UpdateDataView() {

@@ -190,11 +190,11 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
             Slider_OnValueChanged(slider.value);
         }
 
-        private void Slider_OnValueChanged(float arg0)
+        private void Slider_OnValueChanged(float value)
         {
             // Setting slider.value below raises this handler again; an unchanged value returns
             // early here.
-            if (arg0 == lastSliderValue)
+            if (value == lastSliderValue)
                 return;
 
             // The step count is rounded up, so a range of 0 to 10 with step 3 checks 0, 3, 6, 9
@@ -204,7 +204,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
             var shortestDistance   = float.MaxValue;
             for (var i = 0; i <= noSteps; i++)
             {
-                var distance = Mathf.Abs(arg0 - (slider.minValue + step * i));
+                var distance = Mathf.Abs(value - (slider.minValue + step * i));
                 if (distance < shortestDistance)
                 {
                     shortestDistance   = distance;
@@ -214,7 +214,7 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI
             // A rounded-up last step can fall past maxValue; the slider clamps it, for example 12
             // becomes 10.
             slider.value    = slider.minValue + step * closestStepCounter;
-            lastSliderValue = arg0;
+            lastSliderValue = value;
         }
     }
 
