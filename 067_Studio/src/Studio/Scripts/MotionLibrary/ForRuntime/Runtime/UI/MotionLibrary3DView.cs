@@ -118,9 +118,9 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
 
     // CAMERA 
     private float ThresholdCheckValue(Quaternion rotation, float change) {
-      var data = SanitizeAngle(rotation.eulerAngles.x);
-      if (Mathf.Abs(data + change) > 90) {
-        var howMuchPossibleLeft = (89.99f - Mathf.Abs(data));
+      var angle = SanitizeAngle(rotation.eulerAngles.x);
+      if (Mathf.Abs(angle + change) > 90) {
+        var howMuchPossibleLeft = (89.99f - Mathf.Abs(angle));
         return howMuchPossibleLeft * Mathf.Sign(change);
       }
 
