@@ -71,20 +71,20 @@ namespace Studio.Scripts.MotionLibrary.Functions
             }
 
             _currentPage = page;
-            var allOrders = new System.Collections.Generic.List<MotionLibraryClip>();
+            var allClips = new System.Collections.Generic.List<MotionLibraryClip>();
             // Orders are flattened into one clip list, so pages are counted by clips, not orders.
             // Example: 12 per page and 30 clips gives 3 pages, with 6 clips on the last page.
             foreach (var order in _clipOrders)
             {
-                allOrders.AddRange(order.clips);
+                allClips.AddRange(order.clips);
             }
 
             var start = _currentPage * _clipsPerPage;
             var end = (_currentPage + 1) * _clipsPerPage;
-            if (end > allOrders.Count) end = allOrders.Count;
+            if (end > allClips.Count) end = allClips.Count;
 
             var result = new System.Collections.Generic.List<MotionLibraryClip>();
-            for (int i = start; i < end; i++) result.Add(allOrders[i]);
+            for (int i = start; i < end; i++) result.Add(allClips[i]);
             _ownedClips.SyncWith(result);
 
             UpdatePaginationBar(_currentPage, _numberOfPages);
@@ -146,12 +146,12 @@ namespace Studio.Scripts.MotionLibrary.Functions
 
             // A float is used so the division rounds up instead of truncating. Example: 25 clips
             // with 12 per page gives 3 pages.
-            float totalNumberOfOrders = 0;
+            float totalNumberOfClips = 0;
             foreach (var order in _clipOrders)
             {
-                totalNumberOfOrders += order.clips.Count;
+                totalNumberOfClips += order.clips.Count;
             }
-            _numberOfPages = Mathf.CeilToInt(totalNumberOfOrders / _clipsPerPage);
+            _numberOfPages = Mathf.CeilToInt(totalNumberOfClips / _clipsPerPage);
             SetPage(0);
         }
 
