@@ -23,8 +23,7 @@ public abstract class DataSourceLookupBehaviour<T> : SerializedMonoBehaviour whe
     /// </summary>
     protected T FindValue(string value)
     {
-        var element = dataSource.DataListGeneric.FirstOrDefault(val => val.AsValue().Equals(value)) as T;
-        return element;
+        return dataSource.DataListGeneric.FirstOrDefault(val => val.AsValue().Equals(value)) as T;
     }
     
 #if UNITY_EDITOR

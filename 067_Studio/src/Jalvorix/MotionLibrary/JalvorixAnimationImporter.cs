@@ -13,9 +13,7 @@ namespace Jalvorix.MotionLibrary
         {
             try
             {
-                var motion = AnimationPreviewReader.Read(data);
-
-                return motion;
+                return AnimationPreviewReader.Read(data);
             }
             catch (Exception e)
             {

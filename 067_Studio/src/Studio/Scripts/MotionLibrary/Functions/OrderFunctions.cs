@@ -205,10 +205,9 @@ namespace Studio.Scripts.MotionLibrary.Functions
         public async void DownloadClips(GameObject target)
         {
             var entity = target.GetComponentInParentPerformance<IDataViewEntry<MotionLibraryClip>>()?.Value;
-            var result = entity;
             if (entity != null)
             {
-                DownloadClip(result);
+                DownloadClip(entity);
             }
         }
 
