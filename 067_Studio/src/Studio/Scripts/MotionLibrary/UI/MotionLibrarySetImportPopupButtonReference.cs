@@ -17,8 +17,8 @@ namespace Studio.Scripts.MotionLibrary.UI
         /// </summary>
         public void SetButtonReferenceFromVarientToGrid(GameObject GoToImportButton)
         {
-            var parentComponentOfParent = transform.parent.GetComponent<MotionLibrarySetImportPopupButtonReference>();
-            parentComponentOfParent?.SetButtonReference(GoToImportButton);
+            var parentComponent = transform.parent.GetComponent<MotionLibrarySetImportPopupButtonReference>();
+            parentComponent?.SetButtonReference(GoToImportButton);
         }
     }
 }
