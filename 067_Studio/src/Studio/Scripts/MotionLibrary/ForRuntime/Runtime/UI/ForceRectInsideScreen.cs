@@ -27,12 +27,12 @@ namespace Studio.Scripts.MotionLibrary.ForRuntime.Runtime.UI {
             if (worldRect.y < settings.verticalScreenPadding) {
                 // Removes the part of the height that sits below the padding, e.g. height 400,
                 // padding 20, bottom at y 5 gives 385.
-                var overflow = target.sizeDelta.y - (settings.verticalScreenPadding - worldRect.y);
+                var fittedHeight = target.sizeDelta.y - (settings.verticalScreenPadding - worldRect.y);
                 if (!settings.useMinVerticalSize) {
-                    return overflow;
+                    return fittedHeight;
                 }
 
-                return Mathf.Max(settings.minVerticalSize, overflow);
+                return Mathf.Max(settings.minVerticalSize, fittedHeight);
             }
 
             if (worldRect.y > Screen.height) {
