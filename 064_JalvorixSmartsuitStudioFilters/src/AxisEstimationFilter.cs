@@ -271,10 +271,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
                                     ST = 1;
                                     SA = 3; // Left foot
-                                    W = (float) q_new1.w;                                    
-                                    X = (float) q_new1.x;
-                                    Y = (float) q_new1.y;
-                                    Z = (float) q_new1.z;
+                                    W = q_new1.w;                                    
+                                    X = q_new1.x;
+                                    Y = q_new1.y;
+                                    Z = q_new1.z;
                                     break;
                                 case 6: // Right foot using lowerLeg
                                     Quaternion q_FR_from_LR = default(Quaternion); 
@@ -293,10 +293,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
                                     ST = 129;
                                     SA = 131; // Right foot
-                                    W = (float) q_new2.w;
-                                    X = (float) q_new2.x;
-                                    Y = (float) q_new2.y;
-                                    Z = (float) q_new2.z;
+                                    W = q_new2.w;
+                                    X = q_new2.x;
+                                    Y = q_new2.y;
+                                    Z = q_new2.z;
                                     break;
                                 case 7:
                                     ST = 34;

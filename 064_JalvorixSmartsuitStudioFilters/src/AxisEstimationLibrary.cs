@@ -946,7 +946,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 double[] thisJ = new double[6];
                 for (int o = 0; o < 6; o++)
                 {
-                    thisJ[o] = (o < 3) ? (double)J12[o] : (double)J21[o-3];
+                    thisJ[o] = (o < 3) ? J12[o] : J21[o-3];
                 }
                 
                 return UpdateAxisEstimationData(estimationDataNow, ref g1, ref g2, a0ThisLimb, x01, thisJ, limbs);
@@ -1142,8 +1142,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     Vec3Measurement2DoubleArray(frame.sensors[sensorIndices[o, l]].gyro, 3, bufferIn); //gyro
                     // w receives the gyro (bufferIn 3..5) and a0 receives the acceleration
                     // (bufferIn 0..2).
-                    copyDoubleToDouble(bufferIn, 3, w, new int[2] { (int)id * 3, (int)id * 3 + 3 }); //This limb
-                    copyDoubleToDouble(bufferIn, 0, a0, new int[2] { (int)id * 3, (int)id * 3 + 3 }); //This limb
+                    copyDoubleToDouble(bufferIn, 3, w, new int[2] { id * 3, id * 3 + 3 }); //This limb
+                    copyDoubleToDouble(bufferIn, 0, a0, new int[2] { id * 3, id * 3 + 3 }); //This limb
 
                 }
             }
@@ -1227,8 +1227,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     var id = sensorIndices[o, l];
                     Vec3Measurement2DoubleArray(frame.sensors[sensorIndices[o, l]].acceleration, 0, bufferIn); //acceleration
                     Vec3Measurement2DoubleArray(frame.sensors[sensorIndices[o, l]].gyro, 3, bufferIn); //gyro
-                    copyDoubleToDouble(bufferIn, 3, w, new int[2] { (int)sensorIndices[o, l] * 3, (int)sensorIndices[o, l] * 3 + 3 }); //This limb
-                    copyDoubleToDouble(bufferIn, 0, a0, new int[2] { (int)sensorIndices[o, l] * 3, (int)sensorIndices[o, l] * 3 + 3 }); //This limb
+                    copyDoubleToDouble(bufferIn, 3, w, new int[2] { sensorIndices[o, l] * 3, sensorIndices[o, l] * 3 + 3 }); //This limb
+                    copyDoubleToDouble(bufferIn, 0, a0, new int[2] { sensorIndices[o, l] * 3, sensorIndices[o, l] * 3 + 3 }); //This limb
                     if (o == 2)
                     {
                         // Both branches use the same 0.45 threshold. bufferIn holds acceleration

@@ -107,7 +107,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				// startPosition and endPosition keep the raw hip height here, while ResetCurves
 				// zeroes y; hipPosition drops y from the offsets anyway.
 				startPosition = hipCache[0];
-				endPosition = hipCache[(int)hipCache.Length - 1];
+				endPosition = hipCache[hipCache.Length - 1];
 			}
 			base.EndProprocessing();
 		}
@@ -120,7 +120,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				startPosition = hipCache[0];
 				startPosition.y = 0f;
-				endPosition = hipCache[(int)hipCache.Length - 1];
+				endPosition = hipCache[hipCache.Length - 1];
 				endPosition.y = 0f;
 				userStartPosition = startPosition;
 				userEndPosition = endPosition;
@@ -138,9 +138,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		private void postprocessdrift()
 		{
-			driftactionmap = new DriftFilter.driftfloat[(int)hipCache.Length];
+			driftactionmap = new DriftFilter.driftfloat[hipCache.Length];
 			float single = 0f;
-			for (int i = 0; i < (int)hipCache.Length - 1; i++)
+			for (int i = 0; i < hipCache.Length - 1; i++)
 			{
 				// Step length is scaled by the frame weight, so frames with zero weight add no
 				// correction progress.
@@ -157,8 +157,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			// Last slot is never written by the loop, so it is set to the total and normalizes to
 			// exactly 1.
-			driftactionmap[(int)driftactionmap.Length - 1].value = single1;
-			for (int j = 0; j < (int)driftactionmap.Length; j++)
+			driftactionmap[driftactionmap.Length - 1].value = single1;
+			for (int j = 0; j < driftactionmap.Length; j++)
 			{
 				DriftFilter.driftfloat driftfloat = driftactionmap[j];
 				driftfloat.value = driftfloat.value / single1;
@@ -175,7 +175,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			float single = 0f;
 			for (int i = 0; i < feather * 2; i++)
 			{
-				single = single + driftactionmap[Mathf.Clamp(index - feather + i, 0, (int)driftactionmap.Length - 1)].value;
+				single = single + driftactionmap[Mathf.Clamp(index - feather + i, 0, driftactionmap.Length - 1)].value;
 			}
 			return single / (float)feather / 2f;
 		}
@@ -189,7 +189,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			Vector3 vector31 = (vector3 + (startPosition - endPosition)) - (userStartPosition - userEndPosition);
 			vector3.y = 0f;
 			vector31.y = 0f;
-			frame = Mathf.Clamp(frame, 0, (int)hipCache.Length - 1);
+			frame = Mathf.Clamp(frame, 0, hipCache.Length - 1);
 			float single = this.sample(frame, 10);
 			return (Vector3)hipCache[frame] + Vector3.Lerp(vector3, vector31, single);
 		}
@@ -198,7 +198,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		{
 			// Once processed, playback writes corrected hips; the length checks guard against a
 			// frame beyond the cached recording.
-			if (processed && hipCache != null && driftactionmap != null && (int)hipCache.Length > currentFrame && (int)driftactionmap.Length > currentFrame)
+			if (processed && hipCache != null && driftactionmap != null && hipCache.Length > currentFrame && driftactionmap.Length > currentFrame)
 			{
 				hips.transform.position = this.hipPosition(currentFrame);
 				return;
@@ -235,10 +235,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				// Samples 100 evenly spaced frames of the corrected path and draws them just above
 				// the ground at y 0.02.
 				Vector3[] vector3Array = new Vector3[100];
-				for (int i = 0; i < (int)vector3Array.Length; i++)
+				for (int i = 0; i < vector3Array.Length; i++)
 				{
-					float single1 = (float)i / (float)((int)vector3Array.Length);
-					int num = Mathf.FloorToInt((float)((int)hipCache.Length) * single1);
+					float single1 = (float)i / (float)vector3Array.Length;
+					int num = Mathf.FloorToInt((float)hipCache.Length * single1);
 					Vector3 vector3 = this.hipPosition(num);
 					vector3.y = single;
 					vector3Array[i] = vector3;

@@ -75,7 +75,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void OnRemove()
 		{
-			for (int i = 0; i < (int)this.hands.Length; i++)
+			for (int i = 0; i < this.hands.Length; i++)
 			{
 				this.hands[i].Reset();
 			}
@@ -157,7 +157,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		private static void ResetDigit(ref FingerFilter.IMUDigit digit)
 		{
 			digit.phalanx[0].localRotation = digit.localRotationInit;
-			for (int i = 1; i < (int)digit.phalanx.Length; i++)
+			for (int i = 1; i < digit.phalanx.Length; i++)
 			{
 				digit.phalanx[i].localRotation = Quaternion.identity;
 			}
@@ -289,7 +289,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			public void ResetDigit()
 			{
 				this.phalanx[0].localRotation = this.localRotationInit;
-				for (int i = 1; i < (int)this.phalanx.Length; i++)
+				for (int i = 1; i < this.phalanx.Length; i++)
 				{
 					this.phalanx[i].localRotation = Quaternion.identity;
 				}
@@ -304,7 +304,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 			public void Draw()
 			{
-				for (int i = 0; i < (int)this.Digits.Length; i++)
+				for (int i = 0; i < this.Digits.Length; i++)
 				{
 					Vector3 position = this.Digits[i].phalanx[0].position;
 					Quaternion quaternion = this.Digits[i].constrain.world * this.Digits[i].constrain.freeRotation;
@@ -318,7 +318,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 			public void Reset()
 			{
-				for (int i = 0; i < (int)this.Digits.Length; i++)
+				for (int i = 0; i < this.Digits.Length; i++)
 				{
 					this.Digits[i].ResetDigit();
 				}
@@ -326,7 +326,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 			public void Update(Quaternion handquat, Quaternion[] fingers, float imuinfl)
 			{
-				for (int i = 0; i < Mathf.Min((int)this.Digits.Length, (int)fingers.Length); i++)
+				for (int i = 0; i < Mathf.Min(this.Digits.Length, fingers.Length); i++)
 				{
 					FingerFilter.UpdateDigit(this.hand, ref this.Digits[i], fingers[i], imuinfl);
 				}

@@ -61,7 +61,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				this.Init();
 			}
-			for (int i = 0; i < (int)this.foottrack.Length; i++)
+			for (int i = 0; i < this.foottrack.Length; i++)
 			{
 				// Foot sensors are read at the slots set in Init: 3 for left and 8 for right.
 				MCU item = (frame.sensors)[this.foottrack[i].index];
@@ -169,7 +169,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		public bool GetFootLock(int foot)
 		{
 			// Out-of-range feet report unlocked instead of throwing.
-			if (foot < 0 || foot >= (int)this.foottrack.Length)
+			if (foot < 0 || foot >= this.foottrack.Length)
 			{
 				return false;
 			}
@@ -196,14 +196,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		private void Init()
 		{
-			for (int i = 0; i < (int)this.foottrack.Length; i++)
+			for (int i = 0; i < this.foottrack.Length; i++)
 			{
 				this.foottrack[i].gait = new GaitPhase();
 				this.foottrack[i].gait.Init(this.deltaTime);
 				this.foottrack[i].index = (i == 0 ? 3 : 8);
 				this.foottrack[i].footbone = FilteredActor.Actor.Bone((i == 0 ? HumanBodyBones.LeftFoot : HumanBodyBones.RightFoot));
 				// Existing history is reused only when its length still matches the recording.
-				if (this.foottrack[i].history == null || (int)this.foottrack[i].history.Length != base.TotalFrames)
+				if (this.foottrack[i].history == null || this.foottrack[i].history.Length != base.TotalFrames)
 				{
 					this.foottrack[i].history = new int[base.TotalFrames];
 				}
@@ -256,7 +256,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				return;
 			}
-			for (int i = 0; i < (int)this.foottrack.Length; i++)
+			for (int i = 0; i < this.foottrack.Length; i++)
 			{
 				Vector3 vector3 = Physics.CenterOfCollider(this.foottrack[i].footbone.GetComponentPerformance<Collider>());
 				vector3.y = 0f;

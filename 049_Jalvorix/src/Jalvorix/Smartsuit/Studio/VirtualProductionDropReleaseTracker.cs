@@ -42,7 +42,7 @@ namespace Jalvorix.Smartsuit.Studio
             if (Entry == null)
                 return;
 
-            (Entry.Value as SSRInfo.VRTrackerHierarchy).connectionId = "";
+            Entry.Value.connectionId = "";
             // Forces listeners to refresh, since clearing the connection id alone raises no change
             // notice.
             vr.ForceNotify();
