@@ -1146,7 +1146,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 						points[i] = point;
 					}
 
-					Color profileColor = ((Smartsuit)FilteredActor.Actor).dimensions.ProfileColor;
+					Color profileColor = FilteredActor.Actor.dimensions.ProfileColor;
 					LineDrawer.DrawLine(points, profileColor, LineDrawer.LineType.SimpleLines);
 				}
 			}

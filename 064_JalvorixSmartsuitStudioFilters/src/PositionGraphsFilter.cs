@@ -29,10 +29,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				for (int j = 0; j < 3; j++)
 				{
 					string text = ((j == 0) ? ".x" : ((j == 1) ? ".y" : ".z"));
-					((StudioDataSource<GraphWrapperAbstract>)base.Graphs).Add((GraphWrapperAbstract)new GraphWrapper(humanBone + text, base.TotalFrames, color, base.Duration));
+					base.Graphs.Add(new GraphWrapper(humanBone + text, base.TotalFrames, color, base.Duration));
 					for (int k = 0; k < base.TotalFrames; k++)
 					{
-						((StudioDataSource<GraphWrapperAbstract>)base.Graphs).Data[i * 3 + j].SetValue(k, positions[k, i][j], (float)k / 100f);
+						base.Graphs.Data[i * 3 + j].SetValue(k, positions[k, i][j], (float)k / 100f);
 					}
 				}
 			}
@@ -51,7 +51,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			for (int i = 0; i < positions.GetLength(1); i++)
 			{
 				HumanBodyBones humanBone = (HumanBodyBones)i;
-				Transform val = ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(humanBone);
+				Transform val = base.FilteredActor.Actor.Bone(humanBone);
 				positions[currentFrame, i] = val.position;
 			}
 		}

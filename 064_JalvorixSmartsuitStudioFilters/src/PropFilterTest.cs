@@ -18,16 +18,16 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			switch (hand)
 			{
 			case 0:
-				((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Left, (PropType)propType);
-				((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Right, PropType.None);
+				base.FilteredActor.Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Left, (PropType)propType);
+				base.FilteredActor.Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Right, PropType.None);
 				break;
 			case 1:
-				((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Left, PropType.None);
-				((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Right, (PropType)propType);
+				base.FilteredActor.Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Left, PropType.None);
+				base.FilteredActor.Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Right, (PropType)propType);
 				break;
 			case 2:
-				((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Left, (PropType)propType);
-				((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Right, (PropType)propType);
+				base.FilteredActor.Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Left, (PropType)propType);
+				base.FilteredActor.Actor.GetComponentInChildrenPerformance<IPropActivator>().SetProp(PropSocket.Right, (PropType)propType);
 				break;
 			}
 		}

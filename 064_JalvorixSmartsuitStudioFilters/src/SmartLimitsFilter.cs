@@ -68,12 +68,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		protected override void Start()
 		{
 			base.Start();
-			((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).AssumeTPose();
+			base.FilteredActor.Actor.AssumeTPose();
 			List<Limitation> list = new List<Limitation>();
-			list.Add(new Limitation(((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.LeftLowerLeg), new Vector3(-90f, 180f, 90f)));
-			list.Add(new Limitation(((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.RightLowerLeg), new Vector3(-90f, 0f, -90f)));
-			list.Add(new Limitation(((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.LeftFoot), new Vector3(-90f, 0f, -90f)));
-			list.Add(new Limitation(((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.RightFoot), new Vector3(-90f, 0f, -90f)));
+			list.Add(new Limitation(base.FilteredActor.Actor.Bone(HumanBodyBones.LeftLowerLeg), new Vector3(-90f, 180f, 90f)));
+			list.Add(new Limitation(base.FilteredActor.Actor.Bone(HumanBodyBones.RightLowerLeg), new Vector3(-90f, 0f, -90f)));
+			list.Add(new Limitation(base.FilteredActor.Actor.Bone(HumanBodyBones.LeftFoot), new Vector3(-90f, 0f, -90f)));
+			list.Add(new Limitation(base.FilteredActor.Actor.Bone(HumanBodyBones.RightFoot), new Vector3(-90f, 0f, -90f)));
 			limits = list.ToArray();
 		}
 

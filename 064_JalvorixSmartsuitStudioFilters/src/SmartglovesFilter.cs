@@ -30,7 +30,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		private void UpdateHands()
 		{
-			IHierarchyElement hierarchyElement = ((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.HierarchyElement;
+			IHierarchyElement hierarchyElement = base.FilteredActor.Actor.HierarchyElement;
 			if (hierarchyElement == null || hierarchyElement.Parent == null)
 			{
 				return;
@@ -48,7 +48,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 					{
 						smartGloves.PoseHandSkeleton();
 					}
-					Transform val = (smartGloves.Left ? ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.LeftHand) : ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.RightHand));
+					Transform val = (smartGloves.Left ? base.FilteredActor.Actor.Bone(HumanBodyBones.LeftHand) : base.FilteredActor.Actor.Bone(HumanBodyBones.RightHand));
 					SmartgloveHelper.ApplyGloveToSkeleton(smartGloves, val, null);
 					SmartgloveHelper.DoCollisions(smartGloves, val);
 					Vector3 val2 = Quaternion.Inverse(smartGloves.BoneBase.children[0].Rotation) * Vector3.down;

@@ -84,7 +84,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			bool flag = currentFrame >= 0 && currentFrame < hipCache.Length;
 			if (!hips)
 			{
-				hips = ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.Hips);
+				hips = base.FilteredActor.Actor.Bone(HumanBodyBones.Hips);
 			}
 			if (base.Preprocessing)
 			{

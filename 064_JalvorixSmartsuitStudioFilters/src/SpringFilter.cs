@@ -54,11 +54,11 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			float num = NormalizedTime * base.Duration;
 			if (!hips)
 			{
-				hips = ((SmartsuitActor)((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor).Bone(HumanBodyBones.Hips);
+				hips = base.FilteredActor.Actor.Bone(HumanBodyBones.Hips);
 			}
 			CheckSpring();
 			Vector3 position = hips.position;
-			((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.CenterOfGravity();
+			base.FilteredActor.Actor.CenterOfGravity();
 			float num2 = base.Weight(NormalizedTime, 0);
 			Vector3 vector = position;
 			if (normalizedTime == 0f)

@@ -69,7 +69,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void AfterFrame(float time, int currentFrame, Jalvorix.Smartsuit.Frame frame)
 		{
-			if (!((SmartsuitStudioLinked<SmartsuitStudioActor>)base.FilteredActor).Actor.isLive)
+			if (!base.FilteredActor.Actor.isLive)
 			{
 				if (localProcessing)
 				{
