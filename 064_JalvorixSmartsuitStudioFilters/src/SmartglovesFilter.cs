@@ -39,7 +39,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				if ((object)child == hierarchyElement)
 				{
-					Debug.Log((object)"hello");
+					Debug.Log("hello");
 					continue;
 				}
 				if (child.Element is SmartGloves smartGloves)

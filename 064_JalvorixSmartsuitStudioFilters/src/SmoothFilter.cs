@@ -28,7 +28,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		protected override void Start()
 		{
 			base.Start();
-			Debug.Log((object)"Smooth start");
+			Debug.Log("Smooth start");
 			processed = false;
 			prepcache();
 			base.Dirty = true;
@@ -46,14 +46,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		{
 			base.StartPreprocessing();
 			prepcache();
-			Debug.Log((object)"Smooth start process");
+			Debug.Log("Smooth start process");
 		}
 
 		public override void EndProprocessing()
 		{
 			base.EndProprocessing();
 			processed = true;
-			Debug.Log((object)("Length: " + hipCache.Length));
+			Debug.Log("Length: " + hipCache.Length);
 		}
 
 		protected override void BeforeFrame(float normalizedTime, int currentFrame)
@@ -89,7 +89,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			if (base.Preprocessing)
 			{
 				hipCache[currentFrame] = hips.transform.position;
-				Debug.Log((object)(currentFrame + hipCache[currentFrame].ToString()));
+				Debug.Log(currentFrame + hipCache[currentFrame].ToString());
 			}
 			else if (processed)
 			{
@@ -103,7 +103,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			if (!flag)
 			{
-				Debug.LogWarning((object)("Frame " + currentFrame + " is out of range"));
+				Debug.LogWarning("Frame " + currentFrame + " is out of range");
 			}
 		}
 	}

@@ -37,7 +37,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			else if (float.IsNaN(spring.getPosition().x))
 			{
 				spring = new SmoothingSpring();
-				Debug.LogWarning((object)"SpringFiler was Reset");
+				Debug.LogWarning("SpringFiler was Reset");
 			}
 			spring.bGravity = 0f;
 			spring.bDamping = _damping;
@@ -71,7 +71,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				if (num < previousTime)
 				{
-					Debug.LogError((object)"backframe");
+					Debug.LogError("backframe");
 				}
 				else
 				{
