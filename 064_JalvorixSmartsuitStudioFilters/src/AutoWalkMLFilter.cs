@@ -558,21 +558,21 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 				msg = "";
 				fade = 1;
 				dotToMotion = Vector3.Dot(Change, motion.sharpVelocity);
-				string dederonko = name;
+				string log = name;
 				if (direction_cooldown > 0) direction_cooldown--;
 
 				float dot = Vector3.Dot(Vector3.down, Change.normalized);
 				// if the foot is actually taking off, always unlock
 				if (Change.y<-0.001f && motion.velocity.y > 0.01f) {
 					TrySetLock(false);
-					dederonko += " :: Upmotion ";
+					log += " :: Upmotion ";
 				}  else {
 					bool changedDirection = false;
 					if (direction_cooldown == 0) {
 						float dotNoPhysics = Vector3.Dot(Change.normalized, softVelocity.normalized);
 						// If the momentum does not support the current features
 						if (dotNoPhysics < 0.2f && Mathf.Abs(dot)<0.7f) {
-							dederonko += " :: Change of direction ";
+							log += " :: Change of direction ";
 							direction_cooldown = 12;
 							TrySetLock(false);
 							changedDirection = true;
@@ -581,23 +581,23 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 
 					if (!changedDirection) {
 						if (Vector3.Dot(Change, acceleration) < 0  && sharpVelocity.magnitude > 0.015f && sharpVelocity.y > 0 && acceleration.y < -0.001f) {
-							dederonko += " :: JumpPeak ";
+							log += " :: JumpPeak ";
 							TrySetLock(false);
 						} else if (Mathf.Abs(dot) < 0.7f && sharpVelocity.magnitude > 0.01f && acceleration.magnitude > 0.005f) {
-							dederonko +=" :: SpeedPeak ";
+							log +=" :: SpeedPeak ";
 							TrySetLock(false);
 						}else if (dot > 0.55f && acceleration.magnitude > 0.001f  && sharpVelocity.y>0) {
 							TrySetLock(false);
-							dederonko +=" :: downmotion ";
+							log +=" :: downmotion ";
 						}
 					}
 				}
 
-				if (dederonko != name) {
-					dederonko += " :: on frame " + frame;
+				if (log != name) {
+					log += " :: on frame " + frame;
 					if (verbose)
-						Debug.Log(dederonko);
-					msg = dederonko+"\n"+Change.ToString("0.000")+"\n";
+						Debug.Log(log);
+					msg = log+"\n"+Change.ToString("0.000")+"\n";
 				}
 			}
 
