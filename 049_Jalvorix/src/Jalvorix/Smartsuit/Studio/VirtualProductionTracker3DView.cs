@@ -96,8 +96,8 @@ namespace Jalvorix.Smartsuit.Studio
 					? SteamVR.instance.GetFloatProperty(Valve.VR.ETrackedDeviceProperty.Prop_FieldOfViewLeftDegrees_Float, (uint)Value.id) * 2
 					: 90;
 
-				var cpjm = fov.GetComponentPerformance<VirtualCameraProjectionOutLine>();
-				if (cpjm) cpjm.WideAngle = angle;
+				var projectionOutline = fov.GetComponentPerformance<VirtualCameraProjectionOutLine>();
+				if (projectionOutline) projectionOutline.WideAngle = angle;
 				fov.gameObject.SetActive(true);
 			}
 		}
