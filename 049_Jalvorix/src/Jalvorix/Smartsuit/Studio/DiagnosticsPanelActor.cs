@@ -511,12 +511,12 @@ namespace Jalvorix.Smartsuit.Studio
         /// </summary>
         void TestBodyModelSensors()
         {
-            var msbd = 160;
+            var firstSensorAddress = 160;
 
             if (lastFrame.sensors.Length > 0)
-                msbd = lastFrame.sensors[0].addr;
+                firstSensorAddress = lastFrame.sensors[0].addr;
 
-            var shouldActivate = msbd >= 160;
+            var shouldActivate = firstSensorAddress >= 160;
             if (bodymodelmode != shouldActivate)
             {
                 bodymodelmode = shouldActivate;
