@@ -139,29 +139,29 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		private void postprocessdrift()
 		{
 			driftactionmap = new DriftFilter.driftfloat[hipCache.Length];
-			float single = 0f;
+			float travel = 0f;
 			for (int i = 0; i < hipCache.Length - 1; i++)
 			{
 				// Step length is scaled by the frame weight, so frames with zero weight add no
 				// correction progress.
-				Vector3 vector31 = (Vector3)(hipCache[i + 1] - hipCache[i]) * hipCache[i].w;
-				single = single + (float)Mathf.Pow(vector31.magnitude, 1f);
-				driftactionmap[i].value = single;
+				Vector3 step = (Vector3)(hipCache[i + 1] - hipCache[i]) * hipCache[i].w;
+				travel = travel + (float)Mathf.Pow(step.magnitude, 1f);
+				driftactionmap[i].value = travel;
 			}
-			float single1 = single;
+			float total = travel;
 			// A path with no weighted motion would divide by zero; 1 keeps every value at 0 except
 			// the last.
-			if (single1 <= 0f)
+			if (total <= 0f)
 			{
-				single1 = 1f;
+				total = 1f;
 			}
 			// Last slot is never written by the loop, so it is set to the total and normalizes to
 			// exactly 1.
-			driftactionmap[driftactionmap.Length - 1].value = single1;
+			driftactionmap[driftactionmap.Length - 1].value = total;
 			for (int j = 0; j < driftactionmap.Length; j++)
 			{
 				DriftFilter.driftfloat driftfloat = driftactionmap[j];
-				driftfloat.value = driftfloat.value / single1;
+				driftfloat.value = driftfloat.value / total;
 				driftactionmap[j] = driftfloat;
 			}
 		}
@@ -172,26 +172,26 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		/// </summary>
 		private float sample(int index, int feather)
 		{
-			float single = 0f;
+			float sum = 0f;
 			for (int i = 0; i < feather * 2; i++)
 			{
-				single = single + driftactionmap[Mathf.Clamp(index - feather + i, 0, driftactionmap.Length - 1)].value;
+				sum = sum + driftactionmap[Mathf.Clamp(index - feather + i, 0, driftactionmap.Length - 1)].value;
 			}
-			return single / (float)feather / 2f;
+			return sum / (float)feather / 2f;
 		}
 
 		private Vector3 hipPosition(int frame)
 		{
 			// Offset applied at the first frame: how far the user moved the start point.
-			Vector3 vector3 = userStartPosition - startPosition;
+			Vector3 startOffset = userStartPosition - startPosition;
 			// Offset at the last frame, so raw end plus this offset lands on userEndPosition; both
 			// offsets stay horizontal.
-			Vector3 vector31 = (vector3 + (startPosition - endPosition)) - (userStartPosition - userEndPosition);
-			vector3.y = 0f;
-			vector31.y = 0f;
+			Vector3 endOffset = (startOffset + (startPosition - endPosition)) - (userStartPosition - userEndPosition);
+			startOffset.y = 0f;
+			endOffset.y = 0f;
 			frame = Mathf.Clamp(frame, 0, hipCache.Length - 1);
-			float single = this.sample(frame, 10);
-			return (Vector3)hipCache[frame] + Vector3.Lerp(vector3, vector31, single);
+			float blend = this.sample(frame, 10);
+			return (Vector3)hipCache[frame] + Vector3.Lerp(startOffset, endOffset, blend);
 		}
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
@@ -205,9 +205,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			if (Preprocessing)
 			{
-				Vector3 vector3 = hips.transform.position;
-				float single = base.Weight(NormalizedTime, 0);
-				hipCache[currentFrame] = new Vector4(vector3.x, vector3.y, vector3.z, single);
+				Vector3 position = hips.transform.position;
+				float weight = base.Weight(NormalizedTime, 0);
+				hipCache[currentFrame] = new Vector4(position.x, position.y, position.z, weight);
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void Update()
 		{
-			float single = 0.02f;
+			float gizmoHeight = 0.02f;
 			if (!ShowGizmo)
 			{
 				return;
@@ -234,24 +234,24 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				// Samples 100 evenly spaced frames of the corrected path and draws them just above
 				// the ground at y 0.02.
-				Vector3[] vector3Array = new Vector3[100];
-				for (int i = 0; i < vector3Array.Length; i++)
+				Vector3[] points = new Vector3[100];
+				for (int i = 0; i < points.Length; i++)
 				{
-					float single1 = (float)i / (float)vector3Array.Length;
-					int num = Mathf.FloorToInt((float)hipCache.Length * single1);
-					Vector3 vector3 = this.hipPosition(num);
-					vector3.y = single;
-					vector3Array[i] = vector3;
+					float fraction = (float)i / (float)points.Length;
+					int frame = Mathf.FloorToInt((float)hipCache.Length * fraction);
+					Vector3 point = this.hipPosition(frame);
+					point.y = gizmoHeight;
+					points[i] = point;
 				}
-				LineDrawer.DrawLine(vector3Array, Color.white, LineDrawer.LineType.Dash);
+				LineDrawer.DrawLine(points, Color.white, LineDrawer.LineType.Dash);
 				return;
 			}
 			// Before processing, only the straight line between the user points is shown.
 			if (!Preprocessing)
 			{
-				Vector3 vector31 = new Vector3(userStartPosition.x, single, userStartPosition.z);
-				Vector3 vector32 = new Vector3(userEndPosition.x, single, userEndPosition.z);
-				LineDrawer.DrawLine(new Vector3[] { vector31, vector32 }, Color.white, LineDrawer.LineType.Dash);
+				Vector3 start = new Vector3(userStartPosition.x, gizmoHeight, userStartPosition.z);
+				Vector3 end = new Vector3(userEndPosition.x, gizmoHeight, userEndPosition.z);
+				LineDrawer.DrawLine(new Vector3[] { start, end }, Color.white, LineDrawer.LineType.Dash);
 			}
 		}
 	}
