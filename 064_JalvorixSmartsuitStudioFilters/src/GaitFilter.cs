@@ -65,9 +65,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				// Foot sensors are read at the slots set in Init: 3 for left and 8 for right.
 				MCU item = (frame.sensors)[this.foottrack[i].index];
-				Vector3 vector3 = item.acceleration;
-				Vector3 vector31 = item.gyro;
-				Phase phase = this.foottrack[i].gait.DetectGaitPhaseWalking(vector3, vector31);
+				Vector3 acceleration = item.acceleration;
+				Vector3 gyro = item.gyro;
+				Phase phase = this.foottrack[i].gait.DetectGaitPhaseWalking(acceleration, gyro);
 				if (FilteredActor.Actor.isPlayback && base.Preprocessing)
 				{
 					// History is written only during playback preprocessing; live mode reads the
@@ -89,16 +89,16 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				Phase phase = Phase.Stance;
 				for (int j = 0; j < base.TotalFrames; j++)
 				{
-					Phase num = (Phase)this.foottrack[i].history[j];
-					if (num != phase)
+					Phase framePhase = (Phase)this.foottrack[i].history[j];
+					if (framePhase != phase)
 					{
-						float single = (num == Phase.Swing ? 0f : 1f);
+						float value = (framePhase == Phase.Swing ? 0f : 1f);
 						// Key time is the frame normalized to the recording length, so frame 50 of
 						// 200 is at 0.25.
-						float single1 = 1f / (float)base.TotalFrames * (float)j;
-						filterOfType.curves[i].Add(new Keyframe(single1, single));
+						float time = 1f / (float)base.TotalFrames * (float)j;
+						filterOfType.curves[i].Add(new Keyframe(time, value));
 					}
-					phase = num;
+					phase = framePhase;
 				}
 			}
 			filterOfType.CleanKeys();
@@ -149,17 +149,17 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		public float FootLocked(int frame, int footIndex)
 		{
-			int num;
+			int phaseValue;
 			if (FilteredActor.Actor.isPlayback)
 			{
-				num = this.foottrack[footIndex].history[frame];
+				phaseValue = this.foottrack[footIndex].history[frame];
 			}
 			else
 			{
-				num = (int)this.foottrack[footIndex].phase;
+				phaseValue = (int)this.foottrack[footIndex].phase;
 			}
 			// Every phase except swing counts as locked.
-			if ((Phase)num != Phase.Swing)
+			if ((Phase)phaseValue != Phase.Swing)
 			{
 				return 1f;
 			}
@@ -178,15 +178,15 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		public override float GetColumnHeight(uint index, float relativeColumn)
 		{
-			int num = base.GetFrameByRelativeTime(relativeColumn);
-			Phase phase = (Phase)this.foottrack[index].history[num];
+			int frame = base.GetFrameByRelativeTime(relativeColumn);
+			Phase phase = (Phase)this.foottrack[index].history[frame];
 			return 1f - this.phaseSize(phase);
 		}
 
 		public override Color32 GetColumnColor(uint index, float relativeColumn)
 		{
-			int num = base.GetFrameByRelativeTime(relativeColumn);
-			return this.StateColor((Phase)this.foottrack[index].history[num], index);
+			int frame = base.GetFrameByRelativeTime(relativeColumn);
+			return this.StateColor((Phase)this.foottrack[index].history[frame], index);
 		}
 
 		public override Color GetCurveColor(int i)
@@ -258,12 +258,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			for (int i = 0; i < this.foottrack.Length; i++)
 			{
-				Vector3 vector3 = Physics.CenterOfCollider(this.foottrack[i].footbone.GetComponentPerformance<Collider>());
-				vector3.y = 0f;
+				Vector3 center = Physics.CenterOfCollider(this.foottrack[i].footbone.GetComponentPerformance<Collider>());
+				center.y = 0f;
 				// Playback shows the stored phase at the current frame; live shows the detector's
 				// current phase.
 				Phase phase = (FilteredActor.Actor.isPlayback ? (Phase)this.foottrack[i].history[base.CurrentFrame] : this.foottrack[i].phase);
-				Draw.Circle(vector3, Vector3.up, (1f - this.phaseSize(phase)) * 0.12f, this.StateColor(phase, (uint)i), 24);
+				Draw.Circle(center, Vector3.up, (1f - this.phaseSize(phase)) * 0.12f, this.StateColor(phase, (uint)i), 24);
 			}
 		}
 
