@@ -71,17 +71,17 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				return hipCache[Mathf.Clamp(index, 0, hipCache.Length - 1)];
 			}
-			Vector3 zero = Vector3.zero;
+			Vector3 sum = Vector3.zero;
 			for (int i = 0; i < feather * 2; i++)
 			{
-				zero += hipCache[Mathf.Clamp(index - feather + i, 0, hipCache.Length - 1)];
+				sum += hipCache[Mathf.Clamp(index - feather + i, 0, hipCache.Length - 1)];
 			}
-			return zero / (float)feather / 2f;
+			return sum / (float)feather / 2f;
 		}
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Jalvorix.Smartsuit.Frame frame)
 		{
-			bool flag = currentFrame >= 0 && currentFrame < hipCache.Length;
+			bool inRange = currentFrame >= 0 && currentFrame < hipCache.Length;
 			if (!hips)
 			{
 				hips = base.FilteredActor.Actor.Bone(HumanBodyBones.Hips);
@@ -93,15 +93,15 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			else if (processed)
 			{
-				float num = base.Weight(NormalizedTime, 0);
-				Vector3 vector = sample(currentFrame, (int)((float)smoothFrames * num));
+				float weight = base.Weight(NormalizedTime, 0);
+				Vector3 smoothed = sample(currentFrame, (int)((float)smoothFrames * weight));
 				Debug.DrawLine(prevhip, hips.transform.position, Color.blue, 3f);
-				Debug.DrawLine(prevsmooth, vector, Color.cyan, 3f);
+				Debug.DrawLine(prevsmooth, smoothed, Color.cyan, 3f);
 				prevhip = hips.transform.position;
-				prevsmooth = vector;
-				hips.transform.position = vector;
+				prevsmooth = smoothed;
+				hips.transform.position = smoothed;
 			}
-			if (!flag)
+			if (!inRange)
 			{
 				Debug.LogWarning("Frame " + currentFrame + " is out of range");
 			}
