@@ -51,7 +51,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Jalvorix.Smartsuit.Frame frame)
 		{
-			float num = NormalizedTime * base.Duration;
+			float playTime = NormalizedTime * base.Duration;
 			if (!hips)
 			{
 				hips = base.FilteredActor.Actor.Bone(HumanBodyBones.Hips);
@@ -59,28 +59,28 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			CheckSpring();
 			Vector3 position = hips.position;
 			base.FilteredActor.Actor.CenterOfGravity();
-			float num2 = base.Weight(NormalizedTime, 0);
-			Vector3 vector = position;
+			float weight = base.Weight(NormalizedTime, 0);
+			Vector3 target = position;
 			if (normalizedTime == 0f)
 			{
-				spring.Teleport(vector);
+				spring.Teleport(target);
 				previousTime = 0f;
 				deltaTime = 0.01f;
 			}
 			else
 			{
-				if (num < previousTime)
+				if (playTime < previousTime)
 				{
 					Debug.LogError("backframe");
 				}
 				else
 				{
-					deltaTime = num - previousTime;
+					deltaTime = playTime - previousTime;
 				}
-				previousTime = num;
+				previousTime = playTime;
 			}
-			Vector3 vector2 = spring.MoveTowards(deltaTime, vector);
-			hips.transform.position = Vector3.Lerp(vector, vector2, num2);
+			Vector3 sprung = spring.MoveTowards(deltaTime, target);
+			hips.transform.position = Vector3.Lerp(target, sprung, weight);
 			Debug.DrawLine(previouship, position, Color.blue, 4f);
 			Debug.DrawLine(previousspring, spring.getPosition(), Color.cyan, 4f);
 			previouship = position;
