@@ -92,21 +92,21 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			base.Update();
 			if (base.ShowGizmo)
 			{
-				Color val = Color.Lerp(Color.red, Jalvorix.Colors.Filter.Walk_LeftFootTrack, IKTools.BendAngle(base.FilteredActor.Kinematic.LeftLeg));
-				Color val2 = Color.Lerp(Color.red, Jalvorix.Colors.Filter.Walk_RightFootTrack, IKTools.BendAngle(base.FilteredActor.Kinematic.RightLeg));
-				Debug.DrawLine(base.FilteredActor.Kinematic.LeftLeg.upper.position, base.FilteredActor.Kinematic.LeftLeg.lower.position, val);
-				Debug.DrawLine(base.FilteredActor.Kinematic.LeftLeg.lower.position, base.FilteredActor.Kinematic.LeftLeg.end.position, val);
-				Debug.DrawLine(base.FilteredActor.Kinematic.RightLeg.upper.position, base.FilteredActor.Kinematic.RightLeg.lower.position, val2);
-				Debug.DrawLine(base.FilteredActor.Kinematic.RightLeg.lower.position, base.FilteredActor.Kinematic.RightLeg.end.position, val2);
+				Color leftColor = Color.Lerp(Color.red, Jalvorix.Colors.Filter.Walk_LeftFootTrack, IKTools.BendAngle(base.FilteredActor.Kinematic.LeftLeg));
+				Color rightColor = Color.Lerp(Color.red, Jalvorix.Colors.Filter.Walk_RightFootTrack, IKTools.BendAngle(base.FilteredActor.Kinematic.RightLeg));
+				Debug.DrawLine(base.FilteredActor.Kinematic.LeftLeg.upper.position, base.FilteredActor.Kinematic.LeftLeg.lower.position, leftColor);
+				Debug.DrawLine(base.FilteredActor.Kinematic.LeftLeg.lower.position, base.FilteredActor.Kinematic.LeftLeg.end.position, leftColor);
+				Debug.DrawLine(base.FilteredActor.Kinematic.RightLeg.upper.position, base.FilteredActor.Kinematic.RightLeg.lower.position, rightColor);
+				Debug.DrawLine(base.FilteredActor.Kinematic.RightLeg.lower.position, base.FilteredActor.Kinematic.RightLeg.end.position, rightColor);
 				Vector3 position = base.FilteredActor.Kinematic.LeftLeg.end.position;
 				position.y = 0f;
 				Debug.DrawRay(position, Vector3.up * base.Weight(base.NormalizedTime, 0), Jalvorix.Colors.Filter.Walk_LeftFootTrack);
-				float num = IKTools.TwistAngle(base.FilteredActor.Kinematic.LeftLeg);
-				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.LeftLeg), base.FilteredActor.Kinematic.LeftLeg.Axis() * -0.2f, val);
-				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.LeftLeg), IKTools.TwistTarget(base.FilteredActor.Kinematic.LeftLeg, num), val);
-				float num2 = IKTools.TwistAngle(base.FilteredActor.Kinematic.RightLeg);
-				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.RightLeg), base.FilteredActor.Kinematic.RightLeg.Axis() * 0.2f, val2);
-				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.RightLeg), IKTools.TwistTarget(base.FilteredActor.Kinematic.RightLeg, num2), val2);
+				float leftTwist = IKTools.TwistAngle(base.FilteredActor.Kinematic.LeftLeg);
+				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.LeftLeg), base.FilteredActor.Kinematic.LeftLeg.Axis() * -0.2f, leftColor);
+				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.LeftLeg), IKTools.TwistTarget(base.FilteredActor.Kinematic.LeftLeg, leftTwist), leftColor);
+				float rightTwist = IKTools.TwistAngle(base.FilteredActor.Kinematic.RightLeg);
+				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.RightLeg), base.FilteredActor.Kinematic.RightLeg.Axis() * 0.2f, rightColor);
+				Debug.DrawRay(IKTools.MiddlePoint(base.FilteredActor.Kinematic.RightLeg), IKTools.TwistTarget(base.FilteredActor.Kinematic.RightLeg, rightTwist), rightColor);
 			}
 		}
 
