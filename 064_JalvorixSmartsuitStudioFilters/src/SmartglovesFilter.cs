@@ -48,12 +48,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 					{
 						smartGloves.PoseHandSkeleton();
 					}
-					Transform val = (smartGloves.Left ? base.FilteredActor.Actor.Bone(HumanBodyBones.LeftHand) : base.FilteredActor.Actor.Bone(HumanBodyBones.RightHand));
-					SmartgloveHelper.ApplyGloveToSkeleton(smartGloves, val, null);
-					SmartgloveHelper.DoCollisions(smartGloves, val);
-					Vector3 val2 = Quaternion.Inverse(smartGloves.BoneBase.children[0].Rotation) * Vector3.down;
-					Quaternion val3 = Quaternion.FromToRotation(val.rotation * val2, Vector3.down);
-					val.rotation = val3 * val.rotation;
+					Transform hand = (smartGloves.Left ? base.FilteredActor.Actor.Bone(HumanBodyBones.LeftHand) : base.FilteredActor.Actor.Bone(HumanBodyBones.RightHand));
+					SmartgloveHelper.ApplyGloveToSkeleton(smartGloves, hand, null);
+					SmartgloveHelper.DoCollisions(smartGloves, hand);
+					Vector3 localDown = Quaternion.Inverse(smartGloves.BoneBase.children[0].Rotation) * Vector3.down;
+					Quaternion correction = Quaternion.FromToRotation(hand.rotation * localDown, Vector3.down);
+					hand.rotation = correction * hand.rotation;
 				}
 			}
 		}
