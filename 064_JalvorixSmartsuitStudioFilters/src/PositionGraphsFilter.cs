@@ -51,8 +51,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			for (int i = 0; i < positions.GetLength(1); i++)
 			{
 				HumanBodyBones humanBone = (HumanBodyBones)i;
-				Transform val = base.FilteredActor.Actor.Bone(humanBone);
-				positions[currentFrame, i] = val.position;
+				Transform bone = base.FilteredActor.Actor.Bone(humanBone);
+				positions[currentFrame, i] = bone.position;
 			}
 		}
 	}
