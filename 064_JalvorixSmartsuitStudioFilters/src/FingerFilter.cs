@@ -95,12 +95,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				{
 					// Digit 0 is the thumb; it gets a wider side swing and turret roll, while
 					// fingers get a deep bend range with saddle roll.
-					bool flag = j == 0;
-					this.hands[i].Digits[j].thumb = flag;
-					if (!flag)
+					bool isThumb = j == 0;
+					this.hands[i].Digits[j].thumb = isThumb;
+					if (!isThumb)
 					{
-						FingerFilter.IMUDigit minXSwing = this.hands[i].Digits[j];
-						minXSwing.constrain = new ConstrainRotation(false)
+						FingerFilter.IMUDigit digit = this.hands[i].Digits[j];
+						digit.constrain = new ConstrainRotation(false)
 						{
 							minXSwing = -165f,
 							maxXSwing = 15f,
@@ -110,12 +110,12 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 						};
 						// IMUDigit is a struct, so the modified copy must be written back into the
 						// array.
-						this.hands[i].Digits[j] = minXSwing;
+						this.hands[i].Digits[j] = digit;
 					}
 					else
 					{
-						FingerFilter.IMUDigit minXSwing1 = this.hands[i].Digits[j];
-						minXSwing1.constrain = new ConstrainRotation(false)
+						FingerFilter.IMUDigit digit = this.hands[i].Digits[j];
+						digit.constrain = new ConstrainRotation(false)
 						{
 							minXSwing = -60f,
 							maxXSwing = 30f,
@@ -123,7 +123,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 							minYSwing = -30f,
 							rollBehaviour = ConstrainRotation.RollBehaviour.Turret
 						};
-						this.hands[i].Digits[j] = minXSwing1;
+						this.hands[i].Digits[j] = digit;
 					}
 					this.hands[i].Digits[j].phalanx = new Transform[3];
 					this.hands[i].Digits[j].rotationAxis = Vector3.left;
@@ -148,10 +148,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		/// </summary>
 		private static Quaternion NoRollRotationFrom(Quaternion quat, Quaternion reference, Vector3 axis)
 		{
-			Vector3 vector3 = reference * axis;
-			Vector3 vector31 = quat * axis;
-			Vector3 vector32 = Vector3.Cross(vector3, vector31);
-			return Quaternion.AngleAxis(Vector3.Angle(vector3, vector31), vector32) * reference;
+			Vector3 referenceAxis = reference * axis;
+			Vector3 targetAxis = quat * axis;
+			Vector3 turnAxis = Vector3.Cross(referenceAxis, targetAxis);
+			return Quaternion.AngleAxis(Vector3.Angle(referenceAxis, targetAxis), turnAxis) * reference;
 		}
 
 		private static void ResetDigit(ref FingerFilter.IMUDigit digit)
@@ -173,37 +173,37 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				normalized = hand.rotation * digit.localRotationInit * new Vector3(0f, -1f, 0f);
 			}
-			Vector3 vector3 = hand.rotation * digit.localUp;
-			Vector3 vector31 = Vector3.Cross(normalized, vector3);
+			Vector3 up = hand.rotation * digit.localUp;
+			Vector3 vector31 = Vector3.Cross(normalized, up);
 			Vector3 vector32 = Vector3.ProjectOnPlane(quat * new Vector3(0f, -1f, 0f), vector31);
-			Vector3 vector33 = digit.rotationAxis;
-			float single = 0f;
+			Vector3 bendAxis = digit.rotationAxis;
+			float bend = 0f;
 			if (digit.thumb)
 			{
 				// Thumb bend is measured from the base direction, signed by which side of the up
 				// vector the finger points.
-				single = Vector3.Angle(normalized, vector32);
-				if (Vector3.Dot(vector3, vector32) > 0f)
+				bend = Vector3.Angle(normalized, vector32);
+				if (Vector3.Dot(up, vector32) > 0f)
 				{
-					single = -single;
+					bend = -bend;
 				}
 			}
 			else
 			{
 				// Finger bend is mapped from the angle to the up vector so that pointing straight
 				// along the base reads 0.
-				single = Vector3.Angle(vector3, vector32);
+				bend = Vector3.Angle(up, vector32);
 				if (Vector3.Dot(normalized, vector32) >= 0f)
 				{
-					single = single - 90f;
+					bend = bend - 90f;
 				}
 				else
 				{
-					single = 270f - single;
+					bend = 270f - bend;
 				}
 			}
-			Quaternion quaternion2 = Quaternion.LookRotation(normalized, vector3) * FingerFilter.IMU2Unity;
-			Quaternion quaternion3 = quaternion2 * Quaternion.AngleAxis(single, vector33);
+			Quaternion quaternion2 = Quaternion.LookRotation(normalized, up) * FingerFilter.IMU2Unity;
+			Quaternion quaternion3 = quaternion2 * Quaternion.AngleAxis(bend, bendAxis);
 			Quaternion quaternion4 = quat * Quaternion.Inverse(quaternion3);
 			if (moveInfluence < 1f)
 			{
@@ -212,9 +212,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			quaternion2 = quaternion4 * quaternion2;
 			// The bend is split across the joints: fingers 0.5 at the base and 1.33 at the tip,
 			// thumbs 0.25 and 1.5.
-			float single1 = (digit.thumb ? 0.25f : 0.5f);
-			float single2 = (digit.thumb ? 1.5f : 1.33f);
-			digit.phalanx[0].rotation = quaternion2 * Quaternion.AngleAxis(single * single1, vector33);
+			float baseBendShare = (digit.thumb ? 0.25f : 0.5f);
+			float tipBendShare = (digit.thumb ? 1.5f : 1.33f);
+			digit.phalanx[0].rotation = quaternion2 * Quaternion.AngleAxis(bend * baseBendShare, bendAxis);
 			if (digit.thumb)
 			{
 				Quaternion quaternion5 = FingerFilter.NoRollRotationFrom(digit.phalanx[0].localRotation, digit.localRotationInit, Vector3.up);
@@ -222,10 +222,10 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				digit.phalanx[0].localRotation = Quaternion.RotateTowards(digit.localRotationInit, quaternion5, 45f);
 			}
 			digit.phalanx[1].rotation = quaternion4 * quaternion3;
-			digit.phalanx[2].rotation = quaternion2 * Quaternion.AngleAxis(single * single2, vector33);
+			digit.phalanx[2].rotation = quaternion2 * Quaternion.AngleAxis(bend * tipBendShare, bendAxis);
 			if (digit.thumb)
 			{
-				digit.phalanx[2].localRotation = Quaternion.AngleAxis(Mathf.Clamp(single * single2, -10f, 90f), vector33);
+				digit.phalanx[2].localRotation = Quaternion.AngleAxis(Mathf.Clamp(bend * tipBendShare, -10f, 90f), bendAxis);
 			}
 		}
 
@@ -233,42 +233,42 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		{
 			// Sensor address is branch*32 + position; finger sensors are the five addresses after
 			// the hand.
-			int num = branch * 32 + position;
-			int num1 = num + 6;
-			Quaternion identity = Quaternion.identity;
-			Quaternion[] quaternion = new Quaternion[5];
-			bool flag = false;
-			int num2 = 0;
-			Quaternion quaternion1 = Quaternion.Euler(FingerFilter.imuTurn);
+			int handAddress = branch * 32 + position;
+			int endAddress = handAddress + 6;
+			Quaternion handQuaternion = Quaternion.identity;
+			Quaternion[] fingerRotations = new Quaternion[5];
+			bool handFound = false;
+			int fingerCount = 0;
+			Quaternion fingerTurn = Quaternion.Euler(FingerFilter.imuTurn);
 			if (righthand == 0)
 			{
-				quaternion1 = quaternion1 * Quaternion.Euler(0f, 0f, 180f);
+				fingerTurn = fingerTurn * Quaternion.Euler(0f, 0f, 180f);
 			}
 			for (int i = 0; i < frame.sensors.Length; i++)
 			{
-				byte num3 = (frame.sensors)[i].addr;
-				if (num3 == num)
+				byte address = (frame.sensors)[i].addr;
+				if (address == handAddress)
 				{
-					identity = (frame.sensors)[i].UnityQuaternion * Quaternion.Euler(0f, 0f, FingerFilter.handRotation);
-					flag = true;
+					handQuaternion = (frame.sensors)[i].UnityQuaternion * Quaternion.Euler(0f, 0f, FingerFilter.handRotation);
+					handFound = true;
 				}
-				else if (num3 > num && num3 < num1)
+				else if (address > handAddress && address < endAddress)
 				{
 					// Maps a finger sensor to its digit slot, so position+1 gives slot 0, the
 					// thumb.
-					int num4 = num3 % 32 - position - 1;
-					if (num4 >= 0 && num4 < 5)
+					int digitIndex = address % 32 - position - 1;
+					if (digitIndex >= 0 && digitIndex < 5)
 					{
-						quaternion[num4] = (frame.sensors)[i].UnityQuaternion * quaternion1;
-						num2++;
+						fingerRotations[digitIndex] = (frame.sensors)[i].UnityQuaternion * fingerTurn;
+						fingerCount++;
 					}
 				}
 			}
 			// Needs the hand sensor and at least one finger sensor; missing fingers keep identity
 			// rotations.
-			if (flag && num2 > 0)
+			if (handFound && fingerCount > 0)
 			{
-				this.hands[righthand].Update(identity, quaternion, FingerFilter.imuInfluence);
+				this.hands[righthand].Update(handQuaternion, fingerRotations, FingerFilter.imuInfluence);
 			}
 		}
 
