@@ -90,30 +90,30 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			}
 			if (leftFootBaking)
 			{
-				Transform boneTransform = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.LeftFoot);
-				Transform boneTransform2 = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.RightFoot);
-				float num = ((!(boneTransform.position.y < boneTransform2.position.y)) ? 0f : 1f);
-				if (previousWeight != num)
+				Transform leftFoot = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.LeftFoot);
+				Transform rightFoot = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.RightFoot);
+				float weight = ((!(leftFoot.position.y < rightFoot.position.y)) ? 0f : 1f);
+				if (previousWeight != weight)
 				{
 					base.Weight(NormalizedTime - 0.01f, previousWeight, 0);
-					base.Weight(NormalizedTime, num, 0);
+					base.Weight(NormalizedTime, weight, 0);
 					base.NotifyChange();
 				}
-				previousWeight = num;
+				previousWeight = weight;
 				previousTime = normalizedTime;
 			}
 			else if (rightFootBaking)
 			{
-				Transform boneTransform3 = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.LeftFoot);
-				Transform boneTransform4 = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.RightFoot);
-				float num2 = ((!(boneTransform3.position.y > boneTransform4.position.y)) ? 0f : 1f);
-				if (previousWeight != num2)
+				Transform leftFoot = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.LeftFoot);
+				Transform rightFoot = base.FilteredActor.GetComponentPerformance<Animator>().GetBoneTransform(HumanBodyBones.RightFoot);
+				float weight = ((!(leftFoot.position.y > rightFoot.position.y)) ? 0f : 1f);
+				if (previousWeight != weight)
 				{
 					base.Weight(NormalizedTime - 0.01f, previousWeight, 0);
-					base.Weight(NormalizedTime, num2, 0);
+					base.Weight(NormalizedTime, weight, 0);
 					base.NotifyChange();
 				}
-				previousWeight = num2;
+				previousWeight = weight;
 				previousTime = normalizedTime;
 			}
 		}
