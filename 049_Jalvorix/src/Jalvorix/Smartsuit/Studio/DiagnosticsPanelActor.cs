@@ -119,8 +119,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             // This is a second instance, for the same reason. Its _Feather value is read once and
             // later used as the empty fill.
-            Material mragdoll = new Material(sensorAverage.material);
-            sensorAverage.material = mragdoll;
+            sensorAverage.material = new Material(sensorAverage.material);
             sensorAverage.material.SetColor("_Color", Colors.Green);
             sensorAverage.material.SetColor("_Color2", Colors.Red);
 
