@@ -48,8 +48,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 			public void ApplyLimit(Vector3 local)
 			{
-				Quaternion val = constrain.ApplyLimitRotation(bRotation, bone.parent.rotation * pRotation, 0.01f);
-				bone.rotation = val * offset;
+				Quaternion limited = constrain.ApplyLimitRotation(bRotation, bone.parent.rotation * pRotation, 0.01f);
+				bone.rotation = limited * offset;
 			}
 
 			public void DebugDraw()
