@@ -89,7 +89,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			for (int i = 0; i < 2; i++)
 			{
 				// HumanBodyBones 17 and 18 are the left and right hands.
-				this.hands[i].hand = this.animator.GetBoneTransform((HumanBodyBones)(17 + i));
+				this.hands[i].hand = this.animator.GetBoneTransform(HumanBodyBones.LeftHand + i);
 				this.hands[i].Digits = new FingerFilter.IMUDigit[5];
 				for (int j = 0; j < 5; j++)
 				{
@@ -131,7 +131,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 					{
 						// Finger bones are laid out 15 per hand and 3 per digit from left thumb
 						// proximal, so left index middle is 24+0+3+1 = 28.
-						HumanBodyBones humanBodyBone = (HumanBodyBones)(24 + i * 15 + j * 3 + k);
+						HumanBodyBones humanBodyBone = HumanBodyBones.LeftThumbProximal + i * 15 + j * 3 + k;
 						this.hands[i].Digits[j].phalanx[k] = this.animator.GetBoneTransform(humanBodyBone);
 					}
 					// Captured at start from the rest pose; later updates measure bends against
