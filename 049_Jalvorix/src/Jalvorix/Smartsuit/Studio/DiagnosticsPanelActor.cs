@@ -546,10 +546,10 @@ namespace Jalvorix.Smartsuit.Studio
 
                 foreach (var sensor in lastFrame.sensors)
                 {
-                    var so = GetSensorIcon(sensor.addr);
+                    var sensorIcon = GetSensorIcon(sensor.addr);
                     // Addresses with no icon in this panel's layout are skipped.
-                    if (so == null) continue;
-                    so.Tip.tip = "Sensor: " + sensor.HEX +
+                    if (sensorIcon == null) continue;
+                    sensorIcon.Tip.tip = "Sensor: " + sensor.HEX +
                         "\nSupports local settings:\t" + Actor.SuitIds.WiFiAPI.SupportsLocalSettings +
                         "\nTrust local settings:\t" + sensor.Local_settings_trust +
                         "\nHas iron:\t" + sensor.MagneticInterference;
@@ -560,26 +560,26 @@ namespace Jalvorix.Smartsuit.Studio
                     // as magnetic interference.
                     if (Actor.TTL < 0 && Actor.isLive)
                     {
-                        SetSensorState(so, DiagnosticsPanelObject.DiagnosticSensorState.Off);
+                        SetSensorState(sensorIcon, DiagnosticsPanelObject.DiagnosticSensorState.Off);
                     }
                     else if (Actor.SuitIds.WiFiAPI.SupportsLocalSettings && Actor.isLive && !DataSourceManager.I.IsGeoInfoSelected(Actor.geoInfo))
                     {
                         // switch red if local settings has not been loaded
-                        SetSensorState(so, DiagnosticsPanelObject.DiagnosticSensorState.NoTrust);
+                        SetSensorState(sensorIcon, DiagnosticsPanelObject.DiagnosticSensorState.NoTrust);
                     }
                     else if (!sensor.Local_settings_trust && Actor.SuitIds.WiFiAPI.SupportsLocalSettings)
                     {
-                        SetSensorState(so, DiagnosticsPanelObject.DiagnosticSensorState.Magnetic);
+                        SetSensorState(sensorIcon, DiagnosticsPanelObject.DiagnosticSensorState.Magnetic);
                     }
                     else if (sensor.MagneticInterference)
                     {
                         // check for magnetism
-                        SetSensorState(so, DiagnosticsPanelObject.DiagnosticSensorState.Magnetic);
+                        SetSensorState(sensorIcon, DiagnosticsPanelObject.DiagnosticSensorState.Magnetic);
 
                     }
                     else
                     {
-                        SetSensorState(so, DiagnosticsPanelObject.DiagnosticSensorState.Active);
+                        SetSensorState(sensorIcon, DiagnosticsPanelObject.DiagnosticSensorState.Active);
                     }
                 }
             }
