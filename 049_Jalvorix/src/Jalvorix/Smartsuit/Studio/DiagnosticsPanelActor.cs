@@ -394,8 +394,8 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void ToggleLockingBalls()
         {
-            var fli = Actor.GetComponentInChildrenPerformance<FootLockingShow>();
-            fli.enabled = !fli.enabled;
+            var footLockingShow = Actor.GetComponentInChildrenPerformance<FootLockingShow>();
+            footLockingShow.enabled = !footLockingShow.enabled;
         }
 
         public void ToggleBodyModelArrows()
