@@ -43,7 +43,7 @@ public class TakeScreenShot : MonoBehaviour {
 			string picName = "Jalvorix" + pictureNumber + ".png";
 			picName = "jalvorix" + pictureNumber+".JPG";
 			pictureNumber += 1;
-			image = new Texture2D ((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+			image = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
 			image.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
 			image.Apply ();
 			byte[] fileData = image.EncodeToJPG ();

@@ -152,26 +152,26 @@ public class UDPreceiverST2 : MonoBehaviour
 
     void parsePose(byte[] data)
     {
-        uint posX = (uint)BitConverter.ToUInt32(data, 1);
+        uint posX = BitConverter.ToUInt32(data, 1);
         // Positions come as fixed point with 100000 units per metre. Note that the wire order is
         // x, z, y.
         position.x = convert(posX) / 100000;
 
-        posX = (uint)BitConverter.ToUInt32(data, 5);
+        posX = BitConverter.ToUInt32(data, 5);
         position.z = convert(posX) / 100000;
 
-        posX = (uint)BitConverter.ToUInt32(data, 9);
+        posX = BitConverter.ToUInt32(data, 9);
         position.y = convert(posX) / 100000;
 
-        posX = (uint)BitConverter.ToUInt32(data, 13);
+        posX = BitConverter.ToUInt32(data, 13);
         // Angles are fixed point with about 2777.78 units per degree (1,000,000 per full turn). X
         // is negated, and the wire order is y, x, z.
         rotation.y = convert(posX) / 2777.7778f;
 
-        posX = (uint)BitConverter.ToUInt32(data, 17);
+        posX = BitConverter.ToUInt32(data, 17);
         rotation.x = -convert(posX) / 2777.7778f;
 
-        posX = (uint)BitConverter.ToUInt32(data, 21);
+        posX = BitConverter.ToUInt32(data, 21);
         rotation.z = convert(posX) / 2777.7778f;
     }
 

@@ -92,7 +92,7 @@ namespace Studio.Scripts.NorreNix.API
 
             for (int index = 0; index < magic1.Length; ++index)
             {
-                if ((int) magic1[index] != (int) magic2[index])
+                if (magic1[index] != magic2[index])
                 {
                     Debug.LogError("Failed at : " + index + " : " + magic1[index] + " == " + magic2[index]);
                     return false;
