@@ -105,8 +105,8 @@ public class StickSkeletonCharacter : MonoBehaviour
         for (int i = 0; i < parent.childCount; i++)
         {
             var child = parent.GetChild(i);
-            var enumParent = GetEnum(child);
-            var enumChild = GetEnum(parent);
+            var enumChild = GetEnum(child);
+            var enumParent = GetEnum(parent);
             if (shouldBeIgnored(child))
             {
                 continue;
