@@ -13,7 +13,7 @@ public class SyncBoolVariableWithEnableDisable:MonoBehaviour
         // drives the variable.
         if (Reverse)
         {
-            variable.OnChange.AddListener(rs);
+            variable.OnChange.AddListener(OnVariableChanged);
             // Applies the current value once, because the listener fires only on later changes.
             gameObject.SetActive(variable.Value);
         }
@@ -35,10 +35,10 @@ public class SyncBoolVariableWithEnableDisable:MonoBehaviour
 
     private void OnDestroy()
     {
-        variable.OnChange.RemoveListener(rs);
+        variable.OnChange.RemoveListener(OnVariableChanged);
     }
 
-    private void rs(bool val)
+    private void OnVariableChanged(bool val)
     {
         gameObject?.SetActive(val);
     }
