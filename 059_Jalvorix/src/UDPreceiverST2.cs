@@ -152,27 +152,27 @@ public class UDPreceiverST2 : MonoBehaviour
 
     void parsePose(byte[] data)
     {
-        uint posX = BitConverter.ToUInt32(data, 1);
+        uint rawValue = BitConverter.ToUInt32(data, 1);
         // Positions come as fixed point with 100000 units per metre. Note that the wire order is
         // x, z, y.
-        position.x = convert(posX) / 100000;
+        position.x = convert(rawValue) / 100000;
 
-        posX = BitConverter.ToUInt32(data, 5);
-        position.z = convert(posX) / 100000;
+        rawValue = BitConverter.ToUInt32(data, 5);
+        position.z = convert(rawValue) / 100000;
 
-        posX = BitConverter.ToUInt32(data, 9);
-        position.y = convert(posX) / 100000;
+        rawValue = BitConverter.ToUInt32(data, 9);
+        position.y = convert(rawValue) / 100000;
 
-        posX = BitConverter.ToUInt32(data, 13);
+        rawValue = BitConverter.ToUInt32(data, 13);
         // Angles are fixed point with about 2777.78 units per degree (1,000,000 per full turn). X
         // is negated, and the wire order is y, x, z.
-        rotation.y = convert(posX) / 2777.7778f;
+        rotation.y = convert(rawValue) / 2777.7778f;
 
-        posX = BitConverter.ToUInt32(data, 17);
-        rotation.x = -convert(posX) / 2777.7778f;
+        rawValue = BitConverter.ToUInt32(data, 17);
+        rotation.x = -convert(rawValue) / 2777.7778f;
 
-        posX = BitConverter.ToUInt32(data, 21);
-        rotation.z = convert(posX) / 2777.7778f;
+        rawValue = BitConverter.ToUInt32(data, 21);
+        rotation.z = convert(rawValue) / 2777.7778f;
     }
 
     void OnDisable()
