@@ -86,8 +86,6 @@ public class SmartSuitShortcuts : MonoBehaviour
 
 		// Mathf.Lerp(0,0,1) is 0, so resetRotation stays unchanged.
 		resetRotation = Quaternion.Lerp(resetRotation, Quaternion.identity, Mathf.Lerp(0, 0, 1));
-		var pos = resetPosition;
-		var rot = resetRotation;
-		actor.SetSmartsuitTransform(pos, rot);
+		actor.SetSmartsuitTransform(resetPosition, resetRotation);
 	}
 }

@@ -43,8 +43,7 @@ public class SoftBone : MonoBehaviour
         // frames.
         transform.localPosition = localPositionOrigin;
         // Position may trail the rest point by at most LimitTranslation.
-        var trans = translationSpring.MoveTowards(translateTarget, LimitTranslation);
-        transform.position = trans;
+        transform.position = translationSpring.MoveTowards(translateTarget, LimitTranslation);
 
         transform.localRotation = localRotationOrigin;
         //world space search axis

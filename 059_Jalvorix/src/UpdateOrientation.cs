@@ -11,7 +11,6 @@ public class UpdateOrientation : MonoBehaviour
     {
         // The base returns a default Quaternion with all components zero, which is not the
         // identity rotation.
-        var vic = new Quaternion();
-        return vic;
+        return new Quaternion();
     }
 }

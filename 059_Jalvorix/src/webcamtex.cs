@@ -137,8 +137,7 @@ public class webcamtex : MonoBehaviour {
 		for (int i = 0; i < planeVertices.Length; i++) {
 			Vector2 dv = BarrelDistort (new Vector2 (planeVertices[i].x / 5 * -w, planeVertices[i].z / 5 * -h), Distortion);
 
-			Vector3 tiltedz = new Vector3(dv.x,dv.y,z)* Scale;
-			vertices[i] = tiltedz;
+			vertices[i] = new Vector3(dv.x,dv.y,z)* Scale;
 		}
 		m.vertices = vertices;
 		m.RecalculateBounds();
