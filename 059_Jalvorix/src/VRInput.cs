@@ -494,7 +494,7 @@ public class VRInput : MonoBehaviour
 
                 // A head at index 0 with the null driver model is treated as absent, so it yields
                 // no pose.
-                if (index == 0 && (int) vrTracker.trackerType == 0 &&
+                if (index == 0 && vrTracker.trackerType == SSRInfo.VRTransform.VRTrackerType.HEAD &&
                     vrTracker.RenderModelName.Contains("Null Model Number"))
                 {
                     vrTracker.trackingResult = ETrackingResult.Uninitialized;
