@@ -26,7 +26,7 @@ public class lookAt : MonoBehaviour
     /// </summary>
     private static float angleof(float A, float B, float C)
     {
-        return 57.29578f * Mathf.Acos((B * B + C * C - A * A) / (2f * B * C));
+        return Mathf.Rad2Deg * Mathf.Acos((B * B + C * C - A * A) / (2f * B * C));
     }
 
     private void Update()
