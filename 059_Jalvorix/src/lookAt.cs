@@ -32,28 +32,28 @@ public class lookAt : MonoBehaviour
     private void Update()
     {
         var position = transform.position;
-        var position2 = target.position;
+        var targetPosition = target.position;
         var up = root.up;
-        var vector = position2 - position;
+        var vector = targetPosition - position;
         vector = Vector3.Cross(up, vector.normalized);
-        var vector2 = vector.normalized * offset;
-        Debug.DrawLine(position, position - vector2, Color.cyan);
-        Debug.DrawLine(position2, position - vector2, Color.yellow);
-        vector = position - position2;
+        var sideOffset = vector.normalized * offset;
+        Debug.DrawLine(position, position - sideOffset, Color.cyan);
+        Debug.DrawLine(targetPosition, position - sideOffset, Color.yellow);
+        vector = position - targetPosition;
         var magnitude = vector.magnitude;
-        var num = Mathf.Abs(offset);
+        var offsetLength = Mathf.Abs(offset);
         // Hypotenuse of the right triangle whose legs are the target distance and the offset. With
         // 3 and 4 this is 5.
-        var num2 = Mathf.Sqrt(magnitude * magnitude + num * num);
-        var num3 = angleof(magnitude, num, num2);
+        var hypotenuse = Mathf.Sqrt(magnitude * magnitude + offsetLength * offsetLength);
+        var angle = angleof(magnitude, offsetLength, hypotenuse);
         aa = magnitude;
-        bb = num;
-        cc = magnitude * num / 2f;
-        cc = num * Mathf.Sin(1.5707964f);
-        cc = num2;
-        output = num3;
-        var vector3 = position2 - position;
+        bb = offsetLength;
+        cc = magnitude * offsetLength / 2f;
+        cc = offsetLength * Mathf.Sin(1.5707964f);
+        cc = hypotenuse;
+        output = angle;
+        var toTarget = targetPosition - position;
         // Faces the target about root.up, then turns about local y by 90 minus the triangle angle.
-        transform.rotation = Quaternion.LookRotation(vector3, root.up) * Quaternion.Euler(0f, 90f - num3, 0f);
+        transform.rotation = Quaternion.LookRotation(toTarget, root.up) * Quaternion.Euler(0f, 90f - angle, 0f);
     }
 }
