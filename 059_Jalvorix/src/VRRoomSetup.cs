@@ -38,39 +38,39 @@ public class VRRoomSetup
         
         // Unity's right, up and forward axes turned by orientation. They fill the rows of the
         // standing pose.
-        var temp = orientation * new Vector3(1.0f, 0.0f, 0.0f);
-        var temp2 = orientation * new Vector3(0.0f, 1.0f, 0.0f);
-        var temp3 = orientation * new Vector3(0.0f, 0.0f, 1.0f);
+        var right = orientation * new Vector3(1.0f, 0.0f, 0.0f);
+        var up = orientation * new Vector3(0.0f, 1.0f, 0.0f);
+        var forward = orientation * new Vector3(0.0f, 0.0f, 1.0f);
         
         // The seated pose takes only the translation and ignores orientation.
-        HmdMatrix34_t t1;
+        HmdMatrix34_t seatedPose;
         
-        t1.m0 = 1.0f;
-        t1.m1 = 0.0f;
-        t1.m2 = 0.0f;
-        t1.m3 = pos.x;
+        seatedPose.m0 = 1.0f;
+        seatedPose.m1 = 0.0f;
+        seatedPose.m2 = 0.0f;
+        seatedPose.m3 = pos.x;
 
-        t1.m4 = 0.0f; 
-        t1.m5 = 1.0f;
-        t1.m6 = 0.0f;
-        t1.m7 = pos.y;
+        seatedPose.m4 = 0.0f; 
+        seatedPose.m5 = 1.0f;
+        seatedPose.m6 = 0.0f;
+        seatedPose.m7 = pos.y;
 
-        t1.m8 = 0.0f;
-        t1.m9 = 0.0f;
-        t1.m10 = 1.0f;
+        seatedPose.m8 = 0.0f;
+        seatedPose.m9 = 0.0f;
+        seatedPose.m10 = 1.0f;
         // OpenVR is right-handed and Unity left-handed, so Z flips sign.
-        t1.m11 = -pos.z; // negate Z for OpenVR
+        seatedPose.m11 = -pos.z; // negate Z for OpenVR
 
 
-        HmdMatrix34_t t2 = new HmdMatrix34_t
+        HmdMatrix34_t standingPose = new HmdMatrix34_t
         {
-            m0 = temp.x, m1 = temp.y, m2 = temp.z,   m3 = pos.x,
-            m4 = temp2.x, m5 = temp2.y, m6 = temp2.z,  m7 = pos.y + 0,
-            m8 = temp3.x, m9 = temp3.y, m10 = temp3.z, m11 = -pos.z
+            m0 = right.x, m1 = right.y, m2 = right.z,   m3 = pos.x,
+            m4 = up.x, m5 = up.y, m6 = up.z,  m7 = pos.y + 0,
+            m8 = forward.x, m9 = forward.y, m10 = forward.z, m11 = -pos.z
         };
         
-        chaperone.SetWorkingSeatedZeroPoseToRawTrackingPose(ref t1);
-        chaperone.SetWorkingStandingZeroPoseToRawTrackingPose(ref t2);
+        chaperone.SetWorkingSeatedZeroPoseToRawTrackingPose(ref seatedPose);
+        chaperone.SetWorkingStandingZeroPoseToRawTrackingPose(ref standingPose);
 
 
         if (chaperone.CommitWorkingCopy(EChaperoneConfigFile.Live))
