@@ -581,10 +581,10 @@ public class UsbInterfacePanel : StudioPanel, IStatusProvider
 
     private static void PopulateDropDown<T>(Dropdown dropdown) where T : Enum
     {
-        var splitPrimaries = new List<string>();
+        var valueNames = new List<string>();
         foreach (T val in Enum.GetValues(typeof(T)))
-            splitPrimaries.Add(val.ToString());
-        PopulateDropDown(dropdown, splitPrimaries);
+            valueNames.Add(val.ToString());
+        PopulateDropDown(dropdown, valueNames);
     }
 
     private static void PopulateDropDown(Dropdown dropdown, IEnumerable<string> data)
