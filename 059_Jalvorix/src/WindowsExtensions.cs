@@ -68,9 +68,9 @@ public class WindowsExtensions : MonoBehaviour
         SetMinimumSize(handle, minWidth, minHeight);
         // The player is maximized only on the first launch; the preference is saved before
         // Maximize, so later launches keep the user's own window size.
-        if (PlayerPrefs.GetInt("maximized", 0) != 1) // #alpha(2).2,3
+        if (PlayerPrefs.GetInt("maximized", 0) != 1)
         {
-            PlayerPrefs.SetInt("maximized", 1);           // #alpha(2).2,3
+            PlayerPrefs.SetInt("maximized", 1);
             Maximize(handle);
         }
     }
