@@ -54,7 +54,7 @@ public class sensor_gui : MonoBehaviour {
         SensorGUI();
         actorpuppet.SpaceRoll.y = (GUILayout.HorizontalSlider( actorpuppet.SpaceRoll.y , -180 , 180 ));
         // Slider value is rounded to a whole number in 0..15.
-        actorpuppet.UseRoationSamples = Mathf.RoundToInt( GUILayout.HorizontalSlider( (float)actorpuppet.UseRoationSamples , 0 , 15  ));
+        actorpuppet.UseRoationSamples = Mathf.RoundToInt( GUILayout.HorizontalSlider( actorpuppet.UseRoationSamples , 0 , 15  ));
 
         if (GUILayout.Button("save"))
         {
