@@ -1,83 +1,163 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio
 {
-    /// <summary>
-    /// Video frame index with its capture settings; frames counts the stored entries.
-    /// </summary>
-    [Serializable]
-    public struct VideoCache
+    [CreateAssetMenu(fileName = "Video.Asset", menuName = "Studio/Sources/Video data", order = 11)]
+    public class DataSourceVideo : ScriptableObject
     {
-        public int Height;
-        public int Width;
-        float fps;
-        public float FPS
-        {
-            get { return fps; }
-            private set => this.fps = value;
+        public bool HasContentToSave {
+            get
+            {
+                if (cache.Frames == null)
+                    return false;
+                else if (cache.Frames.Count > 0)
+                    return true;
+                return false;
+            }
+
         }
         public float Duration;
-        public uint bytesSize;
-        public int frames => this.Frames.Count;
 
-        public List<VideoFrame> Frames;
+        public Texture2D NothingtoShow;
+        protected WebCamTexture livecamera;
 
-        public VideoCache(float fps, int width, int height) : this()
+
+        public void SetDuration(float duration)
         {
-            this.Height = height;
-            this.Width = width;
-            this.FPS = fps;
-            this.Duration = 0;
-            this.bytesSize = 0;
-            this.Frames = new List<VideoFrame>();
+            Duration = duration;
+        }
+
+        
+        public LiveCamera CurrentCamera;
+        /// <summary>
+        /// Switching to a source that is neither live nor playback makes texture fall back to
+        /// NothingtoShow.
+        /// </summary>
+        public void StopVideo()
+        {
+            StartVideo(new LiveCamera {name = "Off", isLive = false, isPlayback= false, isFrontFacing=false });
+        }
+        
+        /// <summary>
+        /// Any running webcam is stopped first, so only one live camera is ever held. Returns true
+        /// only when a live camera started; playback or "Off" sources return false but still become
+        /// the current camera.
+        /// </summary>
+        public bool StartVideo(LiveCamera camera, int width = 640, int height = 480, int fps = 30)
+        {
+            if (camera == null)
+            {
+                Debug.LogWarning("Video source is null.");
+                return false;
+            }
+            if (livecamera != null)
+            {
+                livecamera.Stop();
+                livecamera = null;
+            }
+            
+            if (camera.isLive)
+            {
+                livecamera = new WebCamTexture(camera.name, width, height, fps);
+                livecamera.Play();
+                CurrentCamera = camera;
+                return true;
+            }
+            
+            if (camera.isPlayback)
+            {
+                CurrentCamera = camera;
+            }
+            CurrentCamera = camera;
+            return false;
         }
 
         /// <summary>
-        /// Returns 0 when empty, which matches a real frame whose value is 0.
+        /// Width over height of Size, e.g. 640x480 gives 1.333.
         /// </summary>
-        public uint LastFrame()
+        public float Ratio
         {
-            if (frames > 0)
+            get
             {
-                return Frames[Frames.Count - 1].frame;
+                return Size.x / Size.y;
             }
-
-            return 0;
         }
-    }
 
-    /// <summary>
-    /// Timestamp and frame value; search and ITime both use the time.
-    /// </summary>
-    public class VideoFrame : IFloatSearchable, ITime
-    {
-        public uint frame; //Frame contant value
-        public float time; //Frame timestamp
-
-        public VideoFrame(float time, uint frame)
+        /// <summary>
+        /// Live size is used only while the webcam object exists, playback size only while a
+        /// recorded frame is set; otherwise 320x240 is reported.
+        /// </summary>
+        public Vector2 Size
         {
-            this.time = time;
-            this.frame = frame;
+            get
+            {                
+                if (CurrentCamera.isLive && livecamera) {
+                    return new Vector2(livecamera.width, livecamera.height);
+                }
+                else if (CurrentCamera.isPlayback && recordedframe)
+                {
+                    return new Vector2(recordedframe.width, recordedframe.height);
+                }
+                return new Vector2(320, 240);
+            }
+        }
+        /// <summary>
+        /// Builds a temporary texture per call and destroys it after JPG encoding, so each read
+        /// allocates and encodes a full frame. Null when no webcam is held.
+        /// </summary>
+        public byte[] LiveImageData
+        {
+            get
+            {
+                if (livecamera)
+                {
+                    Texture2D frame = new Texture2D(livecamera.width, livecamera.height, TextureFormat.RGBA32, false, true);
+                    frame.SetPixels32(livecamera.GetPixels32());
+                    byte[] binary = frame.EncodeToJPG();
+                    Destroy(frame);
+                    return binary;
+                }
+                return null;
+            }
         }
 
-        float ITime.Timestamp
+        private Texture recordedframe;
+        private Texture2D ownedRecordedFrame;
+        public void SetRecordedFrame(Texture frame)
         {
-            get { return this.time; }
+            recordedframe = frame;
+        }
+        /// <summary>
+        /// On decode failure the previous recorded frame is kept unchanged.
+        /// </summary>
+        public void SetRecordedFrame(byte[] data, int width, int height)
+        {
+            Texture2D tex = new Texture2D(height, width);
+            if (tex.LoadImage(data))
+            {
+                if (ownedRecordedFrame != null)
+                    Destroy(ownedRecordedFrame);
+                ownedRecordedFrame = tex;
+                recordedframe = tex;
+            }
+            else
+            {
+                Destroy(tex);
+                Debug.Log("Failed to load Image " + height + " by " + width);
+            }
         }
 
-        /**
-         * Interface search
-         */
-        public float GetValue()
-        {
-            return this.time;
-        }
+        [NonSerialized]
+        public VideoCache cache;
+
         
-        public bool LoadImage(Texture2D tex)
-        {
-            return true;
-        }
+
+
+        /// <summary>
+        /// Live wins over playback only while the webcam is actually playing; with neither
+        /// available the placeholder texture is shown.
+        /// </summary>
+        public Texture texture => CurrentCamera.isLive && livecamera != null && livecamera.isPlaying ? livecamera : CurrentCamera.isPlayback && recordedframe != null ? recordedframe : NothingtoShow;
     }
 }
