@@ -1,4 +1,4 @@
-// Stand-in for FbxLibrary, the native library on the FBX SDK that CloneExporter (059_Jalvorix/src/CloneExporter.cs)
+// Stand-in for FbxLibrary, the native library on the FBX SDK that CloneExporter (src/CloneExporter.cs)
 // calls. It keeps the cloned node tree and each node's keys as CloneExporter hands them over (translations in
 // centimetres, Unity Euler angles in degrees: z, then x, then y about the parent's axes; key times in milliseconds),
 // writes them as FBX through assimp and as BVH. The head, mesh, normal, UV, skinning, bind-pose and blend-shape calls

@@ -1,6 +1,6 @@
 // Stand-in for the suit maker's native limb-axis estimator (x86_64/axisEstimationLib), which is
 // not rebuilt; its calls are declared in AxisEstimationLibrary
-// (064_JalvorixSmartsuitStudioFilters/src/AxisEstimationLibrary.cs). A limb moves when its gyro
+// (src/Jalvorix/Smartsuit/Studio/Filters/AxisEstimationLibrary.cs). A limb moves when its gyro
 // norm, averaged over its last samples, passes the threshold; the hinge axis of a joint is fitted
 // by Gauss-Newton to the two sensors' gyro buffers; and the rotation between the two sensors is the
 // one that takes the first sensor's axis and rest acceleration onto the second's.

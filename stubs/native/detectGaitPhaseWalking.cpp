@@ -1,5 +1,5 @@
 // Stand-in for the suit maker's native gait-phase detector (detectGaitPhaseWalking), which is not
-// rebuilt: GaitPhase (054_Jalvorix/src/GaitPhase.cs) hands it one foot's acceleration (g) and gyro
+// rebuilt: GaitPhase (src/Jalvorix/GaitPhase.cs) hands it one foot's acceleration (g) and gyro
 // (rad/s) and its footStruct by reference. Here a small state machine over Phase (FootFlat 0,
 // PreSwing 1, Swing 2, Loading 3), kept in lastPhase: the foot rests when |acc| lies within 3 standard
 // deviations of the seeded mean and |gyro| below its mean plus 3 standard deviations; it leaves
