@@ -521,8 +521,8 @@ public class Puppet
 
         applyCtrlLeftArm();
         applyCtrlRightArm();
-        applyCtrlLeftLeg();
         applyCtrlRightLeg();
+        applyCtrlLeftLeg();
 
     }
     void applyCtrlLeftArm() {
@@ -548,10 +548,8 @@ public class Puppet
             copyRotation(Handle.RightHand, Limp.RightHand);
         }
     }
-    void applyCtrlLeftLeg() {
+    void applyCtrlRightLeg() {
         
-        // Despite its name this method drives the right leg; applyCtrlRightLeg drives the left.
-        // ApplyControls calls both, so every leg is still solved.
         if (Limps[(int)ikLimp.RightLeg].isInitiated)
         {
             Limp baseBone = Limp.RightThigh;
@@ -562,7 +560,7 @@ public class Puppet
             copyRotation(Handle.RightFoot, Limp.RightFoot);
         }
     }
-    void applyCtrlRightLeg() {
+    void applyCtrlLeftLeg() {
         if (Limps[(int)ikLimp.LeftLeg].isInitiated)
         {
             Limp baseBone = Limp.LeftThigh;
@@ -792,8 +790,8 @@ public class Puppet
 
             // Only the legs are re-solved so the feet reach their adjusted controls; arms keep the
             // copied rotations.
-            dest.applyCtrlLeftLeg();
             dest.applyCtrlRightLeg();
+            dest.applyCtrlLeftLeg();
         }
         else 
         {
