@@ -360,20 +360,18 @@ namespace Jalvorix.Smartsuit
 					else if (i == (int)HumanBodyBones.LeftFoot || i == (int)HumanBodyBones.RightFoot)
 					{ //Feet
 						Transform foot = Bones[i].bone;
-						float minx = 0;
-						float maxx = 0;
+						float maxY = 0;
+						float minY = 0;
 						for (int o = 0; o < foot.childCount; o++)
 						{
 							float offset = foot.GetChild(o).localPosition.y;
-							// Despite the names, minx holds the largest child y and maxx the
-							// smallest, so their difference is the spread of child offsets along
-							// y.
-							if (offset > minx)
-								minx = offset;
-							if (offset < maxx)
-								maxx = offset;
+							// The difference of the two is the spread of child offsets along y.
+							if (offset > maxY)
+								maxY = offset;
+							if (offset < minY)
+								minY = offset;
 						}
-						Bones[i].endpoint = Vector3.down * Mathf.Abs((minx - maxx));
+						Bones[i].endpoint = Vector3.down * Mathf.Abs((maxY - minY));
 					}
 					else if (i == (int)HumanBodyBones.Head) //Head
 					{
