@@ -646,15 +646,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                         float rDist = Vector3.Distance(p, rightFootTransform.position);
 
                         bool dominantLeft = rDist < lDist;
-                        // Despite its name, this holds the larger of the two distances. Both feet
-                        // must be within 0.5 of the predicted landing point.
-                        float minDist = Mathf.Max(lDist, rDist);
+                        // Both feet must be within 0.5 of the predicted landing point.
+                        float maxDist = Mathf.Max(lDist, rDist);
 
                         var lpos = Vector3.Dot(leftFootTransform.forward, Vector3.down);
 
                         bool Rpos = Vector3.Dot(rightFootTransform.forward, Vector3.down) > lpos;
 
-                        if (minDist < 0.5f)
+                        if (maxDist < 0.5f)
                         {
                             if (dominantLeft && Rpos && Rp > 0.5f)
                             {
