@@ -134,16 +134,16 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// Despite the name, the action runs at the end of the current frame, after rendering,
+        /// The action runs at the end of the current frame, after rendering,
         /// because the coroutine waits on WaitForEndOfFrame. It also needs this component to be
         /// active so the coroutine can start.
         /// </summary>
-        protected void ExecuteOnNextFrame(Action act)
+        protected void ExecuteAtEndOfFrame(Action act)
         {
-            StartCoroutine(OnNextFrame(act));
+            StartCoroutine(AtEndOfFrame(act));
         }
 
-        IEnumerator OnNextFrame(Action act)
+        IEnumerator AtEndOfFrame(Action act)
         {
             yield return new WaitForEndOfFrame();
             act.Invoke();

@@ -486,7 +486,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
       filters.NotifyChangeIfNeeded();
       // PStart is delayed one frame so the filter starts only after binding and the notification
       // have settled.
-      ExecuteOnNextFrame(filter.PStart);
+      ExecuteAtEndOfFrame(filter.PStart);
     }
 
     private void ClearFilters()
