@@ -265,7 +265,7 @@ namespace Jalvorix.Smartsuit
 			{
 				if (Bones[i].bone != null)
 				{
-					if (i == 0) //Hips
+					if (i == (int)HumanBodyBones.Hips) //Hips
 					{
 						Transform LeftUpLeg = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
 						Transform RightUpLeg = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
@@ -282,10 +282,10 @@ namespace Jalvorix.Smartsuit
 							Vector3 wordldlegdir = transform.TransformVector(legdir);
 							hipwidth = wordldlegdir.magnitude * 2;
 
-							hipwidthaxis = Bones[0].bone.transform.InverseTransformVector(wordldlegdir);
+							hipwidthaxis = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformVector(wordldlegdir);
 
 							Vector3 avrglocalhips = (LocalLeftUpLeg + LocalRightUpLeg) / 2;
-							hiporigin = Bones[0].bone.transform.InverseTransformPoint(transform.TransformPoint(avrglocalhips));
+							hiporigin = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformPoint(transform.TransformPoint(avrglocalhips));
 
 							Vector3 neworigin = transform.TransformPoint(avrglocalhips);
 							// Hip-to-spine offset measured from the midpoint of the legs rather
@@ -453,7 +453,7 @@ namespace Jalvorix.Smartsuit
 			// length.
 			bodydim._middle_back = spinelen * 0.6854100f;
 			bodydim._low_back = spinelen * 0.3145900f;
-			bodydim._hip = Mathf.Abs(Bones[0].bone.lossyScale.y * HipSpineOffset.y);
+			bodydim._hip = Mathf.Abs(Bones[(int)HumanBodyBones.Hips].bone.lossyScale.y * HipSpineOffset.y);
 			bodydim._shoulder_blade = lengthof(HumanBodyBones.LeftShoulder);
 			bodydim._upper_arm = lengthof(HumanBodyBones.LeftUpperArm);
 			bodydim._forearm = lengthof(HumanBodyBones.LeftLowerArm);
