@@ -398,8 +398,7 @@ namespace Jalvorix.Smartsuit
 					}
 
 					// World-space length, so it includes the scale of every parent bone.
-					float length = Bones[i].bone.TransformVector(Bones[i].endpoint).magnitude;
-					Bones[i].length = length;
+					Bones[i].length = Bones[i].bone.TransformVector(Bones[i].endpoint).magnitude;
 				}
 			}
 
