@@ -501,11 +501,11 @@ namespace Jalvorix.Smartsuit
 							{
 								//We need to make some modifications to the left and rightshoulder to compensate for the modified hipwidths.
 								float localneckwidth = Bones[(int)HumanBodyBones.Chest].bone.TransformVector(shoulderwidthaxis).magnitude * 0.5f;
-								float currentgreendistany = Vector3.Distance(Bones[(int)HumanBodyBones.LeftShoulder].bone.position, Bones[(int)HumanBodyBones.RightShoulder].bone.position) * 0.5f;
+								float halfShoulderDistance = Vector3.Distance(Bones[(int)HumanBodyBones.LeftShoulder].bone.position, Bones[(int)HumanBodyBones.RightShoulder].bone.position) * 0.5f;
 								// The part of the shoulder covering half the chest width is
 								// removed from both the measured and the target length, so only
 								// the rest is scaled.
-								Bones[i].bone.localScale = (Vector3.one / (currentenndpointdist - currentgreendistany)) * (Bones[i].length - localneckwidth);
+								Bones[i].bone.localScale = (Vector3.one / (currentenndpointdist - halfShoulderDistance)) * (Bones[i].length - localneckwidth);
 							}
 							else
 								Bones[i].bone.localScale = (Vector3.one / currentenndpointdist) * Bones[i].length;
