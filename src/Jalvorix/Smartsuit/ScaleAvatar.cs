@@ -244,27 +244,27 @@ namespace Jalvorix.Smartsuit
                 {
                     if (i == (int)HumanBodyBones.Hips)
                     {
-                        Transform transform = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
-                        Transform transform2 = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
-                        if (transform != null && transform2 != null)
+                        Transform rightUpperLeg = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
+                        Transform leftUpperLeg = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
+                        if (rightUpperLeg != null && leftUpperLeg != null)
                         {
-                            int index = (int)childofBone((HumanBodyBones)i);
-                            Vector3 localPosition = base.transform.InverseTransformPoint(transform2.position);
-                            Vector3 vector = base.transform.InverseTransformPoint(transform.position);
-                            Vector3 lhs = (localPosition - vector) / 2f;
-                            Vector3 vector2 = base.transform.TransformVector(lhs);
+                            int child = (int)childofBone((HumanBodyBones)i);
+                            Vector3 localLeftUpperLeg = base.transform.InverseTransformPoint(leftUpperLeg.position);
+                            Vector3 localRightUpperLeg = base.transform.InverseTransformPoint(rightUpperLeg.position);
+                            Vector3 legDir = (localLeftUpperLeg - localRightUpperLeg) / 2f;
+                            Vector3 worldLegDir = base.transform.TransformVector(legDir);
                             // The width is twice the half-vector between the upper legs. For
                             // example, legs at x=±0.1 give a hipwidth of 0.2.
-                            hipwidth = vector2.magnitude * 2f;
+                            hipwidth = worldLegDir.magnitude * 2f;
                             // Hip width axis and origin are stored in hip-local space so
                             // SetLengths can rebuild the leg sockets after the hips move or scale.
-                            hipwidthaxis = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformVector(vector2);
-                            Vector3 lhs2 = (localPosition + vector) / 2f;
-                            hiporigin = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformPoint(base.transform.TransformPoint(lhs2));
-                            Vector3 vector3 = base.transform.TransformPoint(lhs2);
+                            hipwidthaxis = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformVector(worldLegDir);
+                            Vector3 localLegMidpoint = (localLeftUpperLeg + localRightUpperLeg) / 2f;
+                            hiporigin = Bones[(int)HumanBodyBones.Hips].bone.transform.InverseTransformPoint(base.transform.TransformPoint(localLegMidpoint));
+                            Vector3 legMidpoint = base.transform.TransformPoint(localLegMidpoint);
                             // The hip endpoint is the offset from the midpoint between the two
                             // upper legs to the Spine position, both in hip-local space.
-                            Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index].bone.position) - Bones[i].bone.InverseTransformPoint(vector3);
+                            Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position) - Bones[i].bone.InverseTransformPoint(legMidpoint);
                         }
                         else
                         {
@@ -276,29 +276,29 @@ namespace Jalvorix.Smartsuit
                     }
                     else if (i == (int)HumanBodyBones.Chest)
                     {
-                        int index2 = (int)childofBone((HumanBodyBones)i);
-                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index2].bone.position);
+                        int child = (int)childofBone((HumanBodyBones)i);
+                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position);
                         if (Bones[(int)HumanBodyBones.LeftShoulder].bone != null && Bones[(int)HumanBodyBones.RightShoulder].bone != null)
                         {
-                            Vector3 vector4 = Bones[(int)HumanBodyBones.LeftShoulder].bone.position - Bones[(int)HumanBodyBones.RightShoulder].bone.position;
+                            Vector3 worldShoulderAxis = Bones[(int)HumanBodyBones.LeftShoulder].bone.position - Bones[(int)HumanBodyBones.RightShoulder].bone.position;
                             // The shoulder axis is kept in chest-local space so its world length can
                             // be remeasured after the chest is scaled.
-                            shoulderwidthaxis = Bones[i].bone.InverseTransformVector(vector4);
+                            shoulderwidthaxis = Bones[i].bone.InverseTransformVector(worldShoulderAxis);
                         }
                     }
                     else if (i == (int)HumanBodyBones.LeftShoulder || i == (int)HumanBodyBones.RightShoulder)
                     {
-                        int index3 = (int)childofBone((HumanBodyBones)i);
-                        Vector3 vector5 = base.transform.InverseTransformPoint(Bones[i].bone.position);
+                        int child = (int)childofBone((HumanBodyBones)i);
+                        Vector3 localShoulder = base.transform.InverseTransformPoint(Bones[i].bone.position);
                         // The shoulder endpoint is the upper arm position shifted by the
                         // shoulder's own sideways offset from the root centre line.
-                        Vector3 vector6 = base.transform.TransformVector(new Vector3(vector5.x, 0f, 0f));
-                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index3].bone.position + vector6);
+                        Vector3 sidewaysOffset = base.transform.TransformVector(new Vector3(localShoulder.x, 0f, 0f));
+                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position + sidewaysOffset);
                     }
                     else if (childofBone((HumanBodyBones)i) != HumanBodyBones.Hips)
                     {
-                        int index4 = (int)childofBone((HumanBodyBones)i);
-                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[index4].bone.position);
+                        int child = (int)childofBone((HumanBodyBones)i);
+                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(Bones[child].bone.position);
                     }
                     else if ((HumanBodyBones)i == HumanBodyBones.LeftFoot || (HumanBodyBones)i == HumanBodyBones.RightFoot)
                     {
@@ -306,25 +306,25 @@ namespace Jalvorix.Smartsuit
                         // Bones with no child use a synthetic endpoint. The foot's endpoint lies
                         // ModelSetup.Foot.Length (0.31) forward in root space.
                         position.z += ModelSetup.Foot.Length;
-                        Vector3 position2 = this.transform.TransformPoint(position);
-                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(position2);
+                        Vector3 footEnd = this.transform.TransformPoint(position);
+                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(footEnd);
                     }
                     else if ((HumanBodyBones)i == HumanBodyBones.Head)
                     {
-                        Vector3 vector8 = base.transform.InverseTransformPoint(Bones[i].bone.position);
+                        Vector3 localHead = base.transform.InverseTransformPoint(Bones[i].bone.position);
                         // The head endpoint sits at the model height (1.9) straight above the head
                         // bone.
-                        Vector3 position3 = this.transform.TransformPoint(new Vector3(vector8.x, ModelSetup.Height, vector8.z));
-                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(position3);
+                        Vector3 headEnd = this.transform.TransformPoint(new Vector3(localHead.x, ModelSetup.Height, localHead.z));
+                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(headEnd);
                     }
                     else if ((HumanBodyBones)i == HumanBodyBones.LeftHand || (HumanBodyBones)i == HumanBodyBones.RightHand)
                     {
-                        Vector3 vector10 = base.transform.InverseTransformPoint(Bones[i].bone.position);
-                        float num = Mathf.Sign(vector10.x);
+                        Vector3 localHand = base.transform.InverseTransformPoint(Bones[i].bone.position);
+                        float side = Mathf.Sign(localHand.x);
                         // The hand endpoint sits at half the armspan on the hand's own side. With
                         // an armspan of 1.9 that is x=±0.95.
-                        Vector3 position4 = base.transform.TransformPoint(new Vector3(ModelSetup.Armspan / 2f * num, vector10.y, vector10.z));
-                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(position4);
+                        Vector3 handEnd = base.transform.TransformPoint(new Vector3(ModelSetup.Armspan / 2f * side, localHand.y, localHand.z));
+                        Bones[i].endpoint = Bones[i].bone.InverseTransformPoint(handEnd);
                     }
                     Bones[i].length = Vector3.Distance(Bones[i].bone.position, Bones[i].bone.TransformPoint(Bones[i].endpoint));
                 }
