@@ -346,8 +346,8 @@ namespace Jalvorix.Smartsuit
 
         protected virtual void SetLengths()
         {
-            float num = 0f;
-            float num2 = 0f;
+            float halfShoulderDistance = 0f;
+            float halfShoulderAxisWidth = 0f;
             for (int i = 0; i < Bones.Length; i++)
             {
                 if (!(Bones[i].bone == null) && Bones[i].length > 0f)
@@ -356,48 +356,48 @@ namespace Jalvorix.Smartsuit
                     // reflects only its parents' current scale. Without this, repeated refreshes
                     // would compound.
                     Bones[i].bone.localScale = Vector3.one;
-                    float num3 = Vector3.Distance(Bones[i].bone.position, Bones[i].bone.TransformPoint(Bones[i].endpoint));
+                    float measuredLength = Vector3.Distance(Bones[i].bone.position, Bones[i].bone.TransformPoint(Bones[i].endpoint));
                     // Zero or implausibly large measured distances leave the bone at unit scale
                     // instead of dividing by them.
-                    if (num3 > 0f && num3 < 10000f)
+                    if (measuredLength > 0f && measuredLength < 10000f)
                     {
                         if (i == (int)HumanBodyBones.LeftShoulder || i == (int)HumanBodyBones.RightShoulder)
                         {
                             // For shoulders, half the span between the two shoulders is subtracted
                             // from both sides. For example, a measured 0.2 less 0.15 and a target
                             // 0.18 less 0.12 give a scale of 0.06/0.05 = 1.2.
-                            Bones[i].bone.localScale = Vector3.one / (num3 - num) * (Bones[i].length - num2);
+                            Bones[i].bone.localScale = Vector3.one / (measuredLength - halfShoulderDistance) * (Bones[i].length - halfShoulderAxisWidth);
                         }
                         else
                         {
                             // Uniform scale is the target length over the measured length. For
                             // example, a target of 0.44 over a measured 0.4 gives 1.1.
-                            Bones[i].bone.localScale = Vector3.one / num3 * Bones[i].length;
+                            Bones[i].bone.localScale = Vector3.one / measuredLength * Bones[i].length;
                         }
                     }
                     // This runs right after the chest is scaled, so the shoulder offsets used by
                     // indices 11 and 12 reflect the new chest size.
                     if (i == (int)HumanBodyBones.Chest && Bones[(int)HumanBodyBones.LeftShoulder].bone != null && Bones[(int)HumanBodyBones.RightShoulder].bone != null)
                     {
-                        num = Vector3.Distance(Bones[(int)HumanBodyBones.LeftShoulder].bone.position, Bones[(int)HumanBodyBones.RightShoulder].bone.position) * 0.5f;
-                        num2 = Bones[i].bone.TransformVector(shoulderwidthaxis).magnitude * 0.5f;
+                        halfShoulderDistance = Vector3.Distance(Bones[(int)HumanBodyBones.LeftShoulder].bone.position, Bones[(int)HumanBodyBones.RightShoulder].bone.position) * 0.5f;
+                        halfShoulderAxisWidth = Bones[i].bone.TransformVector(shoulderwidthaxis).magnitude * 0.5f;
                     }
                 }
             }
-            Transform transform = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
-            Transform transform2 = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
-            float num4 = 1f;
-            if (Bones[(int)HumanBodyBones.Hips].bone != null && transform != null && transform2 != null)
+            Transform rightUpperLeg = Bones[(int)HumanBodyBones.RightUpperLeg].bone;
+            Transform leftUpperLeg = Bones[(int)HumanBodyBones.LeftUpperLeg].bone;
+            float hipWidthRatio = 1f;
+            if (Bones[(int)HumanBodyBones.Hips].bone != null && rightUpperLeg != null && leftUpperLeg != null)
             {
                 // The leg sockets are placed at the target half hip width along the stored axis,
                 // around the stored origin.
-                Vector3 vector = Bones[(int)HumanBodyBones.Hips].bone.TransformVector(hipwidthaxis).normalized * hipwidth * 0.5f;
-                Vector3 vector2 = Bones[(int)HumanBodyBones.Hips].bone.InverseTransformVector(vector);
-                transform2.localPosition = hiporigin + vector2;
-                transform.localPosition = hiporigin - vector2;
+                Vector3 halfWidth = Bones[(int)HumanBodyBones.Hips].bone.TransformVector(hipwidthaxis).normalized * hipwidth * 0.5f;
+                Vector3 localHalfWidth = Bones[(int)HumanBodyBones.Hips].bone.InverseTransformVector(halfWidth);
+                leftUpperLeg.localPosition = hiporigin + localHalfWidth;
+                rightUpperLeg.localPosition = hiporigin - localHalfWidth;
                 // Ratio of the new half-width to the original one, in hip-local units. It feeds
                 // the torso scaler blend below.
-                num4 = vector2.magnitude / hipwidthaxis.magnitude;
+                hipWidthRatio = localHalfWidth.magnitude / hipwidthaxis.magnitude;
                 // The hips are lifted to the leg length above the root. This depends on the leg
                 // bones having been scaled earlier in this call.
                 Bones[(int)HumanBodyBones.Hips].bone.position = base.transform.position + base.transform.up * _legLength;
@@ -417,10 +417,10 @@ namespace Jalvorix.Smartsuit
             float b = this.Bones[(int)HumanBodyBones.LeftUpperLeg].bone.localScale.z;
             // Torso scalers use the average of the hip ratio and the left upper leg scale. For
             // example, 1.2 and 1.0 give 1.1.
-            float num5 = Mathf.Lerp(num4, b, 0.5f);
-            this.ModelSetup.HipScaler.Scale = num5;
-            this.ModelSetup.ChestScaler.Scale = num5;
-            this.ModelSetup.SpineScaler.Scale = num5;
+            float torsoScale = Mathf.Lerp(hipWidthRatio, b, 0.5f);
+            this.ModelSetup.HipScaler.Scale = torsoScale;
+            this.ModelSetup.ChestScaler.Scale = torsoScale;
+            this.ModelSetup.SpineScaler.Scale = torsoScale;
         }
 
         /// <summary>
