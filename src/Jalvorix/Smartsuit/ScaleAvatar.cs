@@ -414,10 +414,10 @@ namespace Jalvorix.Smartsuit
                 Debug.Log("<color=red> FEET </color> " + this._initializedbones);
             }
             this.ModelSetup.NeckScaler.Scale = this.Bones[(int)HumanBodyBones.Head].bone.localScale.z;
-            float b = this.Bones[(int)HumanBodyBones.LeftUpperLeg].bone.localScale.z;
+            float leftUpperLegScale = this.Bones[(int)HumanBodyBones.LeftUpperLeg].bone.localScale.z;
             // Torso scalers use the average of the hip ratio and the left upper leg scale. For
             // example, 1.2 and 1.0 give 1.1.
-            float torsoScale = Mathf.Lerp(hipWidthRatio, b, 0.5f);
+            float torsoScale = Mathf.Lerp(hipWidthRatio, leftUpperLegScale, 0.5f);
             this.ModelSetup.HipScaler.Scale = torsoScale;
             this.ModelSetup.ChestScaler.Scale = torsoScale;
             this.ModelSetup.SpineScaler.Scale = torsoScale;
