@@ -455,12 +455,12 @@ namespace Jalvorix.Smartsuit
                 _foot = foot;
                 _heel = heel;
                 _toe = toe;
-                Vector3 position = reference.InverseTransformPoint(foot.position);
+                Vector3 localFoot = reference.InverseTransformPoint(foot.position);
                 // The ankle is projected onto the ground plane of the reference, and ankleHeight
                 // is the vector from the foot down to that point.
-                Vector3 position2 = reference.TransformPoint(new Vector3(position.x, 0f, position.z));
-                ankleHeight = _foot.InverseTransformPoint(position2);
-                heelOffset = _foot.InverseTransformPoint(heel.position + foot.position - position2);
+                Vector3 groundPoint = reference.TransformPoint(new Vector3(localFoot.x, 0f, localFoot.z));
+                ankleHeight = _foot.InverseTransformPoint(groundPoint);
+                heelOffset = _foot.InverseTransformPoint(heel.position + foot.position - groundPoint);
                 toePosition = _heel.InverseTransformPoint(toe.position);
                 toeToHeel = _heel.InverseTransformPoint(toe.position);
                 // toeAspect is the heel-to-toe distance per unit of nominal foot length. For
@@ -473,15 +473,15 @@ namespace Jalvorix.Smartsuit
                 float z = reference.lossyScale.z;
                 // Only the stored directions are kept. Magnitudes come from the new measurements,
                 // scaled by the root's Z scale.
-                Vector3 vector = this._foot.TransformVector(this.ankleHeight).normalized * ankle * z;
-                Vector3 vector2 = this._foot.TransformVector(this.heelOffset).normalized * offset * z;
-                Vector3 vector3 = this._heel.TransformVector(this.toeToHeel);
-                this._heel.position = this._foot.position + vector + vector2;
-                Debug.DrawRay(this._foot.position, vector, Color.yellow);
-                Debug.DrawRay(this._foot.position, vector2, Color.red);
+                Vector3 footToGround = this._foot.TransformVector(this.ankleHeight).normalized * ankle * z;
+                Vector3 groundToHeel = this._foot.TransformVector(this.heelOffset).normalized * offset * z;
+                Vector3 heelToToe = this._heel.TransformVector(this.toeToHeel);
+                this._heel.position = this._foot.position + footToGround + groundToHeel;
+                Debug.DrawRay(this._foot.position, footToGround, Color.yellow);
+                Debug.DrawRay(this._foot.position, groundToHeel, Color.red);
                 // The toe is placed along the original heel-to-toe direction at the new length
                 // times toeAspect.
-                this._toe.position = _heel.position + vector3.normalized * length / z * this.toeAspect;
+                this._toe.position = _heel.position + heelToToe.normalized * length / z * this.toeAspect;
             }
         }
 
