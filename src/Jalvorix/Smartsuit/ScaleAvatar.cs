@@ -727,16 +727,16 @@ namespace Jalvorix.Smartsuit
             Vector3 localPosition = base.transform.InverseTransformPoint(foot.position);
             // The gizmo foot is drawn on the ground plane, from heel (ankle minus heel offset) to
             // toe (heel plus foot length).
-            Vector3 vector = new Vector3(localPosition.x, 0f, localPosition.z + ModelSetup.Foot.Length - ModelSetup.Foot.HeelOffset);
-            Vector3 vector2 = new Vector3(localPosition.x, 0f, localPosition.z - ModelSetup.Foot.HeelOffset);
-            Vector3 vector3 = Vector3.left * ModelSetup.Foot.Width * 0.5f;
-            Gizmos.DrawLine(vector2, vector);
-            Gizmos.DrawLine(vector, vector + Vector3.up * footheight);
-            Gizmos.DrawLine(vector2, vector2 + Vector3.up * footheight);
-            Gizmos.DrawLine(vector2 + vector3, vector + vector3);
-            Gizmos.DrawLine(vector + vector3, vector - vector3);
-            Gizmos.DrawLine(vector2 - vector3, vector - vector3);
-            Gizmos.DrawLine(vector2 + vector3, vector2 - vector3);
+            Vector3 toe = new Vector3(localPosition.x, 0f, localPosition.z + ModelSetup.Foot.Length - ModelSetup.Foot.HeelOffset);
+            Vector3 heel = new Vector3(localPosition.x, 0f, localPosition.z - ModelSetup.Foot.HeelOffset);
+            Vector3 halfWidth = Vector3.left * ModelSetup.Foot.Width * 0.5f;
+            Gizmos.DrawLine(heel, toe);
+            Gizmos.DrawLine(toe, toe + Vector3.up * footheight);
+            Gizmos.DrawLine(heel, heel + Vector3.up * footheight);
+            Gizmos.DrawLine(heel + halfWidth, toe + halfWidth);
+            Gizmos.DrawLine(toe + halfWidth, toe - halfWidth);
+            Gizmos.DrawLine(heel - halfWidth, toe - halfWidth);
+            Gizmos.DrawLine(heel + halfWidth, heel - halfWidth);
         }
 
         private void OnDrawGizmos()
