@@ -138,43 +138,43 @@ namespace Jalvorix.Smartsuit
             // Heel and geometry scalers are found by substring match on every descendant name, so
             // a later match overwrites an earlier one. Only the first matching branch applies to
             // any one transform.
-            foreach (Transform componentsInChild in transform.GetComponentsInChildren<Transform>())
+            foreach (Transform descendant in transform.GetComponentsInChildren<Transform>())
             {
-                if (componentsInChild.name.Contains("LeftHeel"))
+                if (descendant.name.Contains("LeftHeel"))
                 {
-                    ModelSetup.LeftHeel = componentsInChild;
+                    ModelSetup.LeftHeel = descendant;
                 }
-                else if (componentsInChild.name.Contains("RightHeel"))
+                else if (descendant.name.Contains("RightHeel"))
                 {
-                    ModelSetup.RightHeel = componentsInChild;
+                    ModelSetup.RightHeel = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoHipsBase"))
+                else if (descendant.name.Contains("GeoHipsBase"))
                 {
-                    ModelSetup.HipScaler.First = componentsInChild;
+                    ModelSetup.HipScaler.First = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoSpineBase"))
+                else if (descendant.name.Contains("GeoSpineBase"))
                 {
-                    ModelSetup.HipScaler.Second = componentsInChild;
+                    ModelSetup.HipScaler.Second = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoSpineEnd"))
+                else if (descendant.name.Contains("GeoSpineEnd"))
                 {
-                    ModelSetup.SpineScaler.First = componentsInChild;
+                    ModelSetup.SpineScaler.First = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoSpine2Base"))
+                else if (descendant.name.Contains("GeoSpine2Base"))
                 {
-                    ModelSetup.SpineScaler.Second = componentsInChild;
+                    ModelSetup.SpineScaler.Second = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoSpine2End"))
+                else if (descendant.name.Contains("GeoSpine2End"))
                 {
-                    ModelSetup.ChestScaler.First = componentsInChild;
+                    ModelSetup.ChestScaler.First = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoNeckBase"))
+                else if (descendant.name.Contains("GeoNeckBase"))
                 {
-                    ModelSetup.NeckScaler.First = componentsInChild;
+                    ModelSetup.NeckScaler.First = descendant;
                 }
-                else if (componentsInChild.name.Contains("GeoNeckEnd"))
+                else if (descendant.name.Contains("GeoNeckEnd"))
                 {
-                    ModelSetup.NeckScaler.Second = componentsInChild;
+                    ModelSetup.NeckScaler.Second = descendant;
                 }
             }
             actor = this.GetComponent<SmartsuitStudioActor>();
