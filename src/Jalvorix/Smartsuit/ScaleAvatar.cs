@@ -509,11 +509,11 @@ namespace Jalvorix.Smartsuit
                 }
                 set
                 {
-                    if ((bool)this.First)
+                    if (this.First)
                     {
                         this.First.localScale = Vector3.one * value;
                     }
-                    if ((bool)this.Second)
+                    if (this.Second)
                     {
                         this.Second.localScale = Vector3.one * value;
                     }
