@@ -24,16 +24,16 @@ public class DriveATarget : MonoBehaviour
 
     private void Update()
     {
-        var vector = -root.right;
+        var rootLeft = -root.right;
         // ease is the fraction blended per frame, so settling speed depends on frame rate.
         bone1.rotation = Quaternion.Lerp(bone1.rotation,
-            Quaternion.LookRotation(vector, target.forward) * Quaternion.Euler(-90f, 90f, 180f), ease);
+            Quaternion.LookRotation(rootLeft, target.forward) * Quaternion.Euler(-90f, 90f, 180f), ease);
         bone2.rotation = Quaternion.Lerp(bone2.rotation,
             Quaternion.LookRotation(bone1.up, target.forward) * Quaternion.Euler(-90f, 0f, 180f) *
             Quaternion.Euler(0f, -90f, 0f), ease);
         // Shifts this object by the toolhead's error and then keeps it within 3 units of the world
         // origin.
-        var vector2 = toolhead.position - target.position;
-        transform.position = Vector3.ClampMagnitude(transform.position - vector2, 3f);
+        var toolheadError = toolhead.position - target.position;
+        transform.position = Vector3.ClampMagnitude(transform.position - toolheadError, 3f);
     }
 }
