@@ -43,16 +43,16 @@ public class IPMatchSubnet : MonoBehaviour
         // Text that is not a complete IP address is ignored, so partially typed input does not
         // change any value.
         if (!IPAddress.TryParse(ip, out IPAddress ip1)) return;
-        var b1 = ip1.GetAddressBytes();
+        var enteredBytes = ip1.GetAddressBytes();
         foreach (var s in slaves)
         {
             if (!IPAddress.TryParse(s.Value, out var ip2)) continue;
-            var b2 = ip2.GetAddressBytes();
+            var slaveBytes = ip2.GetAddressBytes();
 
-            if (b1[2] != b2[2] || b1[1] != b2[1] || b1[0] != b2[0])
+            if (enteredBytes[2] != slaveBytes[2] || enteredBytes[1] != slaveBytes[1] || enteredBytes[0] != slaveBytes[0])
             {
                 string prev = s.Value;
-                s.Value = $"{b1[0]}.{b1[1]}.{b1[2]}.{b2[3]}";
+                s.Value = $"{enteredBytes[0]}.{enteredBytes[1]}.{enteredBytes[2]}.{slaveBytes[3]}";
                 Debug.Log($"Updating values from {prev} to {s.Value}", transform);
             }
         }
