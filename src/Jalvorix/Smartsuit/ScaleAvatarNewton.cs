@@ -412,8 +412,7 @@ namespace Jalvorix.Smartsuit
 		{
 			setBoneLength(HumanBodyBones.Hips, bodydim._hip_width);
 			// Both back segments go to the single Spine bone.
-			float mb = bodydim._low_back + bodydim._middle_back; //Technically this is just the spine. Should not affect much do to the drastic spine twist involved.
-			setBoneLength(HumanBodyBones.Spine, mb);
+			setBoneLength(HumanBodyBones.Spine, bodydim._low_back + bodydim._middle_back); //Technically this is just the spine. Should not affect much do to the drastic spine twist involved.
 			setBoneLength(HumanBodyBones.Neck, bodydim._neck + bodydim._head); //this hijacks the actual head vertex, but the ScaleAvatar doesn't really take care of that
 			setBoneLength(HumanBodyBones.LeftShoulder, bodydim._shoulder_blade);
 			setBoneLength(HumanBodyBones.LeftUpperArm, bodydim._upper_arm);
