@@ -168,22 +168,22 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			// Sensor rotation is clamped against the rest pose, with a -90 degree X turn applied
 			// before the limit and undone after.
 			quat = (digit.constrain.ApplyLimitRotation(quat * Quaternion.Euler(-90f, 0f, 0f), hand.rotation * digit.localRotationInit * Quaternion.Euler(-90f, 0f, 0f), 0.5f, false) * Quaternion.Euler(90f, 0f, 0f));
-			Vector3 normalized = (digit.phalanx[0].position - hand.position).normalized;
+			Vector3 baseDirection = (digit.phalanx[0].position - hand.position).normalized;
 			if (digit.thumb)
 			{
-				normalized = hand.rotation * digit.localRotationInit * new Vector3(0f, -1f, 0f);
+				baseDirection = hand.rotation * digit.localRotationInit * new Vector3(0f, -1f, 0f);
 			}
 			Vector3 up = hand.rotation * digit.localUp;
-			Vector3 vector31 = Vector3.Cross(normalized, up);
-			Vector3 vector32 = Vector3.ProjectOnPlane(quat * new Vector3(0f, -1f, 0f), vector31);
+			Vector3 sideAxis = Vector3.Cross(baseDirection, up);
+			Vector3 fingerDirection = Vector3.ProjectOnPlane(quat * new Vector3(0f, -1f, 0f), sideAxis);
 			Vector3 bendAxis = digit.rotationAxis;
 			float bend = 0f;
 			if (digit.thumb)
 			{
 				// Thumb bend is measured from the base direction, signed by which side of the up
 				// vector the finger points.
-				bend = Vector3.Angle(normalized, vector32);
-				if (Vector3.Dot(up, vector32) > 0f)
+				bend = Vector3.Angle(baseDirection, fingerDirection);
+				if (Vector3.Dot(up, fingerDirection) > 0f)
 				{
 					bend = -bend;
 				}
@@ -192,8 +192,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			{
 				// Finger bend is mapped from the angle to the up vector so that pointing straight
 				// along the base reads 0.
-				bend = Vector3.Angle(up, vector32);
-				if (Vector3.Dot(normalized, vector32) >= 0f)
+				bend = Vector3.Angle(up, fingerDirection);
+				if (Vector3.Dot(baseDirection, fingerDirection) >= 0f)
 				{
 					bend = bend - 90f;
 				}
@@ -202,27 +202,27 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 					bend = 270f - bend;
 				}
 			}
-			Quaternion quaternion2 = Quaternion.LookRotation(normalized, up) * FingerFilter.IMU2Unity;
-			Quaternion quaternion3 = quaternion2 * Quaternion.AngleAxis(bend, bendAxis);
-			Quaternion quaternion4 = quat * Quaternion.Inverse(quaternion3);
+			Quaternion baseRotation = Quaternion.LookRotation(baseDirection, up) * FingerFilter.IMU2Unity;
+			Quaternion bentRotation = baseRotation * Quaternion.AngleAxis(bend, bendAxis);
+			Quaternion residualRotation = quat * Quaternion.Inverse(bentRotation);
 			if (moveInfluence < 1f)
 			{
-				quaternion4 = Quaternion.Lerp(Quaternion.identity, quaternion4, moveInfluence);
+				residualRotation = Quaternion.Lerp(Quaternion.identity, residualRotation, moveInfluence);
 			}
-			quaternion2 = quaternion4 * quaternion2;
+			baseRotation = residualRotation * baseRotation;
 			// The bend is split across the joints: fingers 0.5 at the base and 1.33 at the tip,
 			// thumbs 0.25 and 1.5.
 			float baseBendShare = (digit.thumb ? 0.25f : 0.5f);
 			float tipBendShare = (digit.thumb ? 1.5f : 1.33f);
-			digit.phalanx[0].rotation = quaternion2 * Quaternion.AngleAxis(bend * baseBendShare, bendAxis);
+			digit.phalanx[0].rotation = baseRotation * Quaternion.AngleAxis(bend * baseBendShare, bendAxis);
 			if (digit.thumb)
 			{
-				Quaternion quaternion5 = FingerFilter.NoRollRotationFrom(digit.phalanx[0].localRotation, digit.localRotationInit, Vector3.up);
+				Quaternion noRollRotation = FingerFilter.NoRollRotationFrom(digit.phalanx[0].localRotation, digit.localRotationInit, Vector3.up);
 				// Thumb base is kept within 45 degrees of its rest pose and has its roll removed.
-				digit.phalanx[0].localRotation = Quaternion.RotateTowards(digit.localRotationInit, quaternion5, 45f);
+				digit.phalanx[0].localRotation = Quaternion.RotateTowards(digit.localRotationInit, noRollRotation, 45f);
 			}
-			digit.phalanx[1].rotation = quaternion4 * quaternion3;
-			digit.phalanx[2].rotation = quaternion2 * Quaternion.AngleAxis(bend * tipBendShare, bendAxis);
+			digit.phalanx[1].rotation = residualRotation * bentRotation;
+			digit.phalanx[2].rotation = baseRotation * Quaternion.AngleAxis(bend * tipBendShare, bendAxis);
 			if (digit.thumb)
 			{
 				digit.phalanx[2].localRotation = Quaternion.AngleAxis(Mathf.Clamp(bend * tipBendShare, -10f, 90f), bendAxis);
