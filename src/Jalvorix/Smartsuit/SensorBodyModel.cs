@@ -1285,15 +1285,15 @@ namespace Jalvorix.Smartsuit
 				byte    addr     = Sensors[i].Addr;
 				Sensors[i].Init();
 				
-				Vector3 position2 = PositionOfSensor(addr);
+				Vector3 sensorPosition = PositionOfSensor(addr);
 				Vector3 lowestPointOfMesh = Jalvorix.Physics.LowestPointOnCollider(ColliderOfSensor(addr));
 				
-				Sensors[i].Position = position2;
-				Sensors[i].UnAlignedPosition = position2;
+				Sensors[i].Position = sensorPosition;
+				Sensors[i].UnAlignedPosition = sensorPosition;
 				
 				// set = true places the collision point from the current position instead of the
 				// locked fall model.
-				Sensors[i].Monkey(position2, lowestPointOfMesh, true);
+				Sensors[i].Monkey(sensorPosition, lowestPointOfMesh, true);
 				
 				Sensors[i].Flatness = 1.0f;
 
@@ -1775,12 +1775,12 @@ namespace Jalvorix.Smartsuit
                             }
                             else
                             {
-                                var vector4 = boneJoint.position - bonePos.position;
+                                var boneToJoint = boneJoint.position - bonePos.position;
                                 var pw      = PositionOfSensor(Sensors[jsid].Addr);
-                                var vector1 = boneJoint.position - pw;
+                                var connectedToJoint = boneJoint.position - pw;
                                 
-                                var vector5 = Sensors[jsid].UnAlignedPosition + vector1;
-                                var dt      = (sensorPos + vector4) - vector5;
+                                var connectedJoint = Sensors[jsid].UnAlignedPosition + connectedToJoint;
+                                var dt      = (sensorPos + boneToJoint) - connectedJoint;
 								
                                 var W = WeightOfSensor(Sensors[i].Addr, Sensors[jsid].Addr);
                                 // With a tracker, link weights are compressed toward the middle: 0
@@ -2010,10 +2010,10 @@ namespace Jalvorix.Smartsuit
 						SlowestLockable = i;
 					}
 
-					var vector3 = (Sensors[i].worldCollisionPoint - SupportOffset).magnitude;
-					if (vector3 < nosedist)
+					var supportDistance = (Sensors[i].worldCollisionPoint - SupportOffset).magnitude;
+					if (supportDistance < nosedist)
 					{
-						nosedist = vector3;
+						nosedist = supportDistance;
 						ForwardLockable = i;
 					}
 
@@ -2306,11 +2306,11 @@ namespace Jalvorix.Smartsuit
 				
 				Debug.DrawRay(Sensors[i].UnAlignedPosition, Sensors[i].modelVelocity / G, Color.red);
 
-				Vector3 p5 = Sensors[i].UnAlignedPosition;
+				Vector3 sensorPos = Sensors[i].UnAlignedPosition;
 				var bone = _filteredActor.Actor.Bone(Sensors[i].humanBodyBone);
 				var pw = PositionOfSensor(addr);
 				var offset = bone.position - pw;
-				p5 += offset;
+				sensorPos += offset;
 				
 				Color deltaColor = Color.white.Alpha(i == Cursorselect ? 1 : 0.25f);
 				
@@ -2328,18 +2328,18 @@ namespace Jalvorix.Smartsuit
 						}
 						else
 						{
-							var vector4 = boneJoint.position - bone.position;
+							var boneToJoint = boneJoint.position - bone.position;
 							var pw2 = PositionOfSensor(Sensors[jsid].Addr);
-							var vector1 = boneJoint.position - pw2;
-							var vector5 = Sensors[jsid].UnAlignedPosition + vector1;
+							var connectedToJoint = boneJoint.position - pw2;
+							var connectedJoint = Sensors[jsid].UnAlignedPosition + connectedToJoint;
 
-							Debug.DrawLine(Sensors[i].UnAlignedPosition, p5 + vector4, deltaColor);
+							Debug.DrawLine(Sensors[i].UnAlignedPosition, sensorPos + boneToJoint, deltaColor);
 							
 							float W = WeightOfSensor(Sensors[i].Addr, Sensors[jsid].Addr);
 							
 							Jalvorix.Draw.LineWithAnts(Sensors[i].UnAlignedPosition, Vector3.Lerp(Sensors[i].UnAlignedPosition,Sensors[jsid].UnAlignedPosition, W), Color.green);
 							
-							Jalvorix.Draw.Circle(vector5, raycamera, sens.Slack/2.0f, Color.blue.Alpha(i == Cursorselect ? 1 : 0.25f));
+							Jalvorix.Draw.Circle(connectedJoint, raycamera, sens.Slack/2.0f, Color.blue.Alpha(i == Cursorselect ? 1 : 0.25f));
 
 						}
 					}
