@@ -398,10 +398,9 @@ namespace Jalvorix.Smartsuit
 
 				if (state == State.Unknown)
 				{
-					// 0x03 and 0x83 are the LeftFoot and RightFoot addresses. Feet start Flat and
-					// every other sensor starts Swing. This happens only while the state is still
-					// Unknown.
-					if (addr == 0x03 || addr == 0x83)
+					// Feet start Flat and every other sensor starts Swing. This happens only while
+					// the state is still Unknown.
+					if (addr == (int)BodyAddress.LeftFoot || addr == (int)BodyAddress.RightFoot)
 					{
 						state = State.Flat;
 					}
@@ -1364,7 +1363,7 @@ namespace Jalvorix.Smartsuit
 						Sensors[i].ConnectedSensors = new[]
 						{
 							new RichSensor.SensorLink(GetSensorIndex(BodyAddress.LeftShoulder), HumanBodyBones.LeftShoulder, 0.15f),
-							new RichSensor.SensorLink(GetSensorIndex(0x61), HumanBodyBones.RightShoulder, 0.15f)
+							new RichSensor.SensorLink(GetSensorIndex(BodyAddress.RightShoulder), HumanBodyBones.RightShoulder, 0.15f)
 						};
 					}
 					else
@@ -1515,10 +1514,10 @@ namespace Jalvorix.Smartsuit
 			
 			for (int i = 0; i < Sensors.Length; ++i)
 			{
-				if (addr == 0	   && Sensors[i].Addr == 32) return i;
-				if (addr == 128 && Sensors[i].Addr == 96) return i;
-				if (addr == 32	   && Sensors[i].Addr == 0) return i;
-				if (addr == 96 && Sensors[i].Addr == 128) return i;
+				if (addr == (int)BodyAddress.LeftHip	   && Sensors[i].Addr == (int)BodyAddress.LeftChest) return i;
+				if (addr == (int)BodyAddress.RightHip && Sensors[i].Addr == (int)BodyAddress.RightChest) return i;
+				if (addr == (int)BodyAddress.LeftChest	   && Sensors[i].Addr == (int)BodyAddress.LeftHip) return i;
+				if (addr == (int)BodyAddress.RightChest && Sensors[i].Addr == (int)BodyAddress.RightHip) return i;
 			}
 
 			return index;
@@ -2281,9 +2280,9 @@ namespace Jalvorix.Smartsuit
 
 				byte addr = Sensors[i].Addr;
 				// The foot sensors are drawn with a ±90 degree yaw offset.
-				if (addr == 0x03 || addr == 0x83)
+				if (addr == (int)BodyAddress.LeftFoot || addr == (int)BodyAddress.RightFoot)
 				{
-					q *= Quaternion.Euler(0,addr == 0x03 ?-90:90,0);
+					q *= Quaternion.Euler(0,addr == (int)BodyAddress.LeftFoot ?-90:90,0);
 				}
 				
 				var raycamera = p - v;
@@ -2439,20 +2438,20 @@ namespace Jalvorix.Smartsuit
 				
 				var localPositionOffset = Vector3.zero;
 				switch (addr) {
-					case 0x00:	localPositionOffset = new Vector3(-15, 15, -4) / 100; break;
-					case 0x80:	localPositionOffset = new Vector3( 15, 15, -4) / 100; break;
+					case (int)BodyAddress.LeftHip:	localPositionOffset = new Vector3(-15, 15, -4) / 100; break;
+					case (int)BodyAddress.RightHip:	localPositionOffset = new Vector3( 15, 15, -4) / 100; break;
 
-					case  0x20: localPositionOffset = new Vector3(-11, -10, -8) / 100; break;
-					case  0x60: localPositionOffset = new Vector3( 11, -10, -8) / 100; break;
+					case  (int)BodyAddress.LeftChest: localPositionOffset = new Vector3(-11, -10, -8) / 100; break;
+					case  (int)BodyAddress.RightChest: localPositionOffset = new Vector3( 11, -10, -8) / 100; break;
 					
-					case 0x21:
-					case 0x61:  localPositionOffset = new Vector3(0, -8, -6) / 100; break;
+					case (int)BodyAddress.LeftShoulder:
+					case (int)BodyAddress.RightShoulder:  localPositionOffset = new Vector3(0, -8, -6) / 100; break;
 
-					case 0x03:
-					case 0x83: localPositionOffset = new Vector3(0, -10, 1.5f) / 100; break;
+					case (int)BodyAddress.LeftFoot:
+					case (int)BodyAddress.RightFoot: localPositionOffset = new Vector3(0, -10, 1.5f) / 100; break;
 					
-					case  0x24:
-					case  0x64: localPositionOffset = new Vector3(0, -6, -3)/100; break;
+					case  (int)BodyAddress.LeftHand:
+					case  (int)BodyAddress.RightHand: localPositionOffset = new Vector3(0, -6, -3)/100; break;
 
 					default:
 						// For other addresses, the sensor sits halfway to the first child, pulled
