@@ -60,10 +60,10 @@ namespace NorreNix
             // An xy of zero gives a zero axis, so only the roll applies.
             var axis = Vector3.Cross(Vector3.forward, new Vector3(vector.x, vector.y, 0));
             var angle = (new Vector2(vector.x, vector.y)).magnitude;
-            var angle2 = vector.z;
+            var roll = vector.z;
             // Roll is applied first, in the local frame, and the swing after it, which inverts
             // ShrinkWrap(Quaternion).
-            return Quaternion.AngleAxis(angle, axis) * Quaternion.Euler(0, 0, angle2);
+            return Quaternion.AngleAxis(angle, axis) * Quaternion.Euler(0, 0, roll);
         }
 
         public static Vector3 DirectionOfAzimuthalPosition(this Vector3 vector)
@@ -268,9 +268,9 @@ namespace NorreNix
             if (angle > 0)
             {
                 var from2to = WorldRotation(fromquaternion, toquaternion);
-                var angle2 = Mathf.Sign(Vector3.Dot(new Vector3(from2to.x, from2to.y, from2to.z).normalized, axis));
+                var sign = Mathf.Sign(Vector3.Dot(new Vector3(from2to.x, from2to.y, from2to.z).normalized, axis));
 
-                return angle * angle2;
+                return angle * sign;
             }
 
             return 0;
