@@ -159,21 +159,21 @@ namespace Jalvorix.Smartsuit.Studio
 				return;
 			for (int i = 0; i < glove.Sensors.Length; i++)
 			{
-				Vector3 vector = glove.rotationalignments[i] * glove.Sensors[i].UnityQuaternion *
+				Vector3 acceleration = glove.rotationalignments[i] * glove.Sensors[i].UnityQuaternion *
 				                 glove.Sensors[i].UnityBodyAcceleration;
 				// A magnitude within 0.08 of 1 is taken as gravity only; anything else means the
 				// sensor is moving and resets its counter.
-				float num = Mathf.Abs(vector.magnitude - 1f);
-				float num2 = Vector3.Angle(vector.normalized, Vector3.up);
-				if (num < 0.08f)
+				float gravityDeviation = Mathf.Abs(acceleration.magnitude - 1f);
+				float tilt = Vector3.Angle(acceleration.normalized, Vector3.up);
+				if (gravityDeviation < 0.08f)
 				{
 					glove.rotationalsteps[i]++;
 					// Corrects only after more than 25 calm samples and with more than 2 degrees
 					// of tilt. The blend grows with the count: at 25 it is 0.025, and it tops out
 					// at 0.1 once the count is clamped at 100.
-					if (glove.rotationalsteps[i] > 25 && num2 > 2f)
+					if (glove.rotationalsteps[i] > 25 && tilt > 2f)
 					{
-						Quaternion b = Quaternion.FromToRotation(vector.normalized, Vector3.up) * glove.rotationalignments[i];
+						Quaternion b = Quaternion.FromToRotation(acceleration.normalized, Vector3.up) * glove.rotationalignments[i];
 						glove.rotationalignments[i] = Quaternion.Lerp(glove.rotationalignments[i], b, 0.001f * glove.rotationalsteps[i]);
 					}
 
