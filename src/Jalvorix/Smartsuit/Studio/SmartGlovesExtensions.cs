@@ -109,9 +109,9 @@ namespace Jalvorix.Smartsuit.Studio
 			{
 				// Step is arc/(count-1), so the last point lands exactly at arc; for example 360
 				// with 24 points gives steps of about 15.65 degrees.
-				Vector3 nex = pos + Quaternion.LookRotation(axis, secondaxis)* Quaternion.Euler(0, 0, (arc/(count-1))*a) * Vector3.up * radius;
-				Debug.DrawLine(prev, nex, color);
-				prev = nex;
+				Vector3 next = pos + Quaternion.LookRotation(axis, secondaxis)* Quaternion.Euler(0, 0, (arc/(count-1))*a) * Vector3.up * radius;
+				Debug.DrawLine(prev, next, color);
+				prev = next;
 			}
 			Debug.DrawLine(pos, prev, color);
 		}
