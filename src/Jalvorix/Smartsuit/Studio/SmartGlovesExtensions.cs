@@ -348,10 +348,10 @@ namespace Jalvorix.Smartsuit.Studio
 			JointLimits limits = new JointLimits()
 			{ min = new Vector3(-45, -90, 0), max = new Vector3(45, 90, 0), space = Quaternion.Euler(90, 0, 0)};
 			// The wrist allows ±45 degrees on x and ±90 on y, with no twist.
-			Quaternion ccc = limits.ApplyTo(glove.BoneBase.children[0].localRotation);;
+			Quaternion clampedLocalRotation = limits.ApplyTo(glove.BoneBase.children[0].localRotation);;
 			
 			
-			Quaternion localrottmp = glove.BoneBase.localRotation * ccc;
+			Quaternion localrottmp = glove.BoneBase.localRotation * clampedLocalRotation;
 			// This is the part of the joint rotation that the limits removed. It is pushed onto
 			// the parent so the hand's world rotation stays unchanged.
 			Quaternion shouldberot = bone1rot* Quaternion.Inverse(localrottmp);
@@ -448,25 +448,25 @@ namespace Jalvorix.Smartsuit.Studio
 				{
 					// Without positions, the curl angle is split: half goes to the base joint, the
 					// rest to the middle joint, and a third of the angle to the tip.
-					float tototoffset = angleOf(relativeRotation * outoff);
+					float curlAngle = angleOf(relativeRotation * outoff);
 					Quaternion currentRotation = (relativeRotation * outoff);
-					Quaternion tototoffsetoffset = currentRotation * Quaternion.Euler(-tototoffset/2,0,0);
-					Quaternion boneOffsettotot = Quaternion.Inverse(tototoffsetoffset) * currentRotation;
-					child.localRotation = tototoffsetoffset;
-					child.children[0].localRotation = boneOffsettotot;
-					child.children[0].children[0].localRotation = Quaternion.Euler(tototoffset/3f, 0, 0);
+					Quaternion baseRotation = currentRotation * Quaternion.Euler(-curlAngle/2,0,0);
+					Quaternion middleRotation = Quaternion.Inverse(baseRotation) * currentRotation;
+					child.localRotation = baseRotation;
+					child.children[0].localRotation = middleRotation;
+					child.children[0].children[0].localRotation = Quaternion.Euler(curlAngle/3f, 0, 0);
 					
 					
 					
 					// Finger base limits are ±15 degrees of spread and -15 to 110 degrees of curl.
 					JointLimits limits2 = new JointLimits()
 					{ min = new Vector3(-15, -15, 0), max = new Vector3(15, 110, 0), space = Quaternion.Euler(90, 0, 0)};
-					Quaternion ccc2 = limits2.ApplyTo(tototoffsetoffset);;
+					Quaternion clampedBaseRotation = limits2.ApplyTo(baseRotation);;
 
 					Quaternion bone2originalrot = child.parent.Rotation;
-					Quaternion originalwat = bone2originalrot *  tototoffsetoffset;
-					Quaternion jointlimistresult = bone2originalrot *  ccc2;
-					Quaternion realignment = ShrinkWrapRotation.WorldRotation(originalwat, jointlimistresult);
+					Quaternion unclampedRotation = bone2originalrot *  baseRotation;
+					Quaternion jointlimistresult = bone2originalrot *  clampedBaseRotation;
+					Quaternion realignment = ShrinkWrapRotation.WorldRotation(unclampedRotation, jointlimistresult);
 					float angleerror = Quaternion.Angle(Quaternion.identity, realignment);
 					
 					if (glove.DoLimitRealignment)
@@ -483,7 +483,7 @@ namespace Jalvorix.Smartsuit.Studio
 					if(glove.DebugMode)
 						(new JointLimits()
 						{ min = new Vector3(-15, -15, 0), max = new Vector3(15, 110, 0), space = Quaternion.Euler(90, 0, 0)}).DrawLimits(fingerPos[i], bone2originalrot, 0.09f);
-					child.localRotation = limits2.ApplyTo(tototoffsetoffset);
+					child.localRotation = limits2.ApplyTo(baseRotation);
 
 					
 				}
@@ -509,11 +509,11 @@ namespace Jalvorix.Smartsuit.Studio
 			{ min = new Vector3(glove.Right ? -60 :- 90, -5, sign), max = new Vector3(glove.Right ? 90 : 60, 60, sign), space = Quaternion.Euler(90, 0, 0)};
 			
 			
-			Quaternion ccc4 = thumbLimit.ApplyTo(glovethumbrot);;
+			Quaternion clampedThumbRotation = thumbLimit.ApplyTo(glovethumbrot);;
 			
 			boneOffset2 = originalrot;
 			thumbRoot.localRotation = originalrot;
-			thumbRoot.children[0].localRotation = Quaternion.Inverse(outof2*originalrot) * (outof2 *  ccc4)   ;
+			thumbRoot.children[0].localRotation = Quaternion.Inverse(outof2*originalrot) * (outof2 *  clampedThumbRotation)   ;
 			Quaternion res = originalrot * thumbRoot.children[0].localRotation;
 			// A quarter of the clamped thumb rotation is moved onto the root and the same quarter
 			// is removed from the next joint.
@@ -533,9 +533,9 @@ namespace Jalvorix.Smartsuit.Studio
 				if ((glove.IsLive || glove.DebugMode))
 				{
 			     		
-			    	Quaternion originalwat =  outof2 * glovethumbrot ;
-			    	Quaternion jointlimistresult = outof2 *  ccc4 ;
-			    	Quaternion realignment = ShrinkWrapRotation.WorldRotation(originalwat, jointlimistresult);
+			    	Quaternion unclampedRotation =  outof2 * glovethumbrot ;
+			    	Quaternion jointlimistresult = outof2 *  clampedThumbRotation ;
+			    	Quaternion realignment = ShrinkWrapRotation.WorldRotation(unclampedRotation, jointlimistresult);
 			    	float angleerror = Quaternion.Angle(Quaternion.identity, realignment);
 			    	// Only errors over 5 degrees feed back into the thumb sensor alignment, at 1%
 			    	// per frame.
