@@ -382,8 +382,8 @@ namespace Jalvorix.Smartsuit.Studio
 			Pose debugPose = new Pose(glove.BoneBase.localPosition + glove.BoneBase.localRotation  * glove.BoneBase.children[0].localPosition,
 				glove.BoneBase.localRotation * glove.BoneBase.children[0].localRotation);
             
-			BoneStruct bone3 = glove.BoneBase.children[0];
-			Quaternion outof2 = glove.WorldRotation(wristIndex);
+			BoneStruct handBone = glove.BoneBase.children[0];
+			Quaternion wristRotation = glove.WorldRotation(wristIndex);
 			Vector3 Localcorrection = Vector3.zero;
 			if (glove.DebugMode)
 			{
@@ -421,8 +421,8 @@ namespace Jalvorix.Smartsuit.Studio
 				// Left gloves read the finger sensors in reverse order: i=1 reads sensor 3 and i=4
 				// reads 0.
 				int index = glove.Left ? 4 - i : i;
-				Quaternion outoff = glove.WorldRotation(index) * glove.BoneBase.children[0].sensorRotation;
-				outoff = Quaternion.Inverse(outof2)* glove.WorldRotation(index) * glove.BoneBase.children[0].sensorRotation;
+				Quaternion fingerRotation = glove.WorldRotation(index) * glove.BoneBase.children[0].sensorRotation;
+				fingerRotation = Quaternion.Inverse(wristRotation)* glove.WorldRotation(index) * glove.BoneBase.children[0].sensorRotation;
 				
 				BoneStruct bone = glove.BoneBase.children[0].children[i];
 				BoneStruct child = bone.children[0];
@@ -435,10 +435,10 @@ namespace Jalvorix.Smartsuit.Studio
 					// the sensor position. The remaining rotation goes to the middle joint, and
 					// two-thirds of it to the tip joint.
 					Vector3 shouldBeAtSensorPos = glove.Sensors[index].position - glove.WorldRotation(index) * child.children[0].sensorRotation * child.children[0].sensorPosition;
-					Vector3 atBonePos = Quaternion.Inverse(bone3.sensorRotation)* (bone.localPosition + bone.localRotation * child.localPosition - bone3.sensorPosition);
-					Vector3 correction = Quaternion.Inverse(bone.localRotation) * bone3.sensorRotation * (shouldBeAtSensorPos - atBonePos);
+					Vector3 atBonePos = Quaternion.Inverse(handBone.sensorRotation)* (bone.localPosition + bone.localRotation * child.localPosition - handBone.sensorPosition);
+					Vector3 correction = Quaternion.Inverse(bone.localRotation) * handBone.sensorRotation * (shouldBeAtSensorPos - atBonePos);
 					child.localRotation = Quaternion.FromToRotation(Vector3.down, correction);
-					Quaternion currentrot = relativeRotation * outoff;
+					Quaternion currentrot = relativeRotation * fingerRotation;
 					Quaternion boneOffset = Quaternion.Inverse(child.localRotation)* currentrot;
 					child.children[0].localRotation = boneOffset;
 					child.children[0].children[0].localRotation =
@@ -448,8 +448,8 @@ namespace Jalvorix.Smartsuit.Studio
 				{
 					// Without positions, the curl angle is split: half goes to the base joint, the
 					// rest to the middle joint, and a third of the angle to the tip.
-					float curlAngle = angleOf(relativeRotation * outoff);
-					Quaternion currentRotation = (relativeRotation * outoff);
+					float curlAngle = angleOf(relativeRotation * fingerRotation);
+					Quaternion currentRotation = (relativeRotation * fingerRotation);
 					Quaternion baseRotation = currentRotation * Quaternion.Euler(-curlAngle/2,0,0);
 					Quaternion middleRotation = Quaternion.Inverse(baseRotation) * currentRotation;
 					child.localRotation = baseRotation;
@@ -493,13 +493,13 @@ namespace Jalvorix.Smartsuit.Studio
 			// Update the remaining finger bone
 			BoneStruct thumbRoot = glove.BoneBase.children[0].children[0];
 			// Left gloves read sensor 4 for the thumb, right gloves read sensor 0.
-			int outoffindex = glove.Left ? 4 : 0;
+			int thumbSensorIndex = glove.Left ? 4 : 0;
 			Quaternion originalrot = thumbRoot.zeroRotation;
-            Quaternion boneOffset2 = Quaternion.Inverse(originalrot) * glove.WorldRotation(outoffindex);
-			boneOffset2 = Quaternion.Inverse(glove.WorldRotation(wristIndex) * originalrot) * glove.WorldRotation(outoffindex) * glove.BoneBase.children[0].sensorRotation;
+            Quaternion boneOffset2 = Quaternion.Inverse(originalrot) * glove.WorldRotation(thumbSensorIndex);
+			boneOffset2 = Quaternion.Inverse(glove.WorldRotation(wristIndex) * originalrot) * glove.WorldRotation(thumbSensorIndex) * glove.BoneBase.children[0].sensorRotation;
 
-			Quaternion glovethumbrot = glove.WorldRotation(outoffindex) * glove.BoneBase.children[0].sensorRotation;
-			glovethumbrot = Quaternion.Inverse(outof2) * glove.WorldRotation(outoffindex) * glove.BoneBase.children[0].sensorRotation;
+			Quaternion glovethumbrot = glove.WorldRotation(thumbSensorIndex) * glove.BoneBase.children[0].sensorRotation;
+			glovethumbrot = Quaternion.Inverse(wristRotation) * glove.WorldRotation(thumbSensorIndex) * glove.BoneBase.children[0].sensorRotation;
 			
 			// The thumb's twist is fixed at +90 degrees for the right hand and -90 for the left,
 			// and its x range is mirrored between hands.
@@ -513,7 +513,7 @@ namespace Jalvorix.Smartsuit.Studio
 			
 			boneOffset2 = originalrot;
 			thumbRoot.localRotation = originalrot;
-			thumbRoot.children[0].localRotation = Quaternion.Inverse(outof2*originalrot) * (outof2 *  clampedThumbRotation)   ;
+			thumbRoot.children[0].localRotation = Quaternion.Inverse(wristRotation*originalrot) * (wristRotation *  clampedThumbRotation)   ;
 			Quaternion res = originalrot * thumbRoot.children[0].localRotation;
 			// A quarter of the clamped thumb rotation is moved onto the root and the same quarter
 			// is removed from the next joint.
@@ -522,7 +522,7 @@ namespace Jalvorix.Smartsuit.Studio
 			
 			if(glove.DebugMode)
 			{
-				thumbLimit.DrawLimits(fingerPos[0], outof2, 0.09f);
+				thumbLimit.DrawLimits(fingerPos[0], wristRotation, 0.09f);
 			}
 
 			// The tip joint bends two-thirds of the middle joint's pitch, held between -90 and 30
@@ -533,16 +533,16 @@ namespace Jalvorix.Smartsuit.Studio
 				if ((glove.IsLive || glove.DebugMode))
 				{
 			     		
-			    	Quaternion unclampedRotation =  outof2 * glovethumbrot ;
-			    	Quaternion jointlimistresult = outof2 *  clampedThumbRotation ;
+			    	Quaternion unclampedRotation =  wristRotation * glovethumbrot ;
+			    	Quaternion jointlimistresult = wristRotation *  clampedThumbRotation ;
 			    	Quaternion realignment = ShrinkWrapRotation.WorldRotation(unclampedRotation, jointlimistresult);
 			    	float angleerror = Quaternion.Angle(Quaternion.identity, realignment);
 			    	// Only errors over 5 degrees feed back into the thumb sensor alignment, at 1%
 			    	// per frame.
 			    	if (angleerror>5f)
 			    	{
-			    		glove.rotationalignments[outoffindex] = Quaternion.Lerp(glove.rotationalignments[outoffindex],  realignment  * glove.rotationalignments[outoffindex], 0.01f);
-			    		Debug.DrawRay(thumbRoot.Position, outof2 * Vector3.down * 0.15f * angleerror, Color.green);
+			    		glove.rotationalignments[thumbSensorIndex] = Quaternion.Lerp(glove.rotationalignments[thumbSensorIndex],  realignment  * glove.rotationalignments[thumbSensorIndex], 0.01f);
+			    		Debug.DrawRay(thumbRoot.Position, wristRotation * Vector3.down * 0.15f * angleerror, Color.green);
 			    	}
 				}
 			}
