@@ -503,10 +503,10 @@ namespace Jalvorix.Smartsuit.Studio
 			
 			// The thumb's twist is fixed at +90 degrees for the right hand and -90 for the left,
 			// and its x range is mirrored between hands.
-			int sign = glove.Right ? 90 : -90;
+			int thumbTwist = glove.Right ? 90 : -90;
 			
 			JointLimits thumbLimit = new JointLimits()
-			{ min = new Vector3(glove.Right ? -60 :- 90, -5, sign), max = new Vector3(glove.Right ? 90 : 60, 60, sign), space = Quaternion.Euler(90, 0, 0)};
+			{ min = new Vector3(glove.Right ? -60 :- 90, -5, thumbTwist), max = new Vector3(glove.Right ? 90 : 60, 60, thumbTwist), space = Quaternion.Euler(90, 0, 0)};
 			
 			
 			Quaternion clampedThumbRotation = thumbLimit.ApplyTo(glovethumbrot);;
