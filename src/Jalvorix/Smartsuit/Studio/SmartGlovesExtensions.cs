@@ -354,8 +354,7 @@ namespace Jalvorix.Smartsuit.Studio
 			Quaternion localrottmp = glove.BoneBase.localRotation * clampedLocalRotation;
 			// This is the part of the joint rotation that the limits removed. It is pushed onto
 			// the parent so the hand's world rotation stays unchanged.
-			Quaternion shouldberot = bone1rot* Quaternion.Inverse(localrottmp);
-			Quaternion localRotationsOffset =  (shouldberot);
+			Quaternion localRotationsOffset = bone1rot* Quaternion.Inverse(localrottmp);
 			
 			glove.BoneBase.localRotation = localRotationsOffset * glove.BoneBase.localRotation;
 
