@@ -428,12 +428,12 @@ namespace Jalvorix.Smartsuit.Studio
 				else
 				{
 					int frameByTime = Info.GetFrameByTime(EndTime);
-					int num = lastFrame + 1;
-					while (num < ((timer.region != null) ? frameByTime : Info.FramesCount))
+					int frame = lastFrame + 1;
+					while (frame < ((timer.region != null) ? frameByTime : Info.FramesCount))
 					{
-						lastFrame = num;
-						PushData(num);
-						num++;
+						lastFrame = frame;
+						PushData(frame);
+						frame++;
 					}
 					Stop();
 					return;
@@ -490,9 +490,9 @@ namespace Jalvorix.Smartsuit.Studio
 		{
 			// The window is one second, or the elapsed time rounded up to 0.01 s near the start,
 			// so the count is scaled to frames per second: 30 frames in 0.5 s gives 60.
-			float num = ((CurrentTime < 1f) ? (Mathf.Ceil(CurrentTime * 100f) / 100f) : 1f);
+			float window = ((CurrentTime < 1f) ? (Mathf.Ceil(CurrentTime * 100f) / 100f) : 1f);
 			float numOfFramesInTimespan = Info.GetNumOfFramesInTimespan(CurrentTime - 1f, CurrentTime);
-			numOfFramesInTimespan = ((num == 0f) ? 0f : (numOfFramesInTimespan / num));
+			numOfFramesInTimespan = ((window == 0f) ? 0f : (numOfFramesInTimespan / window));
 			return numOfFramesInTimespan;
 		}
 	}
