@@ -177,7 +177,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
                 int targetindex;
                 float distance;
 
-                Color color = i == 0 ? Color.green : Color.blue;
+                Color color = i == left ? Color.green : Color.blue;
 
                 // Highlights a target and its hand point only while the hand is within 0.2 m of
                 // that target's surface.
