@@ -903,12 +903,12 @@ namespace Jalvorix.Smartsuit.Networking
 
         public override byte GetCommand()
         {
-            return 133; //V1 command for set FPS.
+            return (byte)SmartsuitCommandMSG.SET_FRAME_RATE; //V1 command for set FPS.
         }
 
         public uint GetV2Command()
         {
-            return 8716544;
+            return (uint)SmartsuitCommand2MSG.V2_SET_FRAME_RATE;
         }
 
         public override byte[] GetBytesToSend()
