@@ -416,12 +416,12 @@ namespace Jalvorix.Smartsuit.Networking
         /// </summary>
         protected override byte[] GetBytesToSend_internal()
         {
-            Quaternion quaternion = ReferenceSpace.UnityInNED(quat);
-            Vector3 vector3 = ReferenceSpace.Unity2NED(pos);
+            Quaternion nedRotation = ReferenceSpace.UnityInNED(quat);
+            Vector3 nedPosition = ReferenceSpace.Unity2NED(pos);
             SmartsuitTransform smartsuitTransform = new SmartsuitTransform();
             smartsuitTransform.SetHeader(SmartsuitCommandMSG.POSE_CHANGE_SET);
-            smartsuitTransform.SetPosition(vector3);
-            smartsuitTransform.SetRotation(quaternion);
+            smartsuitTransform.SetPosition(nedPosition);
+            smartsuitTransform.SetRotation(nedRotation);
 
             return smartsuitTransform.ByteArray();
         }
@@ -869,10 +869,10 @@ namespace Jalvorix.Smartsuit.Networking
             if (this.actor.HubVersion == 2)
             {
                 byte[] command = BitConverter.GetBytes(GetV2Command());
-                byte[] num = BitConverter.GetBytes((int)frameRate);
-                byte[] combined = new byte[command.Length + num.Length];
+                byte[] frameRateBytes = BitConverter.GetBytes((int)frameRate);
+                byte[] combined = new byte[command.Length + frameRateBytes.Length];
                 Buffer.BlockCopy(command, 0, combined, 0, command.Length);
-                Buffer.BlockCopy(num, 0, combined, command.Length, num.Length);
+                Buffer.BlockCopy(frameRateBytes, 0, combined, command.Length, frameRateBytes.Length);
                 return combined;
             }
             else
