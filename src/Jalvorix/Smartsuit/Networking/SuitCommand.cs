@@ -638,13 +638,13 @@ namespace Jalvorix.Smartsuit.Networking
         /// </summary>
         protected byte[] GetIPBytes()
         {
-            IPAddress selfip;
-            if (!IPAddress.TryParse(GetIp(), out selfip))
+            IPAddress hubIp;
+            if (!IPAddress.TryParse(GetIp(), out hubIp))
             {
                 throw new UnityException(
                     "Failed to parse IP address");
             }
-            IPAddress localIP = NetworkUtilities.myIpInThisNetWork(selfip);
+            IPAddress localIP = NetworkUtilities.myIpInThisNetWork(hubIp);
             return localIP.GetAddressBytes();
         }
 
