@@ -886,7 +886,7 @@ namespace Jalvorix.Smartsuit.Networking
                     localIP[3],
                     localIP[2],
                     GetCommand(),
-                    (byte)((int)frameRate)
+                    (byte)frameRate
                 };
             }
         }
@@ -958,7 +958,7 @@ namespace Jalvorix.Smartsuit.Networking
             // constructor already rejects those.
             if (this.actor.HubVersion != 2) return new byte[0];
 
-            byte[] command = BitConverter.GetBytes((uint)(int)GetV2Command());
+            byte[] command = BitConverter.GetBytes((uint)GetV2Command());
             byte[] dataToSend = _toSend.ToByteArray();
             byte[] combined = new byte[command.Length + dataToSend.Length];
             System.Buffer.BlockCopy(command, 0, combined, 0, command.Length);
@@ -1012,7 +1012,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             if (this.actor.HubVersion != 2) return new byte[0];
 
-            byte[] command = BitConverter.GetBytes((uint)(int)GetV2Command());
+            byte[] command = BitConverter.GetBytes((uint)GetV2Command());
             byte[] milliseconds = BitConverter.GetBytes(_milliseconds);
             byte[] combined = new byte[command.Length + milliseconds.Length];
             Buffer.BlockCopy(command, 0, combined, 0, command.Length);
@@ -1058,7 +1058,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             if (this.actor.HubVersion != 2) return new byte[0];
 
-            byte[] command = BitConverter.GetBytes((uint)(int)GetV2Command());
+            byte[] command = BitConverter.GetBytes((uint)GetV2Command());
             // A negative millisecond count wraps to a large unsigned value.
             byte[] milliseconds = BitConverter.GetBytes((uint)_milliseconds);
             byte[] combined = new byte[command.Length + milliseconds.Length];
@@ -1105,7 +1105,7 @@ namespace Jalvorix.Smartsuit.Networking
         {
             // Replies are matched on byte 2, so the v2 command's third byte in little-endian order
             // doubles as the command byte. This assumes a little-endian host.
-            return BitConverter.GetBytes((uint)(int)GetV2Command())[2];
+            return BitConverter.GetBytes((uint)GetV2Command())[2];
         }
 
         public override byte[] GetBytesToSend()
@@ -1115,7 +1115,7 @@ namespace Jalvorix.Smartsuit.Networking
 
         protected override byte[] GetBytesToSend_internal()
         {
-            return BitConverter.GetBytes((uint)(int)GetV2Command());
+            return BitConverter.GetBytes((uint)GetV2Command());
         }
     }
     /// <summary>
@@ -1155,7 +1155,7 @@ namespace Jalvorix.Smartsuit.Networking
                 {
                     throw new Exception("Command " + cmd.ToString() + " doesn't exist in v1tov2 table");
                 }
-                byte[] v2_Command = BitConverter.GetBytes((uint)(int)SuitCommandTool.v1tov2[cmd]);
+                byte[] v2_Command = BitConverter.GetBytes((uint)SuitCommandTool.v1tov2[cmd]);
                 Buffer.BlockCopy(v2_Command, 0, data, 0, v2_Command.Length);
             }
         }
