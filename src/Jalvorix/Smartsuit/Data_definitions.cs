@@ -250,9 +250,9 @@ namespace Jalvorix.Smartsuit
             first_buffer4 = data[offset++];
             // Each sensor record is 60 bytes: 4 single bytes, 7 words, 4 id words and 3 reserved
             // words. A trailing partial record is dropped, and data under 4 bytes throws.
-            int num = ((data.Length - offset) / 60);
-            details = new SmartsuitSensorInfo[num];
-            for (int i = 0; i < num; i++)
+            int sensorCount = ((data.Length - offset) / 60);
+            details = new SmartsuitSensorInfo[sensorCount];
+            for (int i = 0; i < sensorCount; i++)
             {
                 details[i].first_buffer1 = data[offset];
                 details[i].first_buffer2 = data[offset + 1];
@@ -299,8 +299,8 @@ namespace Jalvorix.Smartsuit
             // id_unique of length 4 and reserved of length 3.
             byte[] bytes = new byte[4 + details.Length * 60];
             header.AddToBuffer(bytes, ref offset);
-            var num = details.Length;
-            for (int i = 0; i < num; i++)
+            var sensorCount = details.Length;
+            for (int i = 0; i < sensorCount; i++)
             {
                 details[i].first_buffer1.AddToBuffer(bytes, ref offset);
                 details[i].first_buffer2.AddToBuffer(bytes, ref offset);
