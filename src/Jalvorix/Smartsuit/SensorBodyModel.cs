@@ -2030,9 +2030,7 @@ namespace Jalvorix.Smartsuit
 			if (trustSensors)
 			{
 				// pelvis offset correction by Param.cogOffset
-				var b = (hipsum + Param.cogOffset - CenterOfGravity) / _deltaTime;
-
-				BodyVelocity = b;
+				BodyVelocity = (hipsum + Param.cogOffset - CenterOfGravity) / _deltaTime;
 			
 				// After 0.7 s of flight, or when every weighted sensor is model-driven with no
 				// locks, velocity blends toward free fall and position barely follows the sensors.
