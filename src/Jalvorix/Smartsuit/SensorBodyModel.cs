@@ -1533,10 +1533,10 @@ namespace Jalvorix.Smartsuit
 			LandingZone = Jalvorix.Physics.ShootBallReachLevel(CenterOfGravity, BodyVelocity, 0.0f, false);
 			SupportedZone = new Vector3(CenterOfGravity.x, 0.0f, CenterOfGravity.z);
 
-			Vector3 g = (LandingZone + SupportedZone) / 2.0f;
+			Vector3 midpoint = (LandingZone + SupportedZone) / 2.0f;
 			float  dist = (LandingZone - SupportedZone).magnitude / 2.0f;
 			
-			LandingSpace  = new Vector4(g.x,g.y,g.z, dist);
+			LandingSpace  = new Vector4(midpoint.x,midpoint.y,midpoint.z, dist);
 		
 			
 			_previousVelocity = BodyVelocity;
