@@ -398,7 +398,7 @@ namespace Jalvorix.Smartsuit.Studio
 					Debug.DrawRay(position, rotation * Vector3.forward * 0.1f, Color.blue);
 					Debug.DrawRay(position, rotation * Vector3.right * -0.1f, Color.red);
 					Debug.DrawRay(position, rotation * Vector3.up * 0.1f, Color.green);
-					if(i == 6)
+					if(i == wristIndex)
 						Debug.DrawRay(position, Vector3.down , Color.gray);
 					if(overflow)
 						Debug.DrawRay(position, Vector3.up , Color.red,0.4f);
