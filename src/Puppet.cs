@@ -213,27 +213,27 @@ public class Puppet
         if (an != null && an.avatar != null && an.isHuman==true && an.avatar.isValid==true)
         {
             Debug.Log("Using Avatar to map puppet");
-            this.Bones[0] = an.GetBoneTransform(HumanBodyBones.Hips);
-            this.Bones[1] = an.GetBoneTransform(HumanBodyBones.Spine);
-            this.Bones[2] = an.GetBoneTransform(HumanBodyBones.Chest);
-            this.Bones[3] = an.GetBoneTransform(HumanBodyBones.Neck);
-            this.Bones[4] = an.GetBoneTransform(HumanBodyBones.Head);
-            this.Bones[5] = an.GetBoneTransform(HumanBodyBones.LeftShoulder);
-            this.Bones[6] = an.GetBoneTransform(HumanBodyBones.LeftUpperArm);
-            this.Bones[7] = an.GetBoneTransform(HumanBodyBones.LeftLowerArm);
-            this.Bones[8] = an.GetBoneTransform(HumanBodyBones.LeftHand);
-            this.Bones[9] = an.GetBoneTransform(HumanBodyBones.RightShoulder);
-            this.Bones[10] = an.GetBoneTransform(HumanBodyBones.RightUpperArm);
-            this.Bones[11] = an.GetBoneTransform(HumanBodyBones.RightLowerArm);
-            this.Bones[12] = an.GetBoneTransform(HumanBodyBones.RightHand);
-            this.Bones[13] = an.GetBoneTransform(HumanBodyBones.LeftUpperLeg);
-            this.Bones[14] = an.GetBoneTransform(HumanBodyBones.LeftLowerLeg);
-            this.Bones[15] = an.GetBoneTransform(HumanBodyBones.LeftFoot);
-            this.Bones[16] = an.GetBoneTransform(HumanBodyBones.LeftToes);
-            this.Bones[17] = an.GetBoneTransform(HumanBodyBones.RightUpperLeg);
-            this.Bones[18] = an.GetBoneTransform(HumanBodyBones.RightLowerLeg);
-            this.Bones[19] = an.GetBoneTransform(HumanBodyBones.RightFoot);
-            this.Bones[20] = an.GetBoneTransform(HumanBodyBones.RightToes);
+            this.Bones[(int)Limp.Hip] = an.GetBoneTransform(HumanBodyBones.Hips);
+            this.Bones[(int)Limp.Stomach] = an.GetBoneTransform(HumanBodyBones.Spine);
+            this.Bones[(int)Limp.Chest] = an.GetBoneTransform(HumanBodyBones.Chest);
+            this.Bones[(int)Limp.Neck] = an.GetBoneTransform(HumanBodyBones.Neck);
+            this.Bones[(int)Limp.Head] = an.GetBoneTransform(HumanBodyBones.Head);
+            this.Bones[(int)Limp.LeftShoulder] = an.GetBoneTransform(HumanBodyBones.LeftShoulder);
+            this.Bones[(int)Limp.LeftUpperArm] = an.GetBoneTransform(HumanBodyBones.LeftUpperArm);
+            this.Bones[(int)Limp.LeftLowerArm] = an.GetBoneTransform(HumanBodyBones.LeftLowerArm);
+            this.Bones[(int)Limp.LeftHand] = an.GetBoneTransform(HumanBodyBones.LeftHand);
+            this.Bones[(int)Limp.RightShoulder] = an.GetBoneTransform(HumanBodyBones.RightShoulder);
+            this.Bones[(int)Limp.RightUpperArm] = an.GetBoneTransform(HumanBodyBones.RightUpperArm);
+            this.Bones[(int)Limp.RightLowerArm] = an.GetBoneTransform(HumanBodyBones.RightLowerArm);
+            this.Bones[(int)Limp.RightHand] = an.GetBoneTransform(HumanBodyBones.RightHand);
+            this.Bones[(int)Limp.LeftThigh] = an.GetBoneTransform(HumanBodyBones.LeftUpperLeg);
+            this.Bones[(int)Limp.LeftShin] = an.GetBoneTransform(HumanBodyBones.LeftLowerLeg);
+            this.Bones[(int)Limp.LeftFoot] = an.GetBoneTransform(HumanBodyBones.LeftFoot);
+            this.Bones[(int)Limp.LeftToe] = an.GetBoneTransform(HumanBodyBones.LeftToes);
+            this.Bones[(int)Limp.RightThigh] = an.GetBoneTransform(HumanBodyBones.RightUpperLeg);
+            this.Bones[(int)Limp.RightShin] = an.GetBoneTransform(HumanBodyBones.RightLowerLeg);
+            this.Bones[(int)Limp.RightFoot] = an.GetBoneTransform(HumanBodyBones.RightFoot);
+            this.Bones[(int)Limp.RightToe] = an.GetBoneTransform(HumanBodyBones.RightToes);
 
             // retrieving the initial positions of the joints in _defaultPositions, local positions
             for (int i = 0; i < Bones.Length - 1; i++)
@@ -286,8 +286,8 @@ public class Puppet
                 if (Bones[i] != null)
                     FkLimpRot[i] = Bones[i].localRotation;
             }
-            if (Bones[0] != null)
-                FkHipPos = Bones[0].position;
+            if (Bones[(int)Limp.Hip] != null)
+                FkHipPos = Bones[(int)Limp.Hip].position;
         }
         else
         {
@@ -324,8 +324,8 @@ public class Puppet
                     
             }
 
-            if (Bones[0] != null)
-                Bones[0].position = Vector3.Lerp(Bones[0].position, FkHipPos, weight*mask[0]);
+            if (Bones[(int)Limp.Hip] != null)
+                Bones[(int)Limp.Hip].position = Vector3.Lerp(Bones[(int)Limp.Hip].position, FkHipPos, weight*mask[0]);
         }
         else
         {
@@ -354,10 +354,10 @@ public class Puppet
         {
         
             Limps = new IKLimp[4];
-            Limps[(int)ikLimp.LeftArm] = new IKLimp("LeftArm",Bones[8]);
-            Limps[(int)ikLimp.RightArm] = new IKLimp("RightArm", Bones[12]);
-            Limps[(int)ikLimp.LeftLeg] = new IKLimp("LeftLeg", Bones[15]);
-            Limps[(int)ikLimp.RightLeg] = new IKLimp("RightLeg", Bones[19]);
+            Limps[(int)ikLimp.LeftArm] = new IKLimp("LeftArm",Bones[(int)Limp.LeftHand]);
+            Limps[(int)ikLimp.RightArm] = new IKLimp("RightArm", Bones[(int)Limp.RightHand]);
+            Limps[(int)ikLimp.LeftLeg] = new IKLimp("LeftLeg", Bones[(int)Limp.LeftFoot]);
+            Limps[(int)ikLimp.RightLeg] = new IKLimp("RightLeg", Bones[(int)Limp.RightFoot]);
         }
 
         Debug.Log("bones initiated");
@@ -769,8 +769,8 @@ public class Puppet
             
             dest.Controllers[2].localRotation = orig.Controllers[2].localRotation;
             // Neck is reset to the chest/head midpoint like ApplyControls, since it has no handle.
-            if (dest.Bones[3] != null)
-                dest.Bones[3].rotation = Quaternion.Lerp(dest.getRotation(Handle.Chest),dest.getRotation(Handle.Head), 0.5f);
+            if (dest.Bones[(int)Limp.Neck] != null)
+                dest.Bones[(int)Limp.Neck].rotation = Quaternion.Lerp(dest.getRotation(Handle.Chest),dest.getRotation(Handle.Head), 0.5f);
             dest.Bone(Limp.Head).rotation = dest.Controllers[2].rotation;
             // mix heelbone to group pos, to get rid of wobbly feet 
             int[] foots = new int[]{(int)Handle.LeftFoot,(int)Handle.RightFoot};
