@@ -114,10 +114,10 @@ public class IKPuppet : MonoPuppet
     /// </summary>
     public void StartBlend()
     {
-        blendPosOffset = _puppet.Bones[0].localPosition;
+        blendPosOffset = _puppet.Bones[(int)Limp.Hip].localPosition;
         blendPosOffset.y = 0;
 
-        Vector3 dir = _puppet.Bones[0].localRotation * Vector3.up;
+        Vector3 dir = _puppet.Bones[(int)Limp.Hip].localRotation * Vector3.up;
         dir.y = 0;
 
         // Heading is measured from Vector3.back to the hip's flattened up axis; if that axis is
@@ -419,8 +419,8 @@ public class IKPuppet : MonoPuppet
         // heading stored by StartBlend.
         if (LiveBlend < 1 && !scaleTranslate)
         {
-            _puppet.Bones[0].localPosition = (blendRotOffset * _puppet.Bones[0].localPosition) + blendPosOffset;
-            _puppet.Bones[0].localRotation = blendRotOffset * _puppet.Bones[0].localRotation;
+            _puppet.Bones[(int)Limp.Hip].localPosition = (blendRotOffset * _puppet.Bones[(int)Limp.Hip].localPosition) + blendPosOffset;
+            _puppet.Bones[(int)Limp.Hip].localRotation = blendRotOffset * _puppet.Bones[(int)Limp.Hip].localRotation;
         }
 
         _puppet.RestorePose(LiveBlend, blendFloat);

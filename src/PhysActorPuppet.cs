@@ -261,7 +261,7 @@ public class PhysActorPuppet : ActorPuppet
         {
             cameraUnits[i2].cameraID = cameraID[i2];
             cameraUnits[i2].boneCamera = cameras[i2];
-            cameraUnits[i2].offsetBone = _puppet.Bones[0];
+            cameraUnits[i2].offsetBone = _puppet.Bones[(int)Puppet.Limp.Hip];
             cameraUnits[i2].color = i2 == 0 ? Color.green : Color.magenta;
         }
         cameraIsSetup = true;

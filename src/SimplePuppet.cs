@@ -105,7 +105,7 @@ public class SimplePuppet : MonoPuppet
         return lowbone;
     }
 
-    private Transform hip { get { return _puppet.Bones[0]; } }
+    private Transform hip { get { return _puppet.Bones[(int)Limp.Hip]; } }
 
 	public override void Update()
 	{
