@@ -47,9 +47,9 @@ public class AnimatorCopyPoseOffset : MonoBehaviour
                 continue;
             dBones[i].rotation = sBones[i].rotation;
         }
-        dBones[0].position = PositionOffset + sBones[0].position;
+        dBones[(int)HumanBodyBones.Hips].position = PositionOffset + sBones[(int)HumanBodyBones.Hips].position;
 
         // The rotation offset is applied in world space before the source hip rotation.
-        dBones[0].rotation = Quaternion.Euler(RotationOffset) * sBones[0].rotation;
+        dBones[(int)HumanBodyBones.Hips].rotation = Quaternion.Euler(RotationOffset) * sBones[(int)HumanBodyBones.Hips].rotation;
     }
 }

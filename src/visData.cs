@@ -43,7 +43,7 @@ public class visData : MonoBehaviour
 			Bones[i].rotation = currentFrame.sensors[i].quat;
 		}
 		// Only the root bone takes a position.
-		Bones[0].position = currentFrame.sensors[0].position;
+		Bones[(int)HumanBodyBones.Hips].position = currentFrame.sensors[0].position;
 	}
 
 	float[] fromstring(string str)

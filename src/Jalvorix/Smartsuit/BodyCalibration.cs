@@ -482,7 +482,7 @@ namespace Jalvorix.Smartsuit
 
             // The centered hip position is stored so that Apply can pin the hips to it every
             // frame.
-            position = Bones[0].position;
+            position = Bones[(int)HumanBodyBones.Hips].position;
             if (estimateWorld) EstimateWorldRotation(ref frame);
             // DontuseWorld overrides the world that was just estimated, before the offsets are
             // baked against it.
@@ -509,8 +509,8 @@ namespace Jalvorix.Smartsuit
         }
         Vector3 HipPosition
         {
-            get => Bones[0].position;
-            set => Bones[0].position = value;
+            get => Bones[(int)HumanBodyBones.Hips].position;
+            set => Bones[(int)HumanBodyBones.Hips].position = value;
         }
         public UnityEngine.Vector3 CenterOfMassOffset()
         {

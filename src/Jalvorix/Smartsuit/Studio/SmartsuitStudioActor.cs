@@ -374,8 +374,8 @@ namespace Jalvorix.Smartsuit.Studio
             //Fix Unconstrained bones z axis bending
             if (boneMapping.Bones.Length > 20)
             {
-                Transform bone1 = boneMapping.Bones[19];
-                Transform bone2 = boneMapping.Bones[20];
+                Transform bone1 = boneMapping.Bones[(int)HumanBodyBones.LeftToes];
+                Transform bone2 = boneMapping.Bones[(int)HumanBodyBones.RightToes];
                 if (bone1)
                     bone1.localRotation = Quaternion.identity;
                 if (bone2)
