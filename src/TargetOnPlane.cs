@@ -13,9 +13,9 @@ public class TargetOnPlane : MonoBehaviour
     private void Update()
     {
         // Zeroing local y drops the target onto the plane's local XZ plane through its origin.
-        var vector = plane.InverseTransformPoint(target.position);
-        vector.y = 0f;
-        transform.position = plane.position + plane.rotation * vector;
+        var localTarget = plane.InverseTransformPoint(target.position);
+        localTarget.y = 0f;
+        transform.position = plane.position + plane.rotation * localTarget;
         Debug.DrawLine(plane.position, transform.position, Color.yellow);
         Debug.DrawLine(plane.position, transform.position, Color.red);
     }
