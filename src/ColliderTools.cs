@@ -26,16 +26,16 @@ public class ColliderTools
         float redRadius = maxAxis(redbody.lossyScale) * redball.radius;
         Vector3 red = redbody.position + redbody.rotation * Vector3.Scale(redball.center, redbody.lossyScale);
 
-        Vector3 vector = red - blue;
-        float depth = vector.magnitude - blueRadius - redRadius;
+        Vector3 blueToRed = red - blue;
+        float depth = blueToRed.magnitude - blueRadius - redRadius;
         // A negative depth means the spheres overlap; with weight 1 red moves the whole distance
         // and blue does not move.
         if (depth < 0)
         {
             weight = Mathf.Clamp01(weight);
-            vector.Normalize();
-            redbody.position -= vector * depth * weight;
-            bluebody.position += vector * depth * (1 - weight);
+            blueToRed.Normalize();
+            redbody.position -= blueToRed * depth * weight;
+            bluebody.position += blueToRed * depth * (1 - weight);
             return true;
         }
         Debug.DrawLine(red, blue, Color.white * 0.5f);
