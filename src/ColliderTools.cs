@@ -8,8 +8,7 @@ public class ColliderTools
     /// </summary>
     public static bool pushCollider(SphereCollider redball, SphereCollider blueball, float weight = 1.0f)
     {
-        Transform redbody = redball.transform, bluebody = blueball.transform;
-        return pushCollider(redbody, redball, bluebody, blueball, weight);
+        return pushCollider(redball.transform, redball, blueball.transform, blueball, weight);
     }
     static float maxAxis(Vector3 axis)
     {
