@@ -18,9 +18,9 @@ public abstract class DataSourceManyLookupBehaviour<T> : SerializedMonoBehaviour
     /// </summary>
     protected T FindValue(string value)
     {
-        foreach (var one in dataSources)
+        foreach (var dataSource in dataSources)
         {
-            if (one.DataListGeneric.FirstOrDefault(val => val.AsValue().Equals(value)) is T element)
+            if (dataSource.DataListGeneric.FirstOrDefault(val => val.AsValue().Equals(value)) is T element)
             {
                 return element;
             }
