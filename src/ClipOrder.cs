@@ -25,13 +25,13 @@ using Jalvorix.MotionLibrary;
             purchaseDate = json["created_at"].ToObject<string>();
             orderStatus = json["status"].ToObject<string>();
 
-            foreach (var one in JArray.FromObject(json["item_lines"]))
+            foreach (var itemLine in JArray.FromObject(json["item_lines"]))
             {
                 // Empty item lines are skipped, so clips may be fewer than item_lines.
-                if (one.HasValues)
+                if (itemLine.HasValues)
                 {
                     // The algolia flag is handed to each clip as it is built.
-                    clips.Add(new MotionLibraryClip((JObject) one, algolia));
+                    clips.Add(new MotionLibraryClip((JObject) itemLine, algolia));
                 }
             }
         }
