@@ -109,9 +109,7 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.FloatingPanels.CommandRegistry
         /// </summary>
         private static void TogglePanel(FloatingPanelIdentity identity)
         {
-            var instance = FloatingPanel.Get(identity);
-
-            SetPanelVisibility(identity, !instance.PanelVisibility);
+            SetPanelVisibility(identity, !FloatingPanel.Get(identity).PanelVisibility);
         }
 
         private static IEnumerable<T> GetValues<T>()
