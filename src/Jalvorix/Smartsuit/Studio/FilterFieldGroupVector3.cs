@@ -65,12 +65,12 @@ namespace Jalvorix.Smartsuit.Studio
 
         private float ParseFloat(string txt, float defaultValue)
         {
-            float num = defaultValue;
+            float parsed = defaultValue;
             // Parses with the current culture; text such as "abc" or an empty box falls back to
             // defaultValue.
-            if (float.TryParse(txt, out num))
+            if (float.TryParse(txt, out parsed))
             {
-                return num;
+                return parsed;
             }
             return defaultValue;
         }
