@@ -48,11 +48,11 @@ namespace Jalvorix.Smartsuit.Studio
         {
             // Starts from the stored vector so an axis whose text fails to parse keeps its current
             // value.
-            Vector3 VEC = this.GetValue();
-            VEC.x = this.ParseFloat(this.inputX.text, VEC.x);
-            VEC.y = this.ParseFloat(this.inputY.text, VEC.y);
-            VEC.z = this.ParseFloat(this.inputZ.text, VEC.z);
-            return VEC;
+            Vector3 value = this.GetValue();
+            value.x = this.ParseFloat(this.inputX.text, value.x);
+            value.y = this.ParseFloat(this.inputY.text, value.y);
+            value.z = this.ParseFloat(this.inputZ.text, value.z);
+            return value;
         }
 
         protected override bool AreValuesDifferent(Vector3 first, Vector3 second)
