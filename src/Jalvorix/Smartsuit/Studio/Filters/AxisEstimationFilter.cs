@@ -451,14 +451,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 Vector3 endRight = startRight - FilteredActor.Actor.Bone(HumanBodyBones.RightLowerLeg).rotation * Vector3.forward;
                 GizmoDrawer.DrawGizmo("AxisRightKneeLowerLeg", LineTransform(startRight, endRight), Color.blue);
                 
-                Quaternion rotation1 = FilteredActor.Actor.Bone(HumanBodyBones.LeftUpperLeg).rotation;
+                Quaternion upperLegRotation = FilteredActor.Actor.Bone(HumanBodyBones.LeftUpperLeg).rotation;
                 // The upper-leg axis is drawn from the lower-leg position, so the red and blue
                 // lines share an origin and their angle can be compared directly.
-                Vector3 endLeft_UL = startLeft - rotation1 * Vector3.forward;
+                Vector3 endLeft_UL = startLeft - upperLegRotation * Vector3.forward;
                 GizmoDrawer.DrawGizmo("AxisLeftKneeUpperLeg", LineTransform(startLeft, endLeft_UL), Color.red);
                 
-                rotation1 = FilteredActor.Actor.Bone(HumanBodyBones.RightUpperLeg).rotation;
-                Vector3 endRight_UL = startRight - rotation1 * Vector3.forward;
+                upperLegRotation = FilteredActor.Actor.Bone(HumanBodyBones.RightUpperLeg).rotation;
+                Vector3 endRight_UL = startRight - upperLegRotation * Vector3.forward;
                 GizmoDrawer.DrawGizmo("AxisRightKneeUpperLeg", LineTransform(startRight, endRight_UL), Color.red);
             }
 
