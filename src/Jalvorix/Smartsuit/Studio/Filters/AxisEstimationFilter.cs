@@ -267,14 +267,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
                                     // Unity quaternion multiplication applies the right operand
                                     // first, so the operand order here matters.
-                                    Quaternion q_new1 = q_TL_from_FL * q_FL_from_LL;
+                                    Quaternion q_TL_from_LL = q_TL_from_FL * q_FL_from_LL;
 
                                     ST = 1;
                                     SA = 3; // Left foot
-                                    W = q_new1.w;                                    
-                                    X = q_new1.x;
-                                    Y = q_new1.y;
-                                    Z = q_new1.z;
+                                    W = q_TL_from_LL.w;                                    
+                                    X = q_TL_from_LL.x;
+                                    Y = q_TL_from_LL.y;
+                                    Z = q_TL_from_LL.z;
                                     break;
                                 case 6: // Right foot using lowerLeg
                                     Quaternion q_FR_from_LR = default(Quaternion); 
@@ -289,14 +289,14 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                                     q_TR_from_FR.y = (float) axisEstimationLib.estimationData[5].q_12[2];
                                     q_TR_from_FR.z = (float) axisEstimationLib.estimationData[5].q_12[3];
                                     
-                                    Quaternion q_new2 = q_TR_from_FR * q_FR_from_LR;
+                                    Quaternion q_TR_from_LR = q_TR_from_FR * q_FR_from_LR;
 
                                     ST = 129;
                                     SA = 131; // Right foot
-                                    W = q_new2.w;
-                                    X = q_new2.x;
-                                    Y = q_new2.y;
-                                    Z = q_new2.z;
+                                    W = q_TR_from_LR.w;
+                                    X = q_TR_from_LR.x;
+                                    Y = q_TR_from_LR.y;
+                                    Z = q_TR_from_LR.z;
                                     break;
                                 case 7:
                                     ST = 34;
