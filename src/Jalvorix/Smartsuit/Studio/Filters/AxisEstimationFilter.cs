@@ -205,8 +205,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                         i++;
                         if (limb)
                         {
-                            uint ST;
-                            uint SA;
+                            uint sourceAddress;
+                            uint targetAddress;
                             float X;
                             float Y;
                             float Z;
@@ -214,35 +214,35 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                             switch (i)
                             {
                                 case 1:
-                                    ST = 1;
-                                    // ST and SA are suit sensor addresses, the same numbers
-                                    // getSensorIndices matches against. ST is the source sensor
-                                    // and SA is the target sensor.
-                                    SA = 2; // Left Lower Leg
+                                    sourceAddress = 1;
+                                    // sourceAddress and targetAddress are suit sensor
+                                    // addresses, the same numbers getSensorIndices matches
+                                    // against.
+                                    targetAddress = 2; // Left Lower Leg
                                     W = (float) axisEstimationLib.estimationData[0].q_12[0];
                                     X = (float) axisEstimationLib.estimationData[0].q_12[1];
                                     Y = (float) axisEstimationLib.estimationData[0].q_12[2];
                                     Z = (float) axisEstimationLib.estimationData[0].q_12[3];
                                     break;
                                 case 2:
-                                    ST = 129;
-                                    SA = 130; // Right Lower Leg
+                                    sourceAddress = 129;
+                                    targetAddress = 130; // Right Lower Leg
                                     W = (float) axisEstimationLib.estimationData[1].q_12[0];
                                     X = (float) axisEstimationLib.estimationData[1].q_12[1];
                                     Y = (float) axisEstimationLib.estimationData[1].q_12[2];
                                     Z = (float) axisEstimationLib.estimationData[1].q_12[3];
                                     break;
                                 case 3:
-                                    ST = 1;
-                                    SA = 3; // Left foot
+                                    sourceAddress = 1;
+                                    targetAddress = 3; // Left foot
                                     W = (float) axisEstimationLib.estimationData[2].q_12[0];
                                     X = (float) axisEstimationLib.estimationData[2].q_12[1];
                                     Y = (float) axisEstimationLib.estimationData[2].q_12[2];
                                     Z = (float) axisEstimationLib.estimationData[2].q_12[3];
                                     break;
                                 case 4:
-                                    ST = 129;
-                                    SA = 131; // Right foot
+                                    sourceAddress = 129;
+                                    targetAddress = 131; // Right foot
                                     W = (float) axisEstimationLib.estimationData[3].q_12[0];
                                     X = (float) axisEstimationLib.estimationData[3].q_12[1];
                                     Y = (float) axisEstimationLib.estimationData[3].q_12[2];
@@ -269,8 +269,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                                     // first, so the operand order here matters.
                                     Quaternion q_TL_from_LL = q_TL_from_FL * q_FL_from_LL;
 
-                                    ST = 1;
-                                    SA = 3; // Left foot
+                                    sourceAddress = 1;
+                                    targetAddress = 3; // Left foot
                                     W = q_TL_from_LL.w;                                    
                                     X = q_TL_from_LL.x;
                                     Y = q_TL_from_LL.y;
@@ -291,32 +291,32 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                                     
                                     Quaternion q_TR_from_LR = q_TR_from_FR * q_FR_from_LR;
 
-                                    ST = 129;
-                                    SA = 131; // Right foot
+                                    sourceAddress = 129;
+                                    targetAddress = 131; // Right foot
                                     W = q_TR_from_LR.w;
                                     X = q_TR_from_LR.x;
                                     Y = q_TR_from_LR.y;
                                     Z = q_TR_from_LR.z;
                                     break;
                                 case 7:
-                                    ST = 34;
-                                    SA = 35; // Left arm
+                                    sourceAddress = 34;
+                                    targetAddress = 35; // Left arm
                                     W = (float) axisEstimationLib.estimationData[6].q_12[0];
                                     X = (float) axisEstimationLib.estimationData[6].q_12[1];
                                     Y = (float) axisEstimationLib.estimationData[6].q_12[2];
                                     Z = (float) axisEstimationLib.estimationData[6].q_12[3];
                                     break;
                                 case 8:
-                                    ST = 98;
-                                    SA = 99; // Right arm
+                                    sourceAddress = 98;
+                                    targetAddress = 99; // Right arm
                                     W = (float) axisEstimationLib.estimationData[7].q_12[0];
                                     X = (float) axisEstimationLib.estimationData[7].q_12[1];
                                     Y = (float) axisEstimationLib.estimationData[7].q_12[2];
                                     Z = (float) axisEstimationLib.estimationData[7].q_12[3];
                                     break;
                                 default:
-                                    ST = 1;
-                                    SA = 1; // Left Upper Leg
+                                    sourceAddress = 1;
+                                    targetAddress = 1; // Left Upper Leg
                                     W = 1.0f;
                                     X = 0.0f;
                                     Y = 0.0f;
@@ -328,8 +328,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                             // at index 0.
                             kList.sensors[k] = new InitKalmanStructs.KalmanInitSensor
                             {
-                                sourceAddress = ST,
-                                targetAddress = SA,
+                                sourceAddress = sourceAddress,
+                                targetAddress = targetAddress,
                                 x = X,
                                 y = Y,
                                 z = Z,
