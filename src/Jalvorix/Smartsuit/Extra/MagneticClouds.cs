@@ -18,15 +18,15 @@ namespace Jalvorix.Smartsuit.Extra
         public static Quaternion myFromTo(Vector3 v1, Vector3 v2) {
             v1 = v1.normalized;
             v2 = v2.normalized;
-            Vector3 w = Vector3.Cross(v1, v2);
-            float norm = 1 + Vector3.Dot(v1, v2);
-            float magnitude = Mathf.Sqrt((w.x * w.x) + (w.y * w.y) + (w.z * w.z) + (norm * norm));
+            Vector3 cross = Vector3.Cross(v1, v2);
+            float w = 1 + Vector3.Dot(v1, v2);
+            float magnitude = Mathf.Sqrt((cross.x * cross.x) + (cross.y * cross.y) + (cross.z * cross.z) + (w * w));
 
             return new Quaternion(
-                w.x / magnitude,
-                w.y / magnitude,
-                w.z / magnitude,
-                norm / magnitude
+                cross.x / magnitude,
+                cross.y / magnitude,
+                cross.z / magnitude,
+                w / magnitude
                 ); 
         }
     }
