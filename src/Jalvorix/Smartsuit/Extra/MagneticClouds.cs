@@ -88,8 +88,8 @@ namespace Jalvorix.Smartsuit.Extra
                         sensors[i].humanbone = HumanBodyBones.Chest; sensors[i].bone = actor.Bone(HumanBodyBones.Chest);
                         continue;
                 }
-                var bi = Jalvorix.Smartsuit.Smartsuit.boneIndexforAddr(sensors[i].addr);
-                sensors[i].humanbone = (HumanBodyBones)bi; sensors[i].bone = actor.Bone((HumanBodyBones)bi);
+                var boneIndex = Jalvorix.Smartsuit.Smartsuit.boneIndexforAddr(sensors[i].addr);
+                sensors[i].humanbone = (HumanBodyBones)boneIndex; sensors[i].bone = actor.Bone((HumanBodyBones)boneIndex);
 
                 // Puts the sensor halfway down the bone toward its first child, then moves it back
                 // in z by a quarter of the vertical offset. For example, a child at y = 0.4 gives
@@ -123,13 +123,13 @@ namespace Jalvorix.Smartsuit.Extra
                         sensors[i].magneticCount++;
                     else sensors[i].magneticCount = 0;
 
-                    var bi = (int)(sensors[i].humanbone);
+                    var boneIndex = (int)(sensors[i].humanbone);
                     // The bound check guards against bone indices outside the 32-slot array,
                     // including negative ones from an unknown address.
-                    if (bi >= 0 && bi < magnetics.Length) {
+                    if (boneIndex >= 0 && boneIndex < magnetics.Length) {
                         // Each reading moves the level by 0.1, so about 8 interfering frames in a
                         // row go from 0 past the 0.75 mask threshold.
-                        magnetics[bi] = Mathf.Clamp01(magnetics[bi] + (m ? 0.1f : -0.1f));
+                        magnetics[boneIndex] = Mathf.Clamp01(magnetics[boneIndex] + (m ? 0.1f : -0.1f));
                     }
                 }
                 else {
