@@ -116,10 +116,10 @@ namespace Jalvorix.Smartsuit.Extra
                 // Only counts a sample when the sensor in this slot still has the address it was
                 // set up with. Any mismatch marks the map stale for a rebuild after the loop.
                 if (hub.sensors[i].addr == sensors[i].addr) {
-                    bool m = hub.sensors[i].MagneticInterference;
+                    bool interfering = hub.sensors[i].MagneticInterference;
                     // The counter counts consecutive interfering frames and resets on the first
                     // clean one. MagSensor.magnetic needs more than 2 in a row.
-                    if (m)
+                    if (interfering)
                         sensors[i].magneticCount++;
                     else sensors[i].magneticCount = 0;
 
@@ -129,7 +129,7 @@ namespace Jalvorix.Smartsuit.Extra
                     if (boneIndex >= 0 && boneIndex < magnetics.Length) {
                         // Each reading moves the level by 0.1, so about 8 interfering frames in a
                         // row go from 0 past the 0.75 mask threshold.
-                        magnetics[boneIndex] = Mathf.Clamp01(magnetics[boneIndex] + (m ? 0.1f : -0.1f));
+                        magnetics[boneIndex] = Mathf.Clamp01(magnetics[boneIndex] + (interfering ? 0.1f : -0.1f));
                     }
                 }
                 else {
