@@ -235,10 +235,10 @@ namespace Jalvorix.Smartsuit.Extra
                 float treshold = clouds[i].w;
                 if (distance < treshold) {
                     var cloud = clouds[i];
-                    var cw = cloud.w;
+                    var radius = cloud.w;
                     var push = (Vector4)((Vector3)clouds[i] - position).normalized * (treshold - distance);
                     cloud += push * Time.deltaTime;
-                    cloud.w = cw;
+                    cloud.w = radius;
                     clouds[i] = cloud;
                     break;
                 }
