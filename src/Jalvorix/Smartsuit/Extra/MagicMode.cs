@@ -931,7 +931,7 @@ namespace Jalvorix.Smartsuit.Extra
             int totaldelta = 0;
 
 
-            float lodepoint = 10000;
+            float lowestY = 10000;
             int newlowest = LowestSensor;
 
             for( int i = 0; i < sensors.Length; i++ )
@@ -943,9 +943,9 @@ namespace Jalvorix.Smartsuit.Extra
                 sensors[i].UpdatePosition();
 
                 Vector3 lowestpoint = sensors[i].Lowestpoint();
-                if( lowestpoint.y < lodepoint )
+                if( lowestpoint.y < lowestY )
                 {
-                    lodepoint = lowestpoint.y;
+                    lowestY = lowestpoint.y;
                     newlowest = i;
                 }
 
