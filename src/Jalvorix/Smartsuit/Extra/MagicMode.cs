@@ -957,24 +957,24 @@ namespace Jalvorix.Smartsuit.Extra
                 Vector3 sensortoprevbody = HipPosition - sensortobody;
 
 
-                Vector4 contcectvelocities = sensors[i].MinMaxContacts();
-                if( minLocalSpeed > contcectvelocities[0] )
+                Vector4 contactVelocities = sensors[i].MinMaxContacts();
+                if( minLocalSpeed > contactVelocities[0] )
                 {
-                    minLocalSpeed = contcectvelocities[0];
+                    minLocalSpeed = contactVelocities[0];
                 }
-                if( maxLocalSpeed < contcectvelocities[1] )
+                if( maxLocalSpeed < contactVelocities[1] )
                 {
-                    maxLocalSpeed = contcectvelocities[1];
+                    maxLocalSpeed = contactVelocities[1];
                 }
 
-                if( contcectvelocities[3] > 0 )
+                if( contactVelocities[3] > 0 )
                 {
-                    avgLocalSpeed += contcectvelocities[2];
+                    avgLocalSpeed += contactVelocities[2];
                 }
 
                 if( addr == 3 || addr == 131 || addr == 36 || addr == 100 )
                 {
-                    avgdelta += contcectvelocities[3];
+                    avgdelta += contactVelocities[3];
                     totaldelta++;
                 }
 
