@@ -1125,7 +1125,7 @@ namespace Jalvorix.Smartsuit.Extra
             // The dot product of two unit vectors 45 degrees apart is about 0.707. Alignment below
             // this threshold means the hip moved more than about 45 degrees off the predicted
             // direction.
-            float druthreshold = 0.705f;//45 degrees in each direction
+            float alignmentThreshold = 0.705f;//45 degrees in each direction
             bool keepInBoundLocks = !Input.GetKey(KeyCode.L);
 
             bool hipOverride = false;
@@ -1139,7 +1139,7 @@ namespace Jalvorix.Smartsuit.Extra
             // single teleport can't trigger it on every frame in a row.
             if( lockoverridecooldown <= 0 && totallocked > 0 )
             {
-                if( velAlignment > VelocityPctMaxChange || anglealignment < druthreshold )
+                if( velAlignment > VelocityPctMaxChange || anglealignment < alignmentThreshold )
                 {
                     // The override is skipped when the smoothed body speed is at or below 0.25.
                     // Near standstill, direction and ratio tests are dominated by noise.
