@@ -1129,12 +1129,12 @@ namespace Jalvorix.Smartsuit.Extra
             bool keepInBoundLocks = !Input.GetKey(KeyCode.L);
 
             bool hipOverride = false;
-            float prevpct = deltaVelocity.magnitude;
-            float curpct = backwards.magnitude;
+            float predictedStep = deltaVelocity.magnitude;
+            float actualStep = backwards.magnitude;
             // Ratio of the hip's actual step to the predicted step, minus one, as an absolute
             // value. A predicted step of 0.02 and an actual step of 0.03 gives |0.03/0.02 - 1| =
             // 0.5. A zero predicted step divides by zero and yields infinity or NaN.
-            float velAlignment = Mathf.Abs(1 / prevpct * curpct - 1);
+            float velAlignment = Mathf.Abs(1 / predictedStep * actualStep - 1);
             // The override only runs while a foot is locked and the cooldown has run out, so a
             // single teleport can't trigger it on every frame in a row.
             if( lockoverridecooldown <= 0 && totallocked > 0 )
