@@ -1070,8 +1070,8 @@ namespace Jalvorix.Smartsuit.Extra
                 avg /= totalsamples;
                 angularVel /= totalsamples;
 
-                Vector3 localvel = Vector3.zero;
-                float localpwr = 0;
+                Vector3 weightedHipSum = Vector3.zero;
+                float weightSum = 0;
                 
                     for( int i = 0; i < sensors.Length; i++ )
                     {
@@ -1081,16 +1081,16 @@ namespace Jalvorix.Smartsuit.Extra
                         float t = sensors[i].lockPower * Mathf.Clamp01( (10 - sensors[i].Speed) / 10f );
                         if( t > 0 )
                         {
-                            localvel += sensors[i].offsetTohip * t;
-                            localpwr += t;
+                            weightedHipSum += sensors[i].offsetTohip * t;
+                            weightSum += t;
                         }
 
                     }
                 
                 // The new hip is the lock-power-weighted average of each sensor's implied hip
-                // position. If no sensor has positive weight, localpwr stays 0 and the result is
+                // position. If no sensor has positive weight, weightSum stays 0 and the result is
                 // NaN. LateUpdate catches the NaN on its next call and resets.
-                HipPosition = localvel / localpwr;
+                HipPosition = weightedHipSum / weightSum;
 
                 MagicSpeed = BodyVelocity.magnitude;
             }
