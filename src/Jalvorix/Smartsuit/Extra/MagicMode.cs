@@ -747,8 +747,8 @@ namespace Jalvorix.Smartsuit.Extra
                         }
                     default:
                         {
-                            int bone = Smartsuit.boneIndexforAddr( sensors[i].addr );
-                            sensors[i].bone = ssactor.Bone( (HumanBodyBones)(bone) );
+                            int boneIndex = Smartsuit.boneIndexforAddr( sensors[i].addr );
+                            sensors[i].bone = ssactor.Bone( (HumanBodyBones)(boneIndex) );
                             if( sensors[i].bone && sensors[i].bone.childCount > 0 )
                             {
                                 // The offset sits halfway to the first child bone, nudged back in
@@ -756,8 +756,8 @@ namespace Jalvorix.Smartsuit.Extra
                                 sensors[i].offset = sensors[i].bone.GetChild( 0 ).localPosition / 2;
                                 sensors[i].offset.z -= Mathf.Abs( sensors[i].offset.y ) / 4f;
                             }
-                            // bone indexes the 21-entry mass table and must stay below 21.
-                            sensors[i].weightpct = bodymasspct[bone];
+                            // boneIndex indexes the 21-entry mass table and must stay below 21.
+                            sensors[i].weightpct = bodymasspct[boneIndex];
                             break;
                         }
                 }
