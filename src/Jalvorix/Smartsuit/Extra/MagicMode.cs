@@ -118,12 +118,10 @@ namespace Jalvorix.Smartsuit.Extra
                     bodySpaceVelocity = velocity;
                 }
 
-                Vector3 component = Vector3.ProjectOnPlane( velocity, position );
-                OrbitComponent = component;
+                OrbitComponent = Vector3.ProjectOnPlane( velocity, position );
                 // This gives the negated component along the position vector. deltaDistance below
                 // signs it by its dot with position, so it comes out positive when moving inward.
-                Vector3 radialVelocity = Vector3.ProjectOnPlane( velocity, position ) - velocity;
-                RadialComponent = radialVelocity;
+                RadialComponent = Vector3.ProjectOnPlane( velocity, position ) - velocity;
                 oldDeltaDistance = deltaDistance;
                 deltaDistance = RadialComponent.magnitude * Mathf.Sign( Vector3.Dot( RadialComponent, position ) );
 
@@ -439,9 +437,7 @@ namespace Jalvorix.Smartsuit.Extra
                         Vector3 worldPos = worldLock - lockposition;
                         // The position moves away from the offset between the bone's anchor and
                         // the stored lock point, at ten times the frame time per frame.
-                        Vector3 newpos = position - worldPos * deltaTime * 10;
-
-                        position = newpos;
+                        position = position - worldPos * deltaTime * 10;
 
                         if( collider.collider )
                         collider.UpdateToLowestPoint();
@@ -468,8 +464,7 @@ namespace Jalvorix.Smartsuit.Extra
 
                     // The lock height snaps to multiples of snap and is never allowed below 0.
                     // With snap 0.6, a y of 0.35 becomes 0.6 and a y of 0.25 becomes 0.
-                    float snapped = Mathf.Max(0, Mathf.Round(lockposition.y / _snap) * _snap);
-                    lockposition.y = snapped;
+                    lockposition.y = Mathf.Max(0, Mathf.Round(lockposition.y / _snap) * _snap);
                 }
                 else if(!locked && lockstored)
                 {
