@@ -32,12 +32,12 @@ public class SendCommandToSuit : MonoBehaviour
         {
             if (i.OperationalStatus==OperationalStatus.Up)
             {
-                foreach (UnicastIPAddressInformation addri in i.GetIPProperties().UnicastAddresses)
+                foreach (UnicastIPAddressInformation addressInfo in i.GetIPProperties().UnicastAddresses)
                 {
-                    if (addri.Address.AddressFamily==System.Net.Sockets.AddressFamily.InterNetwork)
+                    if (addressInfo.Address.AddressFamily==System.Net.Sockets.AddressFamily.InterNetwork)
                     {
-                        byte[] bytes = addri.Address.GetAddressBytes();
-                        string address = addri.Address.ToString();
+                        byte[] bytes = addressInfo.Address.GetAddressBytes();
+                        string address = addressInfo.Address.ToString();
                         // Tests the third byte of the IPv4 address only, so any subnet with that
                         // third byte is reported the same way.
                         if (bytes[2]==137)
