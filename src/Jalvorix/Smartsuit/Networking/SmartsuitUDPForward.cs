@@ -81,7 +81,7 @@ namespace Jalvorix.Smartsuit.Networking
                 byte[] data = null;
 
                 // Raw data takes precedence; with JSON forwarding on and raw off, data stays null
-                // and SendData receives null.
+                // and nothing is sent.
                 if (rawData) //we should forward the raw data
                 {
                     data = actor.CurrentRawData;
@@ -91,7 +91,7 @@ namespace Jalvorix.Smartsuit.Networking
                     data = Actor2HubFrame.PackFrame(Actor2HubFrame.FromActor(actor, false));
                 }
 
-                SendData(ip, data, portValue);
+                if (data != null) SendData(ip, data, portValue);
             }
             catch (Exception e)
             {
