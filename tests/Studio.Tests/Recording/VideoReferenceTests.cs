@@ -86,6 +86,27 @@ namespace Studio.Tests.Recording
             Player.Quit();
         }
 
+        // A take too short to keep leaves its webcam frames in the cache; with the playback camera
+        // chosen, the cached frame at the play time is shown.
+        [Fact]
+        public void PlaybackCameraShowsTheCachedWebcamFrame()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-video-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(root);
+            var (live, manager) = VideoScene(root);
+
+            live.Recorder.StartCapture();
+            for (int i = 0; i < 20; i++)
+                Player.Tick(0.01f);
+            live.Recorder.StopCapture();
+            manager.UpdateListWithPlayback(true);
+            manager.PlayTime = 1f;
+            Player.Tick(0.01f);
+
+            Assert.Equal(new Vector2(16, 16), manager._video.Size);
+            Player.Quit();
+        }
+
         // When ffmpeg fails to encode the take's video, its failure reaches the video reference
         // store, which logs it, before the store finishes.
         [Fact]

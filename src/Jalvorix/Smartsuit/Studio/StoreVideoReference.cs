@@ -166,6 +166,15 @@ namespace Jalvorix.Smartsuit.Studio
             File.WriteAllBytes(string.Format(imgFilePathFormat, frame), data);
         }
 
+        /// <summary>
+        /// Empty when the frame's image is not in the cache folder.
+        /// </summary>
+        public byte[] ReadTempImage(uint frame)
+        {
+            string path = string.Format(imgFilePathFormat, frame);
+            return File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
+        }
+
         private void CreateTemp()
         {
             // The audio is written to the cache folder before that folder is created here, so if

@@ -268,11 +268,6 @@ namespace Jalvorix.Smartsuit.Studio
                     Debug.Log("Starting Video Recording.");
                 }
             }
-            else
-            {
-                // Without video recording, audio is not started either.
-                return;
-            }
 
 
             if (_audio && StartAudio && this._audioChannels.GetLiveCount() > 0 && _audio.CurrentAudio.isLive)
@@ -298,8 +293,8 @@ namespace Jalvorix.Smartsuit.Studio
         private bool syncVideoAudioPlayback = true;
 
         /// <summary>
-        /// Order matters: capture happens before playback so PlayBackFrame receives this frame's
-        /// image data.
+        /// Capture happens before playback; playback reads the cached frame's image back from the
+        /// store.
         /// </summary>
         void Update()
         {
@@ -390,7 +385,7 @@ namespace Jalvorix.Smartsuit.Studio
                     return;
                 }
 
-                if (_video.cache.Frames != null)
+                if (_video.cache.Frames?.Count > 0)
                 {
                     videoFrameIndex = _video.cache.Frames.FindIndexApproximateBinarySearch(PlayTime);
                     
@@ -402,7 +397,7 @@ namespace Jalvorix.Smartsuit.Studio
                     // upload every update.
                     if (videoFrameSet != videoFrameIndex)
                     {
-                        _video.SetRecordedFrame(data,_video.cache.Width,_video.cache.Height);
+                        _video.SetRecordedFrame(_store.ReadTempImage(_video.cache.Frames[videoFrameIndex].frame),_video.cache.Width,_video.cache.Height);
                         videoFrameSet = videoFrameIndex;
                     }
                 }
