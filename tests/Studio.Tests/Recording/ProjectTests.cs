@@ -64,6 +64,39 @@ namespace Studio.Tests.Recording
             }
         }
 
+        // A project opened for the first time has its takes indexed in one transaction; a take
+        // that does not read stops the indexing, but what was stored before it is committed.
+        [Fact]
+        public void IndexingStoppedByAnUnreadableTakeStillCommitsTheProjectRow()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "studio-project-index-" + Path.GetRandomFileName());
+            var folder = Path.Combine(root, "Dance");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "broken" + RecInfo.extension), "not a take");
+            Application.DataFolder = Path.Combine(root, "data");
+            Player.Reset();
+            var scene = RecordingScene.Build();
+            var database = new GameObject("Database").AddComponent<DatabaseBehaviour>();
+            var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
+            database.databaseHelper = helper;
+            database.solution = scene.Solution;
+            database.projectFile = scene.Project;
+            var initializer = database.GetComponent<ProjectInitializer>();
+            initializer.databaseHelper = helper;
+            initializer.solution = scene.Solution;
+            initializer.project = scene.Project;
+            Player.RunFrames(2);
+
+            scene.Solution.Value = new Solution { path = folder };
+            Player.RunFrames(2);
+
+            var reader = ScriptableObject.CreateInstance<SQLiteHelper>();
+            reader.Init("projects.db");
+            Assert.Equal(scene.Project.Value.Guid, reader.ReadProjectGuid(folder));
+            reader.Close();
+            Player.Quit();
+        }
+
         // A project opened from its row becomes the current one with its own stored project file,
         // so the export panel exports to that project's export folder.
         [Fact]

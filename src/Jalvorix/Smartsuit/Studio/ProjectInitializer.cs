@@ -14,7 +14,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         /// <summary>
         /// Indexes the project and every recording inside one transaction, so the inserts are
-        /// committed together at the end.
+        /// committed together at the end, or up to the first recording that throws.
         /// </summary>
         public IEnumerator Initialize()
         {
@@ -27,13 +27,19 @@ namespace Jalvorix.Smartsuit.Studio
             // Searches subfolders too, so recordings nested anywhere under the recordings path are
             // stored.
             var filesRec = d.GetFiles("*.srec", SearchOption.AllDirectories);
-            foreach (var recFile in filesRec)
+            try
             {
-                StoreRecording(recFile, project.Value, solution.Value);
+                foreach (var recFile in filesRec)
+                {
+                    StoreRecording(recFile, project.Value, solution.Value);
+                }
             }
-            // Commit is reached only if no recording throws; an exception leaves the transaction
-            // open.
-            databaseHelper.CommitTransaction();
+            finally
+            {
+                // Also commits what was stored before a recording that throws, so the transaction
+                // never stays open.
+                databaseHelper.CommitTransaction();
+            }
 
             Debug.LogError("Time spent intialising: " + (Time.realtimeSinceStartup - startTime).ToString("0.00000 sec"));
             yield return null;
