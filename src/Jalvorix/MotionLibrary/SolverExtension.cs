@@ -153,6 +153,20 @@ namespace Jalvorix.MotionLibrary
                                 animator.GetBoneTransform(HumanBodyBones.RightLowerLeg),
                                 animator.GetBoneTransform(HumanBodyBones.RightFoot),
                                 defaultHinge, true);
+
+            // The targets are new objects under the animator, placed on the current pose.
+            Transform Target(string name)
+            {
+                var target = new GameObject(name).transform;
+                target.SetParent(animator.transform);
+                return target;
+            }
+            HipTarget = Target("HipTarget");
+            LeftHand = Target("LeftHandTarget");
+            RightHand = Target("RightHandTarget");
+            LeftFoot = Target("LeftFootTarget");
+            RightFoot = Target("RightFootTarget");
+            SetTargets();
         }
     }
 
