@@ -54,6 +54,28 @@ namespace Studio.Tests
             Assert.Null(MixpanelClient.DistinctId);
         }
 
+        // A profile top-up and a closed full preview each go out under their own event name, not
+        // under the import popup's or the preview opening's.
+        [Fact]
+        public void ProfileTopupAndPreviewCloseAreTrackedUnderTheirOwnNames()
+        {
+            Player.Reset();
+            MixpanelClient.Reset();
+            var serializer = ScriptableObject.CreateInstance<MixpanelSerializer>();
+            Wire(serializer, "_connection", ScriptableObject.CreateInstance<MixpanelConnection>());
+            var ml = ScriptableObject.CreateInstance<Studio.Scripts.MotionLibrary.ForRuntime.Runtime.Analytics.MotionLibraryAnalytics>();
+            FillAssets(ml);
+            Wire(serializer, "mlAnalytics", ml);
+            var analytics = ScriptableObject.CreateInstance<StudioAnalyticsAsset>();
+            Wire(analytics, "_serializer", serializer);
+
+            analytics.TrackMotionLibraryUserProfileTopup();
+            analytics.TrackMotionLibraryFullPreviewClose();
+
+            Assert.Equal("ml_user_profile_topup", MixpanelClient.Queue[0].Name);
+            Assert.Equal("ml_fullpreview_close", MixpanelClient.Queue[1].Name);
+        }
+
         sealed class Counter : IStudioEventListenerBaseArgs0
         {
             public int Count;

@@ -856,7 +856,7 @@ namespace Studio.Scripts.Analytics.Mixpanel
 
         public override void TrackMotionLibraryUserProfileTopup()
         {
-            _connection.Track("ml_import_multiple_popup_clicked", new Value
+            _connection.Track("ml_user_profile_topup", new Value
             {
                 ["balance"] = mlAnalytics.CartBalance,
                 ["total_cost"] = mlAnalytics.TotalImportCost
@@ -904,7 +904,7 @@ namespace Studio.Scripts.Analytics.Mixpanel
 
         public override void TrackMotionLibraryFullPreviewClose()
         {
-            _connection.Track("ml_fullpreview_open", new Value{});
+            _connection.Track("ml_fullpreview_close", new Value{});
         }
 
         public override void TrackMotionLibraryOpenImportFolder(string origin)
