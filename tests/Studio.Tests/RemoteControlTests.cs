@@ -39,7 +39,9 @@ namespace Studio.Tests
             Add<MainThread>("MainThread", c => { });
             recorder = Add<SuitDataRecorder>("Recorder", c => { });
             Scene.Wire(recorder, "canRecord", new BoolReference { constantValue = true });
-            Add<StoreWarehouse>("Stores", c => Scene.Wire(c, "stores", new SourceStore[] { ScriptableObject.CreateInstance<StoreBodyModel>() }));
+            var bodyStore = ScriptableObject.CreateInstance<StoreBodyModel>();
+            bodyStore.profiles = ScriptableObject.CreateInstance<DataSourceBodyProfiles>();
+            Add<StoreWarehouse>("Stores", c => Scene.Wire(c, "stores", new SourceStore[] { bodyStore }));
             Add<RemoteControl>("RemoteControl", c =>
             {
                 Scene.Wire(c, "_port", Variable<IntVariable, int>(port));
@@ -105,9 +107,32 @@ namespace Studio.Tests
             Assert.Contains("UNEXPECTED_ERROR", body);
         }
 
-        // One suit streams and is paired into a bin, so it is live; the restart names another suit.
+        // The restart names another suit than the live one.
         [Fact]
         public void RestartOfASuitThatIsNotOnlineNamesRestart()
+        {
+            GoLive();
+
+            var (status, body, _) = Send(HttpMethod.Post, "/v1/" + Key + "/restart", "{\"smartsuit\":\"XYZ\"}");
+
+            Assert.Equal(HttpStatusCode.NotAcceptable, status);
+            Assert.Contains("cannot restart. the requested suit is not online", body);
+        }
+
+        // A profile that is not stored is refused, not answered OK while the suit keeps its body.
+        [Fact]
+        public void BodyModelWithAnUnknownProfileIsRefused()
+        {
+            GoLive();
+
+            var (status, body, _) = Send(HttpMethod.Post, "/v1/" + Key + "/bodymodel", "{\"profile\":\"Nobody\"}");
+
+            Assert.Equal(HttpStatusCode.NotAcceptable, status);
+            Assert.Contains("Profile Nobody not found", body);
+        }
+
+        // One suit streams and is paired into a bin, so it is live.
+        void GoLive()
         {
             using (var suit = new UdpClient())
             {
@@ -121,11 +146,6 @@ namespace Studio.Tests
                     Player.Tick(0.1f);
                 }
             }
-
-            var (status, body, _) = Send(HttpMethod.Post, "/v1/" + Key + "/restart", "{\"smartsuit\":\"XYZ\"}");
-
-            Assert.Equal(HttpStatusCode.NotAcceptable, status);
-            Assert.Contains("cannot restart. the requested suit is not online", body);
         }
 
         (HttpStatusCode, string, HttpResponseMessage) Send(HttpMethod method, string path, string content = null)

@@ -113,6 +113,16 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.API.v1
         }
 
         /// <summary>
+        /// A profile that is not stored is refused here, before the suits are told OK.
+        /// </summary>
+        protected override Response Handle(dynamic p, JsonInputBodyModelV1 input)
+        {
+            if (!string.IsNullOrEmpty(input.profile) && Convert(input) == null)
+                return Respond(HttpStatusCode.NotAcceptable, STATUS_INVALID_REQUEST, string.Format("Cannot {0}. Profile {1} not found.", ErrorIdentity, input.profile));
+            return base.Handle((object)p, input);
+        }
+
+        /// <summary>
         /// Convert runs again for each suit; it reads the input only, so all suits get the same
         /// values.
         /// </summary>
@@ -151,8 +161,8 @@ namespace Studio.Scripts.Jalvorix.Smartsuit.Studio.API.v1
             }
             else
             {
-                // Matches the profile name exactly; an unknown name gives null, and .body then
-                // throws inside the task.
+                // Matches the profile name exactly; an unknown name gives null, which Handle
+                // refuses.
                 return profiles.Data.FirstOrDefault(d => d.name == input.profile);
             }
         }
