@@ -125,17 +125,18 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
         protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
         {
-            // The joint lookup is cached; it is repeated only while the Transform is missing or
-            // destroyed.
+            // The joint lookup searches the whole actor and is cached; it is repeated only while
+            // the Transform is missing or destroyed.
             if (!target)
             {
-                target = FilteredActor.transform.Find(jointName);
+                target = DimensionHelper.FindDeepChild(FilteredActor.Actor.transform, jointName);
             }
 
             if (Preprocessing)
             {
-                // A new pass at time zero clears all keys before the square wave is written again.
-                if (normalizedTime == 0.0f) ClearKeys(0f, 0f);
+                // A new pass at time zero clears all keys and restarts the steps before the square
+                // wave is written again.
+                if (normalizedTime == 0.0f) { ClearKeys(0f, 0f); nextStep = 0; }
                 // Keys are written only once every preproessStep of normalized time, so 0.025
                 // gives about 40 keys per pass.
                 if (!(NormalizedTime >= nextStep)) return;
@@ -155,7 +156,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 // weight 1 the target lands on pos.
                 var posDiff = target.transform.position - pos;
 
-                var hipsTransform = FilteredActor.transform.Find("JalvorixGuy_Hips");
+                var hipsTransform = DimensionHelper.FindDeepChild(FilteredActor.Actor.transform, "JalvorixGuy_Hips");
                 var newPos = hipsTransform.transform.position - posDiff;
 
                 hipsTransform.transform.position = Vector3.Lerp(hipsTransform.transform.position, newPos, weight);
