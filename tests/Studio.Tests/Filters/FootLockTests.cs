@@ -28,6 +28,26 @@ namespace Studio.Tests.Filters
             Player.Quit();
         }
 
+        // Live, the probability lock follows the suit's frames as they come: the right foot
+        // stands still while the left one moves, so the right foot reads as locked.
+        [Fact]
+        public void LiveProbabilityLockMarksTheFootThatStandsStill()
+        {
+            var rig = LiveRig.Start("Ann", typeof(BinaryProbabilityLockingFilter));
+            var locks = rig.Filter<BinaryProbabilityLockingFilter>();
+            for (int k = 0; k < 50; k++)
+            {
+                var frame = rig.Still(k, new Vector3(0, 0, -1), Quaternion.identity, true, new byte[] { 3, 131 });
+                frame.sensors[1].acceleration = new Vector3(2, 2, -1);
+                rig.Send(frame);
+                Player.Tick(0.01f);
+            }
+
+            Assert.Equal(0f, locks.LeftFootLocked(0));
+            Assert.Equal(1f, locks.RightFootLocked(0));
+            Player.Quit();
+        }
+
         // Locomotion 2 smooths its cached body path and plants the feet once a take is
         // preprocessed; with no lock provider among the filters no foot counts as planted, and
         // the preprocessing still ends and gives the take back to the user.

@@ -120,7 +120,9 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
         protected override void AfterFrame(float time, int currentFrame, Frame frame)
         {
-            if (!Preprocessing) return;
+            // Live frames update the probabilities that FootLocked reads; only preprocessing
+            // writes the track.
+            if (!Preprocessing && FilteredActor.Actor.isPlayback) return;
             getFeet(ref frame);
             for (var f = 0; f < 2; ++f)
             {
@@ -129,6 +131,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 // units of g.
                 probability[f].Update(sensor.UnityAcceleration - Vector3.up);
             }
+
+            if (!Preprocessing) return;
 
             try
             {
