@@ -235,6 +235,30 @@ namespace Studio.Tests.Filters
             Assert.Equal(new[] { 0f, 100f, 80f }, hips.Select(v => (float)System.Math.Round(v, 3)));
         }
 
+        // An FBX export without the root takes the hips as its root; the rig's own bone list,
+        // which every later export with the root takes, keeps the hips under the root.
+        [Fact]
+        public void FbxExportWithoutTheRootLeavesTheRigsBoneListWhole()
+        {
+            Player.Reset();
+            var root = new GameObject("Rig");
+            Bone("LeftThigh", Bone("Hips", root.transform, Vector3.up), Vector3.left);
+            var animator = root.AddComponent<Animator>();
+            animator.avatar = AvatarBuilder.BuildHumanAvatar(root, new HumanDescription
+            {
+                human = new[] { new HumanBone { humanName = "Hips", boneName = "Hips" }, new HumanBone { humanName = "LeftUpperLeg", boneName = "LeftThigh" } }
+            });
+            var rig = root.AddComponent<SkeletonRig>();
+            Wire(rig, "animator", animator);
+            Player.Tick(0.02f);
+
+            new Jalvorix.Smartsuit.Studio.Exporters.FBXExporter().Init(rig, false, 30);
+            var bones = rig.GetAllBonesTranformRelative(true);
+            Assert.Equal("Hips", bones[1].transform.name);
+            Assert.False(bones[1].isRoot);
+            Assert.Same(bones[0], bones[1].parent);
+        }
+
         // Reads back what a C3D reader needs: the point labels and the float frames.
         static (string[] labels, Vector3[][] frames) ReadC3d(byte[] bytes)
         {

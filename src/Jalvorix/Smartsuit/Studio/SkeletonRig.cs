@@ -111,11 +111,12 @@ public class SkeletonRig : MonoBehaviour, IHaveBones
     {
         if (includeRoot)
             return boneRelativeTransforms;
-        // Drops the root and makes the next entry the root. That entry is shared with the full
-        // list, so its parent and root flag change there too.
+        // Drops the root and makes a copy of the next entry the root, so the full list keeps
+        // its own entry as it was.
         var temp = new List<TransformRelative>(boneRelativeTransforms);
         temp.RemoveAt(0);
 
+        temp[0] = new TransformRelative { transform = temp[0].transform, boneType = temp[0].boneType };
         temp[0].parent = null;
         temp[0].isRoot = true;
         return temp;
