@@ -82,6 +82,23 @@ namespace Studio.Tests.Filters
             rig.Send(frame);
         }
 
+        // Axis estimation reads all ten leg and arm sensors: a T-pose of a suit whose frames lack
+        // the right arm's two starts no zero collection and says so once, not on every frame.
+        [Fact]
+        public void LiveAxisEstimationOfASuitLackingASensorStartsNoCollection()
+        {
+            var rig = LiveRig.Start("Ann", typeof(CalibrationFilter), typeof(AxisEstimationFilter));
+            var errors = Errors(() =>
+            {
+                for (int k = 0; k < 160; k++)
+                {
+                    rig.Send(rig.Still(k, Vector3.zero, Quaternion.identity, true, Suit[..8]));
+                    if (k == 4) rig.actor.DoCalibrationPose(CalibrationPose.Pose.T_POSE);
+                }
+            });
+            Assert.Single(errors);
+        }
+
         // Axis estimation on a live suit with the default selective data. The left thigh and shin
         // sensors are mounted with the knee axis a few degrees off the thigh sensor's +z and the shin
         // sensor's +x: a T-pose gives 150 frames of rest readings, U starts the left leg while the

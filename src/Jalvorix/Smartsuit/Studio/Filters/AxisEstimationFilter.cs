@@ -71,6 +71,15 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                     Debug.Log($"Zero measurement collection started at frame: {startZeroCollectionFrameNr}");
                     TposeStarted = false;
                     getSensorIndices(ref frame); // get indices from local variable ULIndex etc. to _index array
+                    // Collection and the library read all ten listed sensors, so a frame lacking
+                    // one starts neither.
+                    if (_index.Cast<int>().Contains(-1))
+                    {
+                        Debug.LogError("Axis estimation needs all ten leg and arm sensors in the frame");
+                        startZeroCollectionFrameNr = -1;
+                        doAxisEstimation = false;
+                        return;
+                    }
                     accZeroMeasurements.Clear();
                     magZeroMeasurements.Clear();
                     a0.Clear();
@@ -98,8 +107,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                         {
                             // Lists are keyed by the sensor's position in the frame, not by joint,
                             // so each of the 20 slots created above only fills when a listed
-                            // sensor sits at that position. A sensor missing from the frame leaves
-                            // -1 in _index, and indexing with it throws here.
+                            // sensor sits at that position.
                             accZeroMeasurements[_index[joint, sensor]].Add(frame.sensors[_index[joint, sensor]].acceleration);
                             magZeroMeasurements[_index[joint, sensor]].Add(frame.sensors[_index[joint, sensor]].magnetometer);
                         }
