@@ -8,8 +8,11 @@ public class InteractableByOperatingSystem : Jalvorix.Zalvolin.Studio.Interactab
     [SerializeField] private bool _activeOnTrue;
     public override bool Pass()
     {
-        // Parsed as (_os == OS.None) == _activeOnTrue, so it passes when "no OS set" matches
-        // _activeOnTrue; the OS value itself is never compared with the running system.
-        return _os == OS.None == _activeOnTrue;
+        // Passes when "running on _os" matches _activeOnTrue; a system other than Windows or Mac
+        // counts as None.
+        var platform = Application.platform;
+        var running = platform == RuntimePlatform.WindowsPlayer || platform == RuntimePlatform.WindowsEditor ? OS.WINDOWS
+            : platform == RuntimePlatform.OSXPlayer || platform == RuntimePlatform.OSXEditor ? OS.MAC : OS.None;
+        return _os == running == _activeOnTrue;
     }
 }

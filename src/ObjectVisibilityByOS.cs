@@ -14,17 +14,17 @@ public class ObjectVisibilityByOS : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the rule's object active for WINDOWS and inactive for MAC; any other OS value leaves it
-    /// unchanged.
+    /// Sets the rule's object active when the program runs on the rule's WINDOWS or MAC, else
+    /// inactive; any other OS value leaves it unchanged.
     /// </summary>
     void ApplyRule(OsVisibility osVisibility)
     {
         switch (osVisibility.os){
             case OS.WINDOWS:
-                osVisibility.gameObject.SetActive(true);
+                osVisibility.gameObject.SetActive(Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor);
                 break;
             case OS.MAC:
-                osVisibility.gameObject.SetActive(false);
+                osVisibility.gameObject.SetActive(Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor);
                 break;
         }
     }

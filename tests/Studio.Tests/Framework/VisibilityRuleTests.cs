@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
+using static Studio.Tests.Scene;
 
 namespace Studio.Tests.Framework
 {
@@ -62,6 +64,42 @@ namespace Studio.Tests.Framework
             Player.Tick(0.02f);
             Assert.False(emptyHint.activeSelf);
             Assert.True(clearButton.activeSelf);
+        }
+
+        // Rules that name an operating system follow the one the program runs on.
+        [Fact]
+        public void OsRulesFollowTheRunningSystem()
+        {
+            Player.Reset();
+            var running = Application.platform;
+            try
+            {
+                Application.platform = RuntimePlatform.OSXPlayer;
+                var windowsOnly = new GameObject("Windows only");
+                var macOnly = new GameObject("Mac only");
+                macOnly.SetActive(false);
+                new GameObject("Rules").AddComponent<ObjectVisibilityByOS>().rules = new[]
+                {
+                    new OsVisibility { os = OS.WINDOWS, gameObject = windowsOnly },
+                    new OsVisibility { os = OS.MAC, gameObject = macOnly }
+                };
+                var button = new GameObject("Install driver").AddComponent<Button>();
+                var rule = button.gameObject.AddComponent<InteractableByOperatingSystem>();
+                Wire(rule, "_os", OS.MAC);
+                Wire(rule, "_activeOnTrue", true);
+                Player.Tick(0.02f);
+                Assert.False(windowsOnly.activeSelf);
+                Assert.True(macOnly.activeSelf);
+                Assert.True(button.interactable);
+
+                Application.platform = RuntimePlatform.WindowsPlayer;
+                Player.Tick(0.02f);
+                Assert.False(button.interactable);
+            }
+            finally
+            {
+                Application.platform = running;
+            }
         }
     }
 }
