@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using Studio.Scripts.Jalvorix.UI.Panels.StudioEvents;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static Studio.Tests.Scene;
 
 namespace Studio.Tests.Framework
 {
@@ -63,6 +65,31 @@ namespace Studio.Tests.Framework
             port.Raise(14043);
 
             Assert.Equal(new[] { 14043 }, heard);
+        }
+
+        // A rect watched on both axes reports a change of either one, also one made while it was
+        // disabled.
+        [Fact]
+        public void ResizeOfOneWatchedAxisIsReported()
+        {
+            Player.Reset();
+            var panel = (RectTransform)new GameObject("Panel", typeof(RectTransform)).transform;
+            panel.sizeDelta = new Vector2(100, 50);
+            var watch = panel.gameObject.AddComponent<RectResizeBehaviour>();
+            Wire(watch, "_triggerOnWidthResize", true);
+            Wire(watch, "_triggerOnHeightResize", true);
+            var sizes = new List<Vector2>();
+            ((UnityEventVector2)Get(watch, "_onResize")).AddListener(sizes.Add);
+            Player.Tick(0.02f);
+
+            panel.sizeDelta = new Vector2(120, 50);
+            Player.Tick(0.02f);
+            panel.gameObject.SetActive(false);
+            panel.sizeDelta = new Vector2(140, 50);
+            panel.gameObject.SetActive(true);
+            Player.Tick(0.02f);
+
+            Assert.Equal(new[] { new Vector2(100, 50), new Vector2(120, 50), new Vector2(140, 50) }, sizes);
         }
     }
 }

@@ -41,15 +41,15 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
 
         private void CheckAndTrigger()
         {
-            // The first frame after enable fires only if both width and height differ from the
-            // last stored size.
+            // The first frame after enable fires if width or height differs from the last stored
+            // size.
             if (!_once)
             {
                 _once = true;
                 var rect = _trans.rect;
                 // Sizes are truncated to int, so for example a change from 100.2 to 100.9 does not
                 // count.
-                if ((int) rect.width != (int) _previousSize.x && (int) rect.height != (int) _previousSize.y)
+                if ((int) rect.width != (int) _previousSize.x || (int) rect.height != (int) _previousSize.y)
                 {
                     _onResize.Invoke(rect.size);
                 }
@@ -57,13 +57,12 @@ namespace Studio.Scripts.Jalvorix.UI.Panels.StudioEvents
                 return;
             }
         
-            // With both axes chosen, both width and height must change in the same frame; a change
-            // of one axis alone does not fire.
+            // With both axes chosen, a change of either axis fires.
             if (_triggerOnWidthResize && _triggerOnHeightResize)
             {
                 var rect = _trans.rect;
             
-                if ((int) rect.width != (int) _previousSize.x && (int) rect.height != (int) _previousSize.y)
+                if ((int) rect.width != (int) _previousSize.x || (int) rect.height != (int) _previousSize.y)
                 {
                     _onResize.Invoke(rect.size);
                 }
