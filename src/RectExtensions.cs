@@ -11,9 +11,9 @@ public static class RectExtensions
 	}
 
 	/// <summary>
-	/// The rect is passed by value, so the caller's rect keeps its width.
+	/// The rect is passed by reference, so the caller's rect takes the new width.
 	/// </summary>
-	public static void EndX(this Rect rect, float end)
+	public static void EndX(ref this Rect rect, float end)
 	{
 		rect.width = end - rect.x;
 	}
@@ -23,7 +23,7 @@ public static class RectExtensions
 		return rect.y + rect.height;
 	}
 
-	public static void EndY(this Rect rect, float end)
+	public static void EndY(ref this Rect rect, float end)
 	{
 		rect.height = end - rect.y;
 	}
