@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -149,6 +150,45 @@ namespace Studio.Tests.Framework
             variable.Value = HubConfiguration.RsiBand.RSI_DUAL_BAND;
             Player.Tick(0.02f);
             Assert.Equal(2, dropdown.value);
+        }
+
+        // Ending an edit of a bound float field with no number leaves the variable as it was, throws
+        // nothing, and the field shows the variable again.
+        [Fact]
+        public void FloatFieldLeftEmptyKeepsTheVariable()
+        {
+            Player.Reset();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            var threshold = ScriptableObject.CreateInstance<FloatVariable>();
+            threshold.Value = 0.5f;
+            var go = new GameObject("Threshold");
+            go.SetActive(false);
+            var field = go.AddComponent<InputField>();
+            var binding = go.AddComponent<VariableFloatField>();
+            binding.variable = threshold;
+            binding.precision = 10;
+            go.SetActive(true);
+            Player.Tick(0.02f);
+            Assert.Equal("5", field.text);
+
+            var errors = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            try
+            {
+                UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(go);
+                Player.Tick(0.02f);
+                field.text = "";
+                UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
+                Player.Tick(0.02f);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Empty(errors);
+            Assert.Equal(0.5f, threshold.Value);
+            Assert.Equal("5", field.text);
         }
     }
 }

@@ -40,8 +40,8 @@ namespace Jalvorix.Smartsuit.Studio
         void SetVariableFromField(string val)
         {
             // Integer division is avoided because the parsed value is a float; text that isn't a
-            // number makes float.Parse throw, and a precision of 0 yields infinity or NaN.
-            variable.Value = float.Parse(val) / precision;
+            // number leaves the variable, and a precision of 0 yields infinity or NaN.
+            if (float.TryParse(val, out var parsed)) variable.Value = parsed / precision;
         }
 
         void SetFieldFromVariable()
