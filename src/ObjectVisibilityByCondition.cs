@@ -43,9 +43,9 @@ public abstract class ObjectVisibilityByCondition : MonoBehaviour
                     }
                 }
 
-                // The countdown runs once per object each frame, so with several objects it drains
-                // that many times faster.
-                currentTransition -= Time.deltaTime;
+                // The countdown runs once a frame, on the first object, so every object waits the
+                // whole transitionTime.
+                if (go == objects[0]) currentTransition -= Time.deltaTime;
                 if (currentTransition <= 0)
                 {
                     go.SetActive(pass);

@@ -38,6 +38,36 @@ namespace Studio.Tests.Framework
             Assert.True(panel.activeSelf);
         }
 
+        // With several objects the transition still lasts transitionTime before they all appear.
+        [Fact]
+        public void TransitionLastsItsTimeForSeveralObjects()
+        {
+            Player.Reset();
+            var connected = ScriptableObject.CreateInstance<BoolVariable>();
+            var rule = new GameObject("Rule").AddComponent<ObjectsVisibilityByBool>();
+            rule.state = new BoolReference { useConstant = false, variable = connected };
+            rule.objects = Panels();
+            rule.transition = new GameObject("Connecting");
+            rule.transitionTime = 0.5f;
+            AssertTransitionLasts(rule.objects, rule.transition, () => connected.Value = true);
+        }
+
+        static List<GameObject> Panels() => new List<GameObject> { new GameObject("Panel A"), new GameObject("Panel B") };
+
+        static void AssertTransitionLasts(List<GameObject> panels, GameObject spinner, System.Action turnTrue)
+        {
+            Player.Tick(0.1f);
+            turnTrue();
+            for (int i = 0; i < 3; i++)
+                Player.Tick(0.1f);
+            Assert.True(spinner.activeSelf);
+            Assert.All(panels, p => Assert.False(p.activeSelf));
+            for (int i = 0; i < 3; i++)
+                Player.Tick(0.1f);
+            Assert.False(spinner.activeSelf);
+            Assert.All(panels, p => Assert.True(p.activeSelf));
+        }
+
         // Objects shown by a data source's emptiness follow it each frame, either way round.
         [Fact]
         public void DataSourceRuleFollowsEmptiness()
