@@ -39,9 +39,9 @@ public class ObjectsVisibilityByMonoVariable : MonoBehaviour
                 }
             }
 
-            // The timer counts down once per object, so several objects drain it faster;
-            // previousPass is also shared across objects.
-            currentTransition -= Time.deltaTime;
+            // The timer counts down once a frame, on the first object; previousPass is shared
+            // across objects.
+            if (o == objects[0]) currentTransition -= Time.deltaTime;
 
             if (currentTransition <= 0)
             {

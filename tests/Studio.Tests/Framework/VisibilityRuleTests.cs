@@ -52,6 +52,19 @@ namespace Studio.Tests.Framework
             AssertTransitionLasts(rule.objects, rule.transition, () => connected.Value = true);
         }
 
+        // The same for a rule on a MonoBehaviour variable.
+        [Fact]
+        public void MonoTransitionLastsItsTimeForSeveralObjects()
+        {
+            Player.Reset();
+            var rule = new GameObject("Rule").AddComponent<ObjectsVisibilityByMonoVariable>();
+            rule.state = ScriptableObject.CreateInstance<MonoVariable>();
+            rule.objects = Panels();
+            rule.transition = new GameObject("Connecting");
+            rule.transitionTime = 0.5f;
+            AssertTransitionLasts(rule.objects, rule.transition, () => rule.state.Value = rule);
+        }
+
         static List<GameObject> Panels() => new List<GameObject> { new GameObject("Panel A"), new GameObject("Panel B") };
 
         static void AssertTransitionLasts(List<GameObject> panels, GameObject spinner, System.Action turnTrue)
