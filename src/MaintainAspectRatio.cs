@@ -1,12 +1,13 @@
 using Studio.Scripts.Definitions.Performance;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Scales a RectTransform to follow the aspect ratio of a RenderTexture
 /// </summary>
 
 [RequireComponent(typeof(RectTransform))]
-[RequireComponent(typeof(RenderTexture))]
+[RequireComponent(typeof(RawImage))]
 public class MaintainAspectRatio : MonoBehaviour
 {
 	RenderTexture txt;
@@ -27,7 +28,7 @@ public class MaintainAspectRatio : MonoBehaviour
 
 	void Start()
 	{
-		txt = this.GetComponentPerformance<RenderTexture>();
+		txt = this.GetComponentPerformance<RawImage>().texture as RenderTexture;
 		rectTrans = this.GetComponentPerformance<RectTransform>();
 	}
 	
