@@ -2,7 +2,7 @@ using UnityEngine;
 using static Puppet;
 
 /// <summary>
-/// Network-fed puppet; nothing is initialised here yet.
+/// Network-fed puppet; its buffers are not initialised yet.
 /// </summary>
 public class NetPuppet : MonoPuppet
 {
@@ -11,7 +11,8 @@ public class NetPuppet : MonoPuppet
     // Use this for initialization
     void Awake()
     {
-
+        this._puppet = new Puppet(this.transform);
+        this.init();
     }
 
 }
