@@ -21,11 +21,11 @@ public class graphTexture
     }
 
     /// <summary>
-    /// Parameters are in h, w order here but passed on to Init as w, h.
+    /// Width first, as in Init.
     /// </summary>
-    public graphTexture(int h, int w, float _min, float _max, Color bg)
+    public graphTexture(int w, int h, float _min, float _max, Color bg)
     {
-        Init(h, w, _min, _max, bg);
+        Init(w, h, _min, _max, bg);
     }
 
     private float tileX
