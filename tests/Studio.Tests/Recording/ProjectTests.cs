@@ -29,15 +29,7 @@ namespace Studio.Tests.Recording
                 Player.Reset();
                 var scene = RecordingScene.Build();
                 var view = RecordingScene.ProjectView(scene);
-                var database = new GameObject("Database").AddComponent<DatabaseBehaviour>();
-                var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
-                database.databaseHelper = helper;
-                database.solution = scene.Solution;
-                database.projectFile = scene.Project;
-                var initializer = database.GetComponent<ProjectInitializer>();
-                initializer.databaseHelper = helper;
-                initializer.solution = scene.Solution;
-                initializer.project = scene.Project;
+                var helper = Database(scene);
                 Player.RunFrames(2);
 
                 view.newProjectNameField.text = " Dance ";
@@ -64,6 +56,22 @@ namespace Studio.Tests.Recording
             }
         }
 
+        // The project database as the scene wires it: its helper, solution and project, shared
+        // with the project initializer.
+        static SQLiteHelper Database(RecordingScene scene)
+        {
+            var database = new GameObject("Database").AddComponent<DatabaseBehaviour>();
+            var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
+            database.databaseHelper = helper;
+            database.solution = scene.Solution;
+            database.projectFile = scene.Project;
+            var initializer = database.GetComponent<ProjectInitializer>();
+            initializer.databaseHelper = helper;
+            initializer.solution = scene.Solution;
+            initializer.project = scene.Project;
+            return helper;
+        }
+
         // A project opened for the first time has its takes indexed in one transaction; a take
         // that does not read stops the indexing, but what was stored before it is committed.
         [Fact]
@@ -76,15 +84,7 @@ namespace Studio.Tests.Recording
             Application.DataFolder = Path.Combine(root, "data");
             Player.Reset();
             var scene = RecordingScene.Build();
-            var database = new GameObject("Database").AddComponent<DatabaseBehaviour>();
-            var helper = ScriptableObject.CreateInstance<SQLiteHelper>();
-            database.databaseHelper = helper;
-            database.solution = scene.Solution;
-            database.projectFile = scene.Project;
-            var initializer = database.GetComponent<ProjectInitializer>();
-            initializer.databaseHelper = helper;
-            initializer.solution = scene.Solution;
-            initializer.project = scene.Project;
+            var helper = Database(scene);
             Player.RunFrames(2);
 
             scene.Solution.Value = new Solution { path = folder };
