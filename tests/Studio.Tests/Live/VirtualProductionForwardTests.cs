@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Sockets;
 using Jalvorix.Smartsuit.Studio;
+using Studio.Scripts.Definitions.Valuables;
+using Studio.Scripts.Hierarchy;
 using Studio.Tests.Filters;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -76,6 +78,27 @@ namespace Studio.Tests.Live
             toggle.State = 0;
             Assert.True(rig.actor.forwardActor);
             Assert.Equal(0, toggle.State);
+        }
+
+        // A tracker row dropped on the hierarchy's unpair zone leaves its prop: the prop lets go
+        // of the tracker's connection, so the tracker no longer follows the prop.
+        [Fact]
+        public void TrackerDroppedOnUnpairZoneLeavesItsProp()
+        {
+            Player.Reset();
+            var prop = Jalvorix.Smartsuit.Studio.Prop.Create();
+            var tracker = new SSRInfo.VRTrackerHierarchy { Tracker = new SSRInfo.VRTracker { id = 3 } };
+            prop.AddChild(tracker);
+            var row = new GameObject("Tracker row");
+            row.AddComponent<HierarchyWrapperRowEntry>().Init(0, new RowElementWrapper(tracker));
+            var zone = new GameObject("Unpair").AddComponent<HierarchyUnpairEntry>();
+
+            Assert.True(zone.AllowDrop(row));
+            zone.HandleDrop(row);
+
+            Assert.Null(tracker.Parent);
+            Assert.Equal(0, prop.Children.Count);
+            Assert.Equal("", tracker.connectionId);
         }
     }
 }

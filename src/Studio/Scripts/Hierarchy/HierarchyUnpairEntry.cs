@@ -30,7 +30,7 @@ namespace Studio.Scripts.Hierarchy
             if (toRemove != null)
             {
                 // This relies on AllowDrop having checked that Parent is not null.
-                toRemove.Value.Parent.RemoveChild(toRemove.Value);
+                toRemove.Value.Parent.RemoveChild(toRemove.Value.Element);
             }
         }
 
