@@ -5,6 +5,7 @@ using Studio.Scripts.Definitions.Valuables;
 using Studio.Scripts.Hierarchy;
 using Studio.Tests.Filters;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -99,6 +100,44 @@ namespace Studio.Tests.Live
             Assert.Null(tracker.Parent);
             Assert.Equal(0, prop.Children.Count);
             Assert.Equal("", tracker.connectionId);
+        }
+
+        // The tracker list shows each tracker in a row of its own, lighthouses apart from the
+        // other trackers, and each row shows its tracker's id.
+        [Fact]
+        public void TrackerListRowsShowTheirTrackers()
+        {
+            Player.Reset();
+            var vrData = ScriptableObject.CreateInstance<DataSourceVr>();
+            vrData.AddWrapped(new SSRInfo.VRTracker { id = 1, trackerType = SSRInfo.VRTransform.VRTrackerType.Lighthouse });
+            vrData.AddWrapped(new SSRInfo.VRTracker { id = 7, trackerType = SSRInfo.VRTransform.VRTrackerType.SensorPuck });
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var template = new GameObject("Tracker row");
+            template.transform.SetParent(prefabs.transform);
+            var charge = new GameObject("Charge");
+            charge.transform.SetParent(template.transform);
+            var id = new GameObject("Id").AddComponent<Text>();
+            id.transform.SetParent(template.transform);
+            var row = template.AddComponent<VirtualProductionTrackerSmallEntry>();
+            Scene.Wire(row, "icons", new VirtualProductionTrackerSmallEntry.Icons { chargeIcon = charge });
+            Scene.Wire(row, "idText", id);
+            var panel = new GameObject("Trackers");
+            panel.SetActive(false);
+            var list = panel.AddComponent<VirtualProductionTrackerList>();
+            var lighthouses = new GameObject("Lighthouses").transform;
+            var trackers = new GameObject("Other trackers").transform;
+            Scene.Wire(list, "vrData", vrData);
+            Scene.Wire(list, "lighthouseContainer", lighthouses);
+            Scene.Wire(list, "trackerContainer", trackers);
+            Scene.Wire(list, "prefab", row);
+            panel.SetActive(true);
+            Player.Tick(0.02f);
+            Player.Tick(0.02f);
+
+            Assert.Equal("1", lighthouses.GetChild(0).GetComponentInChildren<Text>().text);
+            Assert.Equal("7", trackers.GetChild(0).GetComponentInChildren<Text>().text);
+            Assert.True(trackers.GetChild(0).gameObject.activeSelf);
         }
     }
 }

@@ -59,12 +59,13 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// The entry is only parented, not bound to the tracker, so it shows the prefab's content.
+        /// The entry is parented to the container and bound to the tracker it shows.
         /// </summary>
         private void CreateForTrackerAndContainer(VRTrackerHierarchy tracker, Transform container)
         {
             var entry = Instantiate(prefab);
             entry.transform.SetParent(container);
+            entry.GetComponentPerformance<IDataViewEntry<VRTrackerHierarchy>>().Init(allEntries.Count, tracker, null);
 
             allEntries.Add(entry);
         }
