@@ -32,7 +32,7 @@ public class BodyModelSerializer4
 				writer.Write(uuid_bytes.Length);
 				writer.Write(uuid_bytes);
 				byte[] name_bytes = new byte[32];
-				byte[] nameUTF8 = Encoding.ASCII.GetBytes(profile.name);
+				byte[] nameUTF8 = Encoding.UTF8.GetBytes(profile.name);
 				Buffer.BlockCopy(nameUTF8, 0, name_bytes, 0, Math.Min(nameUTF8.Length, 32));
 
 				writer.Write(name_bytes, 0, 32);
@@ -97,7 +97,7 @@ public class BodyModelSerializer4
 				Int32 uuidLength = reader.ReadInt32();
 				profile.uuid = Encoding.ASCII.GetString(reader.ReadBytes(uuidLength));
 				byte[] name_bytes = reader.ReadBytes(32);
-				profile.name = Encoding.ASCII.GetString(name_bytes).TrimEnd('\0');
+				profile.name = Encoding.UTF8.GetString(name_bytes).TrimEnd('\0');
 				profile.color = reader.ReadBytes(3);
 				profile.TotalHeight = reader.ReadSingle();
 				profile.ShoulderHeight = reader.ReadSingle();

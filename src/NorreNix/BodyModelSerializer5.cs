@@ -63,7 +63,7 @@ namespace NorreNix
                     // The name is stored in a fixed 32-byte field padded with zeros; a longer name
                     // is cut to 32 bytes.
                     var nameBytes = new byte[32];
-                    var profBytes = Encoding.ASCII.GetBytes(profile.name);
+                    var profBytes = Encoding.UTF8.GetBytes(profile.name);
                     Buffer.BlockCopy(profBytes, 0, nameBytes, 0, Math.Min(profBytes.Length, 32));
                     writer.Write(nameBytes, 0, 32);
                     // Written as a raw byte array with no length prefix. The reader always takes
@@ -167,7 +167,7 @@ namespace NorreNix
                     body.uuid = Encoding.ASCII.GetString(reader.ReadBytes(uuidsize));
                     // Reads the fixed 32-byte name and strips the zero padding added by
                     // WriteBodyModel.
-                    body.name = Encoding.ASCII.GetString(reader.ReadBytes(32)).TrimEnd((char) 0);
+                    body.name = Encoding.UTF8.GetString(reader.ReadBytes(32)).TrimEnd((char) 0);
                     body.color = reader.ReadBytes(3);
                     body.TotalHeight = reader.ReadSingle();
                     body.ShoulderHeight = reader.ReadSingle();

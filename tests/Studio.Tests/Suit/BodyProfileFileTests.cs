@@ -39,6 +39,41 @@ namespace Studio.Tests.Suit
             Assert.False(loaded.IsDifferentFrom(profile));
         }
 
+        // A profile named with letters outside ASCII is saved and read back under its own name.
+        [Fact]
+        public void ProfileWithAccentedNameIsSavedAndReadBack()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            Player.Reset();
+            new GameObject("io").AddComponent<IOWarehouseSetup>();
+            var persistor = ScriptableObject.CreateInstance<SourcePersistorBodyModelBinary>();
+            var profile = BodyModel.Default();
+            profile.name = "Zoë";
+            profile.GenerateNewUUID();
+
+            Assert.True(persistor.Save(profile));
+            Assert.Equal("Zoë", Assert.Single(persistor.LoadProfiles()).name);
+        }
+
+        // A version 4 profile file with an accented name is written and the profile list reads it
+        // back under that name.
+        [Fact]
+        public void Version4ProfileWithAccentedNameReadsBack()
+        {
+            Application.DataFolder = Path.Combine(Path.GetTempPath(), "studio-profiles-" + Path.GetRandomFileName());
+            Player.Reset();
+            new GameObject("io").AddComponent<IOWarehouseSetup>();
+            var persistor = ScriptableObject.CreateInstance<SourcePersistorBodyModelBinary>();
+            var folder = Path.Combine(Application.persistentDataPath, "profiles");
+            Directory.CreateDirectory(folder);
+            var profile = BodyModel.Default();
+            profile.name = "Zoë";
+            profile.GenerateNewUUID();
+
+            BodyModelSerializer4.WriteBodyModel(Path.Combine(folder, "Zoë.ssprof"), profile);
+            Assert.Equal("Zoë", Assert.Single(persistor.LoadProfiles()).name);
+        }
+
         // A file in the profiles folder that is no profile (a text note) is skipped when the
         // studio loads the profiles: the two profiles load and the folder keeps its files.
         [Fact]
