@@ -18,8 +18,8 @@ public class WiFiToConfiguration : MonoBehaviour
         channel.Value = 0;
         ssid.Value = wifi.ssid;
         securityType.SetValue(wifi.security_mode);
-        // Channels below 12 are treated as 2.4 GHz, all others as 5 GHz.
-        rsiBand.Value = wifi.rf_channel < 12 ? RsiBand.RSI_BAND_2_4GHZ : RsiBand.RSI_BAND_5GHZ;
+        // Channels up to 14 are 2.4 GHz, all others 5 GHz.
+        rsiBand.Value = wifi.rf_channel <= 14 ? RsiBand.RSI_BAND_2_4GHZ : RsiBand.RSI_BAND_5GHZ;
 
         dhcpModeSetter.SetValue();
 

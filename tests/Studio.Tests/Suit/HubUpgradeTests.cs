@@ -88,5 +88,30 @@ namespace Studio.Tests.Suit
                 SynchronizationContext.SetSynchronizationContext(runnerContext);
             }
         }
+
+        // A network the hub found on channel 13 is listed as 2.4 GHz, and applying it to the hub's
+        // settings picks the 2.4 GHz band.
+        [Fact]
+        public void NetworkOnChannel13IsConfiguredAs24GHz()
+        {
+            Player.Reset();
+            var lab = new HubConfiguration.USB_scan_info_t { ssid = "Lab", rf_channel = 13 };
+            var go = new GameObject("Lab");
+            go.SetActive(false);
+            var option = go.AddComponent<WiFiOption>();
+            Scene.Wire(option, "title", go.AddComponent<UnityEngine.UI.Text>());
+            Scene.Wire(option, "tick", new GameObject("tick"));
+            var apply = go.AddComponent<WiFiToConfiguration>();
+            Scene.FillAssets(apply);
+            apply.dhcpModeSetter.variable = ScriptableObject.CreateInstance<DhcpEnumVariable>();
+            go.SetActive(true);
+            option.Init(lab, 1);
+
+            apply.Apply(lab);
+            Player.Tick(0.01f);
+            Assert.Equal(HubConfiguration.RsiBand.RSI_BAND_2_4GHZ, apply.rsiBand.Value);
+            Assert.Equal(0, lab.rf_channel_index);
+            Assert.Equal("Lab_2.4G", ((UnityEngine.UI.Text)Scene.Get(option, "title")).text);
+        }
     }
 }

@@ -105,10 +105,10 @@ namespace Jalvorix.Smartsuit.Usb
             public byte[] reserved;
 
             /// <summary>
-            /// Channels up to 11 count as 2.4 GHz (index 0), anything above counts as 5 GHz (index
+            /// Channels up to 14 count as 2.4 GHz (index 0), anything above counts as 5 GHz (index
             /// 1); AsValue uses the same split.
             /// </summary>
-            public int rf_channel_index => rf_channel > 11 ? 1 : 0;
+            public int rf_channel_index => rf_channel > 14 ? 1 : 0;
 
             public string AsValue()
             {
@@ -123,7 +123,7 @@ namespace Jalvorix.Smartsuit.Usb
                     default:
                         // Adds a band suffix only once, so calling this again on its own output
                         // gives the same string, e.g. "Lab" on channel 36 gives "Lab_5G".
-                        if (rf_channel > 11)
+                        if (rf_channel > 14)
                         {
                             return ssid.EndsWith("_5G") ? ssid : ssid + "_5G";
                         }
