@@ -296,9 +296,10 @@ public class Puppet
     }
     public void RestorePose(float weight)
     {
-        // A freshly allocated mask is all zeros, so weight*mask[i] is 0 and this overload leaves
-        // every bone unchanged.
-        RestorePose(weight, new float[Bones.Length]);
+        // A mask of ones, so every bone is restored by weight.
+        float[] mask = new float[Bones.Length];
+        for (int i = 0; i < mask.Length; i++) mask[i] = 1;
+        RestorePose(weight, mask);
     }
     public void RestorePose(float weight, float[] mask)
     {
