@@ -118,6 +118,25 @@ namespace Studio.Tests.Framework
             Assert.False(hidden.activeSelf);
         }
 
+        // A toggle button that is destroyed stops painting its image when its variable changes.
+        [Fact]
+        public void DestroyedToggleButtonNoLongerFollowsItsVariable()
+        {
+            Player.Reset();
+            var recording = ScriptableObject.CreateInstance<BoolVariable>();
+            var background = new GameObject("Background").AddComponent<Image>();
+            var button = new GameObject("Record button").AddComponent<ToggleButtonBool>();
+            button.variable = recording;
+            button.bgImg = background;
+            button.stateTrue.color = Color.red;
+            button.stateFalse.color = Color.white;
+            Player.Tick(0.02f);
+            UnityEngine.Object.Destroy(button.gameObject);
+            Player.Tick(0.02f);
+            recording.Value = true;
+            Assert.Equal(Color.white, background.color);
+        }
+
         // A dropdown bound to an enum variable follows it while its list is closed. Picking an
         // option sets the variable and closes the list, so later changes show again.
         [Fact]

@@ -32,6 +32,9 @@ namespace Jalvorix.Smartsuit.Studio {
 			}
 			ApplyState();
 		}
+		void OnDestroy() {
+			variable.OnChange.RemoveListener(OnVariableChange);
+		}
 		void OnVariableChange(bool val) {
 			ApplyState();
 		}
