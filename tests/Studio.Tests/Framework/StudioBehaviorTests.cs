@@ -1,5 +1,6 @@
 using System.IO;
 using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Tutorial;
 using NorreNix;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -38,6 +39,25 @@ namespace Studio.Tests.Framework
             SolutionSettingsManager.SetString(Setting.studio_city, "Odense");
             Player.Tick(0.02f);
             Assert.False(target.activeSelf);
+        }
+
+        class StepFollower : TutorialBehavior
+        {
+            public int changes;
+            public void SetStep(int step) => Step = step;
+            protected override void OnStepChange() => changes++;
+        }
+
+        // Tutorial behaviours share one step, so a step set by one is told to the others too.
+        [Fact]
+        public void TutorialStepSetByOneBehaviourReachesTheOthers()
+        {
+            Player.Reset();
+            var highlight = new GameObject("Step highlight").AddComponent<StepFollower>();
+            var arrow = new GameObject("Step arrow").AddComponent<StepFollower>();
+            Player.Tick(0.02f);
+            highlight.SetStep(2);
+            Assert.Equal(1, arrow.changes);
         }
     }
 }

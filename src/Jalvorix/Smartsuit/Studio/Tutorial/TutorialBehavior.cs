@@ -7,7 +7,7 @@ namespace Jalvorix.Smartsuit.Studio.Tutorial {
 	public class TutorialBehavior : StudioBehavior {
 
 		protected delegate void OnStepChangeDel ();
-		protected event OnStepChangeDel OnStepChangeEvent;
+		protected static event OnStepChangeDel OnStepChangeEvent;
 
 		private static TutorialTarget[] _Targets;
 		protected static TutorialTarget[] Targets {
